@@ -77,10 +77,6 @@ internal partial class Module1 {
         Acad.ErrorStatus status = GetSymbolTableRecord((AcDbSymbolTable*)self, entryName, pRec, openMode, openErasedRec);
         return status;
     }
-    internal static unsafe Acad.ErrorStatus OpenBlockTable(AcDbDatabase* self, AcDbBlockTable** pTable, AcDb.OpenMode mode) {
-        Acad.ErrorStatus status = GetBlockTable(self, pTable, mode);
-        return status;
-    }
     internal static unsafe AcGePoint3d* PassThroughPoint3d(AcGePoint3d* _Arg) {
         AcGePoint3d* result = _Arg;
         return result;
@@ -93,10 +89,6 @@ internal partial class Module1 {
     internal static unsafe double* GetDoubleAt(DoubleArray* self, int index) {
         double* item = (double*)(*(long*)self + index * 8L);
         return item;
-    }
-    internal static double abs(double _Xx) {
-        double result = fabs(_Xx);
-        return result;
     }
     internal static unsafe AcDbEllipse* AsEllipse(AcRxObject* inPtr) {
         AcDbEllipse* result;
@@ -776,13 +768,6 @@ internal partial class Module1 {
             }
         }
         return result;
-    }
-    /// <summary>
-    /// Transforms the node's leading AcGePoint3d in place. This relies on the point sitting at
-    /// offset 0 of the node.
-    /// </summary>
-    internal static unsafe void TransformFrameNode(LRC2DFrameNode* self, AcGeMatrix3d* xform) {
-        TransformPoint((AcGePoint3d*)self, xform);
     }
     /// <summary>
     /// Appends the node's position, the point at offset 0, as its only snap point.

@@ -4,7 +4,7 @@ using e;
 /// <summary>
 /// Fixed addresses let native code hold pointers to these statics across collections.
 /// </summary>
-internal class Module1
+internal partial class Module1
 {
 	[FixedAddressValueType]
 	internal static Progress startProgress;

@@ -19,47 +19,12 @@ internal partial class Module1
         return result;
     }
 
-    /// <summary>
-    /// Sizes are in elements and are converted to bytes at 16 bytes per AcGeVector2d, which is two
-    /// doubles. When bSameBuffer is true, the overlap-tolerant memmove path is used. Otherwise
-    /// memcpy is used, and it zeroes the destination on failure.
-    /// </summary>
-    internal static unsafe void CopyVector2dArray(AcGeVector2d* pDest, int nBufLen, AcGeVector2d* pSource, int nCount, [MarshalAs(UnmanagedType.U1)] bool bSameBuffer)
-    {
-        ValidateVector2dCopy(bSameBuffer, pDest, nBufLen, pSource, nCount);
-        // A count of zero or less copies nothing and leaves the destination unchanged.
-        if (nCount > 0)
-        {
-            if (bSameBuffer)
-            {
-                // Each count is widened to long before it is multiplied by 16, so a large element
-                // count cannot overflow 32-bit int arithmetic.
-                CopyMemorySecure(pDest, (ulong)((long)nBufLen) * 16UL, pSource, (ulong)((long)nCount) * 16UL);
-                return;
-            }
-            CopyBytesOrZero(pDest, (ulong)((long)nBufLen) * 16UL, pSource, (ulong)((long)nCount) * 16UL);
-        }
-    }
-
     internal static unsafe void ValidateVector2dCopy([MarshalAs(UnmanagedType.U1)] bool bSameBuffer, AcGeVector2d* pDest, int nBufLen, AcGeVector2d* pSource, int nCount)
     {
     }
 
     internal static unsafe void ClearEntityColor(AcCmEntityColor* color)
     {
-    }
-
-    internal static unsafe void ClearStringArray(CStringArray* array)
-    {
-        fcr(array, 0L, -1L);
-    }
-
-    /// <summary>
-    /// Forwards to MessageBoxW, so the text and caption must be UTF-16 strings.
-    /// </summary>
-    internal static unsafe int MessageBox(HWND__* hWnd, char* lpText, char* lpCaption, uint uType)
-    {
-        return MessageBoxW(hWnd, lpText, lpCaption, uType);
     }
 
     internal static unsafe Acad.ErrorStatus GetDictionaryEntry(AcDbDictionary* dictionary, char* entryName, AcDbObject** entryObj, AcDb.OpenMode mode)
@@ -103,20 +68,6 @@ internal partial class Module1
     internal static unsafe Acad.ErrorStatus GetViewportTable(AcDbDatabase* database, AcDbViewportTable** pTable, AcDb.OpenMode mode)
     {
         return esf(database, pTable, mode);
-    }
-
-    /// <summary>
-    /// Reinterprets the vector in place as its three doubles, so writes through the returned
-    /// pointer change the vector itself.
-    /// </summary>
-    internal static unsafe double* asDblArray(AcGeVector3d* vec)
-    {
-        return (double*)vec;
-    }
-
-    internal static unsafe ATL.IAtlStringMgr* GetStringManager()
-    {
-        return AfxGetStringManager();
     }
 
     /// <summary>

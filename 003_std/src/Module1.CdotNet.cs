@@ -1,0 +1,36 @@
+// The native helpers that CdotNet_GARBELIA_2024.Module1 names without a body: its own unit cache, point distance and the five-argument acdbOpenObject.
+using System;
+using System.Runtime.InteropServices;
+
+namespace CdotNet_GARBELIA_2024
+{
+    internal unsafe partial class Module1
+    {
+        internal static int iUnits;
+
+        internal static bool bUnitSet;
+
+        /// <summary>
+        /// AcGePoint3d::distanceTo.
+        /// </summary>
+        internal static double ewb(AcGePoint3d* from, AcGePoint3d* to)
+        {
+            return global::Module1.jju(from, to);
+        }
+
+        internal static Acad.ErrorStatus acdbOpenObject(AcDbObject** pObj, AcDbObjectId id, AcDb.OpenMode mode, bool openErased, long reserved)
+        {
+            return ObjectArx.acdbOpenObject(pObj, id, mode, openErased);
+        }
+
+        internal static void* bmm(NativeRecord24T* container)
+        {
+            throw new NotImplementedException();
+        }
+
+        internal static AcGeLineSeg3d* ccc(AcGeLineSeg3d* first, AcGeLineSeg3d* last, AcGeLineSeg3d* dest, void* allocator)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

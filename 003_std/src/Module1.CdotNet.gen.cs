@@ -1,0 +1,295 @@
+// The native declarations that CdotNet_GARBELIA_2024.Module1 names; those not yet given work throw.
+using System;
+using System.Runtime.InteropServices;
+
+namespace CdotNet_GARBELIA_2024
+{
+internal unsafe partial class Module1
+{
+	internal static unsafe void* AddressOfArc(AcGeCircArc3d* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void blq(NativeRecord24F* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void blv(void* a0, ulong a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void blx(long a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bmf(AcGeLinearEnt3d* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bna(Point3dArray* a0, int a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void boc(PL3DefaultValues* a0, double a1, double a2, double a3, double a4, double a5, double a6)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bod(PL3DefaultValues* a0, double* a1, double* a2, double* a3, double* a4, double* a5, double* a6)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void boe(PL3DefaultValues* a0, Element* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bof(PL3DefaultValues* a0, Element* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe int boi(PL3DefaultValues* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void boj(PL3DefaultValues* a0, int* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe double bok(PL3DefaultValues* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bol(PL3DefaultValues* a0, double* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe int bom(PL3DefaultValues* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe int bon(PL3DefaultValues* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe bool boq(PL3DefaultValues* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bor(PL3DefaultValues* a0, bool* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe bool bos(PL3DefaultValues* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bot(PL3DefaultValues* a0, bool* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bov(PL3DefaultValues* a0, Element* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bpa(PL3DefaultValues* a0, int* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe bool bpc(PL3DefaultValues* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bpd(PL3DefaultValues* a0, bool* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe int bpf(PL3DefaultValues* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bpg(PL3DefaultValues* a0, int* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bpi(PL3DefaultValues* a0, Element* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bpm(PL3DefaultValues* a0, NativeRecord24Q* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void bps(NativeRecord24Q* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void brx(bool a0, double* a1, int a2, double* a3, int a4)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe IntArray* ccv(IntArray* a0, int a1, int* a2)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void cgf(Point3dArray* a0, Point3dArray* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void dmh(DoubleArray* a0, DoubleArray* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe Element* dmj(CStringArray* a0, long a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe Element* dml(CStringArray* a0, long a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe long dmn(CStringArray* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe Acad.ErrorStatus dmq(AcDbSymbolTable* a0, char* a1, AcDbLayerTableRecord** a2, AcDb.OpenMode a3, bool a4)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe PL3DefaultValues* dol(AcDb.OpenMode a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void dsh(NativeRecord24R* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void dso(NativeRecord24B* a0, NativeRecord24B* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void dtf(AcGeBoundedPlane* a0, AcGeBoundedPlane* a1, std.ic* a2)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void dtg(NativeRecord24D* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void dtk(ih* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe Acad.ErrorStatus dtm(ih* a0, AcDbObjectId a1, AcDb.OpenMode a2, bool a3)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void dtn(ih* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void epr(AcGeCircArc3d* a0, AcGeCircArc3d* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void esd(AcDbObject* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe Acad.ErrorStatus ese(AcDbSymbolTable* a0, char* a1, AcDbObjectId* a2, bool a3)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe Acad.ErrorStatus esf(AcDbDatabase* a0, AcDbTextStyleTable** a1, AcDb.OpenMode a2)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe Acad.ErrorStatus esf(AcDbDatabase* a0, AcDbDimStyleTable** a1, AcDb.OpenMode a2)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe Acad.ErrorStatus esf(AcDbDatabase* a0, AcDbLayerTable** a1, AcDb.OpenMode a2)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe Acad.ErrorStatus esf(AcDbDatabase* a0, AcDbLinetypeTable** a1, AcDb.OpenMode a2)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe Acad.ErrorStatus eyr(AcDbSymbolTable* a0, AcDbObjectId* a1, AcDbSymbolTableRecord* a2)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe Acad.ErrorStatus eyr(AcDbSymbolTable* a0, AcDbSymbolTableRecord* a1)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void ForwardElementStorage(ElementAllocator* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe ElementAllocator* fry(NativeRecord24Q* a0)
+	{
+		throw new NotImplementedException();
+	}
+
+	internal static unsafe void ReleaseBoundedPlane(AcGeBoundedPlane* a0, uint a1)
+	{
+		throw new NotImplementedException();
+	}
+
+}
+}
