@@ -527,16 +527,6 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void EmplaceFrameMember(std.KernelBlock* a0, LRC2DFrameMember* a1)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void EmplaceFrameNode(std.KeyEntryBlock* a0, LRC2DFrameNode* a1)
-	{
-		throw new NotImplementedException();
-	}
-
 	internal static unsafe void epk(Element* a0)
 	{
 		throw new NotImplementedException();
@@ -1133,16 +1123,6 @@ internal unsafe partial class Module1
 	}
 
 	internal static unsafe void PushNode(std.NativeRecord24V* a0, LRC2DFrameNode* a1)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void ReallocateFrameMembers(std.KernelBlock* a0, ulong a1)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void ReallocateFrameNodes(std.KeyEntryBlock* a0, ulong a1)
 	{
 		throw new NotImplementedException();
 	}
