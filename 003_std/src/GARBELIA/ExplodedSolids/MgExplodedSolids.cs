@@ -2,6 +2,8 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Runtime;
 using System.Runtime.InteropServices;
 using GARBELIA.MixedMode;
@@ -60,6 +62,25 @@ namespace GARBELIA.ExplodedSolids
         {
             ExplodedSolidsBrep_LockDocument(brep);
             GC.KeepAlive(this);
+        }
+
+        public void ExplodeSolid(ObjectId id, double unitMultiplier, string pnpClassName, string pnpClass, int maxNumber, double minArea, ref StringCollection layers, [MarshalAs(UnmanagedType.U1)] bool bMesh, [MarshalAs(UnmanagedType.U1)] bool bIncludeAcadEntities, ref int counter, [MarshalAs(UnmanagedType.U1)] bool isBlock, Vector3d translation)
+        {
+            ExplodedSolidsBrep_ExplodeSolid(brep, id, unitMultiplier, pnpClassName, pnpClass, maxNumber, minArea, ref layers, bMesh, bIncludeAcadEntities, ref counter, isBlock, translation);
+            GC.KeepAlive(this);
+        }
+
+        public void ConvertFromMgdClass5(ref List<List<StringCollection>> objData)
+        {
+            ExplodedSolidsBrep_ConvertFromMgdClass5(brep, ref objData);
+            GC.KeepAlive(this);
+        }
+
+        public Point3d GetCentroid()
+        {
+            Point3d ret = ExplodedSolidsBrep_GetCentroid(brep);
+            GC.KeepAlive(this);
+            return ret;
         }
 
         /// <summary>

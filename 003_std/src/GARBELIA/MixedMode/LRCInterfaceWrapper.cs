@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 
@@ -302,6 +303,253 @@ namespace GARBELIA.MixedMode
         public void LockDocument()
         {
             LRCInterface_LockDocument(m_Interface);
+            GC.KeepAlive(this);
+        }
+    
+
+        public void InsertFitting(string partType, string longdesc, string spec, string currentSize)
+        {
+            LRCInterface_InsertFitting(m_Interface, partType, longdesc, spec, currentSize);
+            GC.KeepAlive(this);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetSingleSelect(string prompt, ref ObjectId id, ref Point3d pt)
+        {
+            bool ret = LRCInterface_GetSingleSelect(m_Interface, prompt, ref id, ref pt);
+            GC.KeepAlive(this);
+            return ret;
+        }
+
+        public void GetAllBoundaries(ref ObjectIdCollection boundaryIds, ref StringCollection boundaryNames)
+        {
+            LRCInterface_GetAllBoundaries(m_Interface, ref boundaryIds, ref boundaryNames);
+            GC.KeepAlive(this);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetGrids(ref StringCollection gridNames, ref ObjectIdCollection gridIds, ref ObjectIdCollection boundaryIds)
+        {
+            bool ret = LRCInterface_GetGrids(m_Interface, ref gridNames, ref gridIds, ref boundaryIds);
+            GC.KeepAlive(this);
+            return ret;
+        }
+
+        public void GetLevels(ref DoubleCollection elevations, ref StringCollection names, ref ObjectIdCollection levelIds, ref ObjectIdCollection boundaryIds)
+        {
+            LRCInterface_GetLevels(m_Interface, ref elevations, ref names, ref levelIds, ref boundaryIds);
+            GC.KeepAlive(this);
+        }
+
+        public void CreateLevels(StringCollection names, DoubleCollection elevations, ObjectId boundaryId)
+        {
+            LRCInterface_CreateLevels(m_Interface, names, elevations, boundaryId);
+            GC.KeepAlive(this);
+        }
+
+        public void UpdateLevel(string oldName, string newName, double elevation, ObjectId levelId)
+        {
+            LRCInterface_UpdateLevel(m_Interface, oldName, newName, elevation, levelId);
+            GC.KeepAlive(this);
+        }
+
+        public void DeleteLevels(ObjectIdCollection levelIds)
+        {
+            LRCInterface_DeleteLevels(m_Interface, levelIds);
+            GC.KeepAlive(this);
+        }
+
+        public void CreatePropertyLine(int weight, double dimensionOffset, string name, [MarshalAs(UnmanagedType.U1)] bool isInner, [MarshalAs(UnmanagedType.U1)] bool correction)
+        {
+            LRCInterface_CreatePropertyLine(m_Interface, weight, dimensionOffset, name, isInner, correction);
+            GC.KeepAlive(this);
+        }
+
+        public void UpdatePropertyLine(ObjectId boundaryId, int weight, double dimensionOffset, string name)
+        {
+            LRCInterface_UpdatePropertyLine(m_Interface, boundaryId, weight, dimensionOffset, name);
+            GC.KeepAlive(this);
+        }
+
+        public void GetPropertyLine(ObjectId boundaryId, ref double dimensionOffset, ref int weight)
+        {
+            LRCInterface_GetPropertyLine(m_Interface, boundaryId, ref dimensionOffset, ref weight);
+            GC.KeepAlive(this);
+        }
+
+        public void PropertyLineShow(ObjectIdCollection boundaryIds, int show)
+        {
+            LRCInterface_PropertyLineShow(m_Interface, boundaryIds, show);
+            GC.KeepAlive(this);
+        }
+
+        public void ShowPropertLine(int show, ObjectId boundaryId)
+        {
+            LRCInterface_ShowPropertLine(m_Interface, show, boundaryId);
+            GC.KeepAlive(this);
+        }
+
+        public void ShowStickFrame(int show)
+        {
+            LRCInterface_ShowStickFrame(m_Interface, show);
+            GC.KeepAlive(this);
+        }
+
+        public void ShowAllLevels(int show)
+        {
+            LRCInterface_ShowAllLevels(m_Interface, show);
+            GC.KeepAlive(this);
+        }
+
+        public void ShowHideEntities(ObjectIdCollection ids, [MarshalAs(UnmanagedType.U1)] bool show)
+        {
+            LRCInterface_ShowHideEntities(m_Interface, ids, show);
+            GC.KeepAlive(this);
+        }
+
+        public void ViewFrameElements(int mode, ObjectIdCollection elementIds, ObjectIdCollection gridIds, DoubleCollection selectedElevations, DoubleCollection allElevations, ObjectId boundaryId)
+        {
+            LRCInterface_ViewFrameElements(m_Interface, mode, elementIds, gridIds, selectedElevations, allElevations, boundaryId);
+            GC.KeepAlive(this);
+        }
+
+        public void SetIncludeMember([MarshalAs(UnmanagedType.U1)] bool b)
+        {
+            LRCInterface_SetIncludeMember(m_Interface, b);
+            GC.KeepAlive(this);
+        }
+
+        public void SetMembersIdArray(ObjectIdCollection ids, Point3dCollection points)
+        {
+            LRCInterface_SetMembersIdArray(m_Interface, ids, points);
+            GC.KeepAlive(this);
+        }
+
+        public void SetColumnGridData([MarshalAs(UnmanagedType.U1)] bool bImperial, double dist, double bubble, string name, [MarshalAs(UnmanagedType.U1)] bool bFramed)
+        {
+            LRCInterface_SetColumnGridData(m_Interface, bImperial, dist, bubble, name, bFramed);
+            GC.KeepAlive(this);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool CreateGrid(ObjectId boundaryId, [MarshalAs(UnmanagedType.U1)] bool b)
+        {
+            bool ret = LRCInterface_CreateGrid(m_Interface, boundaryId, b);
+            GC.KeepAlive(this);
+            return ret;
+        }
+
+        public void CreateGrid2Points(string name, double bubble, [MarshalAs(UnmanagedType.U1)] bool bFramed, ObjectId boundaryId, [MarshalAs(UnmanagedType.U1)] bool b)
+        {
+            LRCInterface_CreateGrid2Points(m_Interface, name, bubble, bFramed, boundaryId, b);
+            GC.KeepAlive(this);
+        }
+
+        public void CreateGrid3Points(string name, double bubble, [MarshalAs(UnmanagedType.U1)] bool bFramed, ObjectId boundaryId, [MarshalAs(UnmanagedType.U1)] bool b)
+        {
+            LRCInterface_CreateGrid3Points(m_Interface, name, bubble, bFramed, boundaryId, b);
+            GC.KeepAlive(this);
+        }
+
+        public void SetBoundaryId(ObjectId boundaryId, [MarshalAs(UnmanagedType.U1)] bool b)
+        {
+            LRCInterface_SetBoundaryId(m_Interface, boundaryId, b);
+            GC.KeepAlive(this);
+        }
+
+        public void SetGuid(string guid)
+        {
+            LRCInterface_SetGuid(m_Interface, guid);
+            GC.KeepAlive(this);
+        }
+
+        public void SetName(string name)
+        {
+            LRCInterface_SetName(m_Interface, name);
+            GC.KeepAlive(this);
+        }
+
+        public void SetBubbleSize(double bubble, ObjectIdCollection ids)
+        {
+            LRCInterface_SetBubbleSize(m_Interface, bubble, ids);
+            GC.KeepAlive(this);
+        }
+
+        public void MoveGrid(int mode, double distance, ObjectId gridId, double maxHeight)
+        {
+            LRCInterface_MoveGrid(m_Interface, mode, distance, gridId, maxHeight);
+            GC.KeepAlive(this);
+        }
+
+        public void AddElevation(double elevation, int mode)
+        {
+            LRCInterface_AddElevation(m_Interface, elevation, mode);
+            GC.KeepAlive(this);
+        }
+
+        public void UpdateGridText(double sizeFactor, string layer)
+        {
+            LRCInterface_UpdateGridText(m_Interface, sizeFactor, layer);
+            GC.KeepAlive(this);
+        }
+
+        public void CreateFrame2D(ObjectId boundaryId, ObjectIdCollection gridIds, DoubleCollection elevations, double footOffset, double columnOffset)
+        {
+            LRCInterface_CreateFrame2D(m_Interface, boundaryId, gridIds, elevations, footOffset, columnOffset);
+            GC.KeepAlive(this);
+        }
+
+        public void DeleteFrame2D(ObjectIdCollection gridIds)
+        {
+            LRCInterface_DeleteFrame2D(m_Interface, gridIds);
+            GC.KeepAlive(this);
+        }
+
+        public void CreateBrace(DoubleCollection levels, int braceType, double vertexWidth)
+        {
+            LRCInterface_CreateBrace(m_Interface, levels, braceType, vertexWidth);
+            GC.KeepAlive(this);
+        }
+
+        public void CreateColumnSelectGrid(DoubleCollection levels, DoubleCollection heights, double offset, double colOffset)
+        {
+            LRCInterface_CreateColumnSelectGrid(m_Interface, levels, heights, offset, colOffset);
+            GC.KeepAlive(this);
+        }
+
+        public void CreateColumnHeightWithLevels(DoubleCollection levels, DoubleCollection heights, double offset, double colOffset)
+        {
+            LRCInterface_CreateColumnHeightWithLevels(m_Interface, levels, heights, offset, colOffset);
+            GC.KeepAlive(this);
+        }
+
+        public void CreateColumnHeightGridIntersectWithLevels(DoubleCollection levels, DoubleCollection heights, double offset, double colOffset)
+        {
+            LRCInterface_CreateColumnHeightGridIntersectWithLevels(m_Interface, levels, heights, offset, colOffset);
+            GC.KeepAlive(this);
+        }
+
+        public void CreateCantileverWithLevels(DoubleCollection levels, double length)
+        {
+            LRCInterface_CreateCantileverWithLevels(m_Interface, levels, length);
+            GC.KeepAlive(this);
+        }
+
+        public void CreateGirderWithLevels(DoubleCollection levels, double z1, double z2)
+        {
+            LRCInterface_CreateGirderWithLevels(m_Interface, levels, z1, z2);
+            GC.KeepAlive(this);
+        }
+
+        public void CreateBeamByGridWithLevels(DoubleCollection levels, double length, double z1, double z2)
+        {
+            LRCInterface_CreateBeamByGridWithLevels(m_Interface, levels, length, z1, z2);
+            GC.KeepAlive(this);
+        }
+
+        public void CreateBeamBy2Points(double z1, double z2, DoubleCollection levels)
+        {
+            LRCInterface_CreateBeamBy2Points(m_Interface, z1, z2, levels);
             GC.KeepAlive(this);
         }
     }
