@@ -23,6 +23,14 @@ namespace CdotNet_GARBELIA_2024
             return ObjectArx.acdbOpenObject(pObj, id, mode, openErased);
         }
 
+        /// <summary>
+        /// The global Module1 holds the body; this class is a second decompilation of the same module.
+        /// </summary>
+        internal static void* ReleaseBoundedPlane(AcGeBoundedPlane* plane, uint flags)
+        {
+            return global::Module1.ReleaseBoundedPlane(plane, flags);
+        }
+
         internal static void* bmm(NativeRecord24T* container)
         {
             throw new NotImplementedException();

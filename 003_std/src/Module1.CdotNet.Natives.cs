@@ -1,4 +1,4 @@
-// The native declarations that CdotNet_GARBELIA_2024.Module1 names; those not yet given work throw.
+// Declarations that CdotNet_GARBELIA_2024.Module1 names without a body (its own aliases of the same native calls); not yet given work, they throw NotImplementedException.
 using System;
 using System.Runtime.InteropServices;
 
@@ -282,11 +282,6 @@ internal unsafe partial class Module1
 	}
 
 	internal static unsafe ElementAllocator* fry(NativeRecord24Q* a0)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void ReleaseBoundedPlane(AcGeBoundedPlane* a0, uint a1)
 	{
 		throw new NotImplementedException();
 	}

@@ -1,4 +1,4 @@
-// The plug-in's own native declarations (types and functions of the native module) that the decompiled IL names; those not yet given work throw.
+// Declarations the decompiled module names without a body: the plug-in's own native types and functions, and the module's local (obfuscated) aliases of ObjectARX and C++ runtime calls; those not yet given work throw NotImplementedException.
 using System;
 using System.Runtime.InteropServices;
 
@@ -137,36 +137,6 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void* AddressOfMember(LRC2DFrameMember* a0)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void* AddressOfNode(LRC2DFrameNode* a0)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void* AddressOfPoint(Point3dArray* a0)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe LRC2DFrameMember* Allocate(ulong a0)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void* AllocateAligned(ulong a0)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe PL3Boundary* AllocateRxObject(ulong a0)
-	{
-		throw new NotImplementedException();
-	}
-
 	internal static unsafe void AppendPoint(Point3dArray* a0, AcGePoint3d* a1)
 	{
 		throw new NotImplementedException();
@@ -183,11 +153,6 @@ internal unsafe partial class Module1
 	}
 
 	internal static unsafe void AssertWriteEnabled(AcDbObject* a0, bool a1, bool a2)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void AssignPoint3d(AcGePoint3d* a0, AcGePoint3d* a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -282,16 +247,6 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void CopyConstructFrameMember(LRC2DFrameMember* a0, LRC2DFrameMember* a1)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void CopyConstructFrameNode(LRC2DFrameNode* a0, LRC2DFrameNode* a1)
-	{
-		throw new NotImplementedException();
-	}
-
 	internal static unsafe void CopyConstructGn(ATL.AtlNativeHandle* a0, ATL.AtlNativeHandle* a1)
 	{
 		throw new NotImplementedException();
@@ -317,36 +272,6 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void CopyMemory(int* a0, ulong a1, int* a2, ulong a3)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void CopyMemory(void** a0, ulong a1, void** a2, ulong a3)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void CopyMemory(AcGeVector3d* a0, ulong a1, AcGeVector3d* a2, ulong a3)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void CopyMemoryBlock(ulong* a0, ulong a1, ulong* a2, ulong a3)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void CopyMemoryBlock(AcGePoint3d* a0, ulong a1, AcGePoint3d* a2, ulong a3)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void CopyMemoryBlock(AcDbObjectId* a0, ulong a1, AcDbObjectId* a2, ulong a3)
-	{
-		throw new NotImplementedException();
-	}
-
 	internal static unsafe void CopyObjectIdArrayFrom(ObjectIdArray* a0, ObjectIdArray* a1)
 	{
 		throw new NotImplementedException();
@@ -368,11 +293,6 @@ internal unsafe partial class Module1
 	}
 
 	internal static unsafe Point3dArray* ctz(Point3dArray* a0, Point3dArray* a1, Point3dArray* a2, std.AllocatorRef* a3)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void Deallocate(void* a0, ulong a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -562,11 +482,6 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void* fni(ulong a0)
-	{
-		throw new NotImplementedException();
-	}
-
 	internal static unsafe void fog(ulong a0)
 	{
 		throw new NotImplementedException();
@@ -717,32 +632,12 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe ulong GetCapacity(std.AllocatorHolder* a0)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe ulong GetMaxSize(std.AllocatorHolder* a0)
-	{
-		throw new NotImplementedException();
-	}
-
 	internal static unsafe std.AllocatorRef* GetPointStorage(AllocatorHolder* a0)
 	{
 		throw new NotImplementedException();
 	}
 
 	internal static unsafe Acad.ErrorStatus GetSymbolTableRecord(AcDbSymbolTable* a0, char* a1, AcDbBlockTableRecord** a2, AcDb.OpenMode a3, bool a4)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void grp(LRC2DFrameNode* a0, LRC2DFrameNode* a1)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void gsa(LRC2DFrameMember* a0, LRC2DFrameMember* a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -822,16 +717,6 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void hpx(double* a0, ulong a1, double* a2, ulong a3)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void hpx(void* a0, ulong a1, void* a2, ulong a3)
-	{
-		throw new NotImplementedException();
-	}
-
 	internal static unsafe bool hqs(ATL.AtlNativeHandle* a0)
 	{
 		throw new NotImplementedException();
@@ -878,11 +763,6 @@ internal unsafe partial class Module1
 	}
 
 	internal static unsafe Acad.ErrorStatus hxq(AcDbSymbolTableIterator* a0, AcDbViewportTableRecord** a1, AcDb.OpenMode a2, bool a3)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void hxv(AcGeVector2d* a0, ulong a1, AcGeVector2d* a2, ulong a3)
 	{
 		throw new NotImplementedException();
 	}
@@ -1072,17 +952,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe LRC2DFrameMember* MoveMembersRange(LRC2DFrameMember* a0, LRC2DFrameMember* a1, LRC2DFrameMember* a2, std.MemberAllocator* a3)
-	{
-		throw new NotImplementedException();
-	}
-
 	internal static unsafe void MoveNode(std.HashBlock* a0, std.HashBlock* a1)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe LRC2DFrameNode* MoveNodesRange(LRC2DFrameNode* a0, LRC2DFrameNode* a1, LRC2DFrameNode* a2, std.NodeAllocator* a3)
 	{
 		throw new NotImplementedException();
 	}
@@ -1198,11 +1068,6 @@ internal unsafe partial class Module1
 	}
 
 	internal static unsafe void TidyNodeList(std.NativeRecord24V* a0)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void TransformPoint(AcGePoint3d* a0, AcGeMatrix3d* a1)
 	{
 		throw new NotImplementedException();
 	}
