@@ -1,0 +1,386 @@
+// Revit API stand-in: solids, faces, meshes, geometry elements/instances and references, as triangle meshes with real volume maths.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>Stand-in: one oriented triangle of a face or mesh.</summary>
+    internal struct Tri
+    {
+        public XYZ A, B, C;
+        public Tri(XYZ a, XYZ b, XYZ c) { A = a; B = b; C = c; }
+        public XYZ AreaVector => (B - A).CrossProduct(C - A) * 0.5;
+        public Tri Transformed(Transform t) => new Tri(t.OfPoint(A), t.OfPoint(B), t.OfPoint(C));
+        public Tri Flipped => new Tri(A, C, B);
+    }
+
+    internal static class MeshMath
+    {
+        /// <summary>Oriented fan over a closed polygon's edges; exact signed area/volume even for concave loops and holes.</summary>
+        internal static IEnumerable<Tri> Fan(XYZ apex, IList<XYZ> poly)
+        {
+            for (int i = 0; i < poly.Count; i++)
+            {
+                XYZ a = poly[i], b = poly[(i + 1) % poly.Count];
+                if (a.IsAlmostEqualTo(apex) || b.IsAlmostEqualTo(apex)) continue;
+                yield return new Tri(apex, a, b);
+            }
+        }
+
+        internal static List<XYZ> Polygon(CurveLoop loop)
+        {
+            var pts = new List<XYZ>();
+            foreach (Curve c in loop)
+            {
+                var t = c.Tessellate();
+                for (int i = 0; i < t.Count - 1; i++) pts.Add(t[i]);
+            }
+            return pts;
+        }
+
+        internal static XYZ AreaVector(IList<XYZ> poly)
+        {
+            XYZ s = XYZ.Zero;
+            for (int i = 0; i < poly.Count; i++) s = s + poly[i].CrossProduct(poly[(i + 1) % poly.Count]);
+            return s * 0.5;
+        }
+
+        internal static double Volume(IEnumerable<Tri> tris) => tris.Sum(t => t.A.DotProduct(t.B.CrossProduct(t.C))) / 6.0;
+
+        internal static List<XYZ> Resample(IList<XYZ> poly, int n)
+        {
+            var closed = poly.Concat(new[] { poly[0] }).ToList();
+            var cum = new List<double> { 0 };
+            for (int i = 1; i < closed.Count; i++) cum.Add(cum[i - 1] + closed[i].DistanceTo(closed[i - 1]));
+            double total = cum[cum.Count - 1];
+            var res = new List<XYZ>();
+            int seg = 1;
+            for (int k = 0; k < n; k++)
+            {
+                double s = total * k / n;
+                while (seg < cum.Count - 1 && cum[seg] < s) seg++;
+                double l = cum[seg] - cum[seg - 1];
+                double f = l < 1e-12 ? 0 : (s - cum[seg - 1]) / l;
+                res.Add(closed[seg - 1] + (closed[seg] - closed[seg - 1]) * f);
+            }
+            return res;
+        }
+
+        internal static List<CurveLoop> BoundaryLoops(IList<Tri> tris)
+        {
+            // directed edges that are not cancelled by an opposite edge form the boundary
+            var edges = new List<(XYZ a, XYZ b)>();
+            foreach (var t in tris)
+                foreach (var e in new[] { (t.A, t.B), (t.B, t.C), (t.C, t.A) })
+                {
+                    int opp = edges.FindIndex(x => x.a.IsAlmostEqualTo(e.Item2, 1e-7) && x.b.IsAlmostEqualTo(e.Item1, 1e-7));
+                    if (opp >= 0) edges.RemoveAt(opp); else edges.Add(e);
+                }
+            var loops = new List<CurveLoop>();
+            while (edges.Count > 0)
+            {
+                var loop = new CurveLoop();
+                var cur = edges[0]; edges.RemoveAt(0);
+                XYZ start = cur.a;
+                while (true)
+                {
+                    if (cur.a.DistanceTo(cur.b) > 1e-7) loop.Append(Line.CreateBound(cur.a, cur.b));
+                    if (cur.b.IsAlmostEqualTo(start, 1e-7)) break;
+                    int nx = edges.FindIndex(x => x.a.IsAlmostEqualTo(cur.b, 1e-7));
+                    if (nx < 0) break;
+                    cur = edges[nx]; edges.RemoveAt(nx);
+                }
+                if (loop.NumberOfCurves() > 0) loops.Add(loop);
+            }
+            return loops;
+        }
+    }
+
+    public class Options
+    {
+        public bool ComputeReferences { get; set; }
+        public bool IncludeNonVisibleObjects { get; set; }
+        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
+        public View View { get; set; }
+    }
+
+    public enum GeometryType { Unknown = 0 }
+
+    public class Reference
+    {
+        internal Reference(Element element) { ElementId = element?.Id ?? ElementId.InvalidElementId; }
+        internal Reference(ElementId id) { ElementId = id; }
+        public ElementId ElementId { get; }
+        public ElementId LinkedElementId => ElementId.InvalidElementId;
+        public XYZ GlobalPoint { get; internal set; }
+        internal GeometryObject GeometryObject { get; set; }
+        public string ConvertToStableRepresentation(Document document) => document.GetElement(ElementId)?.UniqueId + ":0";
+    }
+
+    public class Face : GeometryObject
+    {
+        internal List<Tri> Tris;
+        internal List<CurveLoop> Loops;
+
+        internal Face(List<Tri> tris, List<CurveLoop> loops) { Tris = tris; Loops = loops; Reference = new Reference(ElementId.InvalidElementId) { GeometryObject = this }; }
+
+        public Reference Reference { get; internal set; }
+        public double Area => Tris.Sum(t => t.AreaVector.GetLength());
+        public bool IsTwoSided => false;
+        public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
+        public bool OrientationMatchesSurfaceOrientation => true;
+
+        public IList<CurveLoop> GetEdgesAsCurveLoops() => (Loops ?? MeshMath.BoundaryLoops(Tris)).Select(CurveLoop.CreateViaCopy).ToList();
+        public EdgeArrayArray EdgeLoops
+        {
+            get
+            {
+                var arr = new EdgeArrayArray();
+                foreach (var l in GetEdgesAsCurveLoops()) { var ea = new EdgeArray(); foreach (Curve c in l) ea.Append(new Edge(c)); arr.Append(ea); }
+                return arr;
+            }
+        }
+
+        public Mesh Triangulate() => new Mesh(Tris);
+        public Mesh Triangulate(double levelOfDetail) => new Mesh(Tris);
+
+        public XYZ ComputeNormal(UV point)
+        {
+            XYZ s = XYZ.Zero;
+            foreach (var t in Tris) s = s + t.AreaVector;
+            return s.Normalize();
+        }
+
+        public XYZ Evaluate(UV params_) => Tris.Count > 0 ? Tris[0].A : XYZ.Zero;
+
+        public IntersectionResult Project(XYZ point)
+        {
+            IntersectionResult best = null;
+            foreach (var t in Tris)
+            {
+                XYZ n = t.AreaVector.Normalize();
+                XYZ p = point - n * (point - t.A).DotProduct(n);
+                double d = point.DistanceTo(p);
+                if (best == null || d < best.Distance) best = new IntersectionResult { XYZPoint = p, Distance = d };
+            }
+            return best;
+        }
+
+        public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out IntersectionResultArray _);
+        public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
+        {
+            results = new IntersectionResultArray();
+            var pts = curve.Tessellate();
+            for (int i = 0; i < pts.Count - 1; i++)
+                foreach (var t in Tris)
+                {
+                    XYZ n = t.AreaVector;
+                    double d0 = (pts[i] - t.A).DotProduct(n), d1 = (pts[i + 1] - t.A).DotProduct(n);
+                    if (d0 * d1 > 0 || Math.Abs(d0 - d1) < 1e-15) continue;
+                    XYZ p = pts[i] + (pts[i + 1] - pts[i]) * (d0 / (d0 - d1));
+                    double a1 = (t.B - t.A).CrossProduct(p - t.A).DotProduct(n), a2 = (t.C - t.B).CrossProduct(p - t.B).DotProduct(n), a3 = (t.A - t.C).CrossProduct(p - t.C).DotProduct(n);
+                    if ((a1 >= -1e-12 && a2 >= -1e-12 && a3 >= -1e-12) || (a1 <= 1e-12 && a2 <= 1e-12 && a3 <= 1e-12))
+                        if (!results.Items.Any(r => r.XYZPoint.IsAlmostEqualTo(p, 1e-7))) results.Items.Add(new IntersectionResult { XYZPoint = p });
+                }
+            return results.Size > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
+        }
+
+        internal virtual Face Transformed(Transform t) => new Face(Tris.Select(x => x.Transformed(t)).ToList(), Loops?.Select(l => CurveLoop.CreateViaTransform(l, t)).ToList());
+    }
+
+    public class PlanarFace : Face
+    {
+        internal PlanarFace(List<Tri> tris, List<CurveLoop> loops, XYZ normal, XYZ origin) : base(tris, loops)
+        {
+            FaceNormal = normal.Normalize(); Origin = origin;
+            XVector = Math.Abs(FaceNormal.Z) < 0.9 ? XYZ.BasisZ.CrossProduct(FaceNormal).Normalize() : FaceNormal.CrossProduct(XYZ.BasisY).CrossProduct(FaceNormal).Normalize();
+            if (XVector.IsZeroLength()) XVector = XYZ.BasisX;
+            YVector = FaceNormal.CrossProduct(XVector);
+        }
+        public XYZ FaceNormal { get; }
+        internal bool IsCapFace;
+        public XYZ Origin { get; }
+        public XYZ XVector { get; }
+        public XYZ YVector { get; }
+        internal override Face Transformed(Transform t) =>
+            new PlanarFace(Tris.Select(x => x.Transformed(t)).ToList(), Loops?.Select(l => CurveLoop.CreateViaTransform(l, t)).ToList(), t.OfVector(FaceNormal), t.OfPoint(Origin));
+    }
+
+    public class FaceArray : IEnumerable
+    {
+        internal readonly List<Face> Items = new List<Face>();
+        public int Size => Items.Count;
+        public bool IsEmpty => Items.Count == 0;
+        public Face get_Item(int index) => Items[index];
+        public void Append(Face item) => Items.Add(item);
+        public IEnumerator GetEnumerator() => Items.GetEnumerator();
+    }
+
+    public class Edge : GeometryObject
+    {
+        private readonly Curve _curve;
+        internal Edge(Curve curve) { _curve = curve; }
+        public Curve AsCurve() => _curve;
+        public double ApproximateLength => _curve.Length;
+        public IList<XYZ> Tessellate() => _curve.Tessellate();
+    }
+
+    public class EdgeArray : IEnumerable
+    {
+        internal readonly List<Edge> Items = new List<Edge>();
+        public int Size => Items.Count;
+        public void Append(Edge e) => Items.Add(e);
+        public Edge get_Item(int index) => Items[index];
+        public IEnumerator GetEnumerator() => Items.GetEnumerator();
+    }
+
+    public class EdgeArrayArray : IEnumerable
+    {
+        internal readonly List<EdgeArray> Items = new List<EdgeArray>();
+        public int Size => Items.Count;
+        public void Append(EdgeArray e) => Items.Add(e);
+        public EdgeArray get_Item(int index) => Items[index];
+        public IEnumerator GetEnumerator() => Items.GetEnumerator();
+    }
+
+    public class Solid : GeometryObject
+    {
+        internal readonly List<Face> FaceList;
+        internal Solid(IEnumerable<Face> faces) { FaceList = faces.ToList(); }
+
+        internal IEnumerable<Tri> AllTris => FaceList.SelectMany(f => f.Tris);
+        public FaceArray Faces { get { var a = new FaceArray(); foreach (var f in FaceList) a.Append(f); return a; } }
+        public EdgeArray Edges { get { var a = new EdgeArray(); foreach (var f in FaceList) foreach (var l in f.GetEdgesAsCurveLoops()) foreach (Curve c in l) a.Append(new Edge(c)); return a; } }
+        public double Volume => MeshMath.Volume(AllTris);
+        public double SurfaceArea => FaceList.Sum(f => f.Area);
+        public XYZ ComputeCentroid()
+        {
+            double v = 0; XYZ s = XYZ.Zero;
+            foreach (var t in AllTris)
+            {
+                double tv = t.A.DotProduct(t.B.CrossProduct(t.C)) / 6.0;
+                v += tv; s = s + (t.A + t.B + t.C) * (tv / 4.0);
+            }
+            return Math.Abs(v) < 1e-15 ? XYZ.Zero : s / v;
+        }
+        public BoundingBoxXYZ GetBoundingBox()
+        {
+            var pts = AllTris.SelectMany(t => new[] { t.A, t.B, t.C }).ToList();
+            if (pts.Count == 0) return new BoundingBoxXYZ();
+            return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
+        }
+
+        internal Solid Transformed(Transform t) => new Solid(FaceList.Select(f => f.Transformed(t)));
+
+        /// <summary>Faces oriented so the enclosed volume is positive.</summary>
+        internal static Solid Oriented(List<Face> faces)
+        {
+            var s = new Solid(faces);
+            if (s.Volume < 0)
+                foreach (var f in faces) f.Tris = f.Tris.Select(t => t.Flipped).ToList();
+            foreach (var f in faces.OfType<PlanarFace>().ToList())
+            {
+                XYZ n = f.ComputeNormal(null);
+                if (!n.IsZeroLength() && n.DotProduct(f.FaceNormal) < 0)
+                {
+                    int i = faces.IndexOf(f);
+                    faces[i] = new PlanarFace(f.Tris, f.Loops, n, f.Origin) { MaterialElementId = f.MaterialElementId };
+                }
+            }
+            return new Solid(faces);
+        }
+    }
+
+    public class Mesh : GeometryObject
+    {
+        private readonly List<Tri> _tris;
+        internal Mesh(IEnumerable<Tri> tris) { _tris = tris.ToList(); }
+        public int NumTriangles => _tris.Count;
+        public MeshTriangle get_Triangle(int idx) => new MeshTriangle(_tris[idx]);
+        public IList<XYZ> Vertices => _tris.SelectMany(t => new[] { t.A, t.B, t.C }).Distinct(new XYZComparer()).ToList();
+        public bool IsClosed => MeshMath.BoundaryLoops(_tris).Count == 0;
+        public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
+        internal IEnumerable<Tri> Tris => _tris;
+
+        private class XYZComparer : IEqualityComparer<XYZ>
+        {
+            public bool Equals(XYZ a, XYZ b) => a.IsAlmostEqualTo(b);
+            public int GetHashCode(XYZ p) => 0;
+        }
+    }
+
+    public class MeshTriangle
+    {
+        private readonly Tri _t;
+        internal MeshTriangle(Tri t) { _t = t; }
+        public XYZ get_Vertex(int idx) => idx == 0 ? _t.A : idx == 1 ? _t.B : _t.C;
+        public int get_Index(int idx) => idx;
+    }
+
+    public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
+    {
+        private readonly List<GeometryObject> _objs;
+        internal GeometryElement(IEnumerable<GeometryObject> objs) { _objs = objs.ToList(); }
+        public IEnumerator<GeometryObject> GetEnumerator() => _objs.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => _objs.GetEnumerator();
+        public GeometryElement GetTransformed(Transform transform) => new GeometryElement(_objs.Select(o => TransformObject(o, transform)));
+        public BoundingBoxXYZ GetBoundingBox()
+        {
+            var pts = _objs.SelectMany(PointsOf).ToList();
+            if (pts.Count == 0) return new BoundingBoxXYZ();
+            return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
+        }
+
+        internal static IEnumerable<XYZ> PointsOf(GeometryObject g)
+        {
+            switch (g)
+            {
+                case Solid s: return s.AllTris.SelectMany(t => new[] { t.A, t.B, t.C });
+                case Mesh m: return m.Tris.SelectMany(t => new[] { t.A, t.B, t.C });
+                case Curve c: return c.Tessellate();
+                case Face f: return f.Tris.SelectMany(t => new[] { t.A, t.B, t.C });
+                case GeometryInstance gi: return gi.GetInstanceGeometry().SelectMany(PointsOf);
+                case GeometryElement ge: return ge.SelectMany(PointsOf);
+                case Point p: return new[] { p.Coord };
+                default: return Enumerable.Empty<XYZ>();
+            }
+        }
+
+        internal static GeometryObject TransformObject(GeometryObject g, Transform t)
+        {
+            switch (g)
+            {
+                case Solid s: return s.Transformed(t);
+                case Mesh m: return new Mesh(m.Tris.Select(x => x.Transformed(t)));
+                case Curve c: return c.CreateTransformed(t);
+                case Face f: return f.Transformed(t);
+                case GeometryInstance gi: return new GeometryInstance(gi.Symbol, gi.SymbolGeometryList, t.Multiply(gi.Transform));
+                case GeometryElement ge: return ge.GetTransformed(t);
+                case Point p: return Point.Create(t.OfPoint(p.Coord));
+                default: return g;
+            }
+        }
+    }
+
+    public class GeometryInstance : GeometryObject
+    {
+        internal readonly List<GeometryObject> SymbolGeometryList;
+        internal GeometryInstance(Element symbol, IEnumerable<GeometryObject> symbolGeometry, Transform transform)
+        { Symbol = symbol; SymbolGeometryList = symbolGeometry.ToList(); Transform = transform; }
+        public Element Symbol { get; }
+        public Transform Transform { get; }
+        public GeometryElement SymbolGeometry => GetSymbolGeometry();
+        public GeometryElement GetSymbolGeometry() => new GeometryElement(SymbolGeometryList);
+        public GeometryElement GetInstanceGeometry() => new GeometryElement(SymbolGeometryList).GetTransformed(Transform);
+        public GeometryElement GetInstanceGeometry(Transform transform) => new GeometryElement(SymbolGeometryList).GetTransformed(transform.Multiply(Transform));
+    }
+
+    public class Point : GeometryObject
+    {
+        private Point(XYZ c) { Coord = c; }
+        public XYZ Coord { get; }
+        public static Point Create(XYZ coord) => new Point(coord);
+    }
+}
