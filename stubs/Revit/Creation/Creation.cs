@@ -60,7 +60,7 @@ namespace Autodesk.Revit.Creation
             var owner = connectors.Select(c => c.Owner).OfType<MEPCurve>().FirstOrDefault()
                         ?? throw new Exceptions.ArgumentException("The connectors do not belong to MEP curves.");
             var type = Doc.GetElement(owner.GetTypeId()) as MEPCurveType;
-            var symbolId = type?.RoutingPreferenceManager.GetMEPPartId(group, new RoutingConditions(RoutingPreferenceErrorLevel.None)) ?? ElementId.InvalidElementId;
+            var symbolId = type?.RoutingPreferenceManager.GetMEPPartId(group, new RoutingConditions(RoutingPreferenceErrorLevel.None) { Size = connectors[0].Diameter }) ?? ElementId.InvalidElementId;
             if (!(Doc.GetElement(symbolId) is FamilySymbol symbol))
                 throw new Exceptions.InvalidOperationException("failed to insert " + part.ToString().ToLowerInvariant() + ": no fitting is defined in the routing preferences.");
             for (int i = 0; i < connectors.Length; i++)

@@ -29,6 +29,7 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector OfCategory(BuiltInCategory category) { _filters.Add(e => e.Category != null && e.Category.BuiltInCategory == category); return this; }
         public FilteredElementCollector OfCategoryId(ElementId categoryId) { _filters.Add(e => e.Category != null && e.Category.Id == categoryId); return this; }
         public FilteredElementCollector WhereElementIsNotElementType() { _filters.Add(e => !(e is ElementType)); return this; }
+        public FilteredElementCollector WhereElementIsViewIndependent() { _filters.Add(e => e.OwnerViewId == ElementId.InvalidElementId); return this; }
         public FilteredElementCollector WhereElementIsElementType() { _filters.Add(e => e is ElementType); return this; }
         public FilteredElementCollector WherePasses(ElementFilter filter) { _filters.Add(filter.PassesElement); return this; }
         public FilteredElementCollector Excluding(ICollection<ElementId> idsToExclude) { _filters.Add(e => !idsToExclude.Contains(e.Id)); return this; }

@@ -10,10 +10,7 @@ namespace Autodesk.Revit.DB
     {
         public ElementId GraphicsStyleId { get; set; } = ElementId.InvalidElementId;
         public bool IsElementGeometry => true;
-        public Visibility Visibility => Visibility.Visible;
     }
-
-    public enum Visibility { Invisible = 0, Visible = 1 }
 
     public enum SetComparisonResult { Disjoint = 4, Overlap = 8, Subset = 16, Superset = 32, Equal = 64 }
 
@@ -271,5 +268,118 @@ namespace Autodesk.Revit.DB
         public int Size => Items.Count;
         public CurveArray get_Item(int index) => Items[index];
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public class Ellipse : Curve
+    {
+        private Ellipse(XYZ center, double rx, double ry, XYZ x, XYZ y, double start, double end)
+        {
+            Center = center; RadiusX = rx; RadiusY = ry; XDirection = x.Normalize(); YDirection = y.Normalize();
+            Normal = XDirection.CrossProduct(YDirection).Normalize(); _start = start; _end = end;
+        }
+        public XYZ Center { get; }
+        public double RadiusX { get; }
+        public double RadiusY { get; }
+        public XYZ XDirection { get; }
+        public XYZ YDirection { get; }
+        public XYZ Normal { get; }
+
+        public static Curve CreateCurve(XYZ center, double xRadius, double yRadius, XYZ xAxis, XYZ yAxis, double startParameter, double endParameter)
+        {
+            if (xRadius <= 0 || yRadius <= 0) throw new Exceptions.ArgumentException("The radii must be positive.");
+            if (Math.Abs(xAxis.Normalize().DotProduct(yAxis.Normalize())) > 1e-6) throw new Exceptions.ArgumentException("The axes must be perpendicular.");
+            return new Ellipse(center, xRadius, yRadius, xAxis, yAxis, startParameter, endParameter);
+        }
+
+        public override double Length
+        {
+            get
+            {
+                var p = Tessellate(); double l = 0;
+                for (int i = 0; i < p.Count - 1; i++) l += p[i].DistanceTo(p[i + 1]);
+                return l;
+            }
+        }
+        public override IList<XYZ> Tessellate() { var pts = new List<XYZ>(); for (int i = 0; i <= 72; i++) pts.Add(Evaluate(i / 72.0, true)); return pts; }
+        public override XYZ Evaluate(double parameter, bool normalized)
+        {
+            double t = Param(parameter, normalized);
+            return Center + XDirection * (RadiusX * Math.Cos(t)) + YDirection * (RadiusY * Math.Sin(t));
+        }
+        public override XYZ Tangent(double t) => (XDirection * (-RadiusX * Math.Sin(t)) + YDirection * (RadiusY * Math.Cos(t))).Normalize();
+        public override Curve CreateTransformed(Transform t) => new Ellipse(t.OfPoint(Center), RadiusX * t.Scale, RadiusY * t.Scale, t.OfVector(XDirection), t.OfVector(YDirection), _start, _end);
+        public override Curve CreateReversed() => new Ellipse(Center, RadiusX, RadiusY, XDirection, -YDirection, -_end, -_start);
+        public override Curve Clone() => new Ellipse(Center, RadiusX, RadiusY, XDirection, YDirection, _start, _end);
+    }
+
+    /// <summary>A rational B-spline (clamped, uniform knots) through its control points.</summary>
+    public class NurbSpline : Curve
+    {
+        private NurbSpline(IList<XYZ> ctrl, IList<double> weights, IList<double> knots, int degree)
+        {
+            CtrlPoints = ctrl.ToList(); Weights = weights.ToList(); Knots = knots.ToList(); Degree = degree;
+            _start = Knots[Degree]; _end = Knots[Knots.Count - Degree - 1];
+        }
+        public IList<XYZ> CtrlPoints { get; }
+        public IList<double> Weights { get; }
+        public IList<double> Knots { get; }
+        public int Degree { get; }
+        public bool isRational => Weights.Any(w => Math.Abs(w - 1) > 1e-12);
+
+        public static Curve CreateCurve(IList<XYZ> controlPoints, IList<double> weights)
+        {
+            if (controlPoints == null || controlPoints.Count < 2 || weights == null || weights.Count != controlPoints.Count)
+                throw new Exceptions.ArgumentException("The control points and weights do not match.");
+            int degree = Math.Min(3, controlPoints.Count - 1);
+            int n = controlPoints.Count;
+            var knots = new List<double>();
+            for (int i = 0; i <= degree; i++) knots.Add(0);
+            for (int i = 1; i < n - degree; i++) knots.Add((double)i / (n - degree));
+            for (int i = 0; i <= degree; i++) knots.Add(1);
+            return new NurbSpline(controlPoints, weights, knots, degree);
+        }
+
+        public static Curve CreateCurve(int degree, IList<double> knots, IList<XYZ> controlPoints, IList<double> weights) =>
+            new NurbSpline(controlPoints, weights, knots, degree);
+
+        public override IList<XYZ> Tessellate() { var pts = new List<XYZ>(); for (int i = 0; i <= 64; i++) pts.Add(Evaluate(i / 64.0, true)); return pts; }
+        public override double Length { get { var p = Tessellate(); double l = 0; for (int i = 0; i < p.Count - 1; i++) l += p[i].DistanceTo(p[i + 1]); return l; } }
+
+        public override XYZ Evaluate(double parameter, bool normalized)
+        {
+            double u = Math.Max(_start, Math.Min(_end, Param(parameter, normalized)));
+            int n = CtrlPoints.Count - 1, p = Degree;
+            int span = p;
+            while (span < n && u >= Knots[span + 1]) span++;
+            // de Boor on homogeneous points
+            var d = new (XYZ pt, double w)[p + 1];
+            for (int j = 0; j <= p; j++) { var c = CtrlPoints[span - p + j]; double w = Weights[span - p + j]; d[j] = (c * w, w); }
+            for (int r = 1; r <= p; r++)
+                for (int j = p; j >= r; j--)
+                {
+                    int i = span - p + j;
+                    double den = Knots[i + p - r + 1] - Knots[i];
+                    double a = den < 1e-15 ? 0 : (u - Knots[i]) / den;
+                    d[j] = (d[j - 1].pt * (1 - a) + d[j].pt * a, d[j - 1].w * (1 - a) + d[j].w * a);
+                }
+            return d[p].pt / d[p].w;
+        }
+        public override XYZ Tangent(double t) => (Evaluate(Math.Min(_end, t + 1e-6), false) - Evaluate(Math.Max(_start, t - 1e-6), false)).Normalize();
+        public override Curve CreateTransformed(Transform t) => new NurbSpline(CtrlPoints.Select(t.OfPoint).ToList(), Weights, Knots, Degree);
+        public override Curve CreateReversed() => new NurbSpline(CtrlPoints.Reverse().ToList(), Weights.Reverse().ToList(), Knots.Reverse().Select(k => 1 - k).ToList(), Degree);
+        public override Curve Clone() => new NurbSpline(CtrlPoints, Weights, Knots, Degree);
+    }
+
+    public class CylindricalHelix : Curve
+    {
+        private CylindricalHelix() { }
+        public override XYZ Evaluate(double parameter, bool normalized) => XYZ.Zero;
+        public override XYZ Tangent(double rawParameter) => XYZ.BasisZ;
+        public override Curve CreateTransformed(Transform transform) => this;
+        public override Curve CreateReversed() => this;
+        public override Curve Clone() => this;
     }
 }

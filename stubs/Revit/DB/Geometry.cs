@@ -208,6 +208,29 @@ namespace Autodesk.Revit.DB
             new PlanarFace(Tris.Select(x => x.Transformed(t)).ToList(), Loops?.Select(l => CurveLoop.CreateViaTransform(l, t)).ToList(), t.OfVector(FaceNormal), t.OfPoint(Origin));
     }
 
+    public class CylindricalFace : Face
+    {
+        internal CylindricalFace(List<Tri> tris, List<CurveLoop> loops, XYZ origin, XYZ axis, double radius) : base(tris, loops) { Origin = origin; Axis = axis; Radius = new XYZ(radius, radius, 0); }
+        public XYZ Origin { get; }
+        public XYZ Axis { get; }
+        public XYZ get_Radius(int index) => Radius;
+        internal XYZ Radius { get; }
+        internal override Face Transformed(Transform t) => new CylindricalFace(Tris.Select(x => x.Transformed(t)).ToList(), Loops?.Select(l => CurveLoop.CreateViaTransform(l, t)).ToList(), t.OfPoint(Origin), t.OfVector(Axis), Radius.X);
+    }
+
+    public class SolidCurveIntersectionOptions
+    {
+        public SolidCurveIntersectionMode ResultType { get; set; } = SolidCurveIntersectionMode.CurveSegmentsInside;
+    }
+    public enum SolidCurveIntersectionMode { CurveSegmentsInside = 0, CurveSegmentsOutside = 1 }
+
+    public class SolidCurveIntersection
+    {
+        internal readonly List<Curve> Segments = new List<Curve>();
+        public int SegmentCount => Segments.Count;
+        public Curve GetCurveSegment(int index) => Segments[index];
+    }
+
     public class FaceArray : IEnumerable
     {
         internal readonly List<Face> Items = new List<Face>();
@@ -272,6 +295,76 @@ namespace Autodesk.Revit.DB
             return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
         }
 
+        public SolidCurveIntersection IntersectWithCurve(Curve curve, SolidCurveIntersectionOptions options)
+        {
+            // the parameters where the curve crosses the boundary, paired into inside segments
+            var pts = curve.Tessellate();
+            var hits = new List<double>();
+            double len0 = 0;
+            for (int i = 0; i < pts.Count - 1; i++)
+            {
+                XYZ a = pts[i], b = pts[i + 1];
+                double seg = a.DistanceTo(b);
+                foreach (var t in AllTris)
+                {
+                    XYZ n = t.AreaVector;
+                    double da = (a - t.A).DotProduct(n), db = (b - t.A).DotProduct(n);
+                    if (da * db > 0 || Math.Abs(da - db) < 1e-15) continue;
+                    double f = da / (da - db);
+                    XYZ p = a + (b - a) * f;
+                    double w1 = (t.B - t.A).CrossProduct(p - t.A).DotProduct(n), w2 = (t.C - t.B).CrossProduct(p - t.B).DotProduct(n), w3 = (t.A - t.C).CrossProduct(p - t.C).DotProduct(n);
+                    if (w1 >= -1e-12 && w2 >= -1e-12 && w3 >= -1e-12)
+                    {
+                        double s = len0 + seg * f;
+                        if (!hits.Any(h => Math.Abs(h - s) < 1e-7)) hits.Add(s);
+                    }
+                }
+                len0 += seg;
+            }
+            hits.Sort();
+            var res = new SolidCurveIntersection();
+            Func<double, XYZ> at = s =>
+            {
+                double acc = 0;
+                for (int i = 0; i < pts.Count - 1; i++)
+                {
+                    double seg = pts[i].DistanceTo(pts[i + 1]);
+                    if (acc + seg >= s - 1e-12) return pts[i] + (pts[i + 1] - pts[i]) * ((s - acc) / seg);
+                    acc += seg;
+                }
+                return pts[pts.Count - 1];
+            };
+            bool startInside = IsInside(pts[0]);
+            var bounds = new List<double>();
+            if (startInside) bounds.Add(0);
+            bounds.AddRange(hits);
+            if (bounds.Count % 2 == 1) bounds.Add(len0);
+            for (int i = 0; i + 1 < bounds.Count; i += 2)
+                if (bounds[i + 1] - bounds[i] > 1e-9) res.Segments.Add(Line.CreateBound(at(bounds[i]), at(bounds[i + 1])));
+            return res;
+        }
+
+        private bool IsInside(XYZ p)
+        {
+            // parity of crossings of a ray in an oblique direction
+            XYZ d = new XYZ(0.5773, 0.5774, 0.5775);
+            int n = 0;
+            foreach (var t in AllTris)
+            {
+                XYZ e1 = t.B - t.A, e2 = t.C - t.A, h = d.CrossProduct(e2);
+                double a = e1.DotProduct(h);
+                if (Math.Abs(a) < 1e-15) continue;
+                XYZ s = p - t.A;
+                double u = s.DotProduct(h) / a;
+                if (u < 0 || u > 1) continue;
+                XYZ q = s.CrossProduct(e1);
+                double v = d.DotProduct(q) / a;
+                if (v < 0 || u + v > 1) continue;
+                if (e2.DotProduct(q) / a > 1e-12) n++;
+            }
+            return n % 2 == 1;
+        }
+
         internal Solid Transformed(Transform t) => new Solid(FaceList.Select(f => f.Transformed(t)));
 
         /// <summary>Faces oriented so the enclosed volume is positive.</summary>
@@ -316,7 +409,7 @@ namespace Autodesk.Revit.DB
         private readonly Tri _t;
         internal MeshTriangle(Tri t) { _t = t; }
         public XYZ get_Vertex(int idx) => idx == 0 ? _t.A : idx == 1 ? _t.B : _t.C;
-        public int get_Index(int idx) => idx;
+        public uint get_Index(int idx) => (uint)idx;
     }
 
     public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>

@@ -13,6 +13,11 @@ namespace Autodesk.Revit.DB
         public XYZ BasisX { get; set; }
         public XYZ BasisY { get; set; }
         public XYZ BasisZ { get; set; }
+        public bool IsOrthonormal() => BasisX.IsUnitLength() && BasisY.IsUnitLength() && BasisZ.IsUnitLength() &&
+            Math.Abs(BasisX.DotProduct(BasisY)) < 1e-9 && Math.Abs(BasisY.DotProduct(BasisZ)) < 1e-9 && Math.Abs(BasisZ.DotProduct(BasisX)) < 1e-9;
+        public bool IsRightHanded() => BasisX.CrossProduct(BasisY).DotProduct(BasisZ) > 0;
+        public static bool CanDefineRevitGeometry(Frame frameOfReference) =>
+            frameOfReference.IsOrthonormal() && frameOfReference.IsRightHanded() && frameOfReference.Origin.GetLength() < 1e6;
     }
 
     public class SolidOptions
@@ -72,7 +77,7 @@ namespace Autodesk.Revit.DB
                         tris.Add(new Tri(a, b, b + v)); tris.Add(new Tri(a, b + v, a + v));
                     }
                     var edges = CurveLoop.Create(new List<Curve> { c, Line.CreateBound(c.GetEndPoint(1), c.GetEndPoint(1) + v), c.CreateTransformed(mv).CreateReversed(), Line.CreateBound(c.GetEndPoint(0) + v, c.GetEndPoint(0)) });
-                    faces.Add(c is Line l ? new PlanarFace(tris, new List<CurveLoop> { edges }, l.Direction.CrossProduct(d), l.GetEndPoint(0)) : new Face(tris, new List<CurveLoop> { edges }));
+                    faces.Add(c is Line l ? new PlanarFace(tris, new List<CurveLoop> { edges }, l.Direction.CrossProduct(d), l.GetEndPoint(0)) : c is Arc ar ? new CylindricalFace(tris, new List<CurveLoop> { edges }, ar.Center, d, ar.Radius) : new Face(tris, new List<CurveLoop> { edges }));
                 }
             return Finish(faces, solidOptions);
         }

@@ -152,6 +152,7 @@ namespace Autodesk.Revit.DB
 
     public class MEPSystem : Element
     {
+        public ConnectorManager ConnectorManager { get; } = null;
         public MEPSystemClassification SystemClassification => MEPSystemClassification.OtherPipe;
     }
 
@@ -190,8 +191,26 @@ namespace Autodesk.Revit.DB
         public double Roughness { get; set; }
     }
 
+    public abstract class RoutingCriterionBase { }
+
+    public class PrimarySizeCriterion : RoutingCriterionBase
+    {
+        public PrimarySizeCriterion(double minimumSize, double maximumSize) { MinimumSize = minimumSize; MaximumSize = maximumSize; }
+        public double MinimumSize { get; set; }
+        public double MaximumSize { get; set; }
+        public static PrimarySizeCriterion All() => new PrimarySizeCriterion(0, double.MaxValue);
+        public static PrimarySizeCriterion None() => new PrimarySizeCriterion(0, 0);
+        internal bool Accepts(double size) => size >= MinimumSize - 1e-9 && size <= MaximumSize + 1e-9;
+    }
+
+    public enum PreferredJunctionType { Tee = 0, Tap = 1 }
+
     public class RoutingPreferenceRule
     {
+        internal readonly List<RoutingCriterionBase> Criteria = new List<RoutingCriterionBase>();
+        public void AddCriterion(RoutingCriterionBase criterion) => Criteria.Add(criterion);
+        public int NumberOfCriteria => Criteria.Count;
+        public RoutingCriterionBase GetCriterion(int index) => Criteria[index];
         public RoutingPreferenceRule(ElementId MEPPartId, string description) { this.MEPPartId = MEPPartId; Description = description; }
         public ElementId MEPPartId { get; set; }
         public string Description { get; set; }
@@ -199,6 +218,7 @@ namespace Autodesk.Revit.DB
 
     public class RoutingPreferenceManager
     {
+        public PreferredJunctionType PreferredJunctionType { get; set; } = PreferredJunctionType.Tee;
         private readonly Dictionary<RoutingPreferenceRuleGroupType, List<RoutingPreferenceRule>> _rules = new Dictionary<RoutingPreferenceRuleGroupType, List<RoutingPreferenceRule>>();
         private List<RoutingPreferenceRule> Group(RoutingPreferenceRuleGroupType g) { if (!_rules.TryGetValue(g, out var l)) _rules[g] = l = new List<RoutingPreferenceRule>(); return l; }
         public int GetNumberOfRules(RoutingPreferenceRuleGroupType groupType) => Group(groupType).Count;
@@ -207,12 +227,14 @@ namespace Autodesk.Revit.DB
         public void AddRule(RoutingPreferenceRuleGroupType groupType, RoutingPreferenceRule rule, int index) => Group(groupType).Insert(index, rule);
         public void RemoveRule(RoutingPreferenceRuleGroupType groupType, int index) => Group(groupType).RemoveAt(index);
         public ElementId GetMEPPartId(RoutingPreferenceRuleGroupType groupType, RoutingConditions conditions) =>
-            Group(groupType).Select(r => r.MEPPartId).FirstOrDefault() ?? ElementId.InvalidElementId;
+            Group(groupType).Where(r => conditions.Size < 0 || r.Criteria.OfType<PrimarySizeCriterion>().All(c => c.Accepts(conditions.Size)))
+                .Select(r => r.MEPPartId).FirstOrDefault() ?? ElementId.InvalidElementId;
     }
 
     public class RoutingConditions
     {
         public RoutingConditions(RoutingPreferenceErrorLevel errorLevel) { }
+        internal double Size = -1;
     }
     public enum RoutingPreferenceErrorLevel { None = -1, OnlyErrors = 0 }
 
@@ -254,6 +276,17 @@ namespace Autodesk.Revit.DB.Plumbing
         private Pipe(Document doc, Curve curve, double diameter) : base(doc, BuiltInCategory.OST_PipeCurves, curve, diameter) { }
 
         public PipeType PipeType => Document.GetElement(GetTypeId()) as PipeType;
+        /// <summary>The pipe type's segment rule (RoutingPreferenceRuleGroupType.Segments) of this size.</summary>
+        public PipeSegment PipeSegment
+        {
+            get
+            {
+                var rpm = PipeType?.RoutingPreferenceManager;
+                if (rpm == null) return null;
+                var cond = new RoutingConditions(RoutingPreferenceErrorLevel.None) { Size = Diameter };
+                return Document.GetElement(rpm.GetMEPPartId(RoutingPreferenceRuleGroupType.Segments, cond)) as PipeSegment;
+            }
+        }
         public PipingSystemType SystemType => Document.GetElement(_systemTypeId) as PipingSystemType;
         private ElementId _systemTypeId = ElementId.InvalidElementId;
         public override string Name { get => PipeType?.Name ?? base.Name; set => base.Name = value; }
@@ -306,6 +339,7 @@ namespace Autodesk.Revit.DB.Plumbing
     {
         /// <summary>Stand-in: a pipe segment (its sizes added with AddSize).</summary>
         internal PipeSegment(Document document, string name) : base(document, BuiltInCategory.OST_PipeSegments) { Name = name; }
+        public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
     }
 }
 

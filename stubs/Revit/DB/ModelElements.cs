@@ -37,6 +37,7 @@ namespace Autodesk.Revit.DB
         private readonly HashSet<long> _hidden = new HashSet<long>();
         protected internal View(Document doc, ViewType type) : base(doc, BuiltInCategory.OST_Views) { ViewType = type; }
         public ViewType ViewType { get; }
+        public ViewDiscipline Discipline { get; set; } = ViewDiscipline.Coordination;
         public bool IsTemplate => false;
         public Level GenLevel { get; internal set; }
         public SketchPlane SketchPlane { get; set; }
@@ -58,6 +59,8 @@ namespace Autodesk.Revit.DB
         public void UnhideElements(ICollection<ElementId> elementIds) { Document.CheckModifiable(); foreach (var id in elementIds) _hidden.Remove(id.Value); }
         public bool IsElementHidden(ElementId id) => _hidden.Contains(id.Value);
     }
+
+    public enum ViewDiscipline { Architectural = 1, Structural = 2, Mechanical = 4, Electrical = 8, Plumbing = 16, Coordination = 4095 }
 
     public enum DisplayStyle { Undefined = 0, Wireframe = 1, HLR = 2, Shading = 3, ShadingWithEdges = 4, Rendering = 5, Realistic = 6 }
 
@@ -83,7 +86,7 @@ namespace Autodesk.Revit.DB
         {
             var vft = document.GetElement(viewFamilyTypeId) as ViewFamilyType ?? throw new Exceptions.ArgumentException("The view family type is not valid.");
             var level = document.GetElement(levelId) as Level ?? throw new Exceptions.ArgumentException("The level is not valid.");
-            var v = new ViewPlan(document, vft.ViewFamily == ViewFamily.StructuralPlan ? ViewType.EngineeringPlan : ViewType.FloorPlan) { GenLevel = level };
+            var v = new ViewPlan(document, vft.ViewFamily == ViewFamily.StructuralPlan ? ViewType.EngineeringPlan : ViewType.FloorPlan) { GenLevel = level, Discipline = vft.ViewFamily == ViewFamily.StructuralPlan ? ViewDiscipline.Structural : ViewDiscipline.Architectural };
             v.SetTypeId(viewFamilyTypeId);
             v.Name = level.Name;
             return v;
@@ -178,7 +181,13 @@ namespace Autodesk.Revit.DB
         public WallKind Kind => WallKind.Basic;
     }
 
-    public class Wall : Element
+    public class HostObject : Element
+    {
+        protected HostObject() { }
+        protected internal HostObject(Document doc, BuiltInCategory cat) : base(doc, cat) { }
+    }
+
+    public class Wall : HostObject
     {
         private Wall(Document doc, Curve curve, ElementId typeId, ElementId levelId, double height, double offset, bool flip, bool structural) : base(doc, BuiltInCategory.OST_Walls)
         {
@@ -190,7 +199,7 @@ namespace Autodesk.Revit.DB
             Offset = offset;
             Name = WallType?.Name ?? "";
         }
-        public WallType WallType => Document.GetElement(GetTypeId()) as WallType;
+        public WallType WallType { get => Document.GetElement(GetTypeId()) as WallType; set => ChangeTypeId(value.Id); }
         public double Width => WallType?.Width ?? 0;
         public bool Flipped { get; private set; }
         public bool Structural { get; }
@@ -235,12 +244,12 @@ namespace Autodesk.Revit.DB
         internal FloorType(Document doc, string name) : base(doc, BuiltInCategory.OST_Floors) { Name = name; }
     }
 
-    public class Floor : Element
+    public class Floor : HostObject
     {
         private Floor(Document doc, IList<CurveLoop> profile, ElementId typeId, ElementId levelId) : base(doc, BuiltInCategory.OST_Floors)
         { Profile = profile.ToList(); SetTypeId(typeId); LevelId = levelId; }
         internal List<CurveLoop> Profile { get; }
-        public FloorType FloorType => Document.GetElement(GetTypeId()) as FloorType;
+        public FloorType FloorType { get => Document.GetElement(GetTypeId()) as FloorType; set => ChangeTypeId(value.Id); }
         public static Floor Create(Document document, IList<CurveLoop> profile, ElementId floorTypeId, ElementId levelId) => new Floor(document, profile, floorTypeId, levelId);
     }
 
@@ -265,11 +274,13 @@ namespace Autodesk.Revit.DB
 
     public class Color
     {
-        public Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }
+        public Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; IsValid = true; }
+        private Color() { }
+        public static Color InvalidColorValue => new Color();
         public byte Red { get; set; }
         public byte Green { get; set; }
         public byte Blue { get; set; }
-        public bool IsValid => true;
+        public bool IsValid { get; private set; }
         public override bool Equals(object obj) => obj is Color c && c.Red == Red && c.Green == Green && c.Blue == Blue;
         public override int GetHashCode() => (Red << 16) | (Green << 8) | Blue;
     }
@@ -300,15 +311,17 @@ namespace Autodesk.Revit.DB
         public Color CutLineColor { get; private set; } = InvalidColor();
         public Color SurfaceForegroundPatternColor { get; private set; } = InvalidColor();
         public Color SurfaceBackgroundPatternColor { get; private set; } = InvalidColor();
+        public Color CutBackgroundPatternColor { get; private set; } = InvalidColor();
         public ElementId SurfaceForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
         public ElementId ProjectionLinePatternId { get; private set; } = ElementId.InvalidElementId;
         public int Transparency { get; private set; }
-        private static Color InvalidColor() => null;
+        private static Color InvalidColor() => Color.InvalidColorValue;
 
         public OverrideGraphicSettings SetProjectionLineColor(Color color) { ProjectionLineColor = color; return this; }
         public OverrideGraphicSettings SetCutLineColor(Color color) { CutLineColor = color; return this; }
         public OverrideGraphicSettings SetSurfaceForegroundPatternColor(Color color) { SurfaceForegroundPatternColor = color; return this; }
         public OverrideGraphicSettings SetSurfaceBackgroundPatternColor(Color color) { SurfaceBackgroundPatternColor = color; return this; }
+        public OverrideGraphicSettings SetCutBackgroundPatternColor(Color color) { CutBackgroundPatternColor = color; return this; }
         public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId fillPatternId) { SurfaceForegroundPatternId = fillPatternId; return this; }
         public OverrideGraphicSettings SetProjectionLinePatternId(ElementId linePatternId) { ProjectionLinePatternId = linePatternId; return this; }
         public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { Transparency = transparency; return this; }

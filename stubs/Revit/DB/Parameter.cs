@@ -179,6 +179,7 @@ namespace Autodesk.Revit.DB
         private readonly List<DefinitionGroup> _items = new List<DefinitionGroup>();
         internal DefinitionGroups(DefinitionFile file) { _file = file; }
         public DefinitionGroup get_Item(string name) => _items.FirstOrDefault(g => g.Name == name);
+        [System.Runtime.CompilerServices.IndexerName("Items")] public DefinitionGroup this[string name] => get_Item(name);
         public DefinitionGroup Create(string name) { var g = CreateNoSave(name); _file.Save(); return g; }
         internal DefinitionGroup CreateNoSave(string name) { var g = new DefinitionGroup(name, _file); _items.Add(g); return g; }
         public int Size => _items.Count;
@@ -199,6 +200,7 @@ namespace Autodesk.Revit.DB
         private readonly List<Definition> _items = new List<Definition>();
         internal Definitions(DefinitionGroup group, DefinitionFile file) { _group = group; _file = file; }
         public Definition get_Item(string name) => _items.FirstOrDefault(d => d.Name == name);
+        [System.Runtime.CompilerServices.IndexerName("Items")] public Definition this[string name] => get_Item(name);
         public Definition Create(ExternalDefinitionCreationOptions option)
         {
             if (get_Item(option.Name) != null) throw new Exceptions.ArgumentException("A definition with that name already exists.");

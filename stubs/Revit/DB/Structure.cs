@@ -46,3 +46,15 @@ namespace Autodesk.Revit.DB.Architecture
     public class Stairs : Element { }
     public class StairsType : ElementType { }
 }
+
+namespace Autodesk.Revit.DB.Electrical
+{
+    // imported by the plug-in, nothing from it is called
+    public class Wire : Element { }
+}
+
+namespace Autodesk.Revit.DB.Macros
+{
+    // imported by the plug-in, nothing from it is called
+    public class MacroManager { }
+}

@@ -145,6 +145,8 @@ namespace Autodesk.Revit.DB
     public class FailuresAccessor
     {
         internal readonly List<FailureMessageAccessor> Messages = new List<FailureMessageAccessor>();
+        internal string TransactionName = "";
+        public string GetTransactionName() => TransactionName;
         public IList<FailureMessageAccessor> GetFailureMessages() => Messages.ToList();
         public void DeleteWarning(FailureMessageAccessor failure) => Messages.Remove(failure);
         public void DeleteAllWarnings() => Messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
