@@ -10,7 +10,10 @@ namespace Autodesk.Revit.DB
     {
         public ElementId GraphicsStyleId { get; set; } = ElementId.InvalidElementId;
         public bool IsElementGeometry => true;
+        public Visibility Visibility => Visibility.Visible;
     }
+
+    public enum Visibility { Invisible = 0, Visible = 1 }
 
     public enum SetComparisonResult { Disjoint = 4, Overlap = 8, Subset = 16, Superset = 32, Equal = 64 }
 

@@ -13,7 +13,11 @@ namespace Autodesk.Revit.DB
         internal readonly List<ModelCurveArray> Profiles = new List<ModelCurveArray>();
         public ModelCurveArrArray GetProfiles() { var a = new ModelCurveArrArray(); foreach (var p in Profiles) a.Append(p); return a; }
     }
-    public class ExtrusionRoof : RoofBase { }
+    public class ExtrusionRoof : RoofBase
+    {
+        internal readonly ModelCurveArray Profile = new ModelCurveArray();
+        public ModelCurveArray GetProfile() => Profile;
+    }
     public class Ceiling : HostObject { }
     public class Opening : Element { }
 
@@ -233,6 +237,9 @@ namespace Autodesk.Revit.DB.Structure
 {
     public class Truss : Element
     {
+        internal readonly List<ElementId> MemberIds = new List<ElementId>();
+        public ICollection<ElementId> Members => MemberIds.ToList();
+        public CurveArray Curves { get { var a = new CurveArray(); foreach (var id in MemberIds) if (Document.GetElement(id)?.Location is LocationCurve lc) a.Append(lc.Curve); return a; } }
         public ElementType TrussType => Document.GetElement(GetTypeId()) as ElementType;
     }
     public class Rebar : Element { }
