@@ -1,4 +1,5 @@
 using Autodesk.Revit.UI;
+using FenveLor.HelperClasses;
 using FenveLor.Models;
 using FenveLor.ViewModels;
 using System.Collections.Generic;

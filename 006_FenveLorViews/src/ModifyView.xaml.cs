@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using FenveLor.Controls;
 using FenveLor.Events;
 using FenveLor.HelperClasses;
 using FenveLor.Models;

@@ -1,7 +1,5 @@
 using System.Linq.Expressions;
 using System.Xml.Serialization;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Geometry;
 
 namespace FenveLor.HelperClasses
 {
@@ -9,17 +7,11 @@ namespace FenveLor.HelperClasses
     /// A grid line shown in a selection list. Only Name and IsSelected are XML-serialised, because
     /// the drawing handle and points are rebuilt from the drawing.
     /// </summary>
-    public class GridData : ViewModelBase
+    public partial class GridData : ViewModelBase
     {
         private bool _IsSelected;
 
         public string Name { get; set; }
-        [XmlIgnore]
-        public ObjectId OID { get; set; }
-        [XmlIgnore]
-        public Point3d StartPt { get; set; }
-        [XmlIgnore]
-        public Point3d EndPt { get; set; }
 
         /// <summary>
         /// Raises a change notice only on a real change, so the list's checkboxes stay in step.

@@ -1,8 +1,6 @@
 using System;
 using System.Linq.Expressions;
 using System.Xml.Serialization;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Geometry;
 
 namespace FenveLor.HelperClasses
 {

@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using Autodesk.AutoCAD.DatabaseServices;
 
 namespace FenveLor.HelperClasses
 {
@@ -7,7 +6,7 @@ namespace FenveLor.HelperClasses
     /// Observable item for selection lists. Every property setter raises a change notice only when
     /// the value really differs, so bound views do not refresh on repeated assignments.
     /// </summary>
-    public class Topic : ViewModelBase
+    public partial class Topic : ViewModelBase
     {
         private string _Name;
         private string _StandardName;
@@ -15,10 +14,6 @@ namespace FenveLor.HelperClasses
         private string _Value = "";
         private bool _IsMesh;
 
-        /// <summary>
-        /// Starts as ObjectId.Null, which marks a topic not yet tied to a drawing object.
-        /// </summary>
-        public ObjectId ID = ObjectId.Null;
         public int RED;
         public int BLUE;
         public int GREEN;

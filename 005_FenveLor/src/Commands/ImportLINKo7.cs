@@ -10,7 +10,7 @@ namespace FenveLor.Commands
 	/// </summary>
 	[Transaction(TransactionMode.Manual)]
 	[Regeneration(RegenerationOption.Manual)]
-	class ImportLINKo7 : IExternalCommand
+	public class ImportLINKo7 : IExternalCommand
 	{
 		/// <summary>
 		/// DoIt

@@ -10,7 +10,7 @@ namespace FenveLor.Commands;
 /// </summary>
 [Transaction(TransactionMode.Manual)]
 [Regeneration(RegenerationOption.Manual)]
-class ModifyLINKo7 : IExternalCommand
+public class ModifyLINKo7 : IExternalCommand
 {
 	/// <summary>
 	/// DoIt

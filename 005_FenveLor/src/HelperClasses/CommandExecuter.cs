@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using static FenveLor.Models.AutoSPRC;
 
 namespace FenveLor.HelperClasses
 {

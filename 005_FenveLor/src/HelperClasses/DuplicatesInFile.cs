@@ -2,8 +2,6 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveLor.HelperClasses;
-using FenveLor.OperatorClasses;
-using FenveLor.Properties;
 using FenveLor.Views;
 using System.Collections.Generic;
 using System.ComponentModel.Design;

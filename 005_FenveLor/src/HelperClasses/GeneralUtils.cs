@@ -1501,11 +1501,11 @@ namespace FenveLor.HelperClasses
             List<ElementId> mats = new FilteredElementCollector(LINKo7GV.Doc)
                 .OfClass(typeof(Material)).ToElementIds().ToList();
 
-            List<LINKo7Material> materials = new List<LINKo7Material>();
+            List<LINKo7PLANTMaterial> materials = new List<LINKo7PLANTMaterial>();
             foreach (ElementId id in mats)
             {
                 Material mat = LINKo7GV.Doc.GetElement(id) as Material;
-                LINKo7Material _One = new LINKo7Material();
+                LINKo7PLANTMaterial _One = new LINKo7PLANTMaterial();
                 _One.Category = mat.MaterialCategory;
                 _One.Class = mat.MaterialClass;
                 _One.Name = mat.Name;

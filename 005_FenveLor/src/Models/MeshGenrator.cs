@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using FenveLor.HelperClasses;
-using FenveLor.HelperClasses.LINKs;
 
 
 namespace FenveLor.Models
@@ -1385,7 +1384,7 @@ namespace FenveLor.Models
 
                 // A connection that still has no spec type is exported as a cross-section.
                 // GenerateSolidFaces skips connections entirely.
-                if (_ElementSpecType == ElementSpecType.Unknown)
+                if (_ElementSpecType == ElementSpecType.INVALID)
                 {
                     if (_bConnection)
                         _ElementSpecType = ElementSpecType.CrossSection;

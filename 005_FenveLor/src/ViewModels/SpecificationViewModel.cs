@@ -1,4 +1,5 @@
 using Autodesk.Revit.UI;
+using FenveLor.HelperClasses;
 using FenveLor.Models;
 using System;
 using System.Collections.ObjectModel;

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using FenveLor.Functions.SteelConnections;
 using FenveLor.Models;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FenveLor.scripts;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveLor.HelperClasses;

@@ -1,4 +1,6 @@
 using System.Windows;
+using FenveLor.HelperClasses;
+using MDCXDATAo1.XDATAo1;
 
 namespace FenveLor.Views
 {
@@ -25,6 +27,23 @@ namespace FenveLor.Views
             // The caller's title replaces the fixed word Message used by the other constructor.
             this.Title = "[Planto3 " + FenveLor.HelperClasses.LINKo7GV.AppType + "] " + title;
             SetMessage(sMessage);
+        }
+
+        private void SetMessage(string sMessage)
+        {
+            // Assumes the empty document starts with a Paragraph; the cast gives null and the next
+            // line throws otherwise.
+            var line = MessageEditBox.Document.Blocks.FirstBlock as System.Windows.Documents.Paragraph;
+            line.LineHeight = 3;
+            MessageEditBox.Selection.Text = sMessage;
+            // Any message containing "ERROR" in any case is also sent on through ReportError; a
+            // null message throws here.
+            if (sMessage.ToUpper().Contains("ERROR"))
+            {
+                TerrainView r = new TerrainView("", "", ",PLANTo3-Revit");
+                r.ReportError(sMessage, LINKo7GV.Email, "PLANTo3-Revit");
+            }
+
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
