@@ -210,4 +210,12 @@ namespace FenveLor.HelperClasses
         sflLine,
         sflArc,
     }
+    /// <summary>
+    /// The Revit element categories the shared data names (Revit's own enum is not available here).
+    /// </summary>
+    public enum BuiltInCategory
+    {
+        INVALID = -1,
+        OST_Columns = -2000100
+    }
 }

@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.Windows;
 using Autodesk.Windows;
-using DalreLin.SwgTo3DDataConstruct;
 using Newtonsoft.Json.Linq;
 using System;
 using System.IO;

@@ -50,7 +50,8 @@ namespace FenveLor.Models
         Length=0,
         Volume,
         Weight,
-        Number
+        Number,
+        None
     }
     public enum SourceType
     {

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using FenveLor.Commands;
 using FenveLor.Models;
 
 namespace FenveLor.ViewModels

@@ -59,7 +59,7 @@ namespace FenveLor.Views
             // ## End Localization
 
             this.DataContext = this._vm;
-            this.PrGrid.PropertyValueChanged += PrGrid_PropertyValueChanged;
+            this.PrGrid.PropertyValueChanged += PrGrid_PropertyValueChanged_1;
 
         }
 

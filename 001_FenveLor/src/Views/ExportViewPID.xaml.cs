@@ -85,7 +85,7 @@ namespace FenveLor.Views
             _DBIds = PlantObjIds;
             LINKo7PLANTGV.bCalledFromModify = false;
 
-            if (LINKo7PLANTCurrentGlobalVars._savedState._REVUnits == REVUnits.Metre) dist = dist * 1000.0;
+            if (LINKo7PLANTCurrentGlobalVars._savedState._REVUnits == REVUnits.Meter) dist = dist * 1000.0;
             else if (LINKo7PLANTCurrentGlobalVars._savedState._REVUnits == REVUnits.Centimeter) dist = dist * 10.0;
             else if (LINKo7PLANTCurrentGlobalVars._savedState._REVUnits == REVUnits.Millimeter) dist = dist * 1;
             else if (LINKo7PLANTCurrentGlobalVars._savedState._REVUnits == REVUnits.Foot) dist = dist * 304.80;

@@ -21,7 +21,7 @@ using System.Windows.Media;
 
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Application;
 using AcadDb = Autodesk.AutoCAD.DatabaseServices;
-using AcadLib = garbeliaAutoAppLoader;
+using AcadLib = FenveLor.garbeliaAutoAppLoader;
 using PlantInstance = Autodesk.ProcessPower.PnPDataObjects.PlantInstance;
 using PlantObjectId = Autodesk.ProcessPower.PnPObjectsDBObjMap.PlantObjectId;
 using PlantProject = Autodesk.ProcessPower.ProjectManager.PlantProject;

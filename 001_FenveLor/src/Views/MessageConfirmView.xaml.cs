@@ -2,7 +2,6 @@ using System.CodeDom.Compiler;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using FenveLor.Annotations;
 using FenveLor.HelperClasses;
 
 namespace FenveLor.Views

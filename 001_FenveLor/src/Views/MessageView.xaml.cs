@@ -3,7 +3,6 @@ using System.CodeDom.Compiler;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using FenveLor.Annotations;
 using FenveLor.HelperClasses;
 using FenveLor.Models;
 using MDCXDATAo1.XDATAo1;
