@@ -774,6 +774,152 @@ namespace FenveLor.HelperClasses
             }
         }
 
+        // Point in the exported frame: block contents go through their insert's transform, then
+        // the move to origin is applied when it is on.
+        private Point3d ToExportPoint(Point3d pt, ExportEntity ent)
+        {
+            return GeneralUtils.GetTransformedPoint(pt.TransformBy(ent.Mat));
+        }
+
+        private VectorXYZ ToExportNormal(Vector3d v, ExportEntity ent)
+        {
+            Vector3d n = v.TransformBy(ent.Mat).GetNormal();
+            return new VectorXYZ(LK7.ToDoubleVec(n.X), LK7.ToDoubleVec(n.Y), LK7.ToDoubleVec(n.Z));
+        }
+
+        /// <summary>
+        /// The exporter's half for plain AutoCAD entities: lines, arcs, circles, ellipses, texts and
+        /// polylines become their curve records, and solids, blocks, regions, surfaces, meshes and
+        /// faces are exploded to solid data. Returns false for anything else (Plant 3D and P&amp;ID
+        /// objects), which the caller then sends through AddEntityPlant.
+        /// </summary>
+        public bool AddedAcadEntity(Entity acEnt, ExportEntity ent)
+        {
+            if (ent.IsPlant3d || ent.IsStructural) return false;
+            switch (ent._ExportedEntityType)
+            {
+                case ExportedEntityType.Line:
+                    {
+                        Line ln = acEnt as Line;
+                        if (ln == null) return false;
+                        List<CELine> lines = new List<CELine>();
+                        GeneralUtils.GetLine(ToExportPoint(ln.StartPoint, ent), ToExportPoint(ln.EndPoint, ent), ln.Normal, ref lines, "", "", 0, 0, 0);
+                        // A zero-length line gives no record and is left out.
+                        if (lines.Count > 0)
+                        {
+                            ent._Curve = lines[0];
+                            Append(ent, acEnt);
+                        }
+                        return true;
+                    }
+                case ExportedEntityType.Arc:
+                    {
+                        Arc arc = acEnt as Arc;
+                        if (arc == null) return false;
+                        List<CEArc> arcs = new List<CEArc>();
+                        Point3d mid = arc.GetPointAtParameter((arc.StartParam + arc.EndParam) * 0.5);
+                        GeneralUtils.GetArc(ToExportPoint(arc.StartPoint, ent), ToExportPoint(arc.EndPoint, ent), ToExportPoint(mid, ent), arc.Normal.TransformBy(ent.Mat), ref arcs, "", "", 0, 0, 0);
+                        ent._Curve = arcs[0];
+                        ent._Curve.Position = arcs[0].Pt3;
+                        Append(ent, acEnt);
+                        return true;
+                    }
+                case ExportedEntityType.Circle:
+                    {
+                        Circle cir = acEnt as Circle;
+                        if (cir == null) return false;
+                        ent._Curve = new CECircle(ToExportPoint(cir.Center, ent), cir.Radius);
+                        ent._Curve.Normal = ToExportNormal(cir.Normal, ent);
+                        Append(ent, acEnt);
+                        return true;
+                    }
+                case ExportedEntityType.Ellipse:
+                    {
+                        Ellipse el = acEnt as Ellipse;
+                        if (el == null) return false;
+                        Vector3d major = el.MajorAxis.TransformBy(ent.Mat);
+                        Vector3d minor = el.MinorAxis.TransformBy(ent.Mat);
+                        ent._Curve = new CEEllipse(ToExportPoint(el.Center, ent), major, minor, major.Length, minor.Length);
+                        ent._Curve.Normal = ToExportNormal(el.Normal, ent);
+                        Append(ent, acEnt);
+                        return true;
+                    }
+                case ExportedEntityType.Text:
+                    {
+                        if (acEnt is DBText txt)
+                        {
+                            ent._Curve = new CEText(ToExportPoint(txt.Position, ent), txt.TextString);
+                            ent._Curve.Normal = ToExportNormal(txt.Normal, ent);
+                        }
+                        else if (acEnt is MText mtxt)
+                        {
+                            ent._Curve = new CEText(ToExportPoint(mtxt.Location, ent), mtxt.Text);
+                            ent._Curve.Normal = ToExportNormal(mtxt.Normal, ent);
+                        }
+                        else
+                        {
+                            return false;
+                        }
+                        Append(ent, acEnt);
+                        return true;
+                    }
+                case ExportedEntityType.Polyline:
+                    {
+                        Polyline pl = acEnt as Polyline;
+                        if (pl == null) return false;
+                        CEPolyline cpl = new CEPolyline();
+                        Vector3d normal = pl.Normal.TransformBy(ent.Mat);
+                        int n = pl.NumberOfVertices;
+                        int segments = pl.Closed ? n : n - 1;
+                        List<CEArc> arcs = cpl.Arcs;
+                        List<CELine> lines = cpl.Lines;
+                        for (int i = 0; i < segments; i++)
+                        {
+                            Point3d p1 = pl.GetPoint3dAt(i);
+                            Point3d p2 = pl.GetPoint3dAt((i + 1) % n);
+                            double bulge = pl.GetBulgeAt(i);
+                            if (bulge == 0)
+                            {
+                                GeneralUtils.GetLine(ToExportPoint(p1, ent), ToExportPoint(p2, ent), normal, ref lines, "", "", 0, 0, 0);
+                            }
+                            else
+                            {
+                                // The bulge is the tangent of a quarter of the included angle, so
+                                // the arc's middle lies bulge * half-chord from the chord's middle,
+                                // to the right of the chord for a positive (counter-clockwise) bulge.
+                                Vector3d chord = p2 - p1;
+                                if (chord.Length <= 0) continue;
+                                Vector3d side = chord.CrossProduct(pl.Normal).GetNormal();
+                                Point3d mid = p1 + chord * 0.5 + side * (bulge * chord.Length * 0.5);
+                                GeneralUtils.GetArc(ToExportPoint(p1, ent), ToExportPoint(p2, ent), ToExportPoint(mid, ent), normal, ref arcs, "", "", 0, 0, 0);
+                            }
+                        }
+                        ent._Curve = cpl;
+                        ent._Curve.Normal = ToExportNormal(pl.Normal, ent);
+                        Append(ent, acEnt);
+                        return true;
+                    }
+                case ExportedEntityType.Solid3D:
+                case ExportedEntityType.BlockReference:
+                case ExportedEntityType.Region:
+                case ExportedEntityType.Surface:
+                case ExportedEntityType.SubDMesh:
+                case ExportedEntityType.Face:
+                case ExportedEntityType.PolyFaceMesh:
+                    {
+                        List<List<StringCollection>> _PartSolid = new List<List<StringCollection>>();
+                        if (GeneralUtils.ProcessSolidEntity(acEnt.ObjectId, ent.PnPClass, _PartSolid, ent))
+                        {
+                            ent._Curve = new CESolid3D(_PartSolid, LINKo7PLANTGV.m_Centroid);
+                            ent._Curve.Tesselate = LINKo7PLANTGV._bTesselateOnly || ent.IsMesh;
+                            Append(ent, acEnt);
+                        }
+                        return true;
+                    }
+            }
+            return false;
+        }
+
         /// <summary>
         /// This is the entry point for each entity. Every branch swallows its own exceptions, so
         /// one bad entity never stops the export. Types that match no branch are not appended.

@@ -3006,6 +3006,17 @@ namespace FenveLor.HelperClasses
             md.ShowDialog();
         }
 
+        /// <summary>
+        /// Dims the pane briefly and brings it back, so the user sees which pane the message that
+        /// follows is about.
+        /// </summary>
+        public static void FadeWindow(Page page)
+        {
+            System.Windows.Media.Animation.DoubleAnimation fade = new System.Windows.Media.Animation.DoubleAnimation(1.0, 0.3, new Duration(TimeSpan.FromMilliseconds(250)));
+            fade.AutoReverse = true;
+            page.BeginAnimation(UIElement.OpacityProperty, fade);
+        }
+
         //write data to personal registry
         public static void WriteToRegistry(string csSection, string csKey, string csValue)
         {

@@ -914,6 +914,21 @@ namespace FenveLor.Views
                 GeneralUtils.DisplayMessage("Error 131: " + ex.Message);
             }
         }
+        /// <summary>
+        /// Picks the pricing catalog (the *.xml price list) the BOM prices are read from and loads it.
+        /// </summary>
+        private void EditCatalogButton_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
+            dlg.Filter = "Pricing File (*.xml)|*.xml";
+            dlg.FileName = _sPricingFile;
+            if (dlg.ShowDialog() == true)
+            {
+                GeneralUtils.WriteToRegistry("PricingFilePath", "Path", dlg.FileName);
+                _sPricingFile = dlg.FileName;
+                DeSerializePricing();
+            }
+        }
         private void OpenReport_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             SaveAsPricing();
