@@ -12,5 +12,8 @@ namespace Autodesk.AutoCAD.Runtime
         }
 
         public string NativeClassName { get; }
+
+        // Stand-in addition: the DXF name of the wrapped class (RXClass.DxfName).
+        public string DxfName { get; set; }
     }
 }
