@@ -22,8 +22,8 @@ namespace FenveLor.Models
         {
             Level level = null;
             LINKo7Level defaultLevel = null;
-            if (GeneralUtils.GetLevelFromPoint(pt, out defaultLevel))
-                GeneralUtils.GetLevelFromName(defaultLevel.Name, out level);
+            if (GeneralUtils.GetLevelFromPoint(pt, ref defaultLevel))
+                GeneralUtils.GetLevelFromName(defaultLevel.Name, ref level);
 
             return level;
         }

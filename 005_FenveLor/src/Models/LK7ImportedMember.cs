@@ -20,8 +20,8 @@ namespace FenveLor.Models
         {
             Level level = null;
             LINKo7Level defaultLevel = null;
-            if (GeneralUtils.GetLevelFromPoint(pt, out defaultLevel))
-                GeneralUtils.GetLevelFromName(defaultLevel.Name, out level);
+            if (GeneralUtils.GetLevelFromPoint(pt, ref defaultLevel))
+                GeneralUtils.GetLevelFromName(defaultLevel.Name, ref level);
 
             return level;
         }
@@ -75,9 +75,9 @@ namespace FenveLor.Models
 
                             Level level = null;
                             LINKo7Level pLevel = null;
-                            if (GeneralUtils.GetLevelFromPoint(pt1, out pLevel))
+                            if (GeneralUtils.GetLevelFromPoint(pt1, ref pLevel))
                             {
-                                GeneralUtils.GetLevelFromName(pLevel.Name, out level);
+                                GeneralUtils.GetLevelFromName(pLevel.Name, ref level);
                                 if (level != null)
                                 {
                                     if (Category == BuiltInCategory.OST_Windows)
