@@ -166,6 +166,17 @@ namespace Autodesk.Revit.DB
 
         public bool LoadFamilySymbol(string filename, string name) => LoadFamilySymbol(filename, name, out FamilySymbol _);
 
+        public bool LoadFamilySymbol(string filename, string name, IFamilyLoadOptions familyLoadOptions, out FamilySymbol symbol)
+        {
+            symbol = Elements.OfType<FamilySymbol>().FirstOrDefault(s => s.Family?.Name == Path.GetFileNameWithoutExtension(filename) && s.Name == name);
+            if (symbol != null)
+            {
+                bool overwrite = false;
+                return familyLoadOptions != null && familyLoadOptions.OnFamilyFound(true, out overwrite);
+            }
+            return LoadFamilySymbol(filename, name, out symbol);
+        }
+
         public bool LoadFamilySymbol(string filename, string name, out FamilySymbol symbol)
         {
             CheckModifiable();
