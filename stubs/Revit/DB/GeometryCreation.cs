@@ -58,18 +58,20 @@ namespace Autodesk.Revit.DB
             // orient outer loop (largest) counter-clockwise about d, the others clockwise
             var polys = Polys(profileLoops);
             int outer = polys.Select((p, i) => (Math.Abs(MeshMath.AreaVector(p).DotProduct(d)), i)).Max().Item2;
+            var reversed = new bool[polys.Count];
             for (int i = 0; i < polys.Count; i++)
             {
                 bool ccw = MeshMath.AreaVector(polys[i]).DotProduct(d) > 0;
-                if ((i == outer) != ccw) polys[i].Reverse();
+                if ((i == outer) != ccw) { polys[i].Reverse(); reversed[i] = true; }
             }
             var mv = Transform.CreateTranslation(v);
             faces.Add(Cap(polys, profileLoops.Select(CurveLoop.CreateViaCopy).ToList(), -d));
             faces.Add(Cap(polys.Select(p => p.Select(x => x + v).ToList()).ToList(), profileLoops.Select(l => CurveLoop.CreateViaTransform(l, mv)).ToList(), d));
-            foreach (var loop in profileLoops)
-                foreach (Curve c in loop)
+            for (int li = 0; li < profileLoops.Count; li++)
+                foreach (Curve c in profileLoops[li])
                 {
-                    var pts = c.Tessellate();
+                    var pts = c.Tessellate().ToList();
+                    if (reversed[li]) pts.Reverse();
                     var tris = new List<Tri>();
                     for (int i = 0; i < pts.Count - 1; i++)
                     {
