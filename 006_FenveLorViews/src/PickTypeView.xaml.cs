@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Document = Autodesk.Revit.DB.Document;

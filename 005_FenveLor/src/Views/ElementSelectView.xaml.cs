@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using FenveLor.HelperClasses;
 using FenveLor.Events;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 using Autodesk.Revit.DB.Plumbing;
 namespace FenveLor.Views
