@@ -174,5 +174,24 @@ namespace Revit.Tests
             Assert.Equal(1.0, curve.Radius, 6);
             Assert.True(curve.GetEndPoint(0).IsAlmostEqualTo(new XYZ(1, 0, 0)));
         }
+
+        [Fact]
+        public void ImportedElementIsFoundAgainByItsUID()
+        {
+            Document doc = Generate("CYL-1");
+            DirectShape ds = All<DirectShape>(doc).Single();
+            using (Transaction t = new Transaction(doc, "CreateFromAcad"))
+            {
+                t.Start();
+                GeneralUtils.AddAutoCADGUID(ds, "CYL-1", "2025-06-09 10:00:00");
+                t.Commit();
+            }
+
+            // The import's re-listing starts from empty lists and reads the tags back from the model.
+            GeneralUtils.GetAllImportedEntities();
+
+            Assert.Equal(new[] { "CYL-1" }, LINKo7CurrentGlobalVars._savedState.PASSEDUIDS);
+            Assert.Equal(new[] { ds.Id }, LINKo7CurrentGlobalVars._savedState.PASSEDUIDS_ElementIds);
+        }
     }
 }
