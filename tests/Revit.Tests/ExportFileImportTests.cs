@@ -89,7 +89,9 @@ namespace Revit.Tests
             Assert.Equal("ACAD", file.FileType);
             Assert.Equal("WITH_TESSELATE", file.Tesselate);
             Assert.Equal("Yes", file.IncludeColor);
-            Assert.Equal(6, file._AllExportEntity.Count);
+            Assert.Equal(7, file._AllExportEntity.Count);
+            // The AutoCAD side writes polyface meshes under this name.
+            Assert.Equal(ExportedEntityType.PolyFaceMesh, file._AllExportEntity[6]._ExportedEntityType);
             ExportEntity cyl = file._AllExportEntity[1];
             Assert.Equal(ExportedEntityType.Solid3D, cyl._ExportedEntityType);
             Assert.Equal("Nozzle", cyl.DisplayName);

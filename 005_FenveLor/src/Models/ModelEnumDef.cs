@@ -120,9 +120,11 @@ public enum ExportedEntityType
     Polyline, // RapidSteel Custom Member
     StructureGrid, //Revit grid
     WallFoundation,
+    PL3Boundary,
     Region, //GraphicCollection Region
     Surface, //GraphicCollection Surface
-    Point
+    Point,
+    PolyFaceMesh
 }
 
 public enum CylinderDirection
