@@ -60,7 +60,8 @@ namespace Autodesk.Revit.DB
         public virtual IList<XYZ> Tessellate()
         {
             var pts = new List<XYZ>();
-            int n = this is Line ? 1 : 24;
+            // one-degree steps on arcs, so faceted solids keep their volumes to about 1e-4
+            int n = this is Line ? 1 : this is Arc ? Math.Max(4, (int)Math.Ceiling(Math.Abs(_end - _start) / (Math.PI / 180) - 1e-9)) : 128;
             for (int i = 0; i <= n; i++) pts.Add(Evaluate((double)i / n, true));
             return pts;
         }
@@ -306,7 +307,7 @@ namespace Autodesk.Revit.DB
                 return l;
             }
         }
-        public override IList<XYZ> Tessellate() { var pts = new List<XYZ>(); for (int i = 0; i <= 72; i++) pts.Add(Evaluate(i / 72.0, true)); return pts; }
+        public override IList<XYZ> Tessellate() { var pts = new List<XYZ>(); int n = Math.Max(8, (int)Math.Ceiling(Math.Abs(_end - _start) / (Math.PI / 180) - 1e-9)); for (int i = 0; i <= n; i++) pts.Add(Evaluate((double)i / n, true)); return pts; }
         public override XYZ Evaluate(double parameter, bool normalized)
         {
             double t = Param(parameter, normalized);
@@ -348,7 +349,7 @@ namespace Autodesk.Revit.DB
         public static Curve CreateCurve(int degree, IList<double> knots, IList<XYZ> controlPoints, IList<double> weights) =>
             new NurbSpline(controlPoints, weights, knots, degree);
 
-        public override IList<XYZ> Tessellate() { var pts = new List<XYZ>(); for (int i = 0; i <= 64; i++) pts.Add(Evaluate(i / 64.0, true)); return pts; }
+        public override IList<XYZ> Tessellate() { var pts = new List<XYZ>(); for (int i = 0; i <= 256; i++) pts.Add(Evaluate(i / 256.0, true)); return pts; }
         public override double Length { get { var p = Tessellate(); double l = 0; for (int i = 0; i < p.Count - 1; i++) l += p[i].DistanceTo(p[i + 1]); return l; } }
 
         public override XYZ Evaluate(double parameter, bool normalized)

@@ -68,31 +68,49 @@ namespace Autodesk.Revit.DB
             return res;
         }
 
+        internal static long R(double v) => (long)Math.Round(v * 1e6);
+        internal static (long, long, long, long, long, long) Key(XYZ a, XYZ b) => (R(a.X), R(a.Y), R(a.Z), R(b.X), R(b.Y), R(b.Z));
+
         internal static List<CurveLoop> BoundaryLoops(IList<Tri> tris)
         {
             // directed edges that are not cancelled by an opposite edge form the boundary
-            var edges = new List<(XYZ a, XYZ b)>();
+            var count = new Dictionary<(long, long, long, long, long, long), int>();
+            var pts = new Dictionary<(long, long, long, long, long, long), (XYZ, XYZ)>();
             foreach (var t in tris)
                 foreach (var e in new[] { (t.A, t.B), (t.B, t.C), (t.C, t.A) })
                 {
-                    int opp = edges.FindIndex(x => x.a.IsAlmostEqualTo(e.Item2, 1e-7) && x.b.IsAlmostEqualTo(e.Item1, 1e-7));
-                    if (opp >= 0) edges.RemoveAt(opp); else edges.Add(e);
+                    var k = Key(e.Item1, e.Item2);
+                    if (k.Item1 == k.Item4 && k.Item2 == k.Item5 && k.Item3 == k.Item6) continue;
+                    var rk = Key(e.Item2, e.Item1);
+                    if (count.TryGetValue(rk, out int c) && c > 0) { count[rk] = c - 1; continue; }
+                    count[k] = (count.TryGetValue(k, out int c2) ? c2 : 0) + 1;
+                    pts[k] = e;
                 }
-            var loops = new List<CurveLoop>();
-            while (edges.Count > 0)
+            var next = new Dictionary<(long, long, long), List<(XYZ a, XYZ b)>>();
+            foreach (var kv in count.Where(kv => kv.Value > 0))
             {
+                var e = pts[kv.Key];
+                var start = (kv.Key.Item1, kv.Key.Item2, kv.Key.Item3);
+                if (!next.TryGetValue(start, out var l)) next[start] = l = new List<(XYZ, XYZ)>();
+                for (int i = 0; i < kv.Value; i++) l.Add(e);
+            }
+            var loops = new List<CurveLoop>();
+            while (next.Count > 0)
+            {
+                var first = next.First();
+                var cur = first.Value[0];
                 var loop = new CurveLoop();
-                var cur = edges[0]; edges.RemoveAt(0);
-                XYZ start = cur.a;
+                var startKey = first.Key;
                 while (true)
                 {
-                    if (cur.a.DistanceTo(cur.b) > 1e-7) loop.Append(Line.CreateBound(cur.a, cur.b));
-                    if (cur.b.IsAlmostEqualTo(start, 1e-7)) break;
-                    int nx = edges.FindIndex(x => x.a.IsAlmostEqualTo(cur.b, 1e-7));
-                    if (nx < 0) break;
-                    cur = edges[nx]; edges.RemoveAt(nx);
+                    var k0 = (R(cur.a.X), R(cur.a.Y), R(cur.a.Z));
+                    var l = next[k0]; l.Remove(cur); if (l.Count == 0) next.Remove(k0);
+                    loop.Append(Line.CreateBound(cur.a, cur.b));
+                    var k1 = (R(cur.b.X), R(cur.b.Y), R(cur.b.Z));
+                    if (k1 == startKey || !next.TryGetValue(k1, out var nl)) break;
+                    cur = nl[0];
                 }
-                if (loop.NumberOfCurves() > 0) loops.Add(loop);
+                loops.Add(loop);
             }
             return loops;
         }

@@ -29,7 +29,7 @@ namespace Autodesk.Revit.DB
 
     public static class GeometryCreationUtilities
     {
-        private const int Segments = 36;
+        private const int Segments = 360;
 
         private static List<List<XYZ>> Polys(IList<CurveLoop> loops) => loops.Select(MeshMath.Polygon).Where(p => p.Count >= 2).ToList();
 
@@ -168,7 +168,7 @@ namespace Autodesk.Revit.DB
         public static Solid CreateLoftGeometry(IList<CurveLoop> profileLoops, SolidOptions solidOptions)
         {
             if (profileLoops == null || profileLoops.Count < 2) throw new Exceptions.ArgumentException("A loft needs at least two profiles.");
-            const int n = 48;
+            const int n = 360;
             var sections = profileLoops.Select(l => MeshMath.Resample(MeshMath.Polygon(l), n)).ToList();
             // keep every section turning the same way as the first
             XYZ refAv = MeshMath.AreaVector(sections[0]);
@@ -190,17 +190,17 @@ namespace Autodesk.Revit.DB
         /// <summary>Orients each cap against the side faces: a closed surface runs every shared edge once each way.</summary>
         private static Solid Finish(List<Face> faces, SolidOptions options, bool fixCaps = true)
         {
-            var sideEdges = faces.Where(f => !(f is PlanarFace) || !IsCap(f)).SelectMany(f => f.Tris).SelectMany(t => new[] { (t.A, t.B), (t.B, t.C), (t.C, t.A) }).ToList();
+            var sideEdges = new HashSet<(long, long, long, long, long, long)>(faces.Where(f => !IsCap(f)).SelectMany(f => f.Tris)
+                .SelectMany(t => new[] { MeshMath.Key(t.A, t.B), MeshMath.Key(t.B, t.C), MeshMath.Key(t.C, t.A) }));
             foreach (var cap in faces.Where(IsCap).ToList())
             {
                 int same = 0, opposite = 0;
                 foreach (var t in cap.Tris)
                     foreach (var e in new[] { (t.A, t.B), (t.B, t.C), (t.C, t.A) })
-                        foreach (var se in sideEdges)
-                        {
-                            if (se.Item1.IsAlmostEqualTo(e.Item1, 1e-7) && se.Item2.IsAlmostEqualTo(e.Item2, 1e-7)) same++;
-                            else if (se.Item1.IsAlmostEqualTo(e.Item2, 1e-7) && se.Item2.IsAlmostEqualTo(e.Item1, 1e-7)) opposite++;
-                        }
+                    {
+                        if (sideEdges.Contains(MeshMath.Key(e.Item1, e.Item2))) same++;
+                        if (sideEdges.Contains(MeshMath.Key(e.Item2, e.Item1))) opposite++;
+                    }
                 if (same > opposite) cap.Tris = cap.Tris.Select(t => t.Flipped).ToList();
             }
             var s = Solid.Oriented(faces);
