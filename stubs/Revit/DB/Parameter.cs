@@ -290,9 +290,39 @@ namespace Autodesk.Revit.DB
             { BuiltInParameter.WALL_USER_HEIGHT_PARAM, ("Unconnected Height", StorageType.Double, SpecTypeId.Length) },
         };
 
+        /// <summary>Which elements carry the parameter (others give null, as Revit does).</summary>
+        private static bool Carries(Element e, BuiltInParameter bip)
+        {
+            var fi = e as FamilyInstance;
+            switch (bip)
+            {
+                case BuiltInParameter.CONNECTOR_RADIUS_PARAM: return e is ConnectorElement;
+                case BuiltInParameter.CURVE_ELEM_LENGTH: return e.Location is LocationCurve;
+                case BuiltInParameter.ELEM_TYPE_PARAM: return !(e is ElementType) && !(e is Family);
+                case BuiltInParameter.FAMILY_BASE_LEVEL_PARAM:
+                case BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM:
+                case BuiltInParameter.FAMILY_TOP_LEVEL_PARAM:
+                case BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM: return fi != null && fi.StructuralType == Structure.StructuralType.Column;
+                case BuiltInParameter.FAMILY_WIDTH_PARAM: return e is FamilySymbol;
+                case BuiltInParameter.RBS_DUCT_FITTING_FLOW_CONFIGURATION_PARAM: return fi != null;
+                case BuiltInParameter.RBS_PIPE_DIAMETER_PARAM:
+                case BuiltInParameter.RBS_PIPE_FLOW_DIRECTION_PARAM: return e is MEPCurve;
+                case BuiltInParameter.ROTATION_ANGLE: return fi != null && fi.Location is LocationPoint;
+                case BuiltInParameter.SLAB_BOTTOM_OFFSET: return e is Floor;
+                case BuiltInParameter.STRUCTURAL_BEAM_END_ELEVATION:
+                case BuiltInParameter.STRUCTURAL_BEAM_END_LEVEL_OFFSET_PARAM:
+                case BuiltInParameter.STRUCTURAL_BEAM_END_LEVEL_PARAM:
+                case BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE:
+                case BuiltInParameter.STRUCTURAL_FRAMING_CUT_PLANE_OFFSET: return fi != null && fi.Location is LocationCurve;
+                case BuiltInParameter.WALL_ATTR_HEIGHT_PARAM:
+                case BuiltInParameter.WALL_USER_HEIGHT_PARAM: return e is Wall;
+                default: return false;
+            }
+        }
+
         internal static Parameter Create(Element e, BuiltInParameter bip)
         {
-            if (!Table.TryGetValue(bip, out var info)) return null;
+            if (!Table.TryGetValue(bip, out var info) || !Carries(e, bip)) return null;
             var p = new Parameter(e, new InternalDefinition(info.name, info.spec, bip), info.st, false);
             switch (bip)
             {
@@ -308,6 +338,10 @@ namespace Autodesk.Revit.DB
                 case BuiltInParameter.STRUCTURAL_BEAM_END_LEVEL_PARAM:
                     p.Getter = () => e.LevelId;
                     p.Setter = v => e.LevelId = (ElementId)v;
+                    break;
+                case BuiltInParameter.ROTATION_ANGLE:
+                    p.Getter = () => (e.Location as LocationPoint)?.Rotation ?? 0.0;
+                    p.Setter = v => { var lp = (LocationPoint)e.Location; lp.Rotate(Line.CreateUnbound(lp.Point, XYZ.BasisZ), (double)v - lp.Rotation); };
                     break;
                 default:
                     if (info.st == StorageType.Double) p.InitValue(0.0);
