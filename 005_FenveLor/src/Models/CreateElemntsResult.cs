@@ -8,5 +8,4 @@ namespace FenveLor.Models
         public string Category { get; set; } = "";
         public int Number { get; set; }
     }
-
 }
