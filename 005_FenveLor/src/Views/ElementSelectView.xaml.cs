@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FenveLor.scripts;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveLor.HelperClasses;
 using FenveLor.Events;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 using Autodesk.Revit.DB.Plumbing;
 namespace FenveLor.Views
