@@ -304,3 +304,34 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int NumEntities => _ids.Count;
     }
 }
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public struct SubentityId
+    {
+        public SubentityId(SubentityType type, System.IntPtr index) { Type = type; IndexPtr = index; }
+        public SubentityType Type { get; }
+        public System.IntPtr IndexPtr { get; }
+    }
+
+    public enum SubentityType { Null = 0, Face = 1, Edge = 2, Vertex = 3 }
+
+    public struct FullSubentityPath
+    {
+        public FullSubentityPath(ObjectId[] objectIds, SubentityId subentId) { _ids = objectIds; SubentId = subentId; }
+        private readonly ObjectId[] _ids;
+        public ObjectId[] GetObjectIds() => _ids ?? new ObjectId[0];
+        public SubentityId SubentId { get; }
+    }
+
+    [Autodesk.AutoCAD.Runtime.Wrapper("AcDbViewTableRecord")]
+    public class ViewTableRecord : SymbolTableRecord
+    {
+        public Autodesk.AutoCAD.Geometry.Point2d CenterPoint { get; set; }
+        public double Height { get; set; } = 100;
+        public double Width { get; set; } = 100;
+        public Autodesk.AutoCAD.Geometry.Point3d Target { get; set; }
+        public Autodesk.AutoCAD.Geometry.Vector3d ViewDirection { get; set; } = Autodesk.AutoCAD.Geometry.Vector3d.ZAxis;
+        public double ViewTwist { get; set; }
+    }
+}

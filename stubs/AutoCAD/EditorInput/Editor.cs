@@ -1,0 +1,208 @@
+// Stand-in for the AutoCAD .NET API (Autodesk.AutoCAD.EditorInput): the editor; prompts are answered from a queue filled beforehand.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+
+namespace Autodesk.AutoCAD.EditorInput
+{
+    public sealed class Editor
+    {
+        // The user's answers, in order, for every prompt of every editor. Empty means the user presses Esc.
+        private static readonly Queue<PromptResult> Answers = new Queue<PromptResult>();
+
+        public static void EnqueuePoint(Point3d point) => Answers.Enqueue(new PromptPointResult(PromptStatus.OK, point));
+        public static void EnqueueEntity(ObjectId id, Point3d pickedPoint) => Answers.Enqueue(new PromptEntityResult(PromptStatus.OK, id, pickedPoint));
+        public static void EnqueueSelection(params ObjectId[] ids) => Answers.Enqueue(new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids)));
+        public static void EnqueueString(string value) => Answers.Enqueue(new PromptResult(PromptStatus.OK, value));
+        public static void EnqueueKeyword(string keyword) => Answers.Enqueue(new PromptResult(PromptStatus.Keyword, keyword));
+        public static void EnqueueDouble(double value) => Answers.Enqueue(new PromptDoubleResult(PromptStatus.OK, value));
+        public static void EnqueueInteger(int value) => Answers.Enqueue(new PromptIntegerResult(PromptStatus.OK, value));
+        public static void EnqueueStatus(PromptStatus status) => Answers.Enqueue(new PromptResult(status, ""));
+        public static void ClearAnswers() => Answers.Clear();
+        public static int PendingAnswers => Answers.Count;
+
+        internal Editor(Document document) { Document = document; }
+
+        public Document Document { get; }
+        public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
+        public bool IsQuiescent => string.IsNullOrEmpty(Document.CommandInProgress);
+        public bool IsDragging => false;
+        public bool UseCommandLineInterface => true;
+
+        // Stand-in addition: what the editor wrote to the command line, and the built-in commands it was asked to run.
+        public List<string> Messages { get; } = new List<string>();
+        public List<string> CommandLog { get; } = new List<string>();
+
+        public void WriteMessage(string message) => Messages.Add(message);
+        public void WriteMessage(string message, params object[] parameter) => Messages.Add(string.Format(message, parameter));
+
+        private T Next<T>(PromptOptions options, Func<PromptResult, T> fromStatus) where T : PromptResult
+        {
+            if (options != null && !string.IsNullOrEmpty(options.Message)) WriteMessage(options.Message);
+            if (Answers.Count == 0) return fromStatus(new PromptResult(PromptStatus.Cancel, ""));
+            var a = Answers.Dequeue();
+            if (a is T t) return t;
+            if (a.GetType() == typeof(PromptResult)) return fromStatus(a);
+            throw new InvalidOperationException("Editor answer queue: the prompt wants " + typeof(T).Name + " but the next answer is " + a.GetType().Name);
+        }
+
+        public PromptPointResult GetPoint(string message) => GetPoint(new PromptPointOptions(message));
+        public PromptPointResult GetPoint(PromptPointOptions options) => Next(options, r => new PromptPointResult(r.Status, default, r.StringResult));
+        public PromptPointResult GetCorner(PromptCornerOptions options) => Next(options, r => new PromptPointResult(r.Status, default, r.StringResult));
+        public PromptEntityResult GetEntity(string message) => GetEntity(new PromptEntityOptions(message));
+        public PromptEntityResult GetEntity(PromptEntityOptions options) => Next(options, r => new PromptEntityResult(r.Status, ObjectId.Null, default, r.StringResult));
+        public PromptNestedEntityResult GetNestedEntity(PromptNestedEntityOptions options)
+        {
+            var r = GetEntity(options);
+            return new PromptNestedEntityResult(r.Status, r.ObjectId, r.PickedPoint, r.StringResult);
+        }
+        public PromptSelectionResult GetSelection() => GetSelection(new PromptSelectionOptions());
+        public PromptSelectionResult GetSelection(SelectionFilter filter) => GetSelection(new PromptSelectionOptions(), filter);
+        public PromptSelectionResult GetSelection(PromptSelectionOptions options) => GetSelection(options, null);
+        public PromptSelectionResult GetSelection(PromptSelectionOptions options, SelectionFilter filter)
+        {
+            if (options != null && options.MessageForAdding != null) WriteMessage(options.MessageForAdding);
+            var r = Next<PromptSelectionResult>(null, x => new PromptSelectionResult(x.Status, null, x.StringResult));
+            if (r.Status != PromptStatus.OK || filter == null) return r;
+            var ids = r.Value.GetObjectIds().Where(id => filter.Matches(id.Object as Entity)).ToArray();
+            return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
+        }
+        public PromptResult GetString(string message) => GetString(new PromptStringOptions(message));
+        public PromptResult GetString(PromptStringOptions options)
+        {
+            var r = Next<PromptResult>(options, x => x);
+            if (r.Status == PromptStatus.OK && r.StringResult == "" && options.UseDefaultValue) return new PromptResult(PromptStatus.OK, options.DefaultValue);
+            return r;
+        }
+        public PromptResult GetKeywords(string message, params string[] globalKeywords)
+        {
+            var o = new PromptKeywordOptions(message); foreach (var k in globalKeywords) o.Keywords.Add(k);
+            return GetKeywords(o);
+        }
+        public PromptResult GetKeywords(PromptKeywordOptions options)
+        {
+            var r = Next<PromptResult>(options, x => x);
+            if (r.Status == PromptStatus.Keyword) return new PromptResult(PromptStatus.OK, r.StringResult);
+            if (r.Status == PromptStatus.OK && r.StringResult == "" && options.Keywords.Default != null) return new PromptResult(PromptStatus.OK, options.Keywords.Default);
+            return r;
+        }
+        public PromptDoubleResult GetDouble(string message) => GetDouble(new PromptDoubleOptions(message));
+        public PromptDoubleResult GetDouble(PromptDoubleOptions options) => Next(options, r => new PromptDoubleResult(r.Status, 0, r.StringResult));
+        public PromptDoubleResult GetDistance(string message) => GetDistance(new PromptDistanceOptions(message));
+        public PromptDoubleResult GetDistance(PromptDistanceOptions options)
+        {
+            // a picked point gives the distance from the base point
+            if (Answers.Count > 0 && Answers.Peek() is PromptPointResult p && options.UseBasePoint)
+            {
+                Answers.Dequeue();
+                return new PromptDoubleResult(PromptStatus.OK, options.BasePoint.DistanceTo(p.Value));
+            }
+            return Next(options, r => new PromptDoubleResult(r.Status, r.Status == PromptStatus.None && options.UseDefaultValue ? options.DefaultValue : 0, r.StringResult));
+        }
+        public PromptDoubleResult GetAngle(PromptAngleOptions options) => Next(options, r => new PromptDoubleResult(r.Status, 0, r.StringResult));
+        public PromptIntegerResult GetInteger(string message) => GetInteger(new PromptIntegerOptions(message));
+        public PromptIntegerResult GetInteger(PromptIntegerOptions options) => Next(options, r => new PromptIntegerResult(r.Status, 0, r.StringResult));
+
+        // Each sample of the jig takes the next answer; the drag ends with that answer's status.
+        public PromptResult Drag(Jig jig)
+        {
+            var prompts = new JigPrompts(this);
+            var status = jig.RunSampler(prompts);
+            if (status != SamplerStatus.Cancel) jig.RunUpdate();
+            return new PromptResult(prompts.LastStatus, prompts.LastString);
+        }
+
+        // Selections made from the drawing itself.
+        private IEnumerable<ObjectId> SpaceEntities()
+        {
+            var db = Document.Database;
+            foreach (var spaceId in new[] { SymbolUtilityServices.GetBlockModelSpaceId(db), SymbolUtilityServices.GetBlockPaperSpaceId(db) })
+                foreach (ObjectId id in (BlockTableRecord)spaceId.GetObject(OpenMode.ForRead))
+                    yield return id;
+        }
+
+        public PromptSelectionResult SelectAll() => SelectAll(null);
+        public PromptSelectionResult SelectAll(SelectionFilter filter)
+        {
+            var ids = SpaceEntities().Where(id => filter == null || filter.Matches(id.Object as Entity)).ToArray();
+            return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
+        }
+
+        private ObjectId[] _implied = new ObjectId[0];
+        public PromptSelectionResult SelectImplied() =>
+            _implied.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(_implied));
+        public void SetImpliedSelection(ObjectId[] selectedObjects) => _implied = selectedObjects ?? new ObjectId[0];
+        public void SetImpliedSelection(SelectionSet selectionSet) => _implied = selectionSet?.GetObjectIds() ?? new ObjectId[0];
+
+        public PromptSelectionResult SelectWindow(Point3d pt1, Point3d pt2) => SelectWindow(pt1, pt2, null);
+        public PromptSelectionResult SelectWindow(Point3d pt1, Point3d pt2, SelectionFilter filter)
+        {
+            var box = new Extents3d(new Point3d(Math.Min(pt1.X, pt2.X), Math.Min(pt1.Y, pt2.Y), -1e300), new Point3d(Math.Max(pt1.X, pt2.X), Math.Max(pt1.Y, pt2.Y), 1e300));
+            var ids = SpaceEntities().Where(id => id.Object is Entity e && e.Bounds is Extents3d b
+                && b.MinPoint.X >= box.MinPoint.X && b.MinPoint.Y >= box.MinPoint.Y && b.MaxPoint.X <= box.MaxPoint.X && b.MaxPoint.Y <= box.MaxPoint.Y
+                && (filter == null || filter.Matches(e))).ToArray();
+            return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
+        }
+
+        private ViewTableRecord _view = new ViewTableRecord();
+        public ViewTableRecord GetCurrentView() => (ViewTableRecord)_view.Clone();
+        public void SetCurrentView(ViewTableRecord value) => _view = (ViewTableRecord)value.Clone();
+        public void Regen() { }
+        public void UpdateScreen() { }
+        public void UpdateTiledViewportsFromDatabase() { }
+        public void TurnForcedPickOn() { }
+        public void PostCommandPrompt() { }
+        public event PointMonitorEventHandler PointMonitor;
+        public event EventHandler<SelectionAddedEventArgs> SelectionAdded;
+
+        // Built-in commands are recorded; a name registered with [CommandMethod] runs.
+        public void Command(params object[] parameter)
+        {
+            foreach (var p in parameter)
+            {
+                var s = Convert.ToString(p, System.Globalization.CultureInfo.InvariantCulture);
+                CommandLog.Add(s);
+                var e = CommandRegistry.Find(CommandRegistry.Normalize(s ?? ""));
+                if (e != null) Document.RunCommand(e);
+            }
+        }
+
+        public CommandResult CommandAsync(params object[] parameter)
+        {
+            Command(parameter);
+            return new CommandResult();
+        }
+
+        public sealed class CommandResult : INotifyCompletion
+        {
+            internal CommandResult() { }
+            public CommandResult GetAwaiter() => this;
+            public bool IsCompleted => true;
+            public void GetResult() { }
+            public void OnCompleted(Action continuation) => continuation();
+        }
+    }
+
+    public delegate void PointMonitorEventHandler(object sender, PointMonitorEventArgs e);
+    public class PointMonitorEventArgs : EventArgs
+    {
+        public PointMonitorEventArgs(InputPointContext context) { Context = context; }
+        public InputPointContext Context { get; }
+        public void AppendToolTipText(string value) { }
+    }
+    public class InputPointContext
+    {
+        public InputPointContext(Point3d computedPoint) { ComputedPoint = computedPoint; }
+        public Point3d ComputedPoint { get; }
+        public Point3d RawPoint => ComputedPoint;
+        public FullSubentityPath[] GetPickedEntities() => new FullSubentityPath[0];
+    }
+    public class SelectionAddedEventArgs : EventArgs
+    {
+        public SelectionSet AddedObjects { get; internal set; }
+    }
+}
