@@ -274,6 +274,8 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         protected abstract SamplerStatus Sampler(JigPrompts prompts);
         protected abstract bool Update();
+        protected virtual DynamicDimensionDataCollection GetDynamicDimensionData(double dimScale) => null;
+        protected virtual void OnDimensionValueChanged(DynamicDimensionChangedEventArgs e) { }
         internal SamplerStatus RunSampler(JigPrompts prompts) => Sampler(prompts);
         internal bool RunUpdate() => Update();
     }
@@ -289,6 +291,12 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         protected abstract bool WorldDraw(GraphicsInterface.WorldDraw draw);
         protected override bool Update() => true;
+    }
+
+    public class DynamicDimensionChangedEventArgs : EventArgs
+    {
+        public object Value { get; set; }
+        public int Index { get; set; }
     }
 
     public class JigPrompts
