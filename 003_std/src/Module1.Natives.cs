@@ -877,52 +877,12 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void LRCInterface_CreateColumnHeight(LRCInterface* a0, double a1, double a2, double a3)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void LRCInterface_CreateColumnHeightGridIntersect(LRCInterface* a0, double a1, double a2, double a3)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void LRCInterface_CreateColumnRefrenece(LRCInterface* a0, double a1, double a2, double a3)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void LRCInterface_CreateDimension(LRCInterface* a0)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void LRCInterface_DeleteElevation(LRCInterface* a0)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void LRCInterface_DelteFrameElement(LRCInterface* a0)
-	{
-		throw new NotImplementedException();
-	}
-
 	internal static unsafe void LRCInterface_ManualCope(LRCInterface* a0)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void LRCInterface_ReSetMembersIdArray(LRCInterface* a0)
-	{
-		throw new NotImplementedException();
-	}
-
 	internal static unsafe void LRCInterface_SetDefaultValues(LRCInterface* a0)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void LRCInterface_SetIncludeGrids(LRCInterface* a0, bool a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -933,11 +893,6 @@ internal unsafe partial class Module1
 	}
 
 	internal static unsafe void LRCInterface_SetRotationAngle(LRCInterface* a0, double a1)
-	{
-		throw new NotImplementedException();
-	}
-
-	internal static unsafe void LRCInterface_ShowAll(LRCInterface* a0, bool a1)
 	{
 		throw new NotImplementedException();
 	}

@@ -61,6 +61,7 @@ internal unsafe partial class Module1 : CppRuntime
 	internal static ExplodedSolidsBrep* ExplodedSolidsBrep_ctor(ExplodedSolidsBrep* brep)
 	{
 		memset(brep, 0, 400ul);
+		brepData.Remove((IntPtr)brep);
 		return brep;
 	}
 

@@ -1,0 +1,53 @@
+// The plug-in's own LRCInterface functions that work with the user's picks: placing a Plant 3D fitting from its spec and selecting one object.
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.PnP3dObjects;
+
+internal unsafe partial class Module1
+{
+	/// <summary>
+	/// Places the spec part of the given type, long description (PartFamilyLongDesc) and size at
+	/// the point the user picks, as an inline asset of the drawing.
+	/// </summary>
+	internal static unsafe void LRCInterface_InsertFitting(LRCInterface* iface, string partType, string longdesc, string spec, string currentSize)
+	{
+		SpecPart part = SpecManager.GetSpecManager().SelectParts(spec, partType).FirstOrDefault(p =>
+			string.Equals(Convert.ToString(p.PropValue("PartFamilyLongDesc")), longdesc, StringComparison.OrdinalIgnoreCase)
+			&& string.Equals(Convert.ToString(p.PropValue("Size")), currentSize, StringComparison.OrdinalIgnoreCase));
+		if (part == null)
+		{
+			PrintMessage("\nNo " + partType + " " + longdesc + " of size " + currentSize + " in spec " + spec);
+			return;
+		}
+		PromptPointResult picked = CurrentEditor().GetPoint("\nSpecify the insertion point of the " + partType + ": ");
+		if (picked.Status != PromptStatus.OK)
+		{
+			return;
+		}
+		PipeInlineAsset fitting = new PipeInlineAsset();
+		fitting.PartSizeProperties = part.Clone();
+		fitting.Position = picked.Value;
+		AppendEntity(fitting);
+	}
+
+	/// <summary>
+	/// The object the user picks and the point he picks it at.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool LRCInterface_GetSingleSelect(LRCInterface* iface, string prompt, ref ObjectId id, ref Point3d pt)
+	{
+		PromptEntityResult picked = CurrentEditor().GetEntity(prompt);
+		if (picked.Status != PromptStatus.OK)
+		{
+			return false;
+		}
+		id = picked.ObjectId;
+		pt = picked.PickedPoint;
+		return true;
+	}
+}
