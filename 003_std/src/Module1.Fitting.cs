@@ -30,7 +30,14 @@ internal unsafe partial class Module1
 			return;
 		}
 		PipeInlineAsset fitting = new PipeInlineAsset();
-		fitting.PartSizeProperties = part.Clone();
+		fitting.PartSizeProperties.Type = part.Type;
+		fitting.PartSizeProperties.Spec = part.Spec;
+		fitting.PartSizeProperties.PartId = part.PartId;
+		fitting.PartSizeProperties.NominalDiameter = part.NominalDiameter;
+		foreach (string name in part.PropNames)
+		{
+			fitting.PartSizeProperties.SetPropValue(name, part.PropValue(name));
+		}
 		fitting.Position = picked.Value;
 		AppendEntity(fitting);
 	}

@@ -68,8 +68,10 @@ internal unsafe partial class Module1
 		List<ColumnGridEntity> others = GridsOf(grid.BoundaryId);
 		foreach (Tuple<Point3d, ColumnGridEntity, ColumnGridEntity> node in GridNodes(new List<ColumnGridEntity> { grid }, others))
 		{
+			// The older grid's name comes first.
+			bool older = node.Item2.ObjectId.Handle.Value < node.Item3.ObjectId.Handle.Value;
 			DBText text = new DBText();
-			text.TextString = node.Item2.Name + "-" + node.Item3.Name;
+			text.TextString = older ? node.Item2.Name + "-" + node.Item3.Name : node.Item3.Name + "-" + node.Item2.Name;
 			text.Position = node.Item1;
 			text.Height = grid.BubbleSize / 4.0;
 			ObjectId id = AppendEntity(text, NodeLayer);
