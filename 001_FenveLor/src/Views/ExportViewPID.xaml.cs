@@ -905,7 +905,7 @@ namespace FenveLor.Views
                     col.Add(data1);
                 }
             }
-            else if (ent is Autodesk.AutoCAD.DatabaseServices.Polyline || ent is Polyline2d || ent is Polyline3d)
+            else if (ent is Autodesk.AutoCAD.DatabaseServices.Polyline || ent is Polyline3d)
             {
                 // A polyline breaks into lines and arcs, which are added above.
                 DBObjectCollection parts = new DBObjectCollection();
