@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using FenveLor.HelperClasses;
+using FenveLor.Models;
+using Xunit;
+
+// The plug-in keeps its state in statics, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Acad.Tests
+{
+    public class AcadPluginTests
+    {
+        private static Database NewDrawing(params Entity[] entities)
+        {
+            Database db = new Database(true, true);
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                BlockTableRecord ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
+                foreach (Entity e in entities)
+                {
+                    ms.AppendEntity(e);
+                    tr.AddNewlyCreatedDBObject(e, true);
+                }
+                tr.Commit();
+            }
+            return db;
+        }
+
+        // Export PLNT: the drawing's entities go through the exporter and the file writer, and the
+        // *.l7sf reads back with XmlSerializer.
+        [Fact]
+        public void DrawingExportsToAnL7sfFileThatReadsBack()
+        {
+            LINKo7PLANTCurrentGlobalVars._savedState = new LINKo7PLANTGlobalVars();
+            LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Foot;
+            Polyline pl = new Polyline();
+            // A bulge of 1 is a half circle, counter-clockwise from (0,0) to (2,0): through (1,-1).
+            pl.AddVertexAt(0, new Point2d(0, 0), 1, 0, 0);
+            pl.AddVertexAt(1, new Point2d(2, 0), 0, 0, 0);
+            Database db = NewDrawing(
+                new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0)),
+                new Circle(new Point3d(5, 5, 0), Vector3d.ZAxis, 2),
+                pl);
+
+            ExportFile ef = new ExportFile();
+            List<SelectedEntity> ids = ExportUtils.GetCurrentDrawingIds(db, null, 0, false);
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                ef.SetTransaction(tr);
+                foreach (SelectedEntity sel in ids)
+                {
+                    ExportEntity item = new ExportEntity { ID = sel.Id, IsBlock = sel.IsBlock, Mat = sel.Mat };
+                    GeneralUtils.SetEntityType(ref item);
+                    Assert.True(ef.AddedAcadEntity((Entity)tr.GetObject(sel.Id, OpenMode.ForRead), item));
+                }
+            }
+            string path = Path.Combine(Path.GetTempPath(), "acad-export-test.l7sf");
+            GeneralUtils.CreateFile(ef, path, ef._AllExportEntity);
+
+            ExportFile back;
+            using (StreamReader reader = new StreamReader(path))
+            {
+                back = (ExportFile)new XmlSerializer(typeof(ExportFile)).Deserialize(reader);
+            }
+            Assert.Equal("ACAD", back.FileType);
+            Assert.Equal(3, back._AllExportEntity.Count);
+            CELine line = back._AllExportEntity.Select(e => e._Curve).OfType<CELine>().Single();
+            Assert.Equal(10, line.EndPt.x, 2);
+            CECircle circle = back._AllExportEntity.Select(e => e._Curve).OfType<CECircle>().Single();
+            Assert.Equal(2, circle.Radius, 6);
+            CEArc arc = back._AllExportEntity.Select(e => e._Curve).OfType<CEPolyline>().Single().Arcs.Single();
+            Assert.Equal(1, arc.Pt3.x, 2);
+            Assert.Equal(-1, arc.Pt3.y, 2);
+        }
+
+        // Units: the multiplier picked for the drawing units scales what the exporter writes.
+        [Fact]
+        public void UnitsSettingScalesExportedGeometryToFeet()
+        {
+            LINKo7PLANTCurrentGlobalVars._savedState = new LINKo7PLANTGlobalVars();
+            LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Millimeter;
+            LINKo7PLANTCurrentGlobalVars._savedState.SetUnitsLabel();
+
+            CECircle c = new CECircle(new Point3d(1000, 0, 0), 500);
+            Assert.Equal(" [mm]", LINKo7PLANTCurrentGlobalVars._savedState.sUnitsLabel);
+            Assert.Equal(3.28084, c.Position.x, 5);
+            Assert.Equal(1.64042, c.Radius, 5);
+        }
+
+        // BOM: a volume price is per cubic foot when the drawing is in inches.
+        [Fact]
+        public void VolumeCostIsPricedPerCubicFootInAnInchDrawing()
+        {
+            LINKo7PLANTCurrentGlobalVars._savedState = new LINKo7PLANTGlobalVars();
+            LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Inch;
+            MaterialData md = new MaterialData();
+            md.VolumeD = 2 * 1728;
+
+            GeneralUtils.CalculateCost(CostUnit.Volume, ref md, 10, "ft", "ft3", "lb");
+
+            Assert.Equal(20, md.Price, 6);
+            Assert.Equal("20.00", md.Cost);
+            Assert.Equal("[10.00]/ft3", md.UnitPrice);
+        }
+    }
+}
