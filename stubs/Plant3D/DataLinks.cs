@@ -49,6 +49,7 @@ namespace Autodesk.ProcessPower.DataLinks
 
         public bool HasLinks(ObjectId id) => _rowOf.ContainsKey(id);
         public bool HasLinks(PpObjectId id) => HasLinks(id.ObjectId);
+        public bool HasLinks(int rowId) => _rowOf.ContainsValue(rowId);
         public int FindAcPpRowId(ObjectId id) => _rowOf.TryGetValue(id, out var r) ? r : -1;
         public int FindAcPpRowId(PpObjectId id) => FindAcPpRowId(id.ObjectId);
         public PpObjectId MakeAcPpObjectId(ObjectId id) => new PpObjectId(id);
@@ -118,7 +119,10 @@ namespace Autodesk.ProcessPower.DataLinks
 
 namespace Autodesk.ProcessPower.DataObjects
 {
-    public class PnPRowIdArray : List<int> { }
+    public class PnPRowIdArray : LinkedList<int>
+    {
+        public void Add(int rowId) => AddLast(rowId);
+    }
 
     public class PnPDatabase
     {
@@ -127,9 +131,17 @@ namespace Autodesk.ProcessPower.DataObjects
         public PnPTableCollection Tables { get; } = new PnPTableCollection();
         public int ChangesAccepted { get; private set; }
 
-        internal PnPRow AddRow(string table, IDictionary<string, string> values)
+        // Stand-in addition: declares a class table under its base class table (every table ends at "PnPBase").
+        public PnPTable AddTable(string name, string baseTableName)
         {
-            var t = Tables.GetOrAdd(table);
+            var t = Tables.GetOrAdd(name);
+            t.BaseTable = Tables.GetOrAdd(string.IsNullOrEmpty(baseTableName) ? "PnPBase" : baseTableName);
+            return t;
+        }
+
+        public PnPRow AddRow(string table, IDictionary<string, string> values)
+        {
+            var t = Tables[table] ?? AddTable(table, "PnPBase");
             var row = new PnPRow(t, ++_nextRow);
             if (values != null) foreach (var kv in values) row.Values[kv.Key] = kv.Value;
             row.Values["PnPID"] = row.RowId.ToString();
@@ -151,6 +163,7 @@ namespace Autodesk.ProcessPower.DataObjects
     {
         internal PnPTable(string name) { Name = name; }
         public string Name { get; }
+        public PnPTable BaseTable { get; internal set; }
         public List<PnPRow> Rows { get; } = new List<PnPRow>();
 
         // Supports "Column=value" conditions joined by AND.

@@ -5,11 +5,9 @@ namespace Autodesk.ProcessPower.P3dProjectParts { internal static class Namespac
 namespace Autodesk.ProcessPower.Parts { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.PnID { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.PnP3dCatalog { internal static class NamespaceMarker { } }
-namespace Autodesk.ProcessPower.PnP3dContentMgd { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.PnP3dDataLinkManager { internal static class NamespaceMarker { } }
-namespace Autodesk.ProcessPower.PnP3dDataLinks { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.PnP3dPipeUI { internal static class NamespaceMarker { } }
-namespace Autodesk.ProcessPower.PnP3dTagUtil { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.PnPDataLinks { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.PnPObjects { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.PnPProject { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Parameters { internal static class NamespaceMarker { } }

@@ -14,6 +14,12 @@ namespace Autodesk.ProcessPower.PnIDObjects
     public class LineSegment : LineObject
     {
         public Point3dCollection Vertices { get; set; } = new Point3dCollection();
+        // Stand-in addition: the line objects (end lines, gaps, intersections) along this segment.
+        public LineObjectCollection LineObjects { get; } = new LineObjectCollection();
+        public LineObjectCollection GetLineObjectCollection(object filter)
+        {
+            var c = new LineObjectCollection(); c.AddRange(LineObjects); return c;
+        }
         protected override IEnumerable<Point3d> ExtentPoints() => Vertices.Count == 0 ? null : Vertices;
         public override void TransformBy(Matrix3d m)
         {
@@ -34,4 +40,15 @@ namespace Autodesk.ProcessPower.PnIDObjects
         public ObjectIdCollection LineSegmentIds { get; } = new ObjectIdCollection();
         public ObjectIdCollection OwnedAssets { get; } = new ObjectIdCollection();
     }
+}
+
+namespace Autodesk.ProcessPower.PnIDObjects
+{
+    [Wrapper("AcPpInlineGap", DxfName = "ACPPINLINEGAP")]
+    public class InlineGap : LineObject { }
+
+    [Wrapper("AcPpInlineIntersection", DxfName = "ACPPINLINEINTERSECTION")]
+    public class InlineIntersection : LineObject { }
+
+    public class LineObjectCollection : List<LineObject> { }
 }

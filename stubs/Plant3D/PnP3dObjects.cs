@@ -13,23 +13,31 @@ namespace Autodesk.ProcessPower.PartsRepository
 {
     public enum Units { Inch = 0, Mm = 1, Metric = 1, Imperial = 0 }
 
+    // The project's units (Units values as ints).
+    public static class ProjectUnits
+    {
+        public static int CurrentLinearUnit { get; set; } = (int)Units.Mm;
+    }
+
     public class NominalDiameterMap { }
 
+    // A nominal size: value and units ("in" or "mm").
     public class NominalDiameter
     {
-        public NominalDiameter() { }
-        public NominalDiameter(Units units, double value) { Units = units; Value = value; }
-        public Units Units { get; set; }
+        public NominalDiameter() : this("mm", 0) { }
+        public NominalDiameter(string units, double value) { Units = units; Value = value; }
+        public string Units { get; set; }
         public double Value { get; set; }
-        public string DisplayString => Value + (Units == Units.Inch ? "\"" : " mm");
+        public Units EUnits => this.Units == "in" ? global::Autodesk.ProcessPower.PartsRepository.Units.Inch : global::Autodesk.ProcessPower.PartsRepository.Units.Mm;
+        public string DisplayString => EUnits == global::Autodesk.ProcessPower.PartsRepository.Units.Inch ? Value + "\"" : Value + " mm";
 
-        // "4\"" or "100 mm" or "100"; a quote marks inches.
+        // "4\"" or "100 mm" or "100"; a quote or "in" marks inches.
         public static NominalDiameter FromDisplayString(NominalDiameterMap map, string displayString)
         {
             var s = (displayString ?? "").Trim();
-            var units = s.Contains("\"") || s.EndsWith("in", StringComparison.OrdinalIgnoreCase) ? Units.Inch : Units.Mm;
+            var inch = s.Contains("\"") || s.EndsWith("in", StringComparison.OrdinalIgnoreCase);
             var num = new string(s.TakeWhile(c => char.IsDigit(c) || c == '.' || c == '/' || c == ' ' || c == '-').ToArray()).Trim();
-            return new NominalDiameter(units, ParseNumber(num));
+            return new NominalDiameter(inch ? "in" : "mm", ParseNumber(num));
         }
 
         private static double ParseNumber(string s)
@@ -44,9 +52,25 @@ namespace Autodesk.ProcessPower.PartsRepository
             return total;
         }
 
-        public override bool Equals(object obj) => obj is NominalDiameter n && n.Units == Units && Math.Abs(n.Value - Value) < 1e-9;
+        public override bool Equals(object obj) => obj is NominalDiameter n && n.EUnits == EUnits && Math.Abs(n.Value - Value) < 1e-9;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => DisplayString;
+    }
+
+    // The catalogs (parts repositories) of the project, by file name; the host or a test adds parts.
+    public class PartsRepository
+    {
+        private static readonly Dictionary<string, PartsRepository> Open_ = new Dictionary<string, PartsRepository>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, Part> _parts = new Dictionary<string, Part>(StringComparer.OrdinalIgnoreCase);
+
+        public static PartsRepository Open(string fileName)
+        {
+            if (!Open_.TryGetValue(fileName ?? "", out var r)) Open_[fileName ?? ""] = r = new PartsRepository();
+            return r;
+        }
+
+        public void AddPart(string guid, Part part) { part.PartSizeId = guid; _parts[guid] = part; }
+        public Part FindPart(string guid) => _parts.TryGetValue(guid ?? "", out var p) ? p : null;
     }
 
     // A part of the catalog.
@@ -63,7 +87,7 @@ namespace Autodesk.ProcessPower.PnP3dObjects
 {
     public enum PortType { Static = 1, Process = 2, Both = 3, All = 3 }
 
-    public class Port
+    public class Port : SubPart
     {
         public Port() { }
         public Port(string name, Point3d position, Vector3d direction) { Name = name; Position = position; Direction = direction; }
@@ -87,10 +111,19 @@ namespace Autodesk.ProcessPower.PnP3dObjects
         public string Type { get; set; } = "";
         public string Spec { get; set; } = "";
         public int PartId { get; set; } = -1;
+        public string Definition { get; set; } = "";
         public NominalDiameter NominalDiameter { get; set; } = new NominalDiameter();
         public StringCollection PropNames { get { var s = new StringCollection(); s.AddRange(_values.Keys.ToArray()); return s; } }
         public object PropValue(string propName) => _values.TryGetValue(propName, out var v) ? v : null;
         public void SetPropValue(string propName, object value) => _values[propName] = value;
+        public void AssignFrom(PartSizeProperties source)
+        {
+            Type = source.Type; Spec = source.Spec; PartId = source.PartId; Definition = source.Definition;
+            NominalDiameter = new NominalDiameter(source.NominalDiameter.Units, source.NominalDiameter.Value);
+            _values.Clear();
+            foreach (var kv in source._values) _values[kv.Key] = kv.Value;
+        }
+
         public PartSizeProperties Clone()
         {
             var c = (PartSizeProperties)MemberwiseClone();
@@ -132,6 +165,8 @@ namespace Autodesk.ProcessPower.PnP3dObjects
 
         public StringCollection SpecNames { get { var s = new StringCollection(); s.AddRange(_specs.Keys.ToArray()); return s; } }
         public bool LoadSpec(string specName) => _specs.ContainsKey(specName);
+        public bool HasType(string spec, string type) => Parts(spec, type).Any();
+        public string[] GetAvailablePartTypes(string spec) => Parts(spec, null).Select(p => p.Type).Distinct().ToArray();
 
         private IEnumerable<SpecPart> Parts(string spec, string type) =>
             _specs.TryGetValue(spec ?? "", out var l) ? l.Where(p => string.IsNullOrEmpty(type) || string.Equals(p.Type, type, StringComparison.OrdinalIgnoreCase)) : Enumerable.Empty<SpecPart>();
@@ -201,7 +236,11 @@ namespace Autodesk.ProcessPower.PnP3dObjects
     }
 
     [Wrapper("AcPpDb3dPipeInlineAsset", DxfName = "ACPPPIPEINLINEASSET")]
-    public class PipeInlineAsset : Part { }
+    public class PipeInlineAsset : Part
+    {
+        // The block that draws the fitting.
+        public ObjectId SymbolId { get; set; }
+    }
 
     [Wrapper("AcPpDb3dEquipment", DxfName = "ACPPEQUIPMENT")]
     public class Equipment : Part
@@ -219,5 +258,14 @@ namespace Autodesk.ProcessPower.PnP3dObjects
 
     public class SubPartCollection : List<SubPart> { }
     public class NozzleSubPart : SubPart { }
-    public class NozzleSubPartCollection : List<NozzleSubPart> { }
+    // Sub-parts of equipment: nozzles and ports; the indexer gives the nozzles (null for other sub-parts).
+    public class NozzleSubPartCollection : IEnumerable<SubPart>
+    {
+        private readonly List<SubPart> _items = new List<SubPart>();
+        public void Add(SubPart item) => _items.Add(item);
+        public int Count => _items.Count;
+        public NozzleSubPart this[int index] => _items[index] as NozzleSubPart;
+        public IEnumerator<SubPart> GetEnumerator() => _items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
 }

@@ -1,11 +1,10 @@
-// Stand-in for the Plant 3D .NET API (Autodesk.ProcessPower.P3dUI, PnP3dPipeSupport, PnP3dEquipment, Parameters): routing settings, supports, nozzles.
+// Stand-in for the Plant 3D .NET API (Autodesk.ProcessPower.P3dUI, PnP3dPipeSupport, PnP3dEquipment): routing settings, supports, nozzles.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Autodesk.ProcessPower.Parameters;
 using Autodesk.ProcessPower.PartsRepository;
 using Autodesk.ProcessPower.PnP3dObjects;
 
@@ -49,7 +48,7 @@ namespace Autodesk.ProcessPower.P3dUI
     }
 }
 
-namespace Autodesk.ProcessPower.Parameters
+namespace Autodesk.ProcessPower.PnP3dPipeSupport
 {
     public class ParameterInfo
     {
@@ -62,10 +61,7 @@ namespace Autodesk.ProcessPower.Parameters
     {
         public ParameterInfo this[string name] => this.FirstOrDefault(p => p.Name == name);
     }
-}
 
-namespace Autodesk.ProcessPower.PnP3dPipeSupport
-{
     // A support script of the catalog.
     public class SupportInfo
     {

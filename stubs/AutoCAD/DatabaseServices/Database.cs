@@ -150,15 +150,44 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public XrefGraph GetHostDwgXrefGraph(bool includeGhosts) => new XrefGraph();
+        // The host drawing and, under it, one node per block that references an external drawing.
+        public XrefGraph GetHostDwgXrefGraph(bool includeGhosts)
+        {
+            var root = new XrefGraphNode(System.IO.Path.GetFileNameWithoutExtension(Filename), ObjectId.Null, this, XrefStatus.Resolved);
+            foreach (ObjectId id in (BlockTable)BlockTableId.Object)
+                if (id.Object is BlockTableRecord b && b.IsFromExternalReference)
+                    root.Children.Add(new XrefGraphNode(b.Name, id, b.XrefDatabase, b.XrefDatabase != null ? XrefStatus.Resolved : XrefStatus.Unresolved));
+            return new XrefGraph(root);
+        }
         public object Tables => null;
 
         public static Database FromObject(DBObject o) => o.Database;
     }
 
+    public enum XrefStatus { NotAnXref = 0, Resolved = 1, Unloaded = 2, Unreferenced = 3, FileNotFound = 4, Unresolved = 5 }
+
+    public class GraphNode
+    {
+        internal List<GraphNode> Children { get; } = new List<GraphNode>();
+        public int NumOut => Children.Count;
+        public GraphNode Out(int index) => Children[index];
+    }
+
+    public class XrefGraphNode : GraphNode
+    {
+        internal XrefGraphNode(string name, ObjectId btrId, Database db, XrefStatus status) { Name = name; BlockTableRecordId = btrId; Database = db; XrefStatus = status; }
+        public string Name { get; }
+        public ObjectId BlockTableRecordId { get; }
+        public Database Database { get; }
+        public XrefStatus XrefStatus { get; }
+    }
+
     public class XrefGraph
     {
-        public int NumNodes => 1;
+        internal XrefGraph(XrefGraphNode root) { RootNode = root; }
+        public XrefGraphNode RootNode { get; }
+        public XrefGraphNode HostDrawing => RootNode;
+        public int NumNodes => 1 + RootNode.NumOut;
     }
 
     public class IdPair

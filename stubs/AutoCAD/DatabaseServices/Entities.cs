@@ -56,6 +56,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
+        // Sweeps the region along the path: the shape spans the region moved from the path's start to its end.
+        public void ExtrudeAlongPath(Region region, Curve path, double taperAngle)
+        {
+            var move = path.EndPoint - path.StartPoint;
+            Corners.Clear();
+            foreach (var p in region.RegionCorners) { Corners.Add(p); Corners.Add(p + move); }
+        }
+
         public void BooleanOperation(BooleanOperationType operation, Solid3d solid)
         {
             if (operation == BooleanOperationType.BoolUnite) Corners.AddRange(solid.Corners);
@@ -69,6 +77,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Region : PointShapedEntity
     {
         public double Area { get; set; }
+        internal IEnumerable<Point3d> RegionCorners => Corners;
         public static DBObjectCollection CreateFromCurves(DBObjectCollection curveSegments)
         {
             var r = new Region();
@@ -158,6 +167,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Width { get; set; }
         public double Rotation { get; set; }
         public AttachmentPoint Attachment { get; set; } = AttachmentPoint.TopLeft;
+        public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public ObjectId TextStyleId { get; set; }
         protected override IEnumerable<Point3d> ExtentPoints() => new[] { Location, Location + new Vector3d(Math.Max(Width, TextHeight * 0.8 * Contents.Length), -TextHeight, 0) };
         public override void TransformBy(Matrix3d m) { Location = Location.TransformBy(m); base.TransformBy(m); }

@@ -25,6 +25,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal DBObject Object { get { lock (Registry) return Registry.TryGetValue(Value, out var o) ? o : null; } }
         public bool IsValid => Object != null;
         public bool IsResident => Object != null;
+        public bool IsWellBehaved => Object != null && !Object.IsErased;
         public bool IsErased => Object?.IsErased ?? false;
         public bool IsEffectivelyErased => Object == null || Object.IsErased;
         public Database Database => Object?.Database;

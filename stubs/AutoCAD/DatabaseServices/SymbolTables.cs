@@ -106,6 +106,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsLayout => Name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase) || Name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase);
         public bool IsAnonymous => Name.StartsWith("*") && !IsLayout;
         public bool IsFromExternalReference { get; set; }
+        // Stand-in addition: the drawing an external reference block points to (null while unresolved).
+        public Database XrefDatabase { get; set; }
         public bool IsFromOverlayReference => false;
         public bool HasAttributeDefinitions => _entities.Any(id => id.Object is AttributeDefinition);
         public bool IsDynamicBlock { get; set; }

@@ -151,6 +151,7 @@ namespace Autodesk.AutoCAD.Geometry
     {
         public Plane() : this(Point3d.Origin, Vector3d.ZAxis) { }
         public Plane(Point3d origin, Vector3d normal) { PointOnPlane = origin; Normal = normal.GetNormal(); }
+        public Plane(Point3d pntU, Point3d origin, Point3d pntV) : this(origin, pntU - origin, pntV - origin) { }
         public Plane(Point3d origin, Vector3d uAxis, Vector3d vAxis)
         {
             PointOnPlane = origin; _u = uAxis.GetNormal(); Normal = uAxis.CrossProduct(vAxis).GetNormal();
@@ -164,11 +165,15 @@ namespace Autodesk.AutoCAD.Geometry
             var x = _u ?? Normal.GetPerpendicularVector();
             return new CoordinateSystem3d(PointOnPlane, x, Normal.CrossProduct(x).GetNormal());
         }
-        public Point3d IntersectWith(LinearEntity3d line)
+        // Where the line meets the plane (a bounded segment only between its ends); null when they do not meet.
+        public Point3d[] IntersectWith(LinearEntity3d line)
         {
-            var d = line.Direction; double den = d.DotProduct(Normal);
-            if (Math.Abs(den) < 1e-12) return line.StartPoint;
-            return line.StartPoint + d * ((PointOnPlane - line.StartPoint).DotProduct(Normal) / den);
+            var d = line.EndPoint - line.StartPoint; double den = d.DotProduct(Normal);
+            if (Math.Abs(den) < 1e-12) return null;
+            double t = (PointOnPlane - line.StartPoint).DotProduct(Normal) / den;
+            if (line.IsBounded && (t < -1e-9 || t > 1 + 1e-9)) return null;
+            if (line is Ray3d && t < -1e-9) return null;
+            return new[] { line.StartPoint + d * t };
         }
     }
 
@@ -183,6 +188,7 @@ namespace Autodesk.AutoCAD.Geometry
     {
         public Point3d StartPoint { get; protected set; }
         public Point3d EndPoint { get; protected set; }
+        public virtual bool IsBounded => true;
         public Vector3d Direction => (EndPoint - StartPoint).GetNormal();
         public Point3d MidPoint => StartPoint + (EndPoint - StartPoint) * 0.5;
         public double Length => StartPoint.DistanceTo(EndPoint);
@@ -222,5 +228,13 @@ namespace Autodesk.AutoCAD.Geometry
     public class Line3d : LinearEntity3d
     {
         public Line3d(Point3d point, Vector3d direction) { StartPoint = point; EndPoint = point + direction; }
+        public Line3d(Point3d point1, Point3d point2) { StartPoint = point1; EndPoint = point2; }
+        public override bool IsBounded => false;
+    }
+
+    public class Ray3d : LinearEntity3d
+    {
+        public Ray3d(Point3d point, Vector3d direction) { StartPoint = point; EndPoint = point + direction; }
+        public override bool IsBounded => false;
     }
 }
