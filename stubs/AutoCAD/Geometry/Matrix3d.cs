@@ -29,7 +29,7 @@ namespace Autodesk.AutoCAD.Geometry
                                 m[8] * v.X + m[9] * v.Y + m[10] * v.Z);
         }
 
-        public Point3d Translation => new Point3d(M[3], M[7], M[11]);
+        public Vector3d Translation => new Vector3d(M[3], M[7], M[11]);
         public double GetScale() => ApplyVector(Vector3d.XAxis).Length;
 
         public static Matrix3d operator *(Matrix3d a, Matrix3d b)
@@ -125,7 +125,7 @@ namespace Autodesk.AutoCAD.Geometry
         public static Matrix3d WorldToPlane(Vector3d normal) => PlaneToWorld(normal).Inverse();
 
         public CoordinateSystem3d CoordinateSystem3d =>
-            new CoordinateSystem3d(Translation, ApplyVector(Vector3d.XAxis), ApplyVector(Vector3d.YAxis));
+            new CoordinateSystem3d(Translation.ToPoint3d(), ApplyVector(Vector3d.XAxis), ApplyVector(Vector3d.YAxis));
 
         public override string ToString() => string.Join(",", M);
     }
