@@ -10,6 +10,7 @@ using Autodesk.ProcessPower.PnP3dObjects;
 using Autodesk.ProcessPower.PartsRepository;
 using FenveLor;
 using FenveLor.Models;
+using Part = Autodesk.ProcessPower.PnP3dObjects.Part;
 
 namespace FenveLor.HelperClasses
 {
@@ -849,12 +850,10 @@ namespace FenveLor.HelperClasses
                         if (acEnt is DBText txt)
                         {
                             ent._Curve = new CEText(ToExportPoint(txt.Position, ent), txt.TextString);
-                            ent._Curve.Normal = ToExportNormal(txt.Normal, ent);
                         }
                         else if (acEnt is MText mtxt)
                         {
                             ent._Curve = new CEText(ToExportPoint(mtxt.Location, ent), mtxt.Text);
-                            ent._Curve.Normal = ToExportNormal(mtxt.Normal, ent);
                         }
                         else
                         {

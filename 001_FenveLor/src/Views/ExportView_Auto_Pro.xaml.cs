@@ -22,8 +22,6 @@ using System.Windows.Media;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Application;
 using AcadDb = Autodesk.AutoCAD.DatabaseServices;
 using AcadLib = FenveLor.garbeliaAutoAppLoader;
-using PlantInstance = Autodesk.ProcessPower.PnPDataObjects.PlantInstance;
-using PlantObjectId = Autodesk.ProcessPower.PnPObjectsDBObjMap.PlantObjectId;
 using PlantProject = Autodesk.ProcessPower.ProjectManager.PlantProject;
 
 namespace FenveLor.Views
@@ -598,7 +596,7 @@ namespace FenveLor.Views
                 }
 
                 DBObjectCollection dbObjColl1 = new DBObjectCollection();
-                if (!(ent is LineSegment))
+                if (!(ent is Autodesk.ProcessPower.PnIDObjects.LineSegment))
                 {
                     ExplodedNested(ent, ref col);
                 }
