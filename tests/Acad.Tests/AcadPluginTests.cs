@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -6,6 +7,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using FenveLor.HelperClasses;
 using FenveLor.Models;
+using Autodesk.ProcessPower.DataLinks;
 using Xunit;
 
 // The plug-in keeps its state in statics, so the tests run one at a time.
@@ -106,6 +108,25 @@ namespace Acad.Tests
             Assert.Equal(20, md.Price, 6);
             Assert.Equal("20.00", md.Cost);
             Assert.Equal("[10.00]/ft3", md.UnitPrice);
+        }
+
+        // Weld numbering: numbers run with the ids, so an unlinked id leaves a gap.
+        [Fact]
+        public void WeldNumbersRunWithTheIdsAndSkipUnlinkedOnes()
+        {
+            Line a = new Line(new Point3d(0, 0, 0), new Point3d(1, 0, 0));
+            Line b = new Line(new Point3d(1, 0, 0), new Point3d(2, 0, 0));
+            Line c = new Line(new Point3d(2, 0, 0), new Point3d(3, 0, 0));
+            NewDrawing(a, b, c);
+            DataLinksManager dlm = new DataLinksManager("Piping");
+            dlm.Link(a.ObjectId, "Weld", new Dictionary<string, string> { { "WeldNumber", "" } });
+            dlm.Link(c.ObjectId, "Weld", new Dictionary<string, string> { { "WeldNumber", "" } });
+
+            GeneralUtils.AutoWeldNumber(dlm, new ObjectIdCollection { a.ObjectId, b.ObjectId, c.ObjectId }, 1);
+
+            StringCollection names = new StringCollection { "WeldNumber" };
+            Assert.Equal("1", dlm.GetProperties(a.ObjectId, names, false)[0]);
+            Assert.Equal("3", dlm.GetProperties(c.ObjectId, names, false)[0]);
         }
     }
 }
