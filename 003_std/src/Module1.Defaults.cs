@@ -45,7 +45,10 @@ internal unsafe partial class Module1
 	/// </summary>
 	private static readonly Dictionary<IntPtr, AcDb.OpenMode> openObjects = new Dictionary<IntPtr, AcDb.OpenMode>();
 
-	private static int documentLocks;
+	/// <summary>
+	/// The locks taken on the current document, released last first.
+	/// </summary>
+	private static readonly Stack<Autodesk.AutoCAD.ApplicationServices.DocumentLock> documentLocks = new Stack<Autodesk.AutoCAD.ApplicationServices.DocumentLock>();
 
 	/// <summary>
 	/// Opens the current drawing's defaults object. A drawing that never stored defaults has none
@@ -140,27 +143,27 @@ internal unsafe partial class Module1
 
 	internal static void LRCInterface_LockDocument(LRCInterface* iface)
 	{
-		documentLocks++;
+		documentLocks.Push(CurrentDocument().LockDocument());
 	}
 
 	internal static void LRCInterface_UnlockDocument(LRCInterface* iface)
 	{
-		if (documentLocks > 0)
+		if (documentLocks.Count > 0)
 		{
-			documentLocks--;
+			documentLocks.Pop().Dispose();
 		}
 	}
 
 	internal static void ExplodedSolidsBrep_LockDocument(ExplodedSolidsBrep* brep)
 	{
-		documentLocks++;
+		documentLocks.Push(CurrentDocument().LockDocument());
 	}
 
 	internal static void ExplodedSolidsBrep_UnlockDocument(ExplodedSolidsBrep* brep)
 	{
-		if (documentLocks > 0)
+		if (documentLocks.Count > 0)
 		{
-			documentLocks--;
+			documentLocks.Pop().Dispose();
 		}
 	}
 }

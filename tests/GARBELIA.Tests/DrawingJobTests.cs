@@ -259,7 +259,11 @@ namespace GARBELIA.Tests
             part.SetPropValue("Size", "4\"");
             SpecManager.GetSpecManager().AddPart("CS150", part);
             Editor.EnqueuePoint(new Point3d(5, 6, 7));
+            wrapper.LockDocument();
+            Assert.Equal(1, doc.LockCount);
             wrapper.InsertFitting("Valve", "Gate valve", "CS150", "4\"");
+            wrapper.UnlockDocument();
+            Assert.Equal(0, doc.LockCount);
 
             var fitting = InDrawing<PipeInlineAsset>().Single();
             Assert.Equal(new Point3d(5, 6, 7), fitting.Position);
