@@ -201,6 +201,25 @@ namespace GARBELIA.Tests
         }
 
         [Fact]
+        public void VBracesMeetEitherSideOfMidBayInEachStorey()
+        {
+            Editor.EnqueuePoint(new Point3d(0, 0, 0));
+            Editor.EnqueuePoint(new Point3d(6000, 0, 0));
+            wrapper.CreateColumnHeight(6000, 0, 0);
+            var columns = OfClass("LK7MemberEntity");
+            Editor.EnqueueEntity(columns[0].ObjectId, Point3d.Origin);
+            Editor.EnqueueEntity(columns[1].ObjectId, Point3d.Origin);
+            wrapper.CreateBrace(Doubles(3000, 0, 6000), 3, 500);
+
+            var braces = OfClass("LK7MemberEntity").Skip(2).ToList();
+            Assert.Equal(4, braces.Count);
+            Assert.Equal(new Point3d(0, 0, 0), braces[0].GeometricExtents.MinPoint);
+            Assert.Equal(new Point3d(2500, 0, 3000), braces[0].GeometricExtents.MaxPoint);
+            Assert.Equal(new Point3d(3500, 0, 0), braces[1].GeometricExtents.MinPoint);
+            Assert.Equal(6000, braces[3].GeometricExtents.MaxPoint.Z);
+        }
+
+        [Fact]
         public void AutomaticFrameStandsOnTheGridNodes()
         {
             ObjectId bid = PropertyLine();
