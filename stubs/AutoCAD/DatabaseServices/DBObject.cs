@@ -139,9 +139,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => id.GetObject(mode, openErased);
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) => id.GetObject(mode, openErased);
 
+        // Objects put into the drawing while this transaction is open; AddNewlyCreatedDBObject(obj, false) keeps one on abort.
+        internal void Track(DBObject obj) { if (!_added.Contains(obj)) _added.Add(obj); }
+
         public void AddNewlyCreatedDBObject(DBObject obj, bool add)
         {
-            if (add) _added.Add(obj);
+            if (add) Track(obj);
             else _added.Remove(obj);
         }
 

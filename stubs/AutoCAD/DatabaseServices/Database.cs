@@ -48,6 +48,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var id = new ObjectId(h);
             obj.ObjectId = id; obj.Database = this; obj.OwnerId = ownerId;
             _ids.Add(id);
+            TransactionManager.TopTransaction?.Track(obj);
             obj.OnAdded();
             ObjectAppended?.Invoke(this, new ObjectEventArgs(obj));
             return id;

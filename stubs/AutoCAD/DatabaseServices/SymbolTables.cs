@@ -14,7 +14,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly List<ObjectId> _records = new List<ObjectId>();
 
-        private IEnumerable<ObjectId> Live => _records.Where(id => !id.IsErased);
+        private IEnumerable<ObjectId> Live => _records.Where(id => !id.IsEffectivelyErased);
 
         public ObjectId this[string key]
         {
@@ -128,8 +128,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal void Remove(ObjectId id) => _entities.Remove(id);
 
-        public IEnumerator GetEnumerator() => _entities.Where(id => !id.IsErased).ToList().GetEnumerator();
-        public BlockTableRecordEnumerator GetEnumerator(bool includingErased) => new BlockTableRecordEnumerator(includingErased ? _entities : _entities.Where(id => !id.IsErased));
+        public IEnumerator GetEnumerator() => _entities.Where(id => !id.IsEffectivelyErased).ToList().GetEnumerator();
+        public BlockTableRecordEnumerator GetEnumerator(bool includingErased) => new BlockTableRecordEnumerator(includingErased ? _entities : _entities.Where(id => !id.IsEffectivelyErased));
 
         public ObjectIdCollection GetBlockReferenceIds(bool directOnly, bool forceValidity)
         {
