@@ -706,7 +706,7 @@ namespace FenveLor.Views
         bool SetPipintComonent(ObjectId id, ref MaterialData MatData, ref bool bPartSizefound)
         {
             bool retValue = false;
-            IDictionary<string, string> AllProperies = _dlm.GetAllProperties(id, true);
+            IDictionary<string, string> AllProperies = _dlm.GetAllProperties(id, true).ToDictionary(x => x.Key, y => y.Value);
             foreach (KeyValuePair<string, string> p in AllProperies)
             {
                 allkeys.Add(p.Key);
