@@ -56,6 +56,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
+        // Sweeps the region along the path: the shape spans the region moved from the path's start to its end.
+        public void ExtrudeAlongPath(Region region, Curve path, double taperAngle)
+        {
+            var move = path.EndPoint - path.StartPoint;
+            Corners.Clear();
+            foreach (var p in region.RegionCorners) { Corners.Add(p); Corners.Add(p + move); }
+        }
+
         public void BooleanOperation(BooleanOperationType operation, Solid3d solid)
         {
             if (operation == BooleanOperationType.BoolUnite) Corners.AddRange(solid.Corners);
@@ -69,6 +77,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Region : PointShapedEntity
     {
         public double Area { get; set; }
+        internal IEnumerable<Point3d> RegionCorners => Corners;
         public static DBObjectCollection CreateFromCurves(DBObjectCollection curveSegments)
         {
             var r = new Region();
@@ -158,6 +167,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Width { get; set; }
         public double Rotation { get; set; }
         public AttachmentPoint Attachment { get; set; } = AttachmentPoint.TopLeft;
+        public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public ObjectId TextStyleId { get; set; }
         protected override IEnumerable<Point3d> ExtentPoints() => new[] { Location, Location + new Vector3d(Math.Max(Width, TextHeight * 0.8 * Contents.Length), -TextHeight, 0) };
         public override void TransformBy(Matrix3d m) { Location = Location.TransformBy(m); base.TransformBy(m); }
@@ -302,5 +312,36 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void Append(ObjectIdCollection ids) { foreach (ObjectId id in ids) _ids.Add(id); }
         public ObjectId[] GetAllEntityIds() => _ids.ToArray();
         public int NumEntities => _ids.Count;
+    }
+}
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public struct SubentityId
+    {
+        public SubentityId(SubentityType type, System.IntPtr index) { Type = type; IndexPtr = index; }
+        public SubentityType Type { get; }
+        public System.IntPtr IndexPtr { get; }
+    }
+
+    public enum SubentityType { Null = 0, Face = 1, Edge = 2, Vertex = 3 }
+
+    public struct FullSubentityPath
+    {
+        public FullSubentityPath(ObjectId[] objectIds, SubentityId subentId) { _ids = objectIds; SubentId = subentId; }
+        private readonly ObjectId[] _ids;
+        public ObjectId[] GetObjectIds() => _ids ?? new ObjectId[0];
+        public SubentityId SubentId { get; }
+    }
+
+    [Autodesk.AutoCAD.Runtime.Wrapper("AcDbViewTableRecord")]
+    public class ViewTableRecord : SymbolTableRecord
+    {
+        public Autodesk.AutoCAD.Geometry.Point2d CenterPoint { get; set; }
+        public double Height { get; set; } = 100;
+        public double Width { get; set; } = 100;
+        public Autodesk.AutoCAD.Geometry.Point3d Target { get; set; }
+        public Autodesk.AutoCAD.Geometry.Vector3d ViewDirection { get; set; } = Autodesk.AutoCAD.Geometry.Vector3d.ZAxis;
+        public double ViewTwist { get; set; }
     }
 }
