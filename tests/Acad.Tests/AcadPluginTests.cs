@@ -40,14 +40,11 @@ namespace Acad.Tests
         {
             LINKo7PLANTCurrentGlobalVars._savedState = new LINKo7PLANTGlobalVars();
             LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Foot;
-            Polyline pl = new Polyline();
-            // A bulge of 1 is a half circle, counter-clockwise from (0,0) to (2,0): through (1,-1).
-            pl.AddVertexAt(0, new Point2d(0, 0), 1, 0, 0);
-            pl.AddVertexAt(1, new Point2d(2, 0), 0, 0, 0);
             Database db = NewDrawing(
                 new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0)),
                 new Circle(new Point3d(5, 5, 0), Vector3d.ZAxis, 2),
-                pl);
+                // The lower half circle from (0,0) to (2,0), through (1,-1).
+                new Arc(new Point3d(1, 0, 0), 1, System.Math.PI, 2 * System.Math.PI));
 
             ExportFile ef = new ExportFile();
             List<SelectedEntity> ids = ExportUtils.GetCurrentDrawingIds(db, null, 0, false);
@@ -75,7 +72,7 @@ namespace Acad.Tests
             Assert.Equal(10, line.EndPt.x, 2);
             CECircle circle = back._AllExportEntity.Select(e => e._Curve).OfType<CECircle>().Single();
             Assert.Equal(2, circle.Radius, 6);
-            CEArc arc = back._AllExportEntity.Select(e => e._Curve).OfType<CEPolyline>().Single().Arcs.Single();
+            CEArc arc = back._AllExportEntity.Select(e => e._Curve).OfType<CEArc>().Single();
             Assert.Equal(1, arc.Pt3.x, 2);
             Assert.Equal(-1, arc.Pt3.y, 2);
         }

@@ -789,10 +789,11 @@ namespace FenveLor.HelperClasses
         }
 
         /// <summary>
-        /// The exporter's half for plain AutoCAD entities: lines, arcs, circles, ellipses, texts and
-        /// polylines become their curve records, and solids, blocks, regions, surfaces, meshes and
-        /// faces are exploded to solid data. Returns false for anything else (Plant 3D and P&amp;ID
-        /// objects), which the caller then sends through AddEntityPlant.
+        /// The exporter's half for plain AutoCAD entities: lines, arcs, circles, ellipses and texts
+        /// become their curve records, and solids, blocks, regions, surfaces, meshes, faces and
+        /// polylines are exploded to solid data (the file has no polyline record). Returns false for
+        /// anything else (Plant 3D and P&amp;ID objects), which the caller then sends through
+        /// AddEntityPlant.
         /// </summary>
         public bool AddedAcadEntity(Entity acEnt, ExportEntity ent)
         {
@@ -862,42 +863,6 @@ namespace FenveLor.HelperClasses
                         Append(ent, acEnt);
                         return true;
                     }
-                case ExportedEntityType.Polyline:
-                    {
-                        Polyline pl = acEnt as Polyline;
-                        if (pl == null) return false;
-                        CEPolyline cpl = new CEPolyline();
-                        Vector3d normal = pl.Normal.TransformBy(ent.Mat);
-                        int n = pl.NumberOfVertices;
-                        int segments = pl.Closed ? n : n - 1;
-                        List<CEArc> arcs = cpl.Arcs;
-                        List<CELine> lines = cpl.Lines;
-                        for (int i = 0; i < segments; i++)
-                        {
-                            Point3d p1 = pl.GetPoint3dAt(i);
-                            Point3d p2 = pl.GetPoint3dAt((i + 1) % n);
-                            double bulge = pl.GetBulgeAt(i);
-                            if (bulge == 0)
-                            {
-                                GeneralUtils.GetLine(ToExportPoint(p1, ent), ToExportPoint(p2, ent), normal, ref lines, "", "", 0, 0, 0);
-                            }
-                            else
-                            {
-                                // The bulge is the tangent of a quarter of the included angle, so
-                                // the arc's middle lies bulge * half-chord from the chord's middle,
-                                // to the right of the chord for a positive (counter-clockwise) bulge.
-                                Vector3d chord = p2 - p1;
-                                if (chord.Length <= 0) continue;
-                                Vector3d side = chord.CrossProduct(pl.Normal).GetNormal();
-                                Point3d mid = p1 + chord * 0.5 + side * (bulge * chord.Length * 0.5);
-                                GeneralUtils.GetArc(ToExportPoint(p1, ent), ToExportPoint(p2, ent), ToExportPoint(mid, ent), normal, ref arcs, "", "", 0, 0, 0);
-                            }
-                        }
-                        ent._Curve = cpl;
-                        ent._Curve.Normal = ToExportNormal(pl.Normal, ent);
-                        Append(ent, acEnt);
-                        return true;
-                    }
                 case ExportedEntityType.Solid3D:
                 case ExportedEntityType.BlockReference:
                 case ExportedEntityType.Region:
@@ -905,6 +870,7 @@ namespace FenveLor.HelperClasses
                 case ExportedEntityType.SubDMesh:
                 case ExportedEntityType.Face:
                 case ExportedEntityType.PolyFaceMesh:
+                case ExportedEntityType.Polyline:
                     {
                         List<List<StringCollection>> _PartSolid = new List<List<StringCollection>>();
                         if (GeneralUtils.ProcessSolidEntity(acEnt.ObjectId, ent.PnPClass, _PartSolid, ent))
