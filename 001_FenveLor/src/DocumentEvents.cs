@@ -83,23 +83,29 @@ namespace FenveLor
                     GeneralUtils.UpdateSteel();
                     LINKo7PLANTGV._structIds.Clear();
                 }
-                if (LINKo7PLANTGV.replaceStarted && garbeliaAutoAppLoader.m_ModifyView != null)
+                if (LINKo7PLANTGV.replaceStarted)
                 {
-                    // Plates come back through ReplacePlates; beams and footings are paired with
-                    // the ids they replace.
-                    if (cmd.Contains("PLANTSTEELPLATE"))
-                    {
-                        garbeliaAutoAppLoader.m_ModifyView.ReplacePlates();
-                    }
-                    else if (cmd.Contains("PLNT3STEELINSERT") || cmd.Contains("PLNT3STEELFOOTING"))
-                    {
-                        garbeliaAutoAppLoader.m_ModifyView.RefreshReplaced();
-                    }
+                    ReplaceInModifyPane(cmd);
                 }
             }
             catch (System.Exception ex)
             {
                 doc.Editor.WriteMessage("\n" + ex.Message);
+            }
+        }
+
+        // Plates come back through ReplacePlates; beams and footings are paired with the ids they
+        // replace.
+        private static void ReplaceInModifyPane(string cmd)
+        {
+            if (garbeliaAutoAppLoader.m_ModifyView == null) return;
+            if (cmd.Contains("PLANTSTEELPLATE"))
+            {
+                garbeliaAutoAppLoader.m_ModifyView.ReplacePlates();
+            }
+            else if (cmd.Contains("PLNT3STEELINSERT") || cmd.Contains("PLNT3STEELFOOTING"))
+            {
+                garbeliaAutoAppLoader.m_ModifyView.RefreshReplaced();
             }
         }
     }

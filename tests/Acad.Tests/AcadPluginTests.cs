@@ -6,8 +6,14 @@ using System.Xml.Serialization;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using FenveLor.HelperClasses;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using FenveLor.Models;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.Runtime;
 using Autodesk.ProcessPower.DataLinks;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnP3dObjects;
+using FenveLor;
 using Xunit;
 
 // The plug-in keeps its state in statics, so the tests run one at a time.
@@ -124,6 +130,57 @@ namespace Acad.Tests
             StringCollection names = new StringCollection { "WeldNumber" };
             Assert.Equal("1", dlm.GetProperties(a.ObjectId, names, false)[0]);
             Assert.Equal("3", dlm.GetProperties(c.ObjectId, names, false)[0]);
+        }
+
+        // Support tagging: supports a command adds are caught by the database hook and tagged by
+        // the document hook when the command ends, numbered after the start number and the
+        // supports already in the drawing.
+        [Fact]
+        public void SupportsAddedByACommandAreTaggedWhenItEnds()
+        {
+            Document doc = Application.DocumentManager.MdiActiveDocument;
+            LINKo7PLANTCurrentGlobalVars.Update(doc);
+            LINKo7PLANTGV._supportIds.Clear();
+            LINKo7PLANTGV.m_bAutoTag_Prefix = "S-";
+            LINKo7PLANTGV.m_bAutoTag_Number = "10";
+            new DatabaseEvents();
+            new DocumentEvents();
+
+            doc.SendStringToExecute("._TESTPLACESUPPORTS ", true, false, false);
+
+            DataLinksManager dlm = PlantApplication.CurrentProject.ProjectParts["Piping"].DataLinksManager;
+            StringCollection tag = new StringCollection { "Tag" };
+            // Two supports in the drawing: the first new one is 10 + (2 + 1) + 1.
+            Assert.Equal("S-014", dlm.GetProperties(TestCommands.Placed[0], tag, false)[0]);
+            Assert.StartsWith("S-", dlm.GetProperties(TestCommands.Placed[1], tag, false)[0]);
+            Assert.Empty(LINKo7PLANTGV._supportIds);
+        }
+    }
+
+    public class TestCommands
+    {
+        public static List<ObjectId> Placed = new List<ObjectId>();
+
+        // Plays the host's support command: two linked supports added to model space.
+        [CommandMethod("TESTPLACESUPPORTS")]
+        public void PlaceSupports()
+        {
+            Placed.Clear();
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            DataLinksManager dlm = PlantApplication.CurrentProject.ProjectParts["Piping"].DataLinksManager;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                BlockTableRecord ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
+                for (int i = 0; i < 2; i++)
+                {
+                    Support s = new Support();
+                    ms.AppendEntity(s);
+                    tr.AddNewlyCreatedDBObject(s, true);
+                    dlm.Link(s.ObjectId, "Support", new Dictionary<string, string> { { "Tag", "" } });
+                    Placed.Add(s.ObjectId);
+                }
+                tr.Commit();
+            }
         }
     }
 }
