@@ -6,8 +6,14 @@ using System.Xml.Serialization;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using FenveLor.HelperClasses;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using FenveLor.Models;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.Runtime;
 using Autodesk.ProcessPower.DataLinks;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnP3dObjects;
+using FenveLor;
 using Xunit;
 
 // The plug-in keeps its state in statics, so the tests run one at a time.
@@ -40,14 +46,11 @@ namespace Acad.Tests
         {
             LINKo7PLANTCurrentGlobalVars._savedState = new LINKo7PLANTGlobalVars();
             LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Foot;
-            Polyline pl = new Polyline();
-            // A bulge of 1 is a half circle, counter-clockwise from (0,0) to (2,0): through (1,-1).
-            pl.AddVertexAt(0, new Point2d(0, 0), 1, 0, 0);
-            pl.AddVertexAt(1, new Point2d(2, 0), 0, 0, 0);
             Database db = NewDrawing(
                 new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0)),
                 new Circle(new Point3d(5, 5, 0), Vector3d.ZAxis, 2),
-                pl);
+                // The lower half circle from (0,0) to (2,0), through (1,-1).
+                new Arc(new Point3d(1, 0, 0), 1, System.Math.PI, 2 * System.Math.PI));
 
             ExportFile ef = new ExportFile();
             List<SelectedEntity> ids = ExportUtils.GetCurrentDrawingIds(db, null, 0, false);
@@ -75,7 +78,7 @@ namespace Acad.Tests
             Assert.Equal(10, line.EndPt.x, 2);
             CECircle circle = back._AllExportEntity.Select(e => e._Curve).OfType<CECircle>().Single();
             Assert.Equal(2, circle.Radius, 6);
-            CEArc arc = back._AllExportEntity.Select(e => e._Curve).OfType<CEPolyline>().Single().Arcs.Single();
+            CEArc arc = back._AllExportEntity.Select(e => e._Curve).OfType<CEArc>().Single();
             Assert.Equal(1, arc.Pt3.x, 2);
             Assert.Equal(-1, arc.Pt3.y, 2);
         }
@@ -127,6 +130,57 @@ namespace Acad.Tests
             StringCollection names = new StringCollection { "WeldNumber" };
             Assert.Equal("1", dlm.GetProperties(a.ObjectId, names, false)[0]);
             Assert.Equal("3", dlm.GetProperties(c.ObjectId, names, false)[0]);
+        }
+
+        // Support tagging: supports a command adds are caught by the database hook and tagged by
+        // the document hook when the command ends, numbered after the start number and the
+        // supports already in the drawing.
+        [Fact]
+        public void SupportsAddedByACommandAreTaggedWhenItEnds()
+        {
+            Document doc = Application.DocumentManager.MdiActiveDocument;
+            LINKo7PLANTCurrentGlobalVars.Update(doc);
+            LINKo7PLANTGV._supportIds.Clear();
+            LINKo7PLANTGV.m_bAutoTag_Prefix = "S-";
+            LINKo7PLANTGV.m_bAutoTag_Number = "10";
+            new DatabaseEvents();
+            new DocumentEvents();
+
+            doc.SendStringToExecute("._TESTPLACESUPPORTS ", true, false, false);
+
+            DataLinksManager dlm = PlantApplication.CurrentProject.ProjectParts["Piping"].DataLinksManager;
+            StringCollection tag = new StringCollection { "Tag" };
+            // Two supports in the drawing: the first new one is 10 + (2 + 1) + 1.
+            Assert.Equal("S-014", dlm.GetProperties(TestCommands.Placed[0], tag, false)[0]);
+            Assert.StartsWith("S-", dlm.GetProperties(TestCommands.Placed[1], tag, false)[0]);
+            Assert.Empty(LINKo7PLANTGV._supportIds);
+        }
+    }
+
+    public class TestCommands
+    {
+        public static List<ObjectId> Placed = new List<ObjectId>();
+
+        // Plays the host's support command: two linked supports added to model space.
+        [CommandMethod("TESTPLACESUPPORTS")]
+        public void PlaceSupports()
+        {
+            Placed.Clear();
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            DataLinksManager dlm = PlantApplication.CurrentProject.ProjectParts["Piping"].DataLinksManager;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                BlockTableRecord ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
+                for (int i = 0; i < 2; i++)
+                {
+                    Support s = new Support();
+                    ms.AppendEntity(s);
+                    tr.AddNewlyCreatedDBObject(s, true);
+                    dlm.Link(s.ObjectId, "Support", new Dictionary<string, string> { { "Tag", "" } });
+                    Placed.Add(s.ObjectId);
+                }
+                tr.Commit();
+            }
         }
     }
 }
