@@ -1085,7 +1085,7 @@ namespace FenveLor.Views
                                         if (Combined.IsChecked == false)
                                         {
                                             string filename = System.IO.Path.GetFileNameWithoutExtension(fileName);
-                                            string outfilename = System.IO.Path.Combine(batchFileFolder, filename + ".lk7");
+                                            string outfilename = System.IO.Path.Combine(batchFileFolder, filename + ".l7sf");
                                             CreateExportAsync(outfilename, false);
                                             LINKo7PLANTGV._databaseIds.Clear();
                                         }
