@@ -39,8 +39,8 @@ namespace Acad.Tests
             return db;
         }
 
-        // Export PLNT: the drawing's entities go through the exporter and the file writer, and the
-        // *.l7sf reads back with XmlSerializer.
+        // Export PLNT: the drawing's entities are collected as the export window's "All" does and
+        // written by the exporter (ProgressAllObjectIds), and the *.l7sf reads back with XmlSerializer.
         [Fact]
         public void DrawingExportsToAnL7sfFileThatReadsBack()
         {
@@ -52,20 +52,11 @@ namespace Acad.Tests
                 // The lower half circle from (0,0) to (2,0), through (1,-1).
                 new Arc(new Point3d(1, 0, 0), 1, System.Math.PI, 2 * System.Math.PI));
 
-            ExportFile ef = new ExportFile();
-            List<SelectedEntity> ids = ExportUtils.GetCurrentDrawingIds(db, null, 0, false);
-            using (Transaction tr = db.TransactionManager.StartTransaction())
-            {
-                ef.SetTransaction(tr);
-                foreach (SelectedEntity sel in ids)
-                {
-                    ExportEntity item = new ExportEntity { ID = sel.Id, IsBlock = sel.IsBlock, Mat = sel.Mat };
-                    GeneralUtils.SetEntityType(ref item);
-                    Assert.True(ef.AddedAcadEntity((Entity)tr.GetObject(sel.Id, OpenMode.ForRead), item));
-                }
-            }
+            LINKo7PLANTGV._databaseIds.Clear();
+            List<SelectedEntity> ids = new List<SelectedEntity>();
+            GeneralUtils.SetPlantEntities(ref ids, db, false, new List<Topic>());
             string path = Path.Combine(Path.GetTempPath(), "acad-export-test.l7sf");
-            GeneralUtils.CreateFile(ef, path, ef._AllExportEntity);
+            Assert.True(GeneralUtils.ProgressAllObjectIds(path, false));
 
             ExportFile back;
             using (StreamReader reader = new StreamReader(path))
