@@ -16,7 +16,7 @@ namespace FenveLor.HelperClasses
         {
             if (LINKo7PLANTCurrentGlobalVars._savedState._REVUnits == REVUnits.Meter)
             {
-                d = d / 304.8;
+                d = d / 0.3048;
             }
             else if (LINKo7PLANTCurrentGlobalVars._savedState._REVUnits == REVUnits.Centimeter) //cm to feet
             {
@@ -24,7 +24,7 @@ namespace FenveLor.HelperClasses
             }
             else if (LINKo7PLANTCurrentGlobalVars._savedState._REVUnits == REVUnits.Millimeter)
             {
-                d = d / 0.3048;
+                d = d / 304.8;
             }
             else if (LINKo7PLANTCurrentGlobalVars._savedState._REVUnits == REVUnits.Inch)
             {
