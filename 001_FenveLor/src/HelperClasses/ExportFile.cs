@@ -203,14 +203,14 @@ namespace FenveLor.HelperClasses
             if (diameter > 0)
             {
                 // For metric pipe in a millimetre target, the actual outer diameter is used rather
-                // than the nominal size. It is divided by 25.4 and then passed through the same
-                // unit conversion.
+                // than the nominal size. It is divided by 25.4 into inches and then converted from
+                // inches.
                 if (LINKo7PLANTCurrentGlobalVars._savedState._REVUnits == REVUnits.Millimeter
                     && dia.EUnits == Autodesk.ProcessPower.PartsRepository.Units.Metric)
                 {
                     diameter = pipe.OuterDiameter;
                     diameter = diameter / 25.4;
-                    diameter = GetDiameter(dia.Units, diameter);
+                    diameter = GetDiameter("in", diameter);
                 }
             }
             else
