@@ -1,3 +1,4 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Acad.Tests")]
+[assembly: InternalsVisibleTo("Exchange.Tests")]

@@ -1,3 +1,4 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Revit.Tests")]
+[assembly: InternalsVisibleTo("Exchange.Tests")]
