@@ -88,6 +88,17 @@ namespace Acad.Tests
             Assert.Equal(1.64042, c.Radius, 5);
         }
 
+        // Units: exported line, arc and grid points go from metres and millimetres to feet.
+        [Fact]
+        public void MetreAndMillimetreLengthsConvertToFeet()
+        {
+            LINKo7PLANTCurrentGlobalVars._savedState = new LINKo7PLANTGlobalVars();
+            LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Meter;
+            Assert.Equal(3.28084, LK7.ConvertLunitsToFeet(1), 5);
+            LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Millimeter;
+            Assert.Equal(3.28084, LK7.ConvertLunitsToFeet(1000), 5);
+        }
+
         // BOM: a volume price is per cubic foot when the drawing is in inches.
         [Fact]
         public void VolumeCostIsPricedPerCubicFootInAnInchDrawing()

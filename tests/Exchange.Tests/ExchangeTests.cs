@@ -4,18 +4,16 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
-using Autodesk.AutoCAD.ApplicationServices;
+using System.Reflection;
+using System.Xml.Serialization;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.ProcessPower.PnP3dObjects;
-using GARBELIA.MixedMode;
-using Xunit;
-using System.Reflection;
-using System.Xml.Serialization;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Plumbing;
+using GARBELIA.MixedMode;
 using RevitStandIn;
+using Xunit;
 using A = acad::FenveLor.HelperClasses;
 using R = revit::FenveLor.HelperClasses;
 using RM = revit::FenveLor.Models;
@@ -25,8 +23,8 @@ using Document = Autodesk.Revit.DB.Document;
 using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
 using Line = Autodesk.AutoCAD.DatabaseServices.Line;
 using Pipe = Autodesk.ProcessPower.PnP3dObjects.Pipe;
-using Transaction = Autodesk.AutoCAD.DatabaseServices.Transaction;
 using RevitTransaction = Autodesk.Revit.DB.Transaction;
+using Transaction = Autodesk.AutoCAD.DatabaseServices.Transaction;
 
 namespace Exchange.Tests
 {
