@@ -45,12 +45,4 @@ namespace Autodesk.AutoCAD.Colors
         public override bool Equals(object obj) => obj is Color c && c.ColorMethod == ColorMethod && c.ColorIndex == ColorIndex && c.Red == Red && c.Green == Green && c.Blue == Blue;
         public override int GetHashCode() => (int)ColorMethod ^ (Red << 16) ^ (Green << 8) ^ Blue;
     }
-
-    public struct EntityColor
-    {
-        public EntityColor(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }
-        public byte Red { get; }
-        public byte Green { get; }
-        public byte Blue { get; }
-    }
 }

@@ -20,7 +20,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsWriteEnabled { get; internal set; } = true;
         public bool IsReadEnabled => true;
         public bool IsNewObject => ObjectId.IsNull;
-        public ObjectId ExtensionDictionary { get; private set; }
         public bool IsAProxy => false;
 
         internal virtual void OnAdded() { }
@@ -36,12 +35,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void DowngradeOpen() => IsWriteEnabled = false;
         public void Close() { }
         public void Cancel() { }
-
-        public void CreateExtensionDictionary()
-        {
-            if (!ExtensionDictionary.IsNull) return;
-            ExtensionDictionary = Database.AddObject(new DBDictionary(), ObjectId);
-        }
 
         // Xdata: the whole buffer is groups of (1001 app name, values...).
         public ResultBuffer XData
@@ -86,7 +79,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal DBObject CloneObject()
         {
             var c = (DBObject)MemberwiseClone();
-            c.ObjectId = ObjectId.Null; c.Database = null; c.OwnerId = ObjectId.Null; c.ExtensionDictionary = ObjectId.Null;
+            c.ObjectId = ObjectId.Null; c.Database = null; c.OwnerId = ObjectId.Null;
             c.IsErased = false;
             c.CopyState(this);
             return c;

@@ -28,7 +28,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             LinetypeTableId = AddObject(new LinetypeTable(), ObjectId.Null);
             TextStyleTableId = AddObject(new TextStyleTable(), ObjectId.Null);
             UcsTableId = AddObject(new UcsTable(), ObjectId.Null);
-            NamedObjectsDictionaryId = AddObject(new DBDictionary(), ObjectId.Null);
             if (!buildDefaultDrawing) return;
             bt.AddRecord(new BlockTableRecord { Name = BlockTableRecord.ModelSpace });
             bt.AddRecord(new BlockTableRecord { Name = BlockTableRecord.PaperSpace });
@@ -72,7 +71,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId LinetypeTableId { get; }
         public ObjectId TextStyleTableId { get; }
         public ObjectId UcsTableId { get; }
-        public ObjectId NamedObjectsDictionaryId { get; }
         public ObjectId CurrentSpaceId { get; set; }
         public ObjectId Clayer { get; set; }
         public ObjectId Textstyle { get; set; }

@@ -17,13 +17,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         protected override void CopyState(DBObject source) => Corners = new List<Point3d>(Corners);
     }
 
-    public struct Solid3dMassProperties
-    {
-        internal Solid3dMassProperties(double volume, Point3d centroid) { Volume = volume; Centroid = centroid; }
-        public double Volume { get; }
-        public Point3d Centroid { get; }
-    }
-
     [Wrapper("AcDb3dSolid", DxfName = "3DSOLID")]
     public class Solid3d : PointShapedEntity
     {
@@ -47,15 +40,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public Solid3dMassProperties MassProperties
-        {
-            get
-            {
-                var c = Corners.Count == 0 ? Point3d.Origin : new Point3d(Corners.Average(p => p.X), Corners.Average(p => p.Y), Corners.Average(p => p.Z));
-                return new Solid3dMassProperties(Volume, c);
-            }
-        }
-
         // Sweeps the region along the path: the shape spans the region moved from the path's start to its end.
         public void ExtrudeAlongPath(Region region, Curve path, double taperAngle)
         {
@@ -63,15 +47,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Corners.Clear();
             foreach (var p in region.RegionCorners) { Corners.Add(p); Corners.Add(p + move); }
         }
-
-        public void BooleanOperation(BooleanOperationType operation, Solid3d solid)
-        {
-            if (operation == BooleanOperationType.BoolUnite) Corners.AddRange(solid.Corners);
-            solid.Erase();
-        }
     }
-
-    public enum BooleanOperationType { BoolUnite = 0, BoolIntersect = 1, BoolSubtract = 2 }
 
     [Wrapper("AcDbRegion", DxfName = "REGION")]
     public class Region : PointShapedEntity
@@ -96,16 +72,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Face() { }
         public Face(Point3d pt0, Point3d pt1, Point3d pt2, Point3d pt3, bool e0, bool e1, bool e2, bool e3) { Corners.AddRange(new[] { pt0, pt1, pt2, pt3 }); }
         public Point3d GetVertexAt(short index) => Corners[index];
-    }
-
-    [Wrapper("AcDbPoint", DxfName = "POINT")]
-    public class DBPoint : Entity
-    {
-        public DBPoint() { }
-        public DBPoint(Point3d position) { Position = position; }
-        public Point3d Position { get; set; }
-        protected override IEnumerable<Point3d> ExtentPoints() => new[] { Position };
-        public override void TransformBy(Matrix3d m) { Position = Position.TransformBy(m); base.TransformBy(m); }
     }
 
     public enum TextHorizontalMode { TextLeft = 0, TextCenter = 1, TextRight = 2, TextAlign = 3, TextMid = 4, TextFit = 5 }
@@ -182,32 +148,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId DimensionStyle { get; set; }
     }
 
-    [Wrapper("AcDbAlignedDimension", DxfName = "DIMENSION")]
-    public class AlignedDimension : Dimension
-    {
-        public AlignedDimension() { }
-        public AlignedDimension(Point3d xLine1Point, Point3d xLine2Point, Point3d dimLinePoint, string dimText, ObjectId dimStyle)
-        {
-            XLine1Point = xLine1Point; XLine2Point = xLine2Point; DimLinePoint = dimLinePoint; DimensionText = dimText; DimensionStyle = dimStyle;
-            Measurement = xLine1Point.DistanceTo(xLine2Point);
-        }
-        public Point3d XLine1Point { get; set; }
-        public Point3d XLine2Point { get; set; }
-        public Point3d DimLinePoint { get; set; }
-        protected override IEnumerable<Point3d> ExtentPoints() => new[] { XLine1Point, XLine2Point, DimLinePoint };
-    }
-
-    [Wrapper("AcDbTable", DxfName = "ACAD_TABLE")]
-    public class Table : BlockReference
-    {
-        private readonly Dictionary<(int, int), string> _cells = new Dictionary<(int, int), string>();
-        public int NumRows { get; private set; }
-        public int NumColumns { get; private set; }
-        public void SetSize(int rows, int columns) { NumRows = rows; NumColumns = columns; }
-        public void SetTextString(int row, int column, string value) => _cells[(row, column)] = value;
-        public string GetTextString(int row, int column, int content) => _cells.TryGetValue((row, column), out var s) ? s : "";
-    }
-
     public class AttributeCollection : IEnumerable
     {
         private readonly List<ObjectId> _ids = new List<ObjectId>();
@@ -221,16 +161,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         public IEnumerator GetEnumerator() => _ids.GetEnumerator();
     }
-
-    public class DynamicBlockReferenceProperty
-    {
-        public DynamicBlockReferenceProperty(string name, object value) { PropertyName = name; Value = value; }
-        public string PropertyName { get; }
-        public object Value { get; set; }
-        public bool ReadOnly => false;
-    }
-
-    public class DynamicBlockReferencePropertyCollection : System.Collections.ObjectModel.Collection<DynamicBlockReferenceProperty> { }
 
     [Wrapper("AcDbBlockReference", DxfName = "INSERT")]
     public class BlockReference : Entity
@@ -248,7 +178,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsDynamicBlock => (DynamicBlockTableRecord.Object as BlockTableRecord)?.IsDynamicBlock ?? false;
         public ObjectId DynamicBlockTableRecord => BlockTableRecord;
         public ObjectId AnonymousBlockTableRecord => BlockTableRecord;
-        public DynamicBlockReferencePropertyCollection DynamicBlockReferencePropertyCollection { get; } = new DynamicBlockReferencePropertyCollection();
 
         public Matrix3d BlockTransform
         {
@@ -299,20 +228,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    [Wrapper("AcDbGroup")]
-    public class Group : DBObject
-    {
-        private readonly List<ObjectId> _ids = new List<ObjectId>();
-        public Group() { }
-        public Group(string grpDesc, bool selectable) { Description = grpDesc; Selectable = selectable; }
-        public string Name { get; set; }
-        public string Description { get; set; }
-        public bool Selectable { get; set; } = true;
-        public void Append(ObjectId id) => _ids.Add(id);
-        public void Append(ObjectIdCollection ids) { foreach (ObjectId id in ids) _ids.Add(id); }
-        public ObjectId[] GetAllEntityIds() => _ids.ToArray();
-        public int NumEntities => _ids.Count;
-    }
 }
 
 namespace Autodesk.AutoCAD.DatabaseServices

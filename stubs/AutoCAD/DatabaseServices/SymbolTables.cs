@@ -1,4 +1,4 @@
-// Stand-in for the AutoCAD .NET API (Autodesk.AutoCAD.DatabaseServices): symbol tables (blocks, layers, registered apps...), dictionaries, xrecords.
+// Stand-in for the AutoCAD .NET API (Autodesk.AutoCAD.DatabaseServices): symbol tables (blocks, layers, registered apps...).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -71,14 +71,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     [Wrapper("AcDbRegAppTableRecord")] public class RegAppTableRecord : SymbolTableRecord { }
     [Wrapper("AcDbLinetypeTableRecord")] public class LinetypeTableRecord : SymbolTableRecord { public string AsciiDescription { get; set; } }
     [Wrapper("AcDbTextStyleTableRecord")] public class TextStyleTableRecord : SymbolTableRecord { public string FileName { get; set; } public double TextSize { get; set; } }
-    [Wrapper("AcDbUCSTableRecord")]
-    public class UcsTableRecord : SymbolTableRecord
-    {
-        public Point3d Origin { get; set; }
-        public Vector3d XAxis { get; set; } = Vector3d.XAxis;
-        public Vector3d YAxis { get; set; } = Vector3d.YAxis;
-    }
-
     [Wrapper("AcDbLayerTableRecord")]
     public class LayerTableRecord : SymbolTableRecord
     {
@@ -153,52 +145,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class BlockTableRecordEnumerator : SymbolTableEnumerator
     {
         internal BlockTableRecordEnumerator(IEnumerable<ObjectId> ids) : base(ids) { }
-    }
-
-    [Wrapper("AcDbDictionary")]
-    public class DBDictionary : DBObject, IEnumerable<DBDictionaryEntry>
-    {
-        private readonly List<KeyValuePair<string, ObjectId>> _entries = new List<KeyValuePair<string, ObjectId>>();
-        private int Find(string key) => _entries.FindIndex(e => string.Equals(e.Key, key, StringComparison.OrdinalIgnoreCase));
-
-        public int Count => _entries.Count;
-        public bool Contains(string key) => Find(key) >= 0;
-        public bool Contains(ObjectId id) => _entries.Any(e => e.Value == id);
-
-        public ObjectId GetAt(string key)
-        {
-            int i = Find(key);
-            if (i < 0) throw new Runtime.Exception(ErrorStatus.KeyNotFound, key);
-            return _entries[i].Value;
-        }
-
-        public ObjectId SetAt(string searchKey, DBObject newValue)
-        {
-            var id = newValue.ObjectId.IsNull ? Database.AddObject(newValue, ObjectId) : newValue.ObjectId;
-            int i = Find(searchKey);
-            if (i >= 0) _entries[i] = new KeyValuePair<string, ObjectId>(searchKey, id);
-            else _entries.Add(new KeyValuePair<string, ObjectId>(searchKey, id));
-            return id;
-        }
-
-        public void Remove(string key) { int i = Find(key); if (i >= 0) _entries.RemoveAt(i); }
-        public void Remove(ObjectId id) => _entries.RemoveAll(e => e.Value == id);
-
-        public IEnumerator<DBDictionaryEntry> GetEnumerator() => _entries.Select(e => new DBDictionaryEntry(e.Key, e.Value)).ToList().GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    public struct DBDictionaryEntry
-    {
-        public DBDictionaryEntry(string key, ObjectId value) { Key = key; Value = value; }
-        public string Key { get; }
-        public ObjectId Value { get; }
-        public ObjectId m_value => Value;
-    }
-
-    [Wrapper("AcDbXrecord")]
-    public class Xrecord : DBObject
-    {
-        public ResultBuffer Data { get; set; }
     }
 }

@@ -20,7 +20,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public static void EnqueueString(string value) => Answers.Enqueue(new PromptResult(PromptStatus.OK, value));
         public static void EnqueueKeyword(string keyword) => Answers.Enqueue(new PromptResult(PromptStatus.Keyword, keyword));
         public static void EnqueueDouble(double value) => Answers.Enqueue(new PromptDoubleResult(PromptStatus.OK, value));
-        public static void EnqueueInteger(int value) => Answers.Enqueue(new PromptIntegerResult(PromptStatus.OK, value));
         public static void EnqueueStatus(PromptStatus status) => Answers.Enqueue(new PromptResult(status, ""));
         public static void ClearAnswers() => Answers.Clear();
         public static int PendingAnswers => Answers.Count;
@@ -52,14 +51,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public PromptPointResult GetPoint(string message) => GetPoint(new PromptPointOptions(message));
         public PromptPointResult GetPoint(PromptPointOptions options) => Next(options, r => new PromptPointResult(r.Status, default, r.StringResult));
-        public PromptPointResult GetCorner(PromptCornerOptions options) => Next(options, r => new PromptPointResult(r.Status, default, r.StringResult));
         public PromptEntityResult GetEntity(string message) => GetEntity(new PromptEntityOptions(message));
         public PromptEntityResult GetEntity(PromptEntityOptions options) => Next(options, r => new PromptEntityResult(r.Status, ObjectId.Null, default, r.StringResult));
-        public PromptNestedEntityResult GetNestedEntity(PromptNestedEntityOptions options)
-        {
-            var r = GetEntity(options);
-            return new PromptNestedEntityResult(r.Status, r.ObjectId, r.PickedPoint, r.StringResult);
-        }
         public PromptSelectionResult GetSelection() => GetSelection(new PromptSelectionOptions());
         public PromptSelectionResult GetSelection(SelectionFilter filter) => GetSelection(new PromptSelectionOptions(), filter);
         public PromptSelectionResult GetSelection(PromptSelectionOptions options) => GetSelection(options, null);
@@ -103,9 +96,6 @@ namespace Autodesk.AutoCAD.EditorInput
             }
             return Next(options, r => new PromptDoubleResult(r.Status, r.Status == PromptStatus.None && options.UseDefaultValue ? options.DefaultValue : 0, r.StringResult));
         }
-        public PromptDoubleResult GetAngle(PromptAngleOptions options) => Next(options, r => new PromptDoubleResult(r.Status, 0, r.StringResult));
-        public PromptIntegerResult GetInteger(string message) => GetInteger(new PromptIntegerOptions(message));
-        public PromptIntegerResult GetInteger(PromptIntegerOptions options) => Next(options, r => new PromptIntegerResult(r.Status, 0, r.StringResult));
 
         // Each sample of the jig takes the next answer; the drag ends with that answer's status.
         public PromptResult Drag(Jig jig)
@@ -157,7 +147,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public void TurnForcedPickOn() { }
         public void PostCommandPrompt() { }
         public event PointMonitorEventHandler PointMonitor;
-        public event EventHandler<SelectionAddedEventArgs> SelectionAdded;
 
         // Built-in commands are recorded; a name registered with [CommandMethod] runs.
         public void Command(params object[] parameter)
@@ -200,9 +189,5 @@ namespace Autodesk.AutoCAD.EditorInput
         public Point3d ComputedPoint { get; }
         public Point3d RawPoint => ComputedPoint;
         public FullSubentityPath[] GetPickedEntities() => new FullSubentityPath[0];
-    }
-    public class SelectionAddedEventArgs : EventArgs
-    {
-        public SelectionSet AddedObjects { get; internal set; }
     }
 }

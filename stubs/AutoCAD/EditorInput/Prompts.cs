@@ -45,13 +45,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public Point3d PickedPoint { get; }
     }
 
-    public class PromptNestedEntityResult : PromptEntityResult
-    {
-        public PromptNestedEntityResult(PromptStatus status, ObjectId id, Point3d pickedPoint, string stringResult = "") : base(status, id, pickedPoint, stringResult) { }
-        public Matrix3d Transform => Matrix3d.Identity;
-        public ObjectId[] GetContainers() => new ObjectId[0];
-    }
-
     public class PromptSelectionResult : PromptResult
     {
         public PromptSelectionResult(PromptStatus status, SelectionSet value, string stringResult = "") : base(status, stringResult) { Value = value; }
@@ -62,12 +55,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public PromptDoubleResult(PromptStatus status, double value, string stringResult = "") : base(status, stringResult) { Value = value; }
         public double Value { get; }
-    }
-
-    public class PromptIntegerResult : PromptResult
-    {
-        public PromptIntegerResult(PromptStatus status, int value, string stringResult = "") : base(status, stringResult) { Value = value; }
-        public int Value { get; }
     }
 
     public class Keyword
@@ -128,11 +115,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptPointOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords) { SetMessageAndKeywords(messageAndKeywords, globalKeywords); }
     }
 
-    public class PromptCornerOptions : PromptCornerOptionsBase
-    {
-        public PromptCornerOptions(string message, Point3d basePoint) : base(message) { BasePoint = basePoint; UseBasePoint = true; }
-    }
-
     public class PromptEntityOptions : PromptEditorOptions
     {
         private readonly List<Type> _allowed = new List<Type>();
@@ -142,13 +124,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public void SetRejectMessage(string message) { }
         public void AddAllowedClass(Type type, bool exactMatch) => _allowed.Add(type);
         public void RemoveAllowedClass(Type type) => _allowed.Remove(type);
-    }
-
-    public class PromptNestedEntityOptions : PromptEntityOptions
-    {
-        public PromptNestedEntityOptions(string message) : base(message) { }
-        public bool UseNonInteractivePickPoint { get; set; }
-        public Point3d NonInteractivePickPoint { get; set; }
     }
 
     public class PromptSelectionOptions : PromptOptions
@@ -203,22 +178,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool UseBasePoint { get; set; }
         public bool UseDashedLine { get; set; }
         public bool Only2d { get; set; }
-    }
-
-    public class PromptAngleOptions : PromptDoubleOptions
-    {
-        public PromptAngleOptions(string message) : base(message) { }
-        public Point3d BasePoint { get; set; }
-        public bool UseBasePoint { get; set; }
-        public bool UseDashedLine { get; set; }
-    }
-
-    public class PromptIntegerOptions : PromptNumericalOptions
-    {
-        public PromptIntegerOptions(string message) : base(message) { }
-        public int DefaultValue { get; set; }
-        public int LowerLimit { get; set; } = int.MinValue;
-        public int UpperLimit { get; set; } = int.MaxValue;
     }
 
     public class SelectedObject
@@ -287,12 +246,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public Entity GetEntity() => Entity;
     }
 
-    public abstract class DrawJig : Jig
-    {
-        protected abstract bool WorldDraw(GraphicsInterface.WorldDraw draw);
-        protected override bool Update() => true;
-    }
-
     public class DynamicDimensionChangedEventArgs : EventArgs
     {
         public object Value { get; set; }
@@ -311,8 +264,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptPointResult AcquirePoint(string message) => Keep(_ed.GetPoint(new PromptPointOptions(message)));
         public PromptDoubleResult AcquireAngle(JigPromptAngleOptions options)
             => Keep(_ed.GetDouble(new PromptDoubleOptions(options.Message)));
-        public PromptDoubleResult AcquireDistance(JigPromptDistanceOptions options) => Keep(_ed.GetDouble(new PromptDoubleOptions(options.Message)));
-        public PromptResult AcquireString(JigPromptStringOptions options) => Keep(_ed.GetString(new PromptStringOptions(options.Message)));
     }
 
     public abstract class JigPromptOptions : PromptOptions
@@ -342,18 +293,5 @@ namespace Autodesk.AutoCAD.EditorInput
         public JigPromptAngleOptions() { }
         public JigPromptAngleOptions(string message) : base(message) { }
         public double DefaultValue { get; set; }
-    }
-
-    public class JigPromptDistanceOptions : JigPromptGeometryOptions
-    {
-        public JigPromptDistanceOptions() { }
-        public JigPromptDistanceOptions(string message) : base(message) { }
-        public double DefaultValue { get; set; }
-    }
-
-    public class JigPromptStringOptions : JigPromptOptions
-    {
-        public JigPromptStringOptions() { }
-        public JigPromptStringOptions(string message) : base(message) { }
     }
 }

@@ -1,17 +1,4 @@
-// Stand-in for the AutoCAD .NET API (Autodesk.AutoCAD.GraphicsInterface): drawing contexts for jigs and transient graphics (draw nothing).
-namespace Autodesk.AutoCAD.GraphicsInterface
-{
-    public class WorldGeometry
-    {
-        public bool Draw(Autodesk.AutoCAD.DatabaseServices.Drawable value) => true;
-    }
-
-    public class WorldDraw
-    {
-        public WorldGeometry Geometry { get; } = new WorldGeometry();
-    }
-}
-
+// Stand-in for the AutoCAD .NET API (Autodesk.AutoCAD.GraphicsInterface): transient graphics (kept in a list, not drawn).
 namespace Autodesk.AutoCAD.GraphicsInterface
 {
     public enum TransientDrawingMode { DirectShortTerm = 0, DirectTopmost = 1, Highlight = 2, Main = 3, Contrast = 4, Subcontract = 5, All = 6 }
