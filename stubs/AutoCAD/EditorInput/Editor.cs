@@ -12,17 +12,35 @@ namespace Autodesk.AutoCAD.EditorInput
     public sealed class Editor
     {
         // The user's answers, in order, for every prompt of every editor. Empty means the user presses Esc.
-        private static readonly Queue<PromptResult> Answers = new Queue<PromptResult>();
+        private static readonly LinkedList<PromptResult> Answers = new LinkedList<PromptResult>();
 
-        public static void EnqueuePoint(Point3d point) => Answers.Enqueue(new PromptPointResult(PromptStatus.OK, point));
-        public static void EnqueueEntity(ObjectId id, Point3d pickedPoint) => Answers.Enqueue(new PromptEntityResult(PromptStatus.OK, id, pickedPoint));
-        public static void EnqueueSelection(params ObjectId[] ids) => Answers.Enqueue(new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids)));
-        public static void EnqueueString(string value) => Answers.Enqueue(new PromptResult(PromptStatus.OK, value));
-        public static void EnqueueKeyword(string keyword) => Answers.Enqueue(new PromptResult(PromptStatus.Keyword, keyword));
-        public static void EnqueueDouble(double value) => Answers.Enqueue(new PromptDoubleResult(PromptStatus.OK, value));
-        public static void EnqueueStatus(PromptStatus status) => Answers.Enqueue(new PromptResult(status, ""));
+        public static void EnqueuePoint(Point3d point) => Answers.AddLast(new PromptPointResult(PromptStatus.OK, point));
+        public static void EnqueueEntity(ObjectId id, Point3d pickedPoint) => Answers.AddLast(new PromptEntityResult(PromptStatus.OK, id, pickedPoint));
+        public static void EnqueueSelection(params ObjectId[] ids) => Answers.AddLast(new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids)));
+        public static void EnqueueString(string value) => Answers.AddLast(new PromptResult(PromptStatus.OK, value));
+        public static void EnqueueKeyword(string keyword) => Answers.AddLast(new PromptResult(PromptStatus.Keyword, keyword));
+        public static void EnqueueDouble(double value) => Answers.AddLast(new PromptDoubleResult(PromptStatus.OK, value));
+        public static void EnqueueStatus(PromptStatus status) => Answers.AddLast(new PromptResult(status, ""));
         public static void ClearAnswers() => Answers.Clear();
         public static int PendingAnswers => Answers.Count;
+
+        // Words typed after a command name: answers taken before the queued ones.
+        internal static void TypeAhead(IEnumerable<string> words)
+        {
+            var node = Answers.First;
+            foreach (var w in words)
+            {
+                var typed = new TypedAnswer(w);
+                if (node == null) Answers.AddLast(typed); else Answers.AddBefore(node, typed);
+            }
+        }
+
+        private static PromptResult Dequeue()
+        {
+            var a = Answers.First.Value;
+            Answers.RemoveFirst();
+            return a;
+        }
 
         internal Editor(Document document) { Document = document; }
 
@@ -43,7 +61,8 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             if (options != null && !string.IsNullOrEmpty(options.Message)) WriteMessage(options.Message);
             if (Answers.Count == 0) return fromStatus(new PromptResult(PromptStatus.Cancel, ""));
-            var a = Answers.Dequeue();
+            var a = Dequeue();
+            if (a is TypedAnswer typed) a = typed.As(typeof(T));
             if (a is T t) return t;
             if (a.GetType() == typeof(PromptResult)) return fromStatus(a);
             throw new InvalidOperationException("Editor answer queue: the prompt wants " + typeof(T).Name + " but the next answer is " + a.GetType().Name);
@@ -89,9 +108,9 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptDoubleResult GetDistance(PromptDistanceOptions options)
         {
             // a picked point gives the distance from the base point
-            if (Answers.Count > 0 && Answers.Peek() is PromptPointResult p && options.UseBasePoint)
+            if (Answers.Count > 0 && Answers.First.Value is PromptPointResult p && options.UseBasePoint)
             {
-                Answers.Dequeue();
+                Dequeue();
                 return new PromptDoubleResult(PromptStatus.OK, options.BasePoint.DistanceTo(p.Value));
             }
             return Next(options, r => new PromptDoubleResult(r.Status, r.Status == PromptStatus.None && options.UseDefaultValue ? options.DefaultValue : 0, r.StringResult));
@@ -173,6 +192,23 @@ namespace Autodesk.AutoCAD.EditorInput
             public bool IsCompleted => true;
             public void GetResult() { }
             public void OnCompleted(Action continuation) => continuation();
+        }
+    }
+
+    // Text typed at a prompt: a point "x,y[,z]", a number, or a string/keyword.
+    internal sealed class TypedAnswer : PromptResult
+    {
+        internal TypedAnswer(string text) : base(PromptStatus.OK, text) { }
+
+        internal PromptResult As(Type wanted)
+        {
+            var inv = System.Globalization.CultureInfo.InvariantCulture;
+            var parts = StringResult.Split(',');
+            if (wanted == typeof(PromptPointResult) && parts.Length >= 2 && parts.All(x => double.TryParse(x, System.Globalization.NumberStyles.Float, inv, out _)))
+                return new PromptPointResult(PromptStatus.OK, new Point3d(double.Parse(parts[0], inv), double.Parse(parts[1], inv), parts.Length > 2 ? double.Parse(parts[2], inv) : 0));
+            if (wanted == typeof(PromptDoubleResult) && double.TryParse(StringResult, System.Globalization.NumberStyles.Float, inv, out var d))
+                return new PromptDoubleResult(PromptStatus.OK, d);
+            return new PromptResult(wanted == typeof(PromptResult) ? PromptStatus.OK : PromptStatus.Keyword, StringResult);
         }
     }
 
