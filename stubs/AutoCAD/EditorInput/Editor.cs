@@ -12,18 +12,35 @@ namespace Autodesk.AutoCAD.EditorInput
     public sealed class Editor
     {
         // The user's answers, in order, for every prompt of every editor. Empty means the user presses Esc.
-        private static readonly Queue<PromptResult> Answers = new Queue<PromptResult>();
+        private static readonly LinkedList<PromptResult> Answers = new LinkedList<PromptResult>();
 
-        public static void EnqueuePoint(Point3d point) => Answers.Enqueue(new PromptPointResult(PromptStatus.OK, point));
-        public static void EnqueueEntity(ObjectId id, Point3d pickedPoint) => Answers.Enqueue(new PromptEntityResult(PromptStatus.OK, id, pickedPoint));
-        public static void EnqueueSelection(params ObjectId[] ids) => Answers.Enqueue(new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids)));
-        public static void EnqueueString(string value) => Answers.Enqueue(new PromptResult(PromptStatus.OK, value));
-        public static void EnqueueKeyword(string keyword) => Answers.Enqueue(new PromptResult(PromptStatus.Keyword, keyword));
-        public static void EnqueueDouble(double value) => Answers.Enqueue(new PromptDoubleResult(PromptStatus.OK, value));
-        public static void EnqueueInteger(int value) => Answers.Enqueue(new PromptIntegerResult(PromptStatus.OK, value));
-        public static void EnqueueStatus(PromptStatus status) => Answers.Enqueue(new PromptResult(status, ""));
+        public static void EnqueuePoint(Point3d point) => Answers.AddLast(new PromptPointResult(PromptStatus.OK, point));
+        public static void EnqueueEntity(ObjectId id, Point3d pickedPoint) => Answers.AddLast(new PromptEntityResult(PromptStatus.OK, id, pickedPoint));
+        public static void EnqueueSelection(params ObjectId[] ids) => Answers.AddLast(new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids)));
+        public static void EnqueueString(string value) => Answers.AddLast(new PromptResult(PromptStatus.OK, value));
+        public static void EnqueueKeyword(string keyword) => Answers.AddLast(new PromptResult(PromptStatus.Keyword, keyword));
+        public static void EnqueueDouble(double value) => Answers.AddLast(new PromptDoubleResult(PromptStatus.OK, value));
+        public static void EnqueueStatus(PromptStatus status) => Answers.AddLast(new PromptResult(status, ""));
         public static void ClearAnswers() => Answers.Clear();
         public static int PendingAnswers => Answers.Count;
+
+        // Words typed after a command name: answers taken before the queued ones.
+        internal static void TypeAhead(IEnumerable<string> words)
+        {
+            var node = Answers.First;
+            foreach (var w in words)
+            {
+                var typed = new TypedAnswer(w);
+                if (node == null) Answers.AddLast(typed); else Answers.AddBefore(node, typed);
+            }
+        }
+
+        private static PromptResult Dequeue()
+        {
+            var a = Answers.First.Value;
+            Answers.RemoveFirst();
+            return a;
+        }
 
         internal Editor(Document document) { Document = document; }
 
@@ -44,7 +61,8 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             if (options != null && !string.IsNullOrEmpty(options.Message)) WriteMessage(options.Message);
             if (Answers.Count == 0) return fromStatus(new PromptResult(PromptStatus.Cancel, ""));
-            var a = Answers.Dequeue();
+            var a = Dequeue();
+            if (a is TypedAnswer typed) a = typed.As(typeof(T));
             if (a is T t) return t;
             if (a.GetType() == typeof(PromptResult)) return fromStatus(a);
             throw new InvalidOperationException("Editor answer queue: the prompt wants " + typeof(T).Name + " but the next answer is " + a.GetType().Name);
@@ -52,14 +70,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public PromptPointResult GetPoint(string message) => GetPoint(new PromptPointOptions(message));
         public PromptPointResult GetPoint(PromptPointOptions options) => Next(options, r => new PromptPointResult(r.Status, default, r.StringResult));
-        public PromptPointResult GetCorner(PromptCornerOptions options) => Next(options, r => new PromptPointResult(r.Status, default, r.StringResult));
         public PromptEntityResult GetEntity(string message) => GetEntity(new PromptEntityOptions(message));
         public PromptEntityResult GetEntity(PromptEntityOptions options) => Next(options, r => new PromptEntityResult(r.Status, ObjectId.Null, default, r.StringResult));
-        public PromptNestedEntityResult GetNestedEntity(PromptNestedEntityOptions options)
-        {
-            var r = GetEntity(options);
-            return new PromptNestedEntityResult(r.Status, r.ObjectId, r.PickedPoint, r.StringResult);
-        }
         public PromptSelectionResult GetSelection() => GetSelection(new PromptSelectionOptions());
         public PromptSelectionResult GetSelection(SelectionFilter filter) => GetSelection(new PromptSelectionOptions(), filter);
         public PromptSelectionResult GetSelection(PromptSelectionOptions options) => GetSelection(options, null);
@@ -96,16 +108,13 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptDoubleResult GetDistance(PromptDistanceOptions options)
         {
             // a picked point gives the distance from the base point
-            if (Answers.Count > 0 && Answers.Peek() is PromptPointResult p && options.UseBasePoint)
+            if (Answers.Count > 0 && Answers.First.Value is PromptPointResult p && options.UseBasePoint)
             {
-                Answers.Dequeue();
+                Dequeue();
                 return new PromptDoubleResult(PromptStatus.OK, options.BasePoint.DistanceTo(p.Value));
             }
             return Next(options, r => new PromptDoubleResult(r.Status, r.Status == PromptStatus.None && options.UseDefaultValue ? options.DefaultValue : 0, r.StringResult));
         }
-        public PromptDoubleResult GetAngle(PromptAngleOptions options) => Next(options, r => new PromptDoubleResult(r.Status, 0, r.StringResult));
-        public PromptIntegerResult GetInteger(string message) => GetInteger(new PromptIntegerOptions(message));
-        public PromptIntegerResult GetInteger(PromptIntegerOptions options) => Next(options, r => new PromptIntegerResult(r.Status, 0, r.StringResult));
 
         // Each sample of the jig takes the next answer; the drag ends with that answer's status.
         public PromptResult Drag(Jig jig)
@@ -157,7 +166,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public void TurnForcedPickOn() { }
         public void PostCommandPrompt() { }
         public event PointMonitorEventHandler PointMonitor;
-        public event EventHandler<SelectionAddedEventArgs> SelectionAdded;
 
         // Built-in commands are recorded; a name registered with [CommandMethod] runs.
         public void Command(params object[] parameter)
@@ -187,6 +195,23 @@ namespace Autodesk.AutoCAD.EditorInput
         }
     }
 
+    // Text typed at a prompt: a point "x,y[,z]", a number, or a string/keyword.
+    internal sealed class TypedAnswer : PromptResult
+    {
+        internal TypedAnswer(string text) : base(PromptStatus.OK, text) { }
+
+        internal PromptResult As(Type wanted)
+        {
+            var inv = System.Globalization.CultureInfo.InvariantCulture;
+            var parts = StringResult.Split(',');
+            if (wanted == typeof(PromptPointResult) && parts.Length >= 2 && parts.All(x => double.TryParse(x, System.Globalization.NumberStyles.Float, inv, out _)))
+                return new PromptPointResult(PromptStatus.OK, new Point3d(double.Parse(parts[0], inv), double.Parse(parts[1], inv), parts.Length > 2 ? double.Parse(parts[2], inv) : 0));
+            if (wanted == typeof(PromptDoubleResult) && double.TryParse(StringResult, System.Globalization.NumberStyles.Float, inv, out var d))
+                return new PromptDoubleResult(PromptStatus.OK, d);
+            return new PromptResult(wanted == typeof(PromptResult) ? PromptStatus.OK : PromptStatus.Keyword, StringResult);
+        }
+    }
+
     public delegate void PointMonitorEventHandler(object sender, PointMonitorEventArgs e);
     public class PointMonitorEventArgs : EventArgs
     {
@@ -200,9 +225,5 @@ namespace Autodesk.AutoCAD.EditorInput
         public Point3d ComputedPoint { get; }
         public Point3d RawPoint => ComputedPoint;
         public FullSubentityPath[] GetPickedEntities() => new FullSubentityPath[0];
-    }
-    public class SelectionAddedEventArgs : EventArgs
-    {
-        public SelectionSet AddedObjects { get; internal set; }
     }
 }
