@@ -148,6 +148,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId DimensionStyle { get; set; }
     }
 
+    [Wrapper("AcDbAlignedDimension", DxfName = "DIMENSION")]
+    public class AlignedDimension : Dimension
+    {
+        public AlignedDimension(Point3d xLine1Point, Point3d xLine2Point, Point3d dimLinePoint, string dimText, ObjectId dimStyle)
+        {
+            XLine1Point = xLine1Point; XLine2Point = xLine2Point; DimLinePoint = dimLinePoint; DimensionText = dimText; DimensionStyle = dimStyle;
+            Measurement = xLine1Point.DistanceTo(xLine2Point);
+        }
+        public Point3d XLine1Point { get; set; }
+        public Point3d XLine2Point { get; set; }
+        public Point3d DimLinePoint { get; set; }
+        protected override IEnumerable<Point3d> ExtentPoints() => new[] { XLine1Point, XLine2Point, DimLinePoint };
+    }
+
     public class AttributeCollection : IEnumerable
     {
         private readonly List<ObjectId> _ids = new List<ObjectId>();
