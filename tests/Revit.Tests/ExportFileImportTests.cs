@@ -33,7 +33,7 @@ namespace Revit.Tests
 
         private static Document OpenProject(ExportFile file)
         {
-            WpfTypeNames.Install();
+            WpfTypes.TypeNames.Install();
             Host.StartSession();
             UIApplication uiapp = Host.CurrentUIApplication;
             Document doc = Host.NewProject(uiapp);
