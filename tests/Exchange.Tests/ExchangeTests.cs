@@ -33,7 +33,7 @@ namespace Exchange.Tests
         // The Revit plug-in's globals hold WPF-typed fields; Mono loads them once the names resolve.
         public ExchangeTests()
         {
-            Revit.Tests.WpfTypeNames.Install();
+            WpfTypes.TypeNames.Install();
         }
 
         private static void Append(Database db, params Entity[] entities)
