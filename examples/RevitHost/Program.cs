@@ -52,7 +52,6 @@ namespace RevitHost
                     Console.WriteLine($"{name}: {result}{(string.IsNullOrEmpty(message) ? "" : " - " + message)}; elements {before} -> {Host.Elements(doc).Count}");
                 });
             }
-            foreach (var m in Host.Messages) Console.WriteLine("  message: " + m);
 
             Step("OnShutdown", () => { if (external != null) Console.WriteLine("OnShutdown: " + external.OnShutdown(uicApp)); });
             return 0;

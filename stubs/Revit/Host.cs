@@ -16,12 +16,11 @@ namespace RevitStandIn
         public static UIApplication CurrentUIApplication { get; set; }
 
         /// <summary>Answers for the user's next picks/dialogs: Element, ElementId, Reference or a list of them (PickObject/PickObjects),
-        /// XYZ (PickPoint), TaskDialogResult (TaskDialog.Show). An empty queue at a pick is the user pressing Esc.</summary>
+        /// XYZ (PickPoint), Color (ColorSelectionDialog). An empty queue at a pick is the user pressing Esc.</summary>
         public static Queue<object> Input { get; } = new Queue<object>();
 
-        /// <summary>The prompts of the picks asked so far, and the texts of task dialogs shown.</summary>
+        /// <summary>The prompts of the picks asked so far.</summary>
         public static List<string> Prompts { get; } = new List<string>();
-        public static List<string> Messages { get; } = new List<string>();
 
         /// <summary>Starts a Revit session: the UIControlledApplication given to OnStartup; CurrentUIApplication is set to the same session.</summary>
         public static UIControlledApplication StartSession(Application app = null)
@@ -34,8 +33,9 @@ namespace RevitStandIn
         /// <summary>Raises ControlledApplication.ApplicationInitialized (start-up done).</summary>
         public static void RaiseApplicationInitialized(UIControlledApplication app) => app.ControlledApplication.RaiseApplicationInitialized();
 
-        /// <summary>A new project document made active in the UI application, with a 3D view type, a floor plan view type,
-        /// a text note type and one level at elevation 0 ("Level 1") whose plan is the active view.</summary>
+        /// <summary>A new project document made active in the UI application, with what a project template holds: 3D, floor plan
+        /// and structural plan view types, a text note type, the "&lt;Solid fill&gt;" fill pattern and one level at elevation 0
+        /// ("Level 1") whose plan is the active view.</summary>
         public static Document NewProject(UIApplication uiapp, string title = "Project1")
         {
             var doc = new Document(uiapp.Application, title);
@@ -45,6 +45,7 @@ namespace RevitStandIn
                 var fp = new ViewFamilyType(doc, ViewFamily.FloorPlan, "Floor Plan");
                 new ViewFamilyType(doc, ViewFamily.StructuralPlan, "Structural Plan");
                 new TextNoteType(doc, "2.5mm Arial");
+                new FillPatternElement(doc, "<Solid fill>");
                 var level = Level.Create(doc, 0); level.Name = "Level 1";
                 doc.ActiveView = ViewPlan.Create(doc, fp.Id, level.Id);
             });

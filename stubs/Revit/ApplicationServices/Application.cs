@@ -17,10 +17,7 @@ namespace Autodesk.Revit.ApplicationServices
 
         /// <summary>Stand-in: set by the host (default: the OS user name).</summary>
         public string LoginUserId { get; set; } = Environment.UserName;
-        public string Username => LoginUserId;
         public string VersionNumber { get; set; } = "2025";
-        public string VersionName => "Revit " + VersionNumber;
-        public string Language => "English_USA";
 
         /// <summary>Stand-in: a folder of family templates; the host may point it elsewhere.</summary>
         public string FamilyTemplatePath { get; set; } = Path.Combine(Path.GetTempPath(), "RevitStandIn", "Family Templates");

@@ -27,18 +27,13 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type) { _filters.Add(e => type.IsInstanceOfType(e)); return this; }
         public FilteredElementCollector OfCategory(BuiltInCategory category) { _filters.Add(e => e.Category != null && e.Category.BuiltInCategory == category); return this; }
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) { _filters.Add(e => e.Category != null && e.Category.Id == categoryId); return this; }
         public FilteredElementCollector WhereElementIsNotElementType() { _filters.Add(e => !(e is ElementType)); return this; }
         public FilteredElementCollector WhereElementIsViewIndependent() { _filters.Add(e => e.OwnerViewId == ElementId.InvalidElementId); return this; }
         public FilteredElementCollector WhereElementIsElementType() { _filters.Add(e => e is ElementType); return this; }
-        public FilteredElementCollector WherePasses(ElementFilter filter) { _filters.Add(filter.PassesElement); return this; }
-        public FilteredElementCollector Excluding(ICollection<ElementId> idsToExclude) { _filters.Add(e => !idsToExclude.Contains(e.Id)); return this; }
 
         public IList<Element> ToElements() => Items.ToList();
         public ICollection<ElementId> ToElementIds() => Items.Select(e => e.Id).ToList();
         public Element FirstElement() => Items.FirstOrDefault();
-        public ElementId FirstElementId() => Items.Select(e => e.Id).FirstOrDefault() ?? ElementId.InvalidElementId;
-        public int GetElementCount() => Items.Count();
         public IEnumerator<Element> GetEnumerator() => Items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -46,7 +41,6 @@ namespace Autodesk.Revit.DB
     public abstract class ElementFilter
     {
         public bool Inverted { get; protected set; }
-        public bool PassesFilter(Element element) => PassesElement(element);
         internal bool PassesElement(Element e) => Test(e) != Inverted;
         internal abstract bool Test(Element e);
     }
@@ -58,15 +52,6 @@ namespace Autodesk.Revit.DB
         public ElementCategoryFilter(BuiltInCategory category, bool inverted) { _cat = new ElementId(category); Inverted = inverted; }
         public ElementCategoryFilter(ElementId categoryId) { _cat = categoryId; }
         internal override bool Test(Element e) => e.Category != null && e.Category.Id == _cat;
-    }
-
-    public class ElementMulticategoryFilter : ElementFilter
-    {
-        private readonly HashSet<long> _cats;
-        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories) : this(categories, false) { }
-        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted) { _cats = new HashSet<long>(categories.Select(c => (long)c)); Inverted = inverted; }
-        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds) { _cats = new HashSet<long>(categoryIds.Select(c => c.Value)); }
-        internal override bool Test(Element e) => e.Category != null && _cats.Contains(e.Category.Id.Value);
     }
 
     public class ElementClassFilter : ElementFilter
@@ -85,11 +70,4 @@ namespace Autodesk.Revit.DB
         internal override bool Test(Element e) => _f.Any(f => f.PassesElement(e));
     }
 
-    public class LogicalAndFilter : ElementFilter
-    {
-        private readonly List<ElementFilter> _f;
-        public LogicalAndFilter(ElementFilter filter1, ElementFilter filter2) { _f = new List<ElementFilter> { filter1, filter2 }; }
-        public LogicalAndFilter(IList<ElementFilter> filters) { _f = filters.ToList(); }
-        internal override bool Test(Element e) => _f.All(f => f.PassesElement(e));
-    }
 }

@@ -22,7 +22,6 @@ namespace Autodesk.Revit.DB
         public XYZ XYZPoint { get; internal set; }
         public double Parameter { get; internal set; }
         public double Distance { get; internal set; }
-        public UV UVPoint { get; internal set; }
     }
 
     public class IntersectionResultArray : IEnumerable
@@ -40,22 +39,16 @@ namespace Autodesk.Revit.DB
         public bool IsBound { get; protected set; } = true;
         public Reference Reference { get; internal set; }
 
-        public double GetEndParameter(int index) => index == 0 ? _start : _end;
         public XYZ GetEndPoint(int index) => Evaluate(index == 0 ? _start : _end, false);
         public abstract XYZ Evaluate(double parameter, bool normalized);
         protected double Param(double p, bool normalized) => normalized ? _start + p * (_end - _start) : p;
         public abstract XYZ Tangent(double rawParameter);
 
         public virtual double Length => IsBound ? Math.Abs(_end - _start) : double.PositiveInfinity;
-        public double ApproximateLength => Length;
-        public bool IsCyclic => false;
-        public double Period => 0;
 
         public abstract Curve CreateTransformed(Transform transform);
         public abstract Curve CreateReversed();
         public abstract Curve Clone();
-        public void MakeBound(double startParameter, double endParameter) { _start = startParameter; _end = endParameter; IsBound = true; }
-        public void MakeUnbound() { IsBound = false; }
 
         public virtual IList<XYZ> Tessellate()
         {
@@ -64,15 +57,6 @@ namespace Autodesk.Revit.DB
             int n = this is Line ? 1 : this is Arc ? Math.Max(4, (int)Math.Ceiling(Math.Abs(_end - _start) / (Math.PI / 180) - 1e-9)) : 128;
             for (int i = 0; i <= n; i++) pts.Add(Evaluate((double)i / n, true));
             return pts;
-        }
-
-        public Transform ComputeDerivatives(double parameter, bool normalized)
-        {
-            double p = Param(parameter, normalized);
-            var t = Transform.Identity;
-            t.Origin = Evaluate(p, false);
-            t.BasisX = Tangent(p);
-            return t;
         }
 
         public IntersectionResult Project(XYZ point)
@@ -232,11 +216,7 @@ namespace Autodesk.Revit.DB
         public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform) => Create(loop._curves.Select(c => c.CreateTransformed(transform)).ToList());
         public void Append(Curve curve) => _curves.Add(curve);
         public int NumberOfCurves() => _curves.Count;
-        public double GetExactLength() => _curves.Sum(c => c.Length);
-        public bool IsOpen() => _curves.Count == 0 || !_curves[0].GetEndPoint(0).IsAlmostEqualTo(_curves[_curves.Count - 1].GetEndPoint(1), 1e-6);
         public void Transform(Transform transform) { for (int i = 0; i < _curves.Count; i++) _curves[i] = _curves[i].CreateTransformed(transform); }
-        public void Flip() { _curves.Reverse(); for (int i = 0; i < _curves.Count; i++) _curves[i] = _curves[i].CreateReversed(); }
-        public bool HasPlane() => true;
         public Plane GetPlane()
         {
             var pts = _curves.SelectMany(c => c.Tessellate()).ToList();
@@ -331,7 +311,6 @@ namespace Autodesk.Revit.DB
         public IList<double> Weights { get; }
         public IList<double> Knots { get; }
         public int Degree { get; }
-        public bool isRational => Weights.Any(w => Math.Abs(w - 1) > 1e-12);
 
         public static Curve CreateCurve(IList<XYZ> controlPoints, IList<double> weights)
         {

@@ -48,7 +48,6 @@ namespace Autodesk.Revit.DB
         public DisplayUnit DisplayUnitSystem { get; set; } = DisplayUnit.IMPERIAL;
         private Units _units = new Units(UnitSystem.Imperial);
         public Units GetUnits() => _units;
-        public void SetUnits(Units units) { CheckModifiable(); _units = units; }
 
         /// <summary>Stand-in: the view the user works in; UIDocument.ActiveView reads and writes it.</summary>
         public View ActiveView { get; set; }
@@ -136,7 +135,6 @@ namespace Autodesk.Revit.DB
             foreach (var e in _store.Values.OfType<MEPCurve>()) e.UpdateConnectorOrigins();
         }
 
-        public bool AutoJoinElements() => true;
 
         public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId) =>
             Elements.OfType<TextNoteType>().Select(t => t.Id).FirstOrDefault() ?? ElementId.InvalidElementId;
@@ -240,7 +238,6 @@ namespace Autodesk.Revit.DB
             Title = Path.GetFileName(filepath);
             if (IsFamilyDocument) SavedFamilies[PathName] = this;
         }
-        public void Save() { if (!string.IsNullOrEmpty(PathName)) SaveAs(PathName, new SaveAsOptions { OverwriteExistingFile = true }); }
 
         public bool Close() => Close(true);
         public bool Close(bool saveModified)
@@ -256,7 +253,6 @@ namespace Autodesk.Revit.DB
     public class SaveAsOptions
     {
         public bool OverwriteExistingFile { get; set; }
-        public int MaximumBackups { get; set; }
     }
 
     public enum DisplayUnit { IMPERIAL = 1, METRIC = 2 }

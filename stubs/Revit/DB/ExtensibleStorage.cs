@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB.ExtensibleStorage
 {
-    public enum AccessLevel { Public = 1, Vendor = 2, Application = 3 }
-
     public class Schema
     {
         private static readonly Dictionary<Guid, Schema> Registry = new Dictionary<Guid, Schema>();
@@ -16,14 +14,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Guid GUID { get; }
         public string SchemaName { get; }
-        public string VendorId { get; internal set; } = "";
-        public string Documentation { get; internal set; } = "";
-        public AccessLevel ReadAccessLevel { get; internal set; } = AccessLevel.Public;
-        public AccessLevel WriteAccessLevel { get; internal set; } = AccessLevel.Public;
         public bool IsValidObject => true;
 
         public static Schema Lookup(Guid guid) => Registry.TryGetValue(guid, out var s) ? s : null;
-        public static IList<Schema> ListSchemas() => Registry.Values.ToList();
         internal static void Register(Schema s)
         {
             if (Registry.ContainsKey(s.GUID)) throw new Exceptions.ArgumentException("A Schema with this GUID already exists.");
@@ -31,9 +24,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         }
 
         public Field GetField(string fieldName) => FieldList.FirstOrDefault(f => f.FieldName == fieldName);
-        public IList<Field> ListFields() => FieldList.ToList();
-        public bool ReadAccessGranted() => true;
-        public bool WriteAccessGranted() => true;
     }
 
     public enum ContainerType { Simple = 0, Array = 1, Map = 2 }
@@ -47,33 +37,22 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Type ValueType { get; }
         public Type KeyType { get; }
         public ContainerType ContainerType { get; }
-        public string Documentation { get; internal set; } = "";
-        public ForgeTypeId GetSpecTypeId() => SpecTypeId.Length;
     }
 
     public class FieldBuilder
     {
         internal FieldBuilder(string name, Type valueType, ContainerType c, Type keyType) { Name = name; ValueType = valueType; Container = c; KeyType = keyType; }
-        internal string Name; internal Type ValueType; internal ContainerType Container; internal Type KeyType; internal string Doc = "";
-        public FieldBuilder SetDocumentation(string documentation) { Doc = documentation; return this; }
-        public FieldBuilder SetSpec(ForgeTypeId specTypeId) => this;
-        public bool NeedsUnits() => ValueType == typeof(double) || ValueType == typeof(float) || ValueType == typeof(XYZ) || ValueType == typeof(UV);
+        internal string Name; internal Type ValueType; internal ContainerType Container; internal Type KeyType;
     }
 
     public class SchemaBuilder
     {
         private readonly Guid _guid;
         private string _name = "";
-        private string _vendor = "", _doc = "";
-        private AccessLevel _read = AccessLevel.Public, _write = AccessLevel.Public;
         private readonly List<FieldBuilder> _fields = new List<FieldBuilder>();
 
         public SchemaBuilder(Guid guid) { _guid = guid; }
         public SchemaBuilder SetSchemaName(string schemaName) { _name = schemaName; return this; }
-        public SchemaBuilder SetVendorId(string vendorId) { _vendor = vendorId; return this; }
-        public SchemaBuilder SetDocumentation(string documentation) { _doc = documentation; return this; }
-        public SchemaBuilder SetReadAccessLevel(AccessLevel readAccessLevel) { _read = readAccessLevel; return this; }
-        public SchemaBuilder SetWriteAccessLevel(AccessLevel writeAccessLevel) { _write = writeAccessLevel; return this; }
         public bool AcceptableName(string name) => !string.IsNullOrEmpty(name) && (char.IsLetter(name[0]) || name[0] == '_') && name.All(ch => char.IsLetterOrDigit(ch) || ch == '_');
 
         private FieldBuilder Add(string name, Type t, ContainerType c, Type key = null)
@@ -85,14 +64,12 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return fb;
         }
         public FieldBuilder AddSimpleField(string fieldName, Type fieldType) => Add(fieldName, fieldType, ContainerType.Simple);
-        public FieldBuilder AddArrayField(string fieldName, Type fieldType) => Add(fieldName, fieldType, ContainerType.Array);
-        public FieldBuilder AddMapField(string fieldName, Type keyType, Type valueType) => Add(fieldName, valueType, ContainerType.Map, keyType);
 
         public Schema Finish()
         {
             if (!AcceptableName(_name)) throw new Exceptions.ArgumentException("The schema name is not acceptable.");
-            var s = new Schema(_guid, _name) { VendorId = _vendor, Documentation = _doc, ReadAccessLevel = _read, WriteAccessLevel = _write };
-            foreach (var f in _fields) s.FieldList.Add(new Field(s, f.Name, f.ValueType, f.Container, f.KeyType) { Documentation = f.Doc });
+            var s = new Schema(_guid, _name);
+            foreach (var f in _fields) s.FieldList.Add(new Field(s, f.Name, f.ValueType, f.Container, f.KeyType));
             Schema.Register(s);
             return s;
         }
@@ -151,6 +128,5 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             _values[field.FieldName] = value;
         }
 
-        public void Clear(string fieldName) => _values.Remove(fieldName);
     }
 }

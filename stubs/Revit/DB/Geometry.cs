@@ -131,10 +131,8 @@ namespace Autodesk.Revit.DB
         internal Reference(Element element) { ElementId = element?.Id ?? ElementId.InvalidElementId; }
         internal Reference(ElementId id) { ElementId = id; }
         public ElementId ElementId { get; }
-        public ElementId LinkedElementId => ElementId.InvalidElementId;
         public XYZ GlobalPoint { get; internal set; }
         internal GeometryObject GeometryObject { get; set; }
-        public string ConvertToStableRepresentation(Document document) => document.GetElement(ElementId)?.UniqueId + ":0";
     }
 
     public class Face : GeometryObject
@@ -146,32 +144,19 @@ namespace Autodesk.Revit.DB
 
         public Reference Reference { get; internal set; }
         public double Area => Tris.Sum(t => t.AreaVector.GetLength());
-        public bool IsTwoSided => false;
         public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
-        public bool OrientationMatchesSurfaceOrientation => true;
 
         public IList<CurveLoop> GetEdgesAsCurveLoops() => (Loops ?? MeshMath.BoundaryLoops(Tris)).Select(CurveLoop.CreateViaCopy).ToList();
-        public EdgeArrayArray EdgeLoops
-        {
-            get
-            {
-                var arr = new EdgeArrayArray();
-                foreach (var l in GetEdgesAsCurveLoops()) { var ea = new EdgeArray(); foreach (Curve c in l) ea.Append(new Edge(c)); arr.Append(ea); }
-                return arr;
-            }
-        }
-
         public Mesh Triangulate() => new Mesh(Tris);
         public Mesh Triangulate(double levelOfDetail) => new Mesh(Tris);
 
-        public XYZ ComputeNormal(UV point)
+        internal XYZ Normal()
         {
             XYZ s = XYZ.Zero;
             foreach (var t in Tris) s = s + t.AreaVector;
             return s.Normalize();
         }
 
-        public XYZ Evaluate(UV params_) => Tris.Count > 0 ? Tris[0].A : XYZ.Zero;
 
         public IntersectionResult Project(XYZ point)
         {
@@ -231,16 +216,13 @@ namespace Autodesk.Revit.DB
         internal CylindricalFace(List<Tri> tris, List<CurveLoop> loops, XYZ origin, XYZ axis, double radius) : base(tris, loops) { Origin = origin; Axis = axis; Radius = new XYZ(radius, radius, 0); }
         public XYZ Origin { get; }
         public XYZ Axis { get; }
-        public XYZ get_Radius(int index) => Radius;
         internal XYZ Radius { get; }
         internal override Face Transformed(Transform t) => new CylindricalFace(Tris.Select(x => x.Transformed(t)).ToList(), Loops?.Select(l => CurveLoop.CreateViaTransform(l, t)).ToList(), t.OfPoint(Origin), t.OfVector(Axis), Radius.X);
     }
 
     public class SolidCurveIntersectionOptions
     {
-        public SolidCurveIntersectionMode ResultType { get; set; } = SolidCurveIntersectionMode.CurveSegmentsInside;
     }
-    public enum SolidCurveIntersectionMode { CurveSegmentsInside = 0, CurveSegmentsOutside = 1 }
 
     public class SolidCurveIntersection
     {
@@ -259,33 +241,6 @@ namespace Autodesk.Revit.DB
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 
-    public class Edge : GeometryObject
-    {
-        private readonly Curve _curve;
-        internal Edge(Curve curve) { _curve = curve; }
-        public Curve AsCurve() => _curve;
-        public double ApproximateLength => _curve.Length;
-        public IList<XYZ> Tessellate() => _curve.Tessellate();
-    }
-
-    public class EdgeArray : IEnumerable
-    {
-        internal readonly List<Edge> Items = new List<Edge>();
-        public int Size => Items.Count;
-        public void Append(Edge e) => Items.Add(e);
-        public Edge get_Item(int index) => Items[index];
-        public IEnumerator GetEnumerator() => Items.GetEnumerator();
-    }
-
-    public class EdgeArrayArray : IEnumerable
-    {
-        internal readonly List<EdgeArray> Items = new List<EdgeArray>();
-        public int Size => Items.Count;
-        public void Append(EdgeArray e) => Items.Add(e);
-        public EdgeArray get_Item(int index) => Items[index];
-        public IEnumerator GetEnumerator() => Items.GetEnumerator();
-    }
-
     public class Solid : GeometryObject
     {
         internal readonly List<Face> FaceList;
@@ -293,25 +248,7 @@ namespace Autodesk.Revit.DB
 
         internal IEnumerable<Tri> AllTris => FaceList.SelectMany(f => f.Tris);
         public FaceArray Faces { get { var a = new FaceArray(); foreach (var f in FaceList) a.Append(f); return a; } }
-        public EdgeArray Edges { get { var a = new EdgeArray(); foreach (var f in FaceList) foreach (var l in f.GetEdgesAsCurveLoops()) foreach (Curve c in l) a.Append(new Edge(c)); return a; } }
         public double Volume => MeshMath.Volume(AllTris);
-        public double SurfaceArea => FaceList.Sum(f => f.Area);
-        public XYZ ComputeCentroid()
-        {
-            double v = 0; XYZ s = XYZ.Zero;
-            foreach (var t in AllTris)
-            {
-                double tv = t.A.DotProduct(t.B.CrossProduct(t.C)) / 6.0;
-                v += tv; s = s + (t.A + t.B + t.C) * (tv / 4.0);
-            }
-            return Math.Abs(v) < 1e-15 ? XYZ.Zero : s / v;
-        }
-        public BoundingBoxXYZ GetBoundingBox()
-        {
-            var pts = AllTris.SelectMany(t => new[] { t.A, t.B, t.C }).ToList();
-            if (pts.Count == 0) return new BoundingBoxXYZ();
-            return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
-        }
 
         public SolidCurveIntersection IntersectWithCurve(Curve curve, SolidCurveIntersectionOptions options)
         {
@@ -393,7 +330,7 @@ namespace Autodesk.Revit.DB
                 foreach (var f in faces) f.Tris = f.Tris.Select(t => t.Flipped).ToList();
             foreach (var f in faces.OfType<PlanarFace>().ToList())
             {
-                XYZ n = f.ComputeNormal(null);
+                XYZ n = f.Normal();
                 if (!n.IsZeroLength() && n.DotProduct(f.FaceNormal) < 0)
                 {
                     int i = faces.IndexOf(f);
@@ -410,8 +347,6 @@ namespace Autodesk.Revit.DB
         internal Mesh(IEnumerable<Tri> tris) { _tris = tris.ToList(); }
         public int NumTriangles => _tris.Count;
         public MeshTriangle get_Triangle(int idx) => new MeshTriangle(_tris[idx]);
-        public IList<XYZ> Vertices => _tris.SelectMany(t => new[] { t.A, t.B, t.C }).Distinct(new XYZComparer()).ToList();
-        public bool IsClosed => MeshMath.BoundaryLoops(_tris).Count == 0;
         public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
         internal IEnumerable<Tri> Tris => _tris;
 
@@ -437,12 +372,6 @@ namespace Autodesk.Revit.DB
         public IEnumerator<GeometryObject> GetEnumerator() => _objs.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => _objs.GetEnumerator();
         public GeometryElement GetTransformed(Transform transform) => new GeometryElement(_objs.Select(o => TransformObject(o, transform)));
-        public BoundingBoxXYZ GetBoundingBox()
-        {
-            var pts = _objs.SelectMany(PointsOf).ToList();
-            if (pts.Count == 0) return new BoundingBoxXYZ();
-            return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
-        }
 
         internal static IEnumerable<XYZ> PointsOf(GeometryObject g)
         {
@@ -482,10 +411,8 @@ namespace Autodesk.Revit.DB
         { Symbol = symbol; SymbolGeometryList = symbolGeometry.ToList(); Transform = transform; }
         public Element Symbol { get; }
         public Transform Transform { get; }
-        public GeometryElement SymbolGeometry => GetSymbolGeometry();
-        public GeometryElement GetSymbolGeometry() => new GeometryElement(SymbolGeometryList);
+        public GeometryElement SymbolGeometry => new GeometryElement(SymbolGeometryList);
         public GeometryElement GetInstanceGeometry() => new GeometryElement(SymbolGeometryList).GetTransformed(Transform);
-        public GeometryElement GetInstanceGeometry(Transform transform) => new GeometryElement(SymbolGeometryList).GetTransformed(transform.Multiply(Transform));
     }
 
     public class Point : GeometryObject

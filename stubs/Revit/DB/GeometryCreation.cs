@@ -212,7 +212,6 @@ namespace Autodesk.Revit.DB
     public static class SolidUtils
     {
         public static Solid CreateTransformed(Solid solid, Transform transform) => solid.Transformed(transform);
-        public static Solid Clone(Solid solid) => solid.Transformed(Transform.Identity);
     }
 
     public static class BooleanOperationsUtils
@@ -338,7 +337,6 @@ namespace Autodesk.Revit.DB
         private readonly List<GeometryObject> _objs;
         internal TessellatedShapeBuilderResult(List<GeometryObject> objs, TessellatedShapeBuilderOutcome outcome) { _objs = objs; Outcome = outcome; }
         public TessellatedShapeBuilderOutcome Outcome { get; }
-        public bool AreObjectsAvailable => _objs.Count > 0;
         public IList<GeometryObject> GetGeometricalObjects() => _objs.ToList();
     }
 
@@ -350,7 +348,6 @@ namespace Autodesk.Revit.DB
 
         public string ApplicationId { get; set; } = "";
         public string ApplicationDataId { get; set; } = "";
-        public DirectShapeTargetViewType TargetViewType { get; private set; }
 
         public static DirectShape CreateElement(Document document, ElementId categoryId)
         {
@@ -373,9 +370,6 @@ namespace Autodesk.Revit.DB
             Document.CheckModifiable();
             GeometryObjects.Clear();
             GeometryObjects.AddRange(shape);
-            TargetViewType = viewType;
         }
-        public void AppendShape(IList<GeometryObject> shape) { Document.CheckModifiable(); GeometryObjects.AddRange(shape); }
-        public void SetName(string name) => Name = name;
     }
 }

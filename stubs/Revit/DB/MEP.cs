@@ -7,7 +7,6 @@ using System.Linq;
 namespace Autodesk.Revit.DB
 {
     public enum ConnectorType { Invalid = 0, End = 1, Curve = 2, Physical = 19, Logical = 64 }
-    public enum Domain { DomainUndefined = 0, DomainHvac = 1, DomainElectrical = 2, DomainPiping = 3, DomainCableTrayConduit = 4 }
     public enum ConnectorProfileType { Invalid = -1, Round = 0, Rectangular = 1, Oval = 2 }
     public enum MEPSystemClassification { UndefinedSystemClassification = 0, OtherPipe = 21 }
     public enum RoutingPreferenceRuleGroupType { Undefined = -1, Segments = 0, Elbows = 1, Junctions = 2, Crosses = 3, Transitions = 4, Unions = 5, MechanicalJoints = 6, TransitionsRectangularToRound = 7, TransitionsRectangularToOval = 8, TransitionsOvalToRound = 9, Caps = 10 }
@@ -30,12 +29,10 @@ namespace Autodesk.Revit.DB
         public double Radius { get; set; }
         public double Diameter { get => Radius * 2; set => Radius = value / 2; }
         public ConnectorType ConnectorType { get; internal set; } = ConnectorType.End;
-        public Domain Domain => Domain.DomainPiping;
         public ConnectorProfileType Shape => ConnectorProfileType.Round;
         public bool IsConnected => ConnectedTo.Count > 0;
         public MEPSystem MEPSystem => null;
         public Plumbing.PipeSystemType PipeSystemType => Plumbing.PipeSystemType.OtherPipe;
-        public double Angle => 0;
 
         public Transform CoordinateSystem
         {
@@ -66,7 +63,6 @@ namespace Autodesk.Revit.DB
             connector.ConnectedTo.Remove(this);
         }
 
-        public bool IsConnectedTo(Connector connector) => ConnectedTo.Contains(connector);
     }
 
     public class ConnectorSet : IEnumerable
@@ -97,7 +93,6 @@ namespace Autodesk.Revit.DB
         internal ConnectorManager(Element owner) { Owner = owner; }
         public Element Owner { get; }
         public ConnectorSet Connectors { get { var s = new ConnectorSet(); foreach (var c in List) s.Insert(c); return s; } }
-        public ConnectorSet UnusedConnectors { get { var s = new ConnectorSet(); foreach (var c in List.Where(c => !c.IsConnected)) s.Insert(c); return s; } }
         public Connector Lookup(int index) => List.FirstOrDefault(c => c.Id == index);
         internal Connector Add(XYZ origin, XYZ outward, double radius) { var c = new Connector(this, List.Count, origin, outward, radius); List.Add(c); return c; }
     }
@@ -138,8 +133,6 @@ namespace Autodesk.Revit.DB
             set { foreach (var c in ConnectorManager.List) c.Radius = value / 2; }
         }
         public MEPSystem MEPSystem => null;
-        public Level ReferenceLevel => Document.GetElement(LevelId) as Level;
-        public double LevelOffset => (Location as LocationCurve).Curve.GetEndPoint(0).Z - (ReferenceLevel?.Elevation ?? 0);
 
         internal void UpdateConnectorOrigins()
         {
@@ -172,13 +165,11 @@ namespace Autodesk.Revit.DB
     {
         public MEPSize(double nominalDiameter, double innerDiameter, double outerDiameter, bool usedInSizeLists, bool usedInSizing)
         {
-            NominalDiameter = nominalDiameter; InnerDiameter = innerDiameter; OuterDiameter = outerDiameter; UsedInSizeLists = usedInSizeLists; UsedInSizing = usedInSizing;
+            NominalDiameter = nominalDiameter; InnerDiameter = innerDiameter; OuterDiameter = outerDiameter; 
         }
         public double NominalDiameter { get; }
         public double InnerDiameter { get; }
         public double OuterDiameter { get; }
-        public bool UsedInSizeLists { get; }
-        public bool UsedInSizing { get; }
     }
 
     public abstract class Segment : Element
@@ -187,8 +178,6 @@ namespace Autodesk.Revit.DB
         protected Segment(Document doc, BuiltInCategory cat) : base(doc, cat) { }
         public ICollection<MEPSize> GetSizes() => _sizes.ToList();
         public void AddSize(MEPSize size) { Document.CheckModifiable(); _sizes.RemoveAll(s => Math.Abs(s.NominalDiameter - size.NominalDiameter) < 1e-9); _sizes.Add(size); }
-        public void RemoveSize(double nominalDiameter) { Document.CheckModifiable(); _sizes.RemoveAll(s => Math.Abs(s.NominalDiameter - nominalDiameter) < 1e-9); }
-        public double Roughness { get; set; }
     }
 
     public abstract class RoutingCriterionBase { }
@@ -199,7 +188,6 @@ namespace Autodesk.Revit.DB
         public double MinimumSize { get; set; }
         public double MaximumSize { get; set; }
         public static PrimarySizeCriterion All() => new PrimarySizeCriterion(0, double.MaxValue);
-        public static PrimarySizeCriterion None() => new PrimarySizeCriterion(0, 0);
         internal bool Accepts(double size) => size >= MinimumSize - 1e-9 && size <= MaximumSize + 1e-9;
     }
 
@@ -209,8 +197,6 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<RoutingCriterionBase> Criteria = new List<RoutingCriterionBase>();
         public void AddCriterion(RoutingCriterionBase criterion) => Criteria.Add(criterion);
-        public int NumberOfCriteria => Criteria.Count;
-        public RoutingCriterionBase GetCriterion(int index) => Criteria[index];
         public RoutingPreferenceRule(ElementId MEPPartId, string description) { this.MEPPartId = MEPPartId; Description = description; }
         public ElementId MEPPartId { get; set; }
         public string Description { get; set; }
@@ -222,7 +208,6 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<RoutingPreferenceRuleGroupType, List<RoutingPreferenceRule>> _rules = new Dictionary<RoutingPreferenceRuleGroupType, List<RoutingPreferenceRule>>();
         private List<RoutingPreferenceRule> Group(RoutingPreferenceRuleGroupType g) { if (!_rules.TryGetValue(g, out var l)) _rules[g] = l = new List<RoutingPreferenceRule>(); return l; }
         public int GetNumberOfRules(RoutingPreferenceRuleGroupType groupType) => Group(groupType).Count;
-        public RoutingPreferenceRule GetRule(RoutingPreferenceRuleGroupType groupType, int index) => Group(groupType)[index];
         public void AddRule(RoutingPreferenceRuleGroupType groupType, RoutingPreferenceRule rule) => Group(groupType).Add(rule);
         public void AddRule(RoutingPreferenceRuleGroupType groupType, RoutingPreferenceRule rule, int index) => Group(groupType).Insert(index, rule);
         public void RemoveRule(RoutingPreferenceRuleGroupType groupType, int index) => Group(groupType).RemoveAt(index);

@@ -9,7 +9,6 @@ namespace Autodesk.Revit.DB
     {
         private Level(Document doc, double elevation) : base(doc, BuiltInCategory.OST_Levels) { Elevation = elevation; Name = "Level " + (doc.Elements.OfType<Level>().Count()); }
         public double Elevation { get; set; }
-        public double ProjectElevation => Elevation;
         public static Level Create(Document document, double elevation) => new Level(document, elevation);
         public override bool Equals(object obj) => obj is Level l && l.Id == Id && l.Document == Document;
         public override int GetHashCode() => Id.GetHashCode();
@@ -24,7 +23,6 @@ namespace Autodesk.Revit.DB
             Name = n.ToString();
         }
         public Curve Curve { get; }
-        public bool IsCurved => Curve is Arc;
         public static Grid Create(Document document, Line line) => new Grid(document, line);
         public static Grid Create(Document document, Arc arc) => new Grid(document, arc);
     }
@@ -37,17 +35,10 @@ namespace Autodesk.Revit.DB
         private readonly HashSet<long> _hidden = new HashSet<long>();
         protected internal View(Document doc, ViewType type) : base(doc, BuiltInCategory.OST_Views) { ViewType = type; }
         public ViewType ViewType { get; }
-        public ViewDiscipline Discipline { get; set; } = ViewDiscipline.Coordination;
         public bool IsTemplate => false;
+        public ViewDiscipline Discipline { get; set; } = ViewDiscipline.Coordination;
         public Level GenLevel { get; internal set; }
         public SketchPlane SketchPlane { get; set; }
-        public int Scale { get; set; } = 100;
-        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Coarse;
-        public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;
-        public XYZ ViewDirection { get; internal set; } = XYZ.BasisZ;
-        public XYZ UpDirection { get; internal set; } = XYZ.BasisY;
-        public XYZ RightDirection { get; internal set; } = XYZ.BasisX;
-        public XYZ Origin { get; internal set; } = XYZ.Zero;
 
         public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrideGraphicSettings)
         {
@@ -62,12 +53,10 @@ namespace Autodesk.Revit.DB
 
     public enum ViewDiscipline { Architectural = 1, Structural = 2, Mechanical = 4, Electrical = 8, Plumbing = 16, Coordination = 4095 }
 
-    public enum DisplayStyle { Undefined = 0, Wireframe = 1, HLR = 2, Shading = 3, ShadingWithEdges = 4, Rendering = 5, Realistic = 6 }
 
     public class View3D : View
     {
-        private View3D(Document doc) : base(doc, ViewType.ThreeD) { ViewDirection = new XYZ(-1, 1, -1).Normalize(); }
-        public bool IsPerspective => false;
+        private View3D(Document doc) : base(doc, ViewType.ThreeD) { }
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
         {
             if (!(document.GetElement(viewFamilyTypeId) is ViewFamilyType vft) || vft.ViewFamily != ViewFamily.ThreeDimensional)
@@ -172,13 +161,11 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public enum WallKind { Unknown = -1, Basic = 0, Curtain = 1, Stacked = 2 }
 
     public class WallType : ElementType
     {
         internal WallType(Document doc, string name, double width) : base(doc, BuiltInCategory.OST_Walls) { Name = name; Width = width; }
         public double Width { get; set; }
-        public WallKind Kind => WallKind.Basic;
     }
 
     public class HostObject : Element
@@ -204,6 +191,7 @@ namespace Autodesk.Revit.DB
         public bool Flipped { get; private set; }
         public bool Structural { get; }
         internal double Offset { get; }
+        public void Flip() { Flipped = !Flipped; }
         public XYZ Orientation
         {
             get
@@ -214,18 +202,12 @@ namespace Autodesk.Revit.DB
                 return Flipped ? -o : o;
             }
         }
-        public void Flip() { Flipped = !Flipped; }
 
         public static Wall Create(Document document, Curve curve, ElementId wallTypeId, ElementId levelId, double height, double offset, bool flip, bool structural)
         {
             if (!(document.GetElement(wallTypeId) is WallType)) throw new Exceptions.ArgumentException("The wall type is not valid.");
             if (!(document.GetElement(levelId) is Level)) throw new Exceptions.ArgumentException("The level is not valid.");
             return new Wall(document, curve, wallTypeId, levelId, height, offset, flip, structural);
-        }
-        public static Wall Create(Document document, Curve curve, ElementId levelId, bool structural)
-        {
-            var wt = document.Elements.OfType<WallType>().FirstOrDefault() ?? throw new Exceptions.ArgumentException("There is no wall type.");
-            return new Wall(document, curve, wt.Id, levelId, 10.0, 0, false, structural);
         }
         public static Wall Create(Document document, IList<Curve> profile, ElementId wallTypeId, ElementId levelId, bool structural)
         {
@@ -313,7 +295,6 @@ namespace Autodesk.Revit.DB
         public Color SurfaceBackgroundPatternColor { get; private set; } = InvalidColor();
         public Color CutBackgroundPatternColor { get; private set; } = InvalidColor();
         public ElementId SurfaceForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
-        public ElementId ProjectionLinePatternId { get; private set; } = ElementId.InvalidElementId;
         public int Transparency { get; private set; }
         private static Color InvalidColor() => Color.InvalidColorValue;
 
@@ -323,31 +304,16 @@ namespace Autodesk.Revit.DB
         public OverrideGraphicSettings SetSurfaceBackgroundPatternColor(Color color) { SurfaceBackgroundPatternColor = color; return this; }
         public OverrideGraphicSettings SetCutBackgroundPatternColor(Color color) { CutBackgroundPatternColor = color; return this; }
         public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId fillPatternId) { SurfaceForegroundPatternId = fillPatternId; return this; }
-        public OverrideGraphicSettings SetProjectionLinePatternId(ElementId linePatternId) { ProjectionLinePatternId = linePatternId; return this; }
         public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { Transparency = transparency; return this; }
-    }
-
-    public enum FillPatternTarget { Drafting = 0, Model = 1 }
-
-    public class FillPattern
-    {
-        public FillPattern(string name, FillPatternTarget target) { Name = name; Target = target; }
-        public string Name { get; }
-        public FillPatternTarget Target { get; }
-        public bool IsSolidFill => Name.IndexOf("Solid", StringComparison.OrdinalIgnoreCase) >= 0;
     }
 
     public class FillPatternElement : Element
     {
-        private readonly FillPattern _pattern;
-        internal FillPatternElement(Document doc, FillPattern pattern) : base(doc, BuiltInCategory.INVALID) { _pattern = pattern; Name = pattern.Name; }
-        public FillPattern GetFillPattern() => _pattern;
-        public static FillPatternElement Create(Document document, FillPattern fillPattern) => new FillPatternElement(document, fillPattern);
+        internal FillPatternElement(Document doc, string name) : base(doc, BuiltInCategory.INVALID) { Name = name; }
     }
 
     public class LinePatternElement : Element
     {
         internal LinePatternElement(Document doc, string name) : base(doc, BuiltInCategory.INVALID) { Name = name; }
-        public static ElementId GetSolidPatternId() => new ElementId(-3000010L);
     }
 }

@@ -47,7 +47,6 @@ namespace Autodesk.Revit.DB
         private readonly Reference _r;
         public double Proximity { get; }
         public Reference GetReference() => _r;
-        public Transform GetInstanceTransform() => Transform.Identity;
     }
 
     /// <summary>Casts rays against the triangles of the elements passing the filter (bounding boxes where an element has no geometry).</summary>
@@ -57,7 +56,6 @@ namespace Autodesk.Revit.DB
         private readonly View3D _view;
         public ReferenceIntersector(ElementFilter filter, FindReferenceTarget targetType, View3D view3d) { _filter = filter; TargetType = targetType; _view = view3d ?? throw new Exceptions.ArgumentException("The view is null."); }
         public FindReferenceTarget TargetType { get; set; }
-        public bool FindReferencesInRevitLinks { get; set; }
 
         public IList<ReferenceWithContext> Find(XYZ origin, XYZ direction)
         {
@@ -122,7 +120,6 @@ namespace Autodesk.Revit.DB
     {
         private static readonly string[] Functions = { "sin", "cos", "tan", "asin", "acos", "atan", "sqrt", "abs", "round", "roundup", "rounddown", "exp", "ln", "log", "pi", "if", "and", "or", "not" };
         public static IList<string> GetFunctions() => Functions.ToList();
-        public static IList<string> GetOperators() => new List<string> { "+", "-", "*", "/", "^", "=", "<", ">" };
 
         public static string Validate(ElementId parameterId, Document familyDocument, string formula)
         {
@@ -188,8 +185,6 @@ namespace Autodesk.Revit.DB
     {
         public static string GetLabelForUnit(ForgeTypeId unitTypeId) =>
             unitTypeId.TypeId.Contains(":feet") ? "Feet" : unitTypeId.TypeId.Contains(":degrees") ? "Degrees" : unitTypeId.TypeId.Contains(":millimeters") ? "Millimeters" : "";
-        public static string GetLabelForSpec(ForgeTypeId specTypeId) => specTypeId == SpecTypeId.Length ? "Length" : specTypeId == SpecTypeId.Angle ? "Angle" : "Text";
-        public static string GetLabelForGroup(ForgeTypeId groupTypeId) => groupTypeId == GroupTypeId.Geometry ? "Dimensions" : groupTypeId == GroupTypeId.Text ? "Text" : "Other";
     }
 }
 
@@ -198,7 +193,6 @@ namespace Autodesk.Revit.DB.Plumbing
     public class PipeSettings : Element
     {
         private PipeSettings(Document doc) : base(doc, BuiltInCategory.INVALID) { }
-        public double FittingAngleUsage => 0;
         public static PipeSettings GetPipeSettings(Document document)
         {
             var s = document.Elements.OfType<PipeSettings>().FirstOrDefault();
@@ -228,8 +222,6 @@ namespace Autodesk.Revit.DB.Plumbing
             }
             return any;
         }
-        public static bool HasOpenConnector(Document document, ElementId elemId) =>
-            (document.GetElement(elemId) as MEPCurve)?.ConnectorManager.List.Any(c => !c.IsConnected) ?? false;
     }
 }
 

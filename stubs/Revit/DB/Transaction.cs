@@ -19,9 +19,6 @@ namespace Autodesk.Revit.DB
         public bool IsValidObject => true;
         public TransactionStatus GetStatus() => _status;
         public bool HasStarted() => _status == TransactionStatus.Started;
-        public bool HasEnded() => _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack;
-        public string GetName() => Name;
-        public void SetName(string name) => Name = name;
 
         public TransactionStatus Start(string name) { Name = name; return Start(); }
         public TransactionStatus Start()
@@ -106,7 +103,6 @@ namespace Autodesk.Revit.DB
         public TransactionGroup(Document document) : this(document, "") { }
         public TransactionGroup(Document document, string name) { _doc = document; Name = name; }
         public string Name { get; private set; }
-        public bool IsFailureHandlingForcedModal { get; set; }
         public TransactionStatus GetStatus() => _status;
         public bool HasStarted() => _status == TransactionStatus.Started;
         public TransactionStatus Start(string name) { Name = name; return Start(); }
@@ -131,10 +127,7 @@ namespace Autodesk.Revit.DB
     {
         internal IFailuresPreprocessor Preprocessor;
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor) { Preprocessor = preprocessor; return this; }
-        public IFailuresPreprocessor GetFailuresPreprocessor() => Preprocessor;
         public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) => this;
-        public FailureHandlingOptions SetForcedModalHandling(bool forcedModal) => this;
-        public FailureHandlingOptions SetDelayedMiniWarnings(bool delayed) => this;
     }
 
     public interface IFailuresPreprocessor
@@ -150,8 +143,6 @@ namespace Autodesk.Revit.DB
         public IList<FailureMessageAccessor> GetFailureMessages() => Messages.ToList();
         public void DeleteWarning(FailureMessageAccessor failure) => Messages.Remove(failure);
         public void DeleteAllWarnings() => Messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
-        public void ResolveFailure(FailureMessageAccessor failure) => Messages.Remove(failure);
-        public FailureSeverity GetSeverity() => Messages.Count == 0 ? FailureSeverity.None : Messages.Max(m => m.GetSeverity());
     }
 
     public class FailureMessageAccessor

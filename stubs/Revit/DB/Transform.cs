@@ -15,11 +15,8 @@ namespace Autodesk.Revit.DB
         public XYZ BasisX { get; set; }
         public XYZ BasisY { get; set; }
         public XYZ BasisZ { get; set; }
-        public XYZ get_Basis(int dimension) => dimension == 0 ? BasisX : dimension == 1 ? BasisY : BasisZ;
 
         public static Transform Identity => new Transform();
-        public bool IsIdentity => Origin.IsZeroLength() && BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
-        public bool IsTranslation => BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
         public double Scale => BasisX.GetLength();
         public double Determinant => BasisX.TripleProduct(BasisY, BasisZ);
 
@@ -40,15 +37,6 @@ namespace Autodesk.Revit.DB
             return t;
         }
 
-        public static Transform CreateReflection(Plane plane)
-        {
-            XYZ n = plane.Normal.Normalize();
-            Func<XYZ, XYZ> refl = v => v.Subtract(n.Multiply(2 * v.DotProduct(n)));
-            var t = new Transform { BasisX = refl(XYZ.BasisX), BasisY = refl(XYZ.BasisY), BasisZ = refl(XYZ.BasisZ) };
-            t.Origin = plane.Origin.Subtract(t.OfVector(plane.Origin));
-            return t;
-        }
-
         public XYZ OfVector(XYZ v) => BasisX.Multiply(v.X).Add(BasisY.Multiply(v.Y)).Add(BasisZ.Multiply(v.Z));
         public XYZ OfPoint(XYZ p) => Origin.Add(OfVector(p));
 
@@ -61,7 +49,6 @@ namespace Autodesk.Revit.DB
         };
         public static Transform operator *(Transform left, Transform right) => left.Multiply(right);
 
-        public Transform ScaleBasis(double scale) => new Transform { Origin = Origin, BasisX = BasisX * scale, BasisY = BasisY * scale, BasisZ = BasisZ * scale };
 
         public Transform Inverse
         {
@@ -83,7 +70,6 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public bool AlmostEqual(Transform other) => Origin.IsAlmostEqualTo(other.Origin) && BasisX.IsAlmostEqualTo(other.BasisX) && BasisY.IsAlmostEqualTo(other.BasisY) && BasisZ.IsAlmostEqualTo(other.BasisZ);
     }
 
     public class Plane : Surface
@@ -116,36 +102,16 @@ namespace Autodesk.Revit.DB
             return new Plane(n, point1, x);
         }
 
-        public static Plane CreateByOriginAndBasis(XYZ origin, XYZ basisX, XYZ basisY) => new Plane(basisX.CrossProduct(basisY), origin, basisX);
 
-        public void Project(XYZ point, out UV uv, out double distance)
-        {
-            XYZ d = point - Origin;
-            uv = new UV(d.DotProduct(XVec), d.DotProduct(YVec));
-            distance = Math.Abs(d.DotProduct(Normal));
-        }
     }
 
     public abstract class Surface : GeometryObject { }
 
     public class BoundingBoxXYZ
     {
-        public BoundingBoxXYZ() { Min = XYZ.Zero; Max = XYZ.Zero; Transform = Transform.Identity; Enabled = true; }
+        public BoundingBoxXYZ() { Min = XYZ.Zero; Max = XYZ.Zero; Transform = Transform.Identity; }
         public XYZ Min { get; set; }
         public XYZ Max { get; set; }
         public Transform Transform { get; set; }
-        public bool Enabled { get; set; }
-        public XYZ get_Min(int dimension) => Min;
-        public XYZ get_Max(int dimension) => Max;
-    }
-
-    public class Outline
-    {
-        public Outline(XYZ minimumPoint, XYZ maximumPoint) { MinimumPoint = minimumPoint; MaximumPoint = maximumPoint; }
-        public XYZ MinimumPoint { get; set; }
-        public XYZ MaximumPoint { get; set; }
-        public bool Contains(XYZ point, double tolerance) =>
-            point.X >= MinimumPoint.X - tolerance && point.Y >= MinimumPoint.Y - tolerance && point.Z >= MinimumPoint.Z - tolerance &&
-            point.X <= MaximumPoint.X + tolerance && point.Y <= MaximumPoint.Y + tolerance && point.Z <= MaximumPoint.Z + tolerance;
     }
 }

@@ -1,4 +1,4 @@
-// Revit API stand-in: XYZ and UV points/vectors with real vector maths.
+// Revit API stand-in: XYZ points/vectors with real vector maths.
 using System;
 
 namespace Autodesk.Revit.DB
@@ -45,14 +45,6 @@ namespace Autodesk.Revit.DB
             double c = Math.Max(-1.0, Math.Min(1.0, DotProduct(source) / d));
             return Math.Acos(c);
         }
-        public double AngleOnPlaneTo(XYZ right, XYZ normal)
-        {
-            XYZ n = normal.Normalize();
-            XYZ a = Subtract(n.Multiply(DotProduct(n)));
-            XYZ b = right.Subtract(n.Multiply(right.DotProduct(n)));
-            double ang = Math.Atan2(a.CrossProduct(b).DotProduct(n), a.DotProduct(b));
-            return ang < 0 ? ang + 2 * Math.PI : ang;
-        }
 
         public static XYZ operator +(XYZ a, XYZ b) => a.Add(b);
         public static XYZ operator -(XYZ a, XYZ b) => a.Subtract(b);
@@ -64,25 +56,4 @@ namespace Autodesk.Revit.DB
         public override string ToString() => $"({X:0.000000000}, {Y:0.000000000}, {Z:0.000000000})";
     }
 
-    public class UV
-    {
-        public UV() { }
-        public UV(double u, double v) { U = u; V = v; }
-        public double U { get; }
-        public double V { get; }
-        public static UV Zero => new UV(0, 0);
-        public static UV BasisU => new UV(1, 0);
-        public static UV BasisV => new UV(0, 1);
-        public UV Add(UV source) => new UV(U + source.U, V + source.V);
-        public UV Subtract(UV source) => new UV(U - source.U, V - source.V);
-        public UV Multiply(double value) => new UV(U * value, V * value);
-        public double GetLength() => Math.Sqrt(U * U + V * V);
-        public double DistanceTo(UV source) => Subtract(source).GetLength();
-        public UV Normalize() { double l = GetLength(); return l < 1e-12 ? new UV(0, 0) : new UV(U / l, V / l); }
-        public bool IsAlmostEqualTo(UV source) => DistanceTo(source) < 1e-9;
-        public static UV operator +(UV a, UV b) => a.Add(b);
-        public static UV operator -(UV a, UV b) => a.Subtract(b);
-        public static UV operator *(UV a, double v) => a.Multiply(v);
-        public override string ToString() => $"({U:0.000000000}, {V:0.000000000})";
-    }
 }
