@@ -33,13 +33,6 @@ namespace Autodesk.Revit.ApplicationServices
             return new DefinitionFile(SharedParametersFilename);
         }
 
-        public Document NewProjectDocument(string templateFileName)
-        {
-            var doc = new Document(this, "Project" + (Documents.Size + 1));
-            DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(doc));
-            return doc;
-        }
-
         public Document NewFamilyDocument(string templateFileName)
         {
             if (string.IsNullOrEmpty(templateFileName) || !File.Exists(templateFileName))

@@ -133,6 +133,5 @@ namespace Autodesk.Revit.Creation
         public CategorySet NewCategorySet() => new CategorySet();
         public InstanceBinding NewInstanceBinding(CategorySet categorySet) => new InstanceBinding(categorySet);
         public TypeBinding NewTypeBinding(CategorySet categorySet) => new TypeBinding(categorySet);
-        public XYZ NewXYZ(double x, double y, double z) => new XYZ(x, y, z);
     }
 }

@@ -212,19 +212,6 @@ namespace Autodesk.Revit.DB
 
         public Family LoadFamily(Document targetDocument) => LoadFamily(targetDocument, null);
 
-        public Document EditFamily(Family loadedFamily)
-        {
-            if (IsModifiable) throw new Exceptions.InvalidOperationException("The document is currently modifiable.");
-            var doc = new Document(Application, loadedFamily.Name + ".rfa", true);
-            doc.OwnerFamily = null;
-            doc.OpenTransactions++;
-            doc.OwnerFamily = new Family(doc, loadedFamily.Name);
-            foreach (var s in Elements.OfType<FamilySymbol>().Where(s => s.Family == loadedFamily))
-                doc.FamilyManager.NewType(s.Name);
-            doc.OpenTransactions--;
-            return doc;
-        }
-
         // ---- files ----
         public void SaveAs(string filepath) => SaveAs(filepath, new SaveAsOptions());
         public void SaveAs(string filepath, SaveAsOptions options)

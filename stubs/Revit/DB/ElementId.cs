@@ -19,7 +19,6 @@ namespace Autodesk.Revit.DB
         public override bool Equals(object obj) => Equals(obj as ElementId);
         public override int GetHashCode() => Value.GetHashCode();
         public int CompareTo(ElementId other) => Value.CompareTo(other.Value);
-        public int Compare(ElementId id) => CompareTo(id);
         public static bool operator ==(ElementId a, ElementId b) => a is null ? b is null : a.Equals(b);
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
         public static bool operator <(ElementId a, ElementId b) => a.Value < b.Value;

@@ -198,15 +198,10 @@ namespace Autodesk.Revit.DB
         internal PlanarFace(List<Tri> tris, List<CurveLoop> loops, XYZ normal, XYZ origin) : base(tris, loops)
         {
             FaceNormal = normal.Normalize(); Origin = origin;
-            XVector = Math.Abs(FaceNormal.Z) < 0.9 ? XYZ.BasisZ.CrossProduct(FaceNormal).Normalize() : FaceNormal.CrossProduct(XYZ.BasisY).CrossProduct(FaceNormal).Normalize();
-            if (XVector.IsZeroLength()) XVector = XYZ.BasisX;
-            YVector = FaceNormal.CrossProduct(XVector);
         }
         public XYZ FaceNormal { get; }
         internal bool IsCapFace;
         public XYZ Origin { get; }
-        public XYZ XVector { get; }
-        public XYZ YVector { get; }
         internal override Face Transformed(Transform t) =>
             new PlanarFace(Tris.Select(x => x.Transformed(t)).ToList(), Loops?.Select(l => CurveLoop.CreateViaTransform(l, t)).ToList(), t.OfVector(FaceNormal), t.OfPoint(Origin));
     }

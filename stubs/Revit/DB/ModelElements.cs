@@ -127,7 +127,6 @@ namespace Autodesk.Revit.DB
     }
 
     public enum HorizontalTextAlignment { Left = 1, Center = 2, Right = 3 }
-    public enum VerticalTextAlignment { Top = 1, Middle = 2, Bottom = 3 }
 
     public class TextNoteOptions
     {
@@ -136,7 +135,6 @@ namespace Autodesk.Revit.DB
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
         public double Rotation { get; set; }
         public HorizontalTextAlignment HorizontalAlignment { get; set; } = HorizontalTextAlignment.Left;
-        public VerticalTextAlignment VerticalAlignment { get; set; } = VerticalTextAlignment.Top;
     }
 
     public class TextNote : Element
@@ -245,13 +243,6 @@ namespace Autodesk.Revit.DB
             Name = "Group " + doc.Elements.OfType<Group>().Count();
         }
         public IList<ElementId> GetMemberIds() => _members.ToList();
-        public ICollection<ElementId> UngroupMembers()
-        {
-            Document.CheckModifiable();
-            foreach (var id in _members) { var e = Document.GetElement(id); if (e != null) e.GroupId = ElementId.InvalidElementId; }
-            Document.Delete(Id);
-            return _members.ToList();
-        }
     }
 
     public class Color

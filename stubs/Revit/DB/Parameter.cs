@@ -27,7 +27,6 @@ namespace Autodesk.Revit.DB
         public Guid GUID => (Definition as ExternalDefinition)?.GUID ?? throw new Exceptions.InvalidOperationException("The parameter is not a shared parameter.");
         public ElementId Id => Definition is InternalDefinition d && d.BuiltInParameter != BuiltInParameter.INVALID ? new ElementId(d.BuiltInParameter) : Definition.Id;
         public bool HasValue => Raw != null;
-        public bool UserModifiable => !IsReadOnly;
 
         private object Raw => Getter != null ? Getter() : _value;
 
@@ -68,18 +67,6 @@ namespace Autodesk.Revit.DB
         public bool Set(string value) => StorageType == StorageType.String ? Store(value) : throw new Exceptions.InvalidOperationException("The storage type of the parameter is not String.");
         public bool Set(ElementId value) => StorageType == StorageType.ElementId ? Store(value) : throw new Exceptions.InvalidOperationException("The storage type of the parameter is not ElementId.");
 
-        public bool SetValueString(string text)
-        {
-            if (StorageType == StorageType.Double)
-            {
-                if (!UnitFormatUtils.TryParse(Element?.Document?.GetUnits() ?? new Units(UnitSystem.Imperial), Definition.GetDataType(), text, out double v)) return false;
-                return Set(v);
-            }
-            if (StorageType == StorageType.Integer) return int.TryParse(text, out int i) && Set(i);
-            if (StorageType == StorageType.String) return Set(text);
-            return false;
-        }
-
         internal Parameter CopyTo(Element owner) => new Parameter(owner, Definition, StorageType, IsReadOnly) { _value = Raw };
         internal void InitValue(object v) { _value = v; }
     }
@@ -109,7 +96,6 @@ namespace Autodesk.Revit.DB
     {
         internal InternalDefinition(string name, ForgeTypeId dataType, BuiltInParameter bip) : base(name, dataType) { BuiltInParameter = bip; }
         public BuiltInParameter BuiltInParameter { get; }
-        public bool VariesAcrossGroups => false;
     }
 
     public class ExternalDefinition : Definition
