@@ -1,4 +1,4 @@
-// Revit API stand-in: Curve, Line, Arc, CurveLoop, CurveArray with real evaluation maths.
+// Revit API stand-in: Curve, Line, Arc, Ellipse, NurbSpline, CurveLoop, CurveArray with real evaluation maths.
 using System;
 using System.Collections;
 using System.Collections.Generic;

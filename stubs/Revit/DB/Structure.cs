@@ -1,4 +1,4 @@
-// Revit API stand-in: Autodesk.Revit.DB.Structure / StructuralSections / Architecture types the plug-in names.
+// Revit API stand-in: Autodesk.Revit.DB.Structure, StructuralSections, Architecture, Electrical and Macros types the plug-in names.
 using System.Collections.Generic;
 using System.Linq;
 
