@@ -17,10 +17,7 @@ namespace Autodesk.Revit.ApplicationServices
 
         /// <summary>Stand-in: set by the host (default: the OS user name).</summary>
         public string LoginUserId { get; set; } = Environment.UserName;
-        public string Username => LoginUserId;
         public string VersionNumber { get; set; } = "2025";
-        public string VersionName => "Revit " + VersionNumber;
-        public string Language => "English_USA";
 
         /// <summary>Stand-in: a folder of family templates; the host may point it elsewhere.</summary>
         public string FamilyTemplatePath { get; set; } = Path.Combine(Path.GetTempPath(), "RevitStandIn", "Family Templates");
@@ -34,13 +31,6 @@ namespace Autodesk.Revit.ApplicationServices
         {
             if (string.IsNullOrEmpty(SharedParametersFilename) || !File.Exists(SharedParametersFilename)) return null;
             return new DefinitionFile(SharedParametersFilename);
-        }
-
-        public Document NewProjectDocument(string templateFileName)
-        {
-            var doc = new Document(this, "Project" + (Documents.Size + 1));
-            DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(doc));
-            return doc;
         }
 
         public Document NewFamilyDocument(string templateFileName)
