@@ -3017,6 +3017,82 @@ namespace FenveLor.HelperClasses
             page.BeginAnimation(UIElement.OpacityProperty, fade);
         }
 
+        /// <summary>
+        /// Adds one row per plain drawing primitive, in the rows the importer reads: "LINE" start,
+        /// end; "ARC" centre, point on arc, radius, start, end, start angle, end angle; "CIRCLE"
+        /// centre, radius; "TEXT" position, rotation, text. Polylines are exploded into those;
+        /// anything else adds nothing.
+        /// Each export view passes its own point, length and angle formats.
+        /// </summary>
+        internal static void AddOtherTypes(Entity ent, ref List<StringCollection> col, Func<Point3d, string> ConvertPoint, Func<double, string> ConvertDouble, Func<double, string> ConvertDouble1)
+        {
+            StringCollection data1 = new StringCollection();
+            if (ent is Autodesk.AutoCAD.DatabaseServices.Line)
+            {
+                Autodesk.AutoCAD.DatabaseServices.Line ln = (Autodesk.AutoCAD.DatabaseServices.Line)ent;
+                data1.Add("LINE");
+                data1.Add(ConvertPoint(ln.StartPoint));
+                data1.Add(ConvertPoint(ln.EndPoint));
+                col.Add(data1);
+            }
+            else if (ent is Autodesk.AutoCAD.DatabaseServices.Arc)
+            {
+                Autodesk.AutoCAD.DatabaseServices.Arc arc = (Autodesk.AutoCAD.DatabaseServices.Arc)ent;
+                data1.Add("ARC");
+                data1.Add(ConvertPoint(arc.Center));
+                data1.Add(ConvertPoint(arc.GetPointAtParameter((arc.StartParam + arc.EndParam) * 0.5)));
+                data1.Add(ConvertDouble(arc.Radius));
+                data1.Add(ConvertPoint(arc.StartPoint));
+                data1.Add(ConvertPoint(arc.EndPoint));
+                data1.Add(ConvertDouble1(arc.StartAngle));
+                data1.Add(ConvertDouble1(arc.EndAngle));
+                col.Add(data1);
+            }
+            else if (ent is Autodesk.AutoCAD.DatabaseServices.Circle)
+            {
+                Autodesk.AutoCAD.DatabaseServices.Circle cir = (Autodesk.AutoCAD.DatabaseServices.Circle)ent;
+                data1.Add("CIRCLE");
+                data1.Add(ConvertPoint(cir.Center));
+                data1.Add(ConvertDouble(cir.Radius));
+                col.Add(data1);
+            }
+            else if (ent is DBText)
+            {
+                DBText txt = (DBText)ent;
+                if (txt.TextString.Trim().Length > 0)
+                {
+                    data1.Add("TEXT");
+                    data1.Add(ConvertPoint(txt.Position));
+                    data1.Add(ConvertDouble(txt.Rotation));
+                    data1.Add(txt.TextString);
+                    col.Add(data1);
+                }
+            }
+            else if (ent is MText)
+            {
+                MText mtxt = (MText)ent;
+                if (mtxt.Text.Trim().Length > 0)
+                {
+                    data1.Add("TEXT");
+                    data1.Add(ConvertPoint(mtxt.Location));
+                    data1.Add(ConvertDouble(mtxt.Rotation));
+                    data1.Add(mtxt.Text);
+                    col.Add(data1);
+                }
+            }
+            else if (ent is Autodesk.AutoCAD.DatabaseServices.Polyline || ent is Polyline3d)
+            {
+                // A polyline breaks into lines and arcs, which are added above.
+                DBObjectCollection parts = new DBObjectCollection();
+                ent.Explode(parts);
+                foreach (Entity part in parts)
+                {
+                    AddOtherTypes(part, ref col, ConvertPoint, ConvertDouble, ConvertDouble1);
+                    part.Dispose();
+                }
+            }
+        }
+
         //write data to personal registry
         public static void WriteToRegistry(string csSection, string csKey, string csValue)
         {
