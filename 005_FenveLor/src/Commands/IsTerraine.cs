@@ -22,7 +22,9 @@ namespace FenveLor.Commands
 		/// Verify legal rights
 		/// </summary>
 		/// <returns>if the user is legal after verification, or the reason why not</returns>
-		internal bool IsTerain()
+		internal bool IsTerain() => HelperClasses.LINKo7GV.m_bExactPoint = Verify();
+
+		bool Verify()
 		{
 			// A passing check on the current dialog skips any prompt. Any exception counts as not
 			// licensed.

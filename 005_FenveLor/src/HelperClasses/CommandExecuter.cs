@@ -252,8 +252,8 @@ namespace FenveLor.HelperClasses
         public static void CreateLINKo7FromAcad()
         {
 
-            // The mapping dialog is expected to set m_bExactPoint. Closing it without doing so
-            // aborts before any transaction starts.
+            // m_bExactPoint holds the last licence check's result (IsTerraine). Without it the
+            // mapping dialog opens and nothing is created: no transaction starts.
             if (!LINKo7GV.m_bExactPoint)
             {
                 AutoMapperView oView = new AutoMapperView();
