@@ -1,0 +1,112 @@
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using FenveLor.Commands;
+using FenveLor.Events;
+using FenveLor.HelperClasses;
+using FenveLor.Models;
+using RevitStandIn;
+using Xunit;
+
+namespace Revit.Tests
+{
+    /// <summary>
+    /// The panes' requests and the 3D command: the licence gate in front of them, then the code they
+    /// run behind it, on a project open in the stand-in Revit.
+    /// </summary>
+    [Collection("Revit document")]
+    public class PaneRequestTests
+    {
+        private static Document OpenProject()
+        {
+            WpfTypes.TypeNames.Install();
+            Host.StartSession();
+            UIApplication uiapp = Host.CurrentUIApplication;
+            Document doc = Host.NewProject(uiapp);
+            LINKo7CurrentGlobalVars.m_UIApplication = uiapp;
+            LINKo7CurrentGlobalVars.m_UIDocument = uiapp.ActiveUIDocument;
+            LINKo7CurrentGlobalVars.Update(doc);
+            LINKo7GV.Doc = doc;
+            return doc;
+        }
+
+        private static DirectShape AddShape(Document doc)
+        {
+            using (Transaction t = new Transaction(doc, "CreateImportedAcad"))
+            {
+                t.Start();
+                DirectShape ds = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+                t.Commit();
+                return ds;
+            }
+        }
+
+        [Fact]
+        public void RequestStopsAtTheLicenceFlag()
+        {
+            Document doc = OpenProject();
+            DirectShape imported = AddShape(doc);
+            LINKo7GV._ElementMaps.Clear();
+            LINKo7GV._ElementMaps.Add(new ElementMapping { ElementId = imported.Id });
+            // The Import command runs the licence check; the stand-in licence client refuses.
+            Host.RunCommand(new ImportLINKo7(), Host.CurrentUIApplication, out _);
+            Assert.False(LINKo7GV.m_bExactPoint);
+
+            // Both panes share this handler and event (PLANTo3Application.RegisterRevmoPanes).
+            RequestHandler handler = new RequestHandler();
+            ExternalEvent exEvent = ExternalEvent.Create(handler);
+            handler.Request.Make(RequestId.DeleteImportedElements);
+            // Without the flag the handler opens the mapping dialog, a WPF window Mono lacks.
+            Record.Exception(() => exEvent.Raise());
+
+            Assert.Equal(RequestId.DeleteImportedElements, handler.Request.Take());
+            Assert.NotNull(doc.GetElement(imported.Id));
+        }
+
+        [Fact]
+        public void DeleteImportedElementsDeletesTheMappedElementsOnly()
+        {
+            Document doc = OpenProject();
+            DirectShape imported = AddShape(doc);
+            DirectShape other = AddShape(doc);
+            LINKo7GV._ElementMaps.Clear();
+            LINKo7GV._ElementMaps.Add(new ElementMapping { ElementId = imported.Id });
+
+            new RevitElementCreator().DeleteImportedElements();
+
+            Assert.Null(doc.GetElement(imported.Id));
+            Assert.NotNull(doc.GetElement(other.Id));
+        }
+
+        [Fact]
+        public void ChangeElementColorOverridesTheSelectionInTheActiveView()
+        {
+            Document doc = OpenProject();
+            DirectShape shape = AddShape(doc);
+            LINKo7CurrentGlobalVars._savedState.m_SelectedObjects = new[] { (Element)shape }.ToList();
+            LINKo7CurrentGlobalVars._savedState.R = 200;
+            LINKo7CurrentGlobalVars._savedState.G = 10;
+            LINKo7CurrentGlobalVars._savedState.B = 20;
+
+            CommandExecuter.ChangeElementColor();
+
+            OverrideGraphicSettings ogs = doc.ActiveView.GetElementOverrides(shape.Id);
+            Assert.Equal(new[] { 200, 10, 20 }, new int[] { ogs.ProjectionLineColor.Red, ogs.ProjectionLineColor.Green, ogs.ProjectionLineColor.Blue });
+            Assert.Equal("<Solid fill>", doc.GetElement(ogs.SurfaceForegroundPatternId).Name);
+        }
+
+        [Fact]
+        public void ThreeDViewIsCreatedOnceAndMadeActive()
+        {
+            Document doc = OpenProject();
+
+            // What Set3DView runs behind the gate, twice: the second run finds the view.
+            LINKo7CurrentGlobalVars.m_UIDocument.ActiveView = GeneralUtils.CreateLINKo7View1();
+            LINKo7CurrentGlobalVars.m_UIDocument.ActiveView = GeneralUtils.CreateLINKo7View1();
+
+            View3D view = Assert.IsType<View3D>(doc.ActiveView);
+            Assert.Equal(LINKo7GV.View3D, view.Name);
+            Assert.Single(Host.Elements<View3D>(doc));
+        }
+    }
+}
