@@ -22,8 +22,6 @@ using System.Windows.Media;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Application;
 using AcadDb = Autodesk.AutoCAD.DatabaseServices;
 using AcadLib = FenveLor.garbeliaAutoAppLoader;
-using PlantInstance = Autodesk.ProcessPower.PnPDataObjects.PlantInstance;
-using PlantObjectId = Autodesk.ProcessPower.PnPObjectsDBObjMap.PlantObjectId;
 using PlantProject = Autodesk.ProcessPower.ProjectManager.PlantProject;
 
 namespace FenveLor.Views
@@ -573,7 +571,7 @@ namespace FenveLor.Views
                     col.Add(data1);
                 }
             }
-            else if (ent is Autodesk.AutoCAD.DatabaseServices.Polyline || ent is Polyline2d || ent is Polyline3d)
+            else if (ent is Autodesk.AutoCAD.DatabaseServices.Polyline || ent is Polyline3d)
             {
                 // A polyline breaks into lines and arcs, which are added above.
                 DBObjectCollection parts = new DBObjectCollection();
@@ -598,7 +596,7 @@ namespace FenveLor.Views
                 }
 
                 DBObjectCollection dbObjColl1 = new DBObjectCollection();
-                if (!(ent is LineSegment))
+                if (!(ent is Autodesk.ProcessPower.PnIDObjects.LineSegment))
                 {
                     ExplodedNested(ent, ref col);
                 }

@@ -28,7 +28,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             LinetypeTableId = AddObject(new LinetypeTable(), ObjectId.Null);
             TextStyleTableId = AddObject(new TextStyleTable(), ObjectId.Null);
             UcsTableId = AddObject(new UcsTable(), ObjectId.Null);
-            NamedObjectsDictionaryId = AddObject(new DBDictionary(), ObjectId.Null);
             if (!buildDefaultDrawing) return;
             bt.AddRecord(new BlockTableRecord { Name = BlockTableRecord.ModelSpace });
             bt.AddRecord(new BlockTableRecord { Name = BlockTableRecord.PaperSpace });
@@ -48,6 +47,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var id = new ObjectId(h);
             obj.ObjectId = id; obj.Database = this; obj.OwnerId = ownerId;
             _ids.Add(id);
+            TransactionManager.TopTransaction?.Track(obj);
             obj.OnAdded();
             ObjectAppended?.Invoke(this, new ObjectEventArgs(obj));
             return id;
@@ -71,7 +71,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId LinetypeTableId { get; }
         public ObjectId TextStyleTableId { get; }
         public ObjectId UcsTableId { get; }
-        public ObjectId NamedObjectsDictionaryId { get; }
         public ObjectId CurrentSpaceId { get; set; }
         public ObjectId Clayer { get; set; }
         public ObjectId Textstyle { get; set; }
@@ -150,15 +149,44 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public XrefGraph GetHostDwgXrefGraph(bool includeGhosts) => new XrefGraph();
+        // The host drawing and, under it, one node per block that references an external drawing.
+        public XrefGraph GetHostDwgXrefGraph(bool includeGhosts)
+        {
+            var root = new XrefGraphNode(System.IO.Path.GetFileNameWithoutExtension(Filename), ObjectId.Null, this, XrefStatus.Resolved);
+            foreach (ObjectId id in (BlockTable)BlockTableId.Object)
+                if (id.Object is BlockTableRecord b && b.IsFromExternalReference)
+                    root.Children.Add(new XrefGraphNode(b.Name, id, b.XrefDatabase, b.XrefDatabase != null ? XrefStatus.Resolved : XrefStatus.Unresolved));
+            return new XrefGraph(root);
+        }
         public object Tables => null;
 
         public static Database FromObject(DBObject o) => o.Database;
     }
 
+    public enum XrefStatus { NotAnXref = 0, Resolved = 1, Unloaded = 2, Unreferenced = 3, FileNotFound = 4, Unresolved = 5 }
+
+    public class GraphNode
+    {
+        internal List<GraphNode> Children { get; } = new List<GraphNode>();
+        public int NumOut => Children.Count;
+        public GraphNode Out(int index) => Children[index];
+    }
+
+    public class XrefGraphNode : GraphNode
+    {
+        internal XrefGraphNode(string name, ObjectId btrId, Database db, XrefStatus status) { Name = name; BlockTableRecordId = btrId; Database = db; XrefStatus = status; }
+        public string Name { get; }
+        public ObjectId BlockTableRecordId { get; }
+        public Database Database { get; }
+        public XrefStatus XrefStatus { get; }
+    }
+
     public class XrefGraph
     {
-        public int NumNodes => 1;
+        internal XrefGraph(XrefGraphNode root) { RootNode = root; }
+        public XrefGraphNode RootNode { get; }
+        public XrefGraphNode HostDrawing => RootNode;
+        public int NumNodes => 1 + RootNode.NumOut;
     }
 
     public class IdPair

@@ -17,13 +17,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         protected override void CopyState(DBObject source) => Corners = new List<Point3d>(Corners);
     }
 
-    public struct Solid3dMassProperties
-    {
-        internal Solid3dMassProperties(double volume, Point3d centroid) { Volume = volume; Centroid = centroid; }
-        public double Volume { get; }
-        public Point3d Centroid { get; }
-    }
-
     [Wrapper("AcDb3dSolid", DxfName = "3DSOLID")]
     public class Solid3d : PointShapedEntity
     {
@@ -47,28 +40,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public Solid3dMassProperties MassProperties
+        // Sweeps the region along the path: the shape spans the region moved from the path's start to its end.
+        public void ExtrudeAlongPath(Region region, Curve path, double taperAngle)
         {
-            get
-            {
-                var c = Corners.Count == 0 ? Point3d.Origin : new Point3d(Corners.Average(p => p.X), Corners.Average(p => p.Y), Corners.Average(p => p.Z));
-                return new Solid3dMassProperties(Volume, c);
-            }
-        }
-
-        public void BooleanOperation(BooleanOperationType operation, Solid3d solid)
-        {
-            if (operation == BooleanOperationType.BoolUnite) Corners.AddRange(solid.Corners);
-            solid.Erase();
+            var move = path.EndPoint - path.StartPoint;
+            Corners.Clear();
+            foreach (var p in region.RegionCorners) { Corners.Add(p); Corners.Add(p + move); }
         }
     }
-
-    public enum BooleanOperationType { BoolUnite = 0, BoolIntersect = 1, BoolSubtract = 2 }
 
     [Wrapper("AcDbRegion", DxfName = "REGION")]
     public class Region : PointShapedEntity
     {
         public double Area { get; set; }
+        internal IEnumerable<Point3d> RegionCorners => Corners;
         public static DBObjectCollection CreateFromCurves(DBObjectCollection curveSegments)
         {
             var r = new Region();
@@ -87,16 +72,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Face() { }
         public Face(Point3d pt0, Point3d pt1, Point3d pt2, Point3d pt3, bool e0, bool e1, bool e2, bool e3) { Corners.AddRange(new[] { pt0, pt1, pt2, pt3 }); }
         public Point3d GetVertexAt(short index) => Corners[index];
-    }
-
-    [Wrapper("AcDbPoint", DxfName = "POINT")]
-    public class DBPoint : Entity
-    {
-        public DBPoint() { }
-        public DBPoint(Point3d position) { Position = position; }
-        public Point3d Position { get; set; }
-        protected override IEnumerable<Point3d> ExtentPoints() => new[] { Position };
-        public override void TransformBy(Matrix3d m) { Position = Position.TransformBy(m); base.TransformBy(m); }
     }
 
     public enum TextHorizontalMode { TextLeft = 0, TextCenter = 1, TextRight = 2, TextAlign = 3, TextMid = 4, TextFit = 5 }
@@ -158,6 +133,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Width { get; set; }
         public double Rotation { get; set; }
         public AttachmentPoint Attachment { get; set; } = AttachmentPoint.TopLeft;
+        public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public ObjectId TextStyleId { get; set; }
         protected override IEnumerable<Point3d> ExtentPoints() => new[] { Location, Location + new Vector3d(Math.Max(Width, TextHeight * 0.8 * Contents.Length), -TextHeight, 0) };
         public override void TransformBy(Matrix3d m) { Location = Location.TransformBy(m); base.TransformBy(m); }
@@ -175,7 +151,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     [Wrapper("AcDbAlignedDimension", DxfName = "DIMENSION")]
     public class AlignedDimension : Dimension
     {
-        public AlignedDimension() { }
         public AlignedDimension(Point3d xLine1Point, Point3d xLine2Point, Point3d dimLinePoint, string dimText, ObjectId dimStyle)
         {
             XLine1Point = xLine1Point; XLine2Point = xLine2Point; DimLinePoint = dimLinePoint; DimensionText = dimText; DimensionStyle = dimStyle;
@@ -185,17 +160,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d XLine2Point { get; set; }
         public Point3d DimLinePoint { get; set; }
         protected override IEnumerable<Point3d> ExtentPoints() => new[] { XLine1Point, XLine2Point, DimLinePoint };
-    }
-
-    [Wrapper("AcDbTable", DxfName = "ACAD_TABLE")]
-    public class Table : BlockReference
-    {
-        private readonly Dictionary<(int, int), string> _cells = new Dictionary<(int, int), string>();
-        public int NumRows { get; private set; }
-        public int NumColumns { get; private set; }
-        public void SetSize(int rows, int columns) { NumRows = rows; NumColumns = columns; }
-        public void SetTextString(int row, int column, string value) => _cells[(row, column)] = value;
-        public string GetTextString(int row, int column, int content) => _cells.TryGetValue((row, column), out var s) ? s : "";
     }
 
     public class AttributeCollection : IEnumerable
@@ -211,16 +175,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         public IEnumerator GetEnumerator() => _ids.GetEnumerator();
     }
-
-    public class DynamicBlockReferenceProperty
-    {
-        public DynamicBlockReferenceProperty(string name, object value) { PropertyName = name; Value = value; }
-        public string PropertyName { get; }
-        public object Value { get; set; }
-        public bool ReadOnly => false;
-    }
-
-    public class DynamicBlockReferencePropertyCollection : System.Collections.ObjectModel.Collection<DynamicBlockReferenceProperty> { }
 
     [Wrapper("AcDbBlockReference", DxfName = "INSERT")]
     public class BlockReference : Entity
@@ -238,7 +192,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsDynamicBlock => (DynamicBlockTableRecord.Object as BlockTableRecord)?.IsDynamicBlock ?? false;
         public ObjectId DynamicBlockTableRecord => BlockTableRecord;
         public ObjectId AnonymousBlockTableRecord => BlockTableRecord;
-        public DynamicBlockReferencePropertyCollection DynamicBlockReferencePropertyCollection { get; } = new DynamicBlockReferencePropertyCollection();
 
         public Matrix3d BlockTransform
         {
@@ -289,18 +242,35 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    [Wrapper("AcDbGroup")]
-    public class Group : DBObject
+}
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public struct SubentityId
     {
-        private readonly List<ObjectId> _ids = new List<ObjectId>();
-        public Group() { }
-        public Group(string grpDesc, bool selectable) { Description = grpDesc; Selectable = selectable; }
-        public string Name { get; set; }
-        public string Description { get; set; }
-        public bool Selectable { get; set; } = true;
-        public void Append(ObjectId id) => _ids.Add(id);
-        public void Append(ObjectIdCollection ids) { foreach (ObjectId id in ids) _ids.Add(id); }
-        public ObjectId[] GetAllEntityIds() => _ids.ToArray();
-        public int NumEntities => _ids.Count;
+        public SubentityId(SubentityType type, System.IntPtr index) { Type = type; IndexPtr = index; }
+        public SubentityType Type { get; }
+        public System.IntPtr IndexPtr { get; }
+    }
+
+    public enum SubentityType { Null = 0, Face = 1, Edge = 2, Vertex = 3 }
+
+    public struct FullSubentityPath
+    {
+        public FullSubentityPath(ObjectId[] objectIds, SubentityId subentId) { _ids = objectIds; SubentId = subentId; }
+        private readonly ObjectId[] _ids;
+        public ObjectId[] GetObjectIds() => _ids ?? new ObjectId[0];
+        public SubentityId SubentId { get; }
+    }
+
+    [Autodesk.AutoCAD.Runtime.Wrapper("AcDbViewTableRecord")]
+    public class ViewTableRecord : SymbolTableRecord
+    {
+        public Autodesk.AutoCAD.Geometry.Point2d CenterPoint { get; set; }
+        public double Height { get; set; } = 100;
+        public double Width { get; set; } = 100;
+        public Autodesk.AutoCAD.Geometry.Point3d Target { get; set; }
+        public Autodesk.AutoCAD.Geometry.Vector3d ViewDirection { get; set; } = Autodesk.AutoCAD.Geometry.Vector3d.ZAxis;
+        public double ViewTwist { get; set; }
     }
 }

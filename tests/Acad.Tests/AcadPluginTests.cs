@@ -1,0 +1,186 @@
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using FenveLor.HelperClasses;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using FenveLor.Models;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.Runtime;
+using Autodesk.ProcessPower.DataLinks;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnP3dObjects;
+using FenveLor;
+using Xunit;
+
+// The plug-in keeps its state in statics, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Acad.Tests
+{
+    public class AcadPluginTests
+    {
+        private static Database NewDrawing(params Entity[] entities)
+        {
+            Database db = new Database(true, true);
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                BlockTableRecord ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
+                foreach (Entity e in entities)
+                {
+                    ms.AppendEntity(e);
+                    tr.AddNewlyCreatedDBObject(e, true);
+                }
+                tr.Commit();
+            }
+            return db;
+        }
+
+        // Export PLNT: the drawing's entities go through the exporter and the file writer, and the
+        // *.l7sf reads back with XmlSerializer.
+        [Fact]
+        public void DrawingExportsToAnL7sfFileThatReadsBack()
+        {
+            LINKo7PLANTCurrentGlobalVars._savedState = new LINKo7PLANTGlobalVars();
+            LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Foot;
+            Database db = NewDrawing(
+                new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0)),
+                new Circle(new Point3d(5, 5, 0), Vector3d.ZAxis, 2),
+                // The lower half circle from (0,0) to (2,0), through (1,-1).
+                new Arc(new Point3d(1, 0, 0), 1, System.Math.PI, 2 * System.Math.PI));
+
+            ExportFile ef = new ExportFile();
+            List<SelectedEntity> ids = ExportUtils.GetCurrentDrawingIds(db, null, 0, false);
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                ef.SetTransaction(tr);
+                foreach (SelectedEntity sel in ids)
+                {
+                    ExportEntity item = new ExportEntity { ID = sel.Id, IsBlock = sel.IsBlock, Mat = sel.Mat };
+                    GeneralUtils.SetEntityType(ref item);
+                    Assert.True(ef.AddedAcadEntity((Entity)tr.GetObject(sel.Id, OpenMode.ForRead), item));
+                }
+            }
+            string path = Path.Combine(Path.GetTempPath(), "acad-export-test.l7sf");
+            GeneralUtils.CreateFile(ef, path, ef._AllExportEntity);
+
+            ExportFile back;
+            using (StreamReader reader = new StreamReader(path))
+            {
+                back = (ExportFile)new XmlSerializer(typeof(ExportFile)).Deserialize(reader);
+            }
+            Assert.Equal("ACAD", back.FileType);
+            Assert.Equal(3, back._AllExportEntity.Count);
+            CELine line = back._AllExportEntity.Select(e => e._Curve).OfType<CELine>().Single();
+            Assert.Equal(10, line.EndPt.x, 2);
+            CECircle circle = back._AllExportEntity.Select(e => e._Curve).OfType<CECircle>().Single();
+            Assert.Equal(2, circle.Radius, 6);
+            CEArc arc = back._AllExportEntity.Select(e => e._Curve).OfType<CEArc>().Single();
+            Assert.Equal(1, arc.Pt3.x, 2);
+            Assert.Equal(-1, arc.Pt3.y, 2);
+        }
+
+        // Units: the multiplier picked for the drawing units scales what the exporter writes.
+        [Fact]
+        public void UnitsSettingScalesExportedGeometryToFeet()
+        {
+            LINKo7PLANTCurrentGlobalVars._savedState = new LINKo7PLANTGlobalVars();
+            LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Millimeter;
+            LINKo7PLANTCurrentGlobalVars._savedState.SetUnitsLabel();
+
+            CECircle c = new CECircle(new Point3d(1000, 0, 0), 500);
+            Assert.Equal(" [mm]", LINKo7PLANTCurrentGlobalVars._savedState.sUnitsLabel);
+            Assert.Equal(3.28084, c.Position.x, 5);
+            Assert.Equal(1.64042, c.Radius, 5);
+        }
+
+        // BOM: a volume price is per cubic foot when the drawing is in inches.
+        [Fact]
+        public void VolumeCostIsPricedPerCubicFootInAnInchDrawing()
+        {
+            LINKo7PLANTCurrentGlobalVars._savedState = new LINKo7PLANTGlobalVars();
+            LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Inch;
+            MaterialData md = new MaterialData();
+            md.VolumeD = 2 * 1728;
+
+            GeneralUtils.CalculateCost(CostUnit.Volume, ref md, 10, "ft", "ft3", "lb");
+
+            Assert.Equal(20, md.Price, 6);
+            Assert.Equal("20.00", md.Cost);
+            Assert.Equal("[10.00]/ft3", md.UnitPrice);
+        }
+
+        // Weld numbering: numbers run with the ids, so an unlinked id leaves a gap.
+        [Fact]
+        public void WeldNumbersRunWithTheIdsAndSkipUnlinkedOnes()
+        {
+            Line a = new Line(new Point3d(0, 0, 0), new Point3d(1, 0, 0));
+            Line b = new Line(new Point3d(1, 0, 0), new Point3d(2, 0, 0));
+            Line c = new Line(new Point3d(2, 0, 0), new Point3d(3, 0, 0));
+            NewDrawing(a, b, c);
+            DataLinksManager dlm = new DataLinksManager("Piping");
+            dlm.Link(a.ObjectId, "Weld", new Dictionary<string, string> { { "WeldNumber", "" } });
+            dlm.Link(c.ObjectId, "Weld", new Dictionary<string, string> { { "WeldNumber", "" } });
+
+            GeneralUtils.AutoWeldNumber(dlm, new ObjectIdCollection { a.ObjectId, b.ObjectId, c.ObjectId }, 1);
+
+            StringCollection names = new StringCollection { "WeldNumber" };
+            Assert.Equal("1", dlm.GetProperties(a.ObjectId, names, false)[0]);
+            Assert.Equal("3", dlm.GetProperties(c.ObjectId, names, false)[0]);
+        }
+
+        // Support tagging: supports a command adds are caught by the database hook and tagged by
+        // the document hook when the command ends, numbered after the start number and the
+        // supports already in the drawing.
+        [Fact]
+        public void SupportsAddedByACommandAreTaggedWhenItEnds()
+        {
+            Document doc = Application.DocumentManager.MdiActiveDocument;
+            LINKo7PLANTCurrentGlobalVars.Update(doc);
+            LINKo7PLANTGV._supportIds.Clear();
+            LINKo7PLANTGV.m_bAutoTag_Prefix = "S-";
+            LINKo7PLANTGV.m_bAutoTag_Number = "10";
+            new DatabaseEvents();
+            new DocumentEvents();
+
+            doc.SendStringToExecute("._TESTPLACESUPPORTS ", true, false, false);
+
+            DataLinksManager dlm = PlantApplication.CurrentProject.ProjectParts["Piping"].DataLinksManager;
+            StringCollection tag = new StringCollection { "Tag" };
+            // Two supports in the drawing: the first new one is 10 + (2 + 1) + 1.
+            Assert.Equal("S-014", dlm.GetProperties(TestCommands.Placed[0], tag, false)[0]);
+            Assert.StartsWith("S-", dlm.GetProperties(TestCommands.Placed[1], tag, false)[0]);
+            Assert.Empty(LINKo7PLANTGV._supportIds);
+        }
+    }
+
+    public class TestCommands
+    {
+        public static List<ObjectId> Placed = new List<ObjectId>();
+
+        // Plays the host's support command: two linked supports added to model space.
+        [CommandMethod("TESTPLACESUPPORTS")]
+        public void PlaceSupports()
+        {
+            Placed.Clear();
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            DataLinksManager dlm = PlantApplication.CurrentProject.ProjectParts["Piping"].DataLinksManager;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                BlockTableRecord ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
+                for (int i = 0; i < 2; i++)
+                {
+                    Support s = new Support();
+                    ms.AppendEntity(s);
+                    tr.AddNewlyCreatedDBObject(s, true);
+                    dlm.Link(s.ObjectId, "Support", new Dictionary<string, string> { { "Tag", "" } });
+                    Placed.Add(s.ObjectId);
+                }
+                tr.Commit();
+            }
+        }
+    }
+}
