@@ -92,5 +92,15 @@ namespace GARBELIA.Drawing
 
         internal Point3d Start => Points[0];
         internal Point3d End => Points[1];
+
+        /// <summary>
+        /// The member's axis: one line from its start to its end, with the member's properties.
+        /// </summary>
+        public override void Explode(DBObjectCollection entitySet)
+        {
+            Line axis = new Line(Start, End);
+            axis.SetPropertiesFrom(this);
+            entitySet.Add(axis);
+        }
     }
 }
