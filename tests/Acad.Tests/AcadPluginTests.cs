@@ -23,6 +23,9 @@ namespace Acad.Tests
 {
     public class AcadPluginTests
     {
+        // The Modify pane hand-over names the loader, whose class holds WPF-typed fields.
+        static AcadPluginTests() => WpfTypes.TypeNames.Install();
+
         private static Database NewDrawing(params Entity[] entities)
         {
             Database db = new Database(true, true);
