@@ -22,8 +22,25 @@ namespace Autodesk.ProcessPower.PnP3dObjects
     {
         public StructureMember() { }
         public StructureMember(Point3d start, Point3d end, string shape) { StartPoint = start; EndPoint = end; Shape = shape; }
+        public StructureMember(Point3d start, Point3d end, double width, double depth)
+        {
+            StartPoint = start; EndPoint = end; Width = width; Depth = depth;
+        }
         public string Shape { get; set; } = "";
-        protected override IEnumerable<Point3d> ExtentPoints() => new[] { StartPoint, EndPoint };
+        public double Width { get; set; }
+        public double Depth { get; set; }
+
+        // The member's body: its section (width across, depth up) swept from start to end.
+        protected override IEnumerable<Point3d> ExtentPoints()
+        {
+            Vector3d along = (EndPoint - StartPoint).GetNormal();
+            Vector3d across = along.IsParallelTo(Vector3d.ZAxis) ? Vector3d.XAxis : along.CrossProduct(Vector3d.ZAxis).GetNormal();
+            Vector3d up = across.CrossProduct(along).GetNormal();
+            foreach (Point3d p in new[] { StartPoint, EndPoint })
+                foreach (int i in new[] { -1, 1 })
+                    foreach (int j in new[] { -1, 1 })
+                        yield return p + across * (i * Width / 2) + up * (j * Depth / 2);
+        }
         public override void TransformBy(Matrix3d transform)
         {
             StartPoint = StartPoint.TransformBy(transform); EndPoint = EndPoint.TransformBy(transform);
