@@ -167,15 +167,50 @@ namespace Autodesk.AutoCAD.EditorInput
         public void PostCommandPrompt() { }
         public event PointMonitorEventHandler PointMonitor;
 
-        // Built-in commands are recorded; a name registered with [CommandMethod] runs.
+        // Built-in commands are recorded. A name registered with [CommandMethod] starts that command; the arguments
+        // after it (in this call and the next ones) answer its prompts. It runs when an empty string (Enter) ends
+        // them, when another command is named, or when the command that called it ends.
+        private CommandRegistry.Entry _started;
+        private readonly List<object> _input = new List<object>();
+
         public void Command(params object[] parameter)
         {
             foreach (var p in parameter)
             {
                 var s = Convert.ToString(p, System.Globalization.CultureInfo.InvariantCulture);
                 CommandLog.Add(s);
-                var e = CommandRegistry.Find(CommandRegistry.Normalize(s ?? ""));
-                if (e != null) Document.RunCommand(e);
+                var e = p is string name && name.Length > 0 ? CommandRegistry.Find(CommandRegistry.Normalize(name)) : null;
+                if (e != null) { RunStarted(); _started = e; continue; }
+                if (_started == null) continue;
+                _input.Add(p);
+                if (s == "") RunStarted();
+            }
+        }
+
+        // Runs the started command with its arguments ahead of the queued answers; those it leaves are dropped.
+        internal void RunStarted()
+        {
+            if (_started == null) return;
+            var cmd = _started;
+            _started = null;
+            var first = Answers.First;
+            var typed = _input.Select(a => first == null ? Answers.AddLast(ToAnswer(a)) : Answers.AddBefore(first, ToAnswer(a))).ToList();
+            _input.Clear();
+            Document.RunCommand(cmd);
+            foreach (var node in typed) if (node.List != null) Answers.Remove(node);
+        }
+
+        private static PromptResult ToAnswer(object p)
+        {
+            switch (p)
+            {
+                case Point3d pt: return new PromptPointResult(PromptStatus.OK, pt);
+                case Point2d pt: return new PromptPointResult(PromptStatus.OK, new Point3d(pt.X, pt.Y, 0));
+                case SelectionSet ss: return new PromptSelectionResult(PromptStatus.OK, ss);
+                case ObjectId id: return new PromptEntityResult(PromptStatus.OK, id, default);
+                case double d: return new PromptDoubleResult(PromptStatus.OK, d);
+                case string text when text.Length > 0: return new TypedAnswer(text);
+                default: return new PromptResult(PromptStatus.None, "");
             }
         }
 
