@@ -13,10 +13,14 @@ namespace AcadHost
         // Usage: AcadHost "._Plo3Units " "._Plo3Export " ...
         public static int Main(string[] args)
         {
+            // Mono has no WPF: the plug-in's classes that name WPF types load against empty ones.
+            WpfTypes.TypeNames.Install();
+            // Plant 3D's own commands come with the host.
+            foreach (System.Reflection.MethodInfo m in typeof(Autodesk.ProcessPower.PnP3dObjects.PlantCommands).GetMethods())
+                Autodesk.AutoCAD.ApplicationServices.CommandRegistry.Register(m);
             Document doc = Application.DocumentManager.Add("acad.dwt");
             RibbonServices.CreateRibbonPaletteSet();
 
-            // The loader's type holds WPF-typed fields; where WPF is missing (Mono) the type cannot load.
             Autodesk.AutoCAD.Runtime.IExtensionApplication loader = null;
             try
             {
