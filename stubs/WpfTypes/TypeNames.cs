@@ -1,4 +1,4 @@
-// Stand-in for the WPF assemblies at load time under Mono: empty types of the names the plug-ins reference, so their classes load; any real WPF use still throws.
+// Stand-in for the WPF assemblies at load time under Mono: the types and members the plug-ins reference, so their code compiles; every WPF member throws NotSupportedException when run.
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
@@ -13,10 +13,11 @@ using System.Reflection.PortableExecutable;
 namespace WpfTypes
 {
     /// <summary>
-    /// When a WPF assembly can't be loaded, emits one of that name with an empty public type for each type that the
-    /// loaded assemblies and those in the application folder reference from it: an interface where one implements
-    /// it (with the methods explicit implementations name), a struct where a signature says value type, else a
-    /// non-sealed class. Install it before code naming such classes is compiled: Mono keeps a failed class failed.
+    /// When a WPF assembly can't be loaded, emits one of that name with a public type for each type that the loaded
+    /// assemblies and those in the application folder reference from it: an interface where one implements it, an
+    /// enum where a signature says value type and no member is referenced on it, else a struct where a signature
+    /// says value type, else a non-sealed class; each with the members referenced on it, which throw when run.
+    /// Install it before code naming such classes is compiled: Mono keeps a failed class failed.
     /// </summary>
     public static class TypeNames
     {
@@ -39,7 +40,8 @@ namespace WpfTypes
         private sealed class Info
         {
             public bool Interface, ValueType;
-            public readonly List<(MetadataReader, MemberReference)> Methods = new List<(MetadataReader, MemberReference)>();
+            public Type[] Generics = Type.EmptyTypes;
+            public readonly List<(MetadataReader, MemberReference)> Members = new List<(MetadataReader, MemberReference)>();
         }
 
         private static Assembly Build(string name)
@@ -60,29 +62,20 @@ namespace WpfTypes
                 {
                     int plus = t.Key.LastIndexOf('+'), tick = t.Key.LastIndexOf('`');
                     TypeAttributes attrs = plus < 0 ? TypeAttributes.Public : TypeAttributes.NestedPublic;
+                    bool isEnum = t.Value.ValueType && t.Value.Members.Count == 0; // no member is ever referenced on an enum
                     if (t.Value.Interface) attrs |= TypeAttributes.Interface | TypeAttributes.Abstract;
-                    else if (t.Value.ValueType) attrs |= TypeAttributes.Sealed | TypeAttributes.SequentialLayout;
-                    Type parent = t.Value.Interface ? null : t.Value.ValueType ? typeof(ValueType) : typeof(object);
+                    else if (t.Value.ValueType) attrs |= TypeAttributes.Sealed | (isEnum ? 0 : TypeAttributes.SequentialLayout);
+                    Type parent = t.Value.Interface ? null : isEnum ? typeof(Enum) : t.Value.ValueType ? typeof(ValueType) : typeof(object);
                     TypeBuilder tb = plus < 0 ? mb.DefineType(t.Key, attrs, parent)
                         : p.Builders[t.Key.Substring(0, plus)].DefineNestedType(t.Key.Substring(plus + 1), attrs, parent);
                     if (tick > plus && int.TryParse(t.Key.Substring(tick + 1), out int arity))
-                        tb.DefineGenericParameters(Enumerable.Range(0, arity).Select(i => "T" + i).ToArray());
+                        t.Value.Generics = tb.DefineGenericParameters(Enumerable.Range(0, arity).Select(i => "T" + i).ToArray());
+                    if (isEnum) tb.DefineField("value__", typeof(int), FieldAttributes.Public | FieldAttributes.SpecialName | FieldAttributes.RTSpecialName);
                     p.Builders[t.Key] = tb;
                 }
 
                 p.Emit = true;
-                foreach (KeyValuePair<string, Info> t in p.Infos)
-                {
-                    var seen = new HashSet<string>();
-                    foreach ((MetadataReader r, MemberReference m) in t.Value.Methods)
-                    {
-                        MethodSignature<Type> sig = m.DecodeMethodSignature(p, null);
-                        string mname = r.GetString(m.Name);
-                        if (seen.Add(mname + "(" + string.Join(",", sig.ParameterTypes) + ")" + sig.ReturnType))
-                            p.Builders[t.Key].DefineMethod(mname, MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual
-                                | MethodAttributes.HideBySig | MethodAttributes.NewSlot, sig.ReturnType, sig.ParameterTypes.ToArray());
-                    }
-                }
+                foreach (KeyValuePair<string, Info> t in p.Infos) DefineMembers(p, p.Builders[t.Key], t.Value);
 
                 foreach (TypeBuilder tb in p.Builders.Values) tb.CreateType();
                 return ab;
@@ -90,6 +83,50 @@ namespace WpfTypes
             finally
             {
                 readers.ForEach(pe => pe.Dispose());
+            }
+        }
+
+        /// <summary>
+        /// Gives the type each member that is referenced on it, with the signature the reference names: fields (static, left
+        /// unset), interface methods (abstract), else constructors and methods whose body throws NotSupportedException.
+        /// </summary>
+        private static void DefineMembers(Provider p, TypeBuilder tb, Info info)
+        {
+            var seen = new HashSet<string>();
+            foreach ((MetadataReader r, MemberReference m) in info.Members)
+            {
+                string name = r.GetString(m.Name);
+                if (m.GetKind() == MemberReferenceKind.Field)
+                {
+                    Type type = m.DecodeFieldSignature(p, new[] { info.Generics });
+                    if (seen.Add(name)) tb.DefineField(name, type, FieldAttributes.Public | FieldAttributes.Static);
+                    continue;
+                }
+
+                BlobReader blob = r.GetBlobReader(m.Signature);
+                SignatureHeader head = blob.ReadSignatureHeader();
+                int arity = head.IsGeneric ? blob.ReadCompressedInteger() : 0;
+                MethodSignature<Type> sig = m.DecodeMethodSignature(p, new[] { info.Generics }); // method type parameters as object: a key
+                if (!seen.Add($"{head.IsInstance} {sig.ReturnType} {name}`{arity}({string.Join(",", sig.ParameterTypes)})")) continue;
+                ILGenerator il;
+                if (name == ".ctor")
+                    il = tb.DefineConstructor(MethodAttributes.Public | MethodAttributes.HideBySig | MethodAttributes.SpecialName
+                        | MethodAttributes.RTSpecialName, CallingConventions.HasThis, sig.ParameterTypes.ToArray()).GetILGenerator();
+                else
+                {
+                    MethodBuilder mb = tb.DefineMethod(name, MethodAttributes.Public | MethodAttributes.HideBySig | (!head.IsInstance ? MethodAttributes.Static
+                        : info.Interface ? MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.NewSlot : 0),
+                        head.IsInstance ? CallingConventions.HasThis : CallingConventions.Standard);
+                    if (arity > 0)
+                        sig = m.DecodeMethodSignature(p, new[] { info.Generics, mb.DefineGenericParameters(Enumerable.Range(0, arity).Select(i => "M" + i).ToArray()) });
+                    mb.SetSignature(sig.ReturnType, null, null, sig.ParameterTypes.ToArray(), null, null);
+                    if (info.Interface) continue;
+                    il = mb.GetILGenerator();
+                }
+
+                il.Emit(OpCodes.Ldstr, "WPF is not available here");
+                il.Emit(OpCodes.Newobj, typeof(NotSupportedException).GetConstructor(new[] { typeof(string) }));
+                il.Emit(OpCodes.Throw);
             }
         }
 
@@ -104,6 +141,14 @@ namespace WpfTypes
             {
                 if (m.GetKind() == MemberReferenceKind.Field) m.DecodeFieldSignature(p, null);
                 else m.DecodeMethodSignature(p, null);
+                EntityHandle parent = m.Parent;
+                if (parent.Kind == HandleKind.TypeSpecification) // a generic instance: its generic type
+                {
+                    BlobReader b = r.GetBlobReader(r.GetTypeSpecification((TypeSpecificationHandle)parent).Signature);
+                    if (b.ReadSignatureTypeCode() == SignatureTypeCode.GenericTypeInstance && b.ReadByte() != 0) parent = b.ReadTypeHandle(); // after class/valuetype
+                }
+
+                if (parent.Kind == HandleKind.TypeReference && p.Record(r, (TypeReferenceHandle)parent) is Info info) info.Members.Add((r, m));
             }
 
             foreach (TypeDefinition t in r.TypeDefinitions.Select(r.GetTypeDefinition))
@@ -112,17 +157,11 @@ namespace WpfTypes
                 foreach (MethodDefinitionHandle m in t.GetMethods()) r.GetMethodDefinition(m).DecodeSignature(p, null);
                 foreach (EntityHandle i in t.GetInterfaceImplementations().Select(i => r.GetInterfaceImplementation(i).Interface))
                     if (i.Kind == HandleKind.TypeReference && p.Record(r, (TypeReferenceHandle)i) is Info info) info.Interface = true;
-                foreach (EntityHandle d in t.GetMethodImplementations().Select(i => r.GetMethodImplementation(i).MethodDeclaration))
-                {
-                    MemberReference m = d.Kind == HandleKind.MemberReference ? r.GetMemberReference((MemberReferenceHandle)d) : default;
-                    if (!m.Parent.IsNil && m.Parent.Kind == HandleKind.TypeReference && p.Record(r, (TypeReferenceHandle)m.Parent) is Info info)
-                        info.Methods.Add((r, m));
-                }
             }
         }
 
         /// <summary>Reads signatures: records the target's types (value type or not); then (Emit) gives their types.</summary>
-        private sealed class Provider : ISignatureTypeProvider<Type, object>
+        private sealed class Provider : ISignatureTypeProvider<Type, Type[][]>
         {
             public string Target;
             public bool Emit;
@@ -167,7 +206,7 @@ namespace WpfTypes
                 return asm?.Name == Target ? Builders[name] : Type.GetType(name + ", " + asm, true);
             }
 
-            public Type GetTypeFromSpecification(MetadataReader r, object c, TypeSpecificationHandle h, byte k) => r.GetTypeSpecification(h).DecodeSignature(this, c);
+            public Type GetTypeFromSpecification(MetadataReader r, Type[][] c, TypeSpecificationHandle h, byte k) => r.GetTypeSpecification(h).DecodeSignature(this, c);
             public Type GetTypeFromDefinition(MetadataReader r, TypeDefinitionHandle h, byte k) => typeof(object); // never in a WPF signature
             public Type GetPrimitiveType(PrimitiveTypeCode code) => Type.GetType("System." + code);
             public Type GetSZArrayType(Type t) => t.MakeArrayType();
@@ -177,8 +216,8 @@ namespace WpfTypes
             public Type GetPinnedType(Type t) => t;
             public Type GetModifiedType(Type modifier, Type t, bool isRequired) => t;
             public Type GetGenericInstantiation(Type g, ImmutableArray<Type> args) => Emit ? g.MakeGenericType(args.ToArray()) : g;
-            public Type GetGenericTypeParameter(object c, int index) => typeof(object);
-            public Type GetGenericMethodParameter(object c, int index) => typeof(object);
+            public Type GetGenericTypeParameter(Type[][] c, int index) => c != null && c[0].Length > index ? c[0][index] : typeof(object);
+            public Type GetGenericMethodParameter(Type[][] c, int index) => c != null && c.Length > 1 ? c[1][index] : typeof(object);
             public Type GetFunctionPointerType(MethodSignature<Type> signature) => typeof(IntPtr);
         }
     }
