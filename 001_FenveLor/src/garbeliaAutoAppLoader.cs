@@ -272,7 +272,7 @@ namespace FenveLor
                 Document currentdoc = DocMan.CurrentDocument;
                 if (currentdoc != null)
                 {
-                    AddEvents(currentdoc);
+                    SetDocandDB(currentdoc);
                 }
             }
             catch (Exception)

@@ -438,7 +438,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>
-	/// 0 isolates the grids (grids shown, frame members hidden); 1 hides the grids.
+	/// 0 isolates the grids (grids shown, frame members hidden); 1 hides the grids; 2 shows them.
 	/// </summary>
 	internal static unsafe void LRCInterface_ShowStickFrame(LRCInterface* iface, int show)
 	{
@@ -446,7 +446,7 @@ internal unsafe partial class Module1
 		{
 			foreach (ObjectId id in GridParts(grid))
 			{
-				SetVisible(id, show == 0);
+				SetVisible(id, show != 1);
 			}
 		}
 		if (show == 0)

@@ -137,9 +137,9 @@ namespace Acad.Tests
             Assert.Equal("3", dlm.GetProperties(c.ObjectId, names, false)[0]);
         }
 
-        // Support tagging: supports a command adds are caught by the database hook and tagged by
-        // the document hook when the command ends, numbered after the start number and the
-        // supports already in the drawing.
+        // Support tagging: in the drawing open when the plug-in loads, supports a command adds are
+        // caught by the database hook and tagged by the document hook when the command ends,
+        // numbered after the start number and the supports already in the drawing.
         [Fact]
         public void SupportsAddedByACommandAreTaggedWhenItEnds()
         {
@@ -148,8 +148,7 @@ namespace Acad.Tests
             LINKo7PLANTGV._supportIds.Clear();
             LINKo7PLANTGV.m_bAutoTag_Prefix = "S-";
             LINKo7PLANTGV.m_bAutoTag_Number = "10";
-            new DatabaseEvents();
-            new DocumentEvents();
+            new garbeliaAutoAppLoader().Initialize();
 
             doc.SendStringToExecute("._TESTPLACESUPPORTS ", true, false, false);
 

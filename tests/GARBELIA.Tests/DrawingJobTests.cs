@@ -258,6 +258,17 @@ namespace GARBELIA.Tests
             Assert.All(InDrawing<Entity>(), e => Assert.True(e.Visible));
         }
 
+        // Show grids brings back the grids that Hide grids hid.
+        [Fact]
+        public void HiddenGridsAreShownAgain()
+        {
+            var grid = (Entity)Grid(true, 20, "A", PropertyLine()).GetObject(OpenMode.ForRead);
+            wrapper.ShowStickFrame(1);
+            Assert.False(grid.Visible);
+            wrapper.ShowStickFrame(2);
+            Assert.True(grid.Visible);
+        }
+
         [Fact]
         public void AnEmptySelectionDeletesNothing()
         {

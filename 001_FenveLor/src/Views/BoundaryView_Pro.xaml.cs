@@ -280,7 +280,7 @@ namespace FenveLor.Views
             this.Close();
             garbeliaAutoAppLoader.LockDocument();
             // Applies the selected weight, offset and name to the boundary at the chosen position.
-            garbeliaAutoAppLoader._garbeliaWrapper.UpdatePropertyLine(_allBoundariesIds[index], _weight, this._vm.GridProperties.DimensionOffset, this._vm.GridProperties.Name);
+            garbeliaAutoAppLoader._garbeliaWrapper.UpdatePropertyLine(_allBoundariesIds[index], _weight, GeneralUtils.GetLengthD(this._vm.GridProperties.DimensionOffsetS), this._vm.GridProperties.Name);
             garbeliaAutoAppLoader.UnLockDocument(true);
         }
 
@@ -314,6 +314,7 @@ namespace FenveLor.Views
                 // Reading name for the particular boundary.
                 boundary.Name = this._Boundaries[index].ToString();
                 boundary.DimensionOffset = dimension;
+                boundary.DimensionOffsetS = GeneralUtils.GetLengthS(dimension);
                 boundary.LineWeights = new ObservableCollection<int>();
 
                 // Offers weights 1 to 16; hashcombo_SelectionChanged relies on this count of 16.

@@ -297,7 +297,7 @@ namespace FenveLor.Views
             }
             foreach (LINKo7Level lvl in _levelsdata)
             {
-                if (NewName.Text.Trim().ToUpper().Equals(lvl.Name))
+                if (NewName.Text.Trim().Equals(lvl.Name, StringComparison.OrdinalIgnoreCase))
                 {
                     GeneralUtils.DisplayMessage("Level name already exists");
                     return false;

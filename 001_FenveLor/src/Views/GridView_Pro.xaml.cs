@@ -611,9 +611,8 @@ namespace FenveLor.Views
                     garbeliaAutoAppLoader._garbeliaWrapper.SetGuid(Guid.NewGuid().ToString());
                     garbeliaAutoAppLoader.LockDocument();
                     // Foundation and column offsets are passed as absolute values, so a typed
-                    // "-500" behaves like "500". SelectedGridIds is only cleared by
-                    // GetSelctedItems and is not filled anywhere here, so the frame receives
-                    // whatever that collection holds.
+                    // "-500" behaves like "500". SelectedGridIds holds the grids selected in the
+                    // list (GetSelctedItems); none selected means every grid of the property line.
                     garbeliaAutoAppLoader._garbeliaWrapper.CreateFrame2D(id, SelectedGridIds, _elevations, Math.Abs(d1), Math.Abs(d2));
                     garbeliaAutoAppLoader.UnLockDocument(true);
                 }
@@ -631,6 +630,7 @@ namespace FenveLor.Views
         }
         private void DeleteFrame2D_Click(object sender, RoutedEventArgs e)
         {
+            GetSelctedItems();
             garbeliaAutoAppLoader.LockDocument();
             garbeliaAutoAppLoader._garbeliaWrapper.DeleteFrame2D(SelectedGridIds);
             garbeliaAutoAppLoader.UnLockDocument(true);
@@ -723,6 +723,10 @@ namespace FenveLor.Views
             {
                 SelectedLevelIds.Add(item.OID);
                 _elevations.Add(item.Elevation);
+            }
+            foreach (GridInfo gi in XGridListView.SelectedItems)
+            {
+                SelectedGridIds.Add(gi.Id);
             }
             if (SelectedLevelIds.Count == 0)
                 return false;

@@ -230,8 +230,6 @@ namespace FenveLor.Views
 
         private void CheckAllLeveles_Checked(object sender, RoutedEventArgs e)
         {
-            // Selecting every row here does not change which levels the actions use, because those
-            // come from the full level list.
             CTLLevelsListView.SelectAll();
         }
 
@@ -288,7 +286,9 @@ namespace FenveLor.Views
 
         private void ShowGrids_Click(object sender, RoutedEventArgs e)
         {
-
+            garbeliaAutoAppLoader.LockDocument();
+            garbeliaAutoAppLoader._garbeliaWrapper.ShowStickFrame(2);
+            garbeliaAutoAppLoader.UnLockDocument(true);
         }
 
         private void IncludeMemberCheck_Checked(object sender, RoutedEventArgs e)
@@ -413,9 +413,8 @@ namespace FenveLor.Views
             SelectedElementIds.Clear();
             _AllElevations.Clear();
 
-            // Every listed level is taken here, whatever is selected in the list. Elevations
-            // follow the sorted order of _Levels.
-            foreach (LINKo7Level el in _Levels)
+            // Only the levels selected in the list are taken.
+            foreach (LINKo7Level el in CTLLevelsListView.SelectedItems)
             {
                 SelectedElementIds.Add(el.OID);
                 _SelectedElevations.Add(el.Elevation);
@@ -471,12 +470,12 @@ namespace FenveLor.Views
 
         private void IncludeGridCheck_Checked(object sender, RoutedEventArgs e)
         {
-            garbeliaAutoAppLoader._garbeliaWrapper.SetIncludeGrids(false);
+            garbeliaAutoAppLoader._garbeliaWrapper.SetIncludeGrids(true);
         }
 
         private void IncludeGridCheck_Unchecked(object sender, RoutedEventArgs e)
         {
-            garbeliaAutoAppLoader._garbeliaWrapper.SetIncludeGrids(true);
+            garbeliaAutoAppLoader._garbeliaWrapper.SetIncludeGrids(false);
         }
 
         private void SetMembersToView()
