@@ -1,4 +1,4 @@
-// Stand-in for Plant 3D's built-in commands that the plug-in runs (steel member, footing, member shape, line to pipe) and the structure objects they draw; each takes its input through the editor's prompts.
+// Stand-in for Plant 3D's built-in commands that the plug-in runs (steel member, footing, footing settings, member shape, line to pipe) and the structure objects they draw; each takes its input through the editor's prompts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,13 +48,15 @@ namespace Autodesk.ProcessPower.PnP3dObjects
         }
     }
 
-    // A footing whose top is at its position.
+    // A footing whose top is at its position, its depth below it.
     [Wrapper("AcPpDb3dStructureAnchorage", DxfName = "ACPPSTRUCTUREANCHORAGE")]
     public class StructureFooting : Curve
     {
         public StructureFooting() { }
         public StructureFooting(Point3d position) { StartPoint = EndPoint = position; }
         public Point3d Position => StartPoint;
+        public double Depth { get; set; }
+        public override object AcadObject => new AcadStructureAnchorage(this);
         protected override IEnumerable<Point3d> ExtentPoints() => new[] { StartPoint };
         public override void TransformBy(Matrix3d transform)
         {
@@ -63,11 +65,22 @@ namespace Autodesk.ProcessPower.PnP3dObjects
         }
     }
 
+    // The footing's COM automation object: the members the plug-in reads, from the footing as it is now.
+    public class AcadStructureAnchorage
+    {
+        private readonly StructureFooting _footing;
+        internal AcadStructureAnchorage(StructureFooting footing) { _footing = footing; }
+        public double[] PositionPoint => new[] { _footing.Position.X, _footing.Position.Y, _footing.Position.Z };
+        public double Depth => _footing.Depth;
+    }
+
     // Plant 3D's commands, as the host runs them when a command line names them.
     public class PlantCommands
     {
         // The shape the member-shape command chose last; new members take it.
         public static string CurrentShape { get; set; } = "";
+        // The footing depth the footing settings command set last; new footings take it.
+        public static double CurrentFootingDepth { get; set; }
 
         private static Editor Ed => Application.DocumentManager.MdiActiveDocument.Editor;
 
@@ -102,7 +115,14 @@ namespace Autodesk.ProcessPower.PnP3dObjects
         public static void SteelFooting()
         {
             PromptPointResult at = Ed.GetPoint("\nSpecify insertion point: ");
-            if (at.Status == PromptStatus.OK) Append(new StructureFooting(at.Value));
+            if (at.Status == PromptStatus.OK) Append(new StructureFooting(at.Value) { Depth = CurrentFootingDepth });
+        }
+
+        [CommandMethod("PlantSteelSetupFootage")]
+        public static void SteelSetupFooting()
+        {
+            PromptDoubleResult depth = Ed.GetDistance("\nSpecify footing depth: ");
+            if (depth.Status == PromptStatus.OK) CurrentFootingDepth = depth.Value;
         }
 
         [CommandMethod("PlantSteelSelectShape")]

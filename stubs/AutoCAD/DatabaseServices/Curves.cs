@@ -13,8 +13,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public virtual Point3d StartPoint { get; set; }
         public virtual Point3d EndPoint { get; set; }
         public virtual bool Closed { get; set; }
-        // The COM automation object of the entity; the stand-in has no COM layer.
-        public object AcadObject => null;
+        // The COM automation object of the entity; a curve whose COM members the plug-in reads gives its own.
+        public virtual object AcadObject => null;
         public virtual double StartParam => 0;
         public virtual double EndParam => 1;
         public virtual Point3d GetPointAtParameter(double value) => StartPoint + (EndPoint - StartPoint) * value;
