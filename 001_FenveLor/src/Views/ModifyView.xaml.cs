@@ -403,13 +403,11 @@ namespace FenveLor.Views
 
                 else
                 {
-                    // The types set is never filled in this loop, so the multi-selection branch
-                    // never enables Modify.
                     HashSet<string> types = new HashSet<string>();
 
                     foreach (ObjectId id in m_SelectedObjects)
                     {
-                        string ss = id.ObjectClass.DxfName;
+                        types.Add(id.ObjectClass.DxfName);
                     }
                     if (types.Count == 1)
                     {
@@ -438,8 +436,7 @@ namespace FenveLor.Views
         }
 
         /// <summary>
-        /// Each item sets a different _ElementModifyMode. ApplyUpdate always shows the
-        /// rotation-angle prompt and rotates.
+        /// Each item sets a different _ElementModifyMode, which ApplyUpdate asks for and applies.
         /// </summary>
         private void AddModifyMenus(ref System.Windows.Controls.MenuItem menu)
         {
@@ -1155,8 +1152,9 @@ namespace FenveLor.Views
         }
 
         /// <summary>
-        /// Asks for an angle in degrees and rotates each selected structure beam, anchorage or
-        /// plate. The dialog is always titled for rotation, whatever _ElementModifyMode is.
+        /// Asks for the value of _ElementModifyMode: an angle in degrees rotates each selected
+        /// structure beam, anchorage or plate; an offset moves each selected element along X, Y or
+        /// Z; a height puts each selected member's end point that far above its start point.
         /// </summary>
         private void ApplyUpdate()
         {
@@ -1167,8 +1165,8 @@ namespace FenveLor.Views
                 EditOneField efld = new EditOneField();
 
                 efld.bShowApplyToAll = false;
-                efld.DlgTitle = "Rotation Angle";
-                efld.DlgLabel = "Angle";
+                efld.DlgTitle = _ElementModifyMode == ElementModifyMode.Angle ? "Rotation Angle" : _ElementModifyMode == ElementModifyMode.Height ? "Height" : _ElementModifyMode.ToString().Replace("Offset", " Offset");
+                efld.DlgLabel = _ElementModifyMode == ElementModifyMode.Angle ? "Angle" : _ElementModifyMode == ElementModifyMode.Height ? "Height" : "Length";
                 efld.ModeValue = 2;
                 efld.Value = "0.0";
 
@@ -1203,10 +1201,23 @@ namespace FenveLor.Views
                                         // 1.5708.
                                         double dangle = angle * Math.PI / 180.0;
 
+                                        if (_ElementModifyMode == ElementModifyMode.XOffset || _ElementModifyMode == ElementModifyMode.YOffset || _ElementModifyMode == ElementModifyMode.ZOffset)
+                                        {
+                                            Vector3d voff = _ElementModifyMode == ElementModifyMode.XOffset ? Vector3d.XAxis : _ElementModifyMode == ElementModifyMode.YOffset ? Vector3d.YAxis : Vector3d.ZAxis;
+                                            fe.TransformBy(Matrix3d.Displacement(voff * efld.DblValue));
+                                        }
+                                        else if (_ElementModifyMode == ElementModifyMode.Height)
+                                        {
+                                            if (id.ObjectClass.DxfName.Equals("ACPPSTRUCTUREBEAM"))
+                                            {
+                                                Curve cv = fe as Curve;
+                                                cv.EndPoint = cv.StartPoint + Vector3d.ZAxis * efld.DblValue;
+                                            }
+                                        }
                                         // Beams rotate about their own axis, the start-to-end
                                         // direction, with the start point as the pivot, so the
                                         // beam stays in place and only spins.
-                                        if (id.ObjectClass.DxfName.Equals("ACPPSTRUCTUREBEAM"))
+                                        else if (id.ObjectClass.DxfName.Equals("ACPPSTRUCTUREBEAM"))
                                         {
                                             Curve cv = fe as Curve;
                                             Vector3d vdir = (cv.EndPoint - cv.StartPoint).GetNormal();
@@ -4217,10 +4228,8 @@ namespace FenveLor.Views
                         {
                             continue;
                         }
-                        // The match upper-cases and trims the Level but compares it to the raw
-                        // topic name, so only names already in upper case with no outer spaces can
-                        // match.
-                        if (ed.Level.ToUpper().Trim().Equals(ln))
+                        // The match upper-cases and trims both the Level and the topic name.
+                        if (ed.Level.ToUpper().Trim().Equals(ln.ToUpper().Trim()))
                         {
                             dcol.Add(ed.ID);
                         }
@@ -4239,7 +4248,7 @@ namespace FenveLor.Views
                         {
                             continue;
                         }
-                        if (ed.Level.ToUpper().Trim().Equals(ln))
+                        if (ed.Level.ToUpper().Trim().Equals(ln.ToUpper().Trim()))
                         {
                             dcol.Add(ed.ID);
                         }
@@ -4259,7 +4268,7 @@ namespace FenveLor.Views
                         {
                             continue;
                         }
-                        if (ed.Level.ToUpper().Trim().Equals(ln))
+                        if (ed.Level.ToUpper().Trim().Equals(ln.ToUpper().Trim()))
                         {
                             dcol.Add(ed.ID);
                         }
@@ -4366,9 +4375,10 @@ namespace FenveLor.Views
             {
                 return;
             }
+            List<string> lns = new List<string>();
             foreach (Topic tp in selectedItems)
             {
-                this.exportedLNs.Add(tp.Name);
+                lns.Add(tp.Name);
             }
 
 
@@ -4383,7 +4393,7 @@ namespace FenveLor.Views
             }
 
             List<ObjectIdCollection> cols = new List<ObjectIdCollection>();
-            foreach (string ln in this.exportedLNs)
+            foreach (string ln in lns)
             {
                 ObjectIdCollection dcol = new ObjectIdCollection();
                 foreach (ExportEntity ed in this._AllFamilyInstances)
@@ -4392,15 +4402,16 @@ namespace FenveLor.Views
                     {
                         continue;
                     }
-                    if (ed.Level.ToUpper().Trim().Equals(ln))
+                    if (ed.Level.ToUpper().Trim().Equals(ln.ToUpper().Trim()))
                     {
                         dcol.Add(ed.ID);
                     }
                 }
-                // Empty line numbers are skipped here but remain in exportedLNs, so cols[i] can
-                // belong to a later name than exportedLNs[i].
+                // Only line numbers with entities go into exportedLNs, so cols[i] belongs to
+                // exportedLNs[i].
                 if (dcol.Count > 0)
                 {
+                    this.exportedLNs.Add(ln);
                     cols.Add(dcol);
 
                 }
@@ -4409,8 +4420,8 @@ namespace FenveLor.Views
         }
 
         /// <summary>
-        /// Filters the line number list by prefix, case-sensitively. The filter text is upper-cased
-        /// by the caller, so only upper-case names can match a non-empty filter.
+        /// Filters the line number list by prefix, ignoring case and outer spaces. The filter text is
+        /// upper-cased and trimmed by the caller.
         /// </summary>
         private void ApplyFilterLineNumber(string s)
         {
@@ -4430,7 +4441,7 @@ namespace FenveLor.Views
                             _lineNumbersTopic.Add(bb);
                             continue;
                         }
-                        if (bb.Name.StartsWith(s))
+                        if (bb.Name.ToUpper().Trim().StartsWith(s))
                         {
                             _lineNumbersTopic.Add(bb);
                         }
@@ -4454,7 +4465,7 @@ namespace FenveLor.Views
                             _lineNumbersTopic_Equipment.Add(bb);
                             continue;
                         }
-                        if (bb.Name.StartsWith(s))
+                        if (bb.Name.ToUpper().Trim().StartsWith(s))
                         {
                             _lineNumbersTopic_Equipment.Add(bb);
                         }
@@ -4478,7 +4489,7 @@ namespace FenveLor.Views
                             _lineNumbersTopic_Support.Add(bb);
                             continue;
                         }
-                        if (bb.Name.StartsWith(s))
+                        if (bb.Name.ToUpper().Trim().StartsWith(s))
                         {
                             _lineNumbersTopic_Support.Add(bb);
                         }
@@ -4696,6 +4707,7 @@ namespace FenveLor.Views
                 this.LineNumberComboBox.ItemsSource = null;
                 this.LineNumberComboBox.ItemsSource = this._lineNumbersTopic;
                 this.LineNumberComboBox.SelectedIndex = 0;
+                bStarted = false;
 
 
 
@@ -4877,8 +4889,8 @@ namespace FenveLor.Views
 
 
 
-                        // LineNumberChecked returns false while bStarted is true. bStarted is
-                        // never cleared in this class, so this check drops every piping row.
+                        // LineNumberChecked returns false only until SetAllFamiliesData has built
+                        // the line number lists and cleared bStarted; then unchecked numbers drop.
                         if (!LineNumberChecked(ed, 0))
                         {
                             continue;
