@@ -49,6 +49,7 @@ namespace Acad.Tests
         {
             LINKo7PLANTCurrentGlobalVars._savedState = new LINKo7PLANTGlobalVars();
             LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Foot;
+            LINKo7PLANTGV._bIncludeAcadEntities = true;
             Database db = NewDrawing(
                 new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0)),
                 new Circle(new Point3d(5, 5, 0), Vector3d.ZAxis, 2),
@@ -75,6 +76,54 @@ namespace Acad.Tests
             CEArc arc = back._AllExportEntity.Select(e => e._Curve).OfType<CEArc>().Single();
             Assert.Equal(1, arc.Pt3.x, 2);
             Assert.Equal(-1, arc.Pt3.y, 2);
+        }
+
+        // Export: with "Include AutoCAD entities" off, a line is taken as handled and not written.
+        [Fact]
+        public void AcadEntitiesAreLeftOutWhenNotIncluded()
+        {
+            LINKo7PLANTGV._bIncludeAcadEntities = false;
+            Line line = new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0));
+            NewDrawing(line);
+            ExportFile file = new ExportFile();
+            Assert.True(file.AddedAcadEntity(line, new ExportEntity()));
+            Assert.Empty(file._AllExportEntity);
+        }
+
+        // Export: a pipe with no usable size is written once, as its solid (a diagonal pipe, so
+        // that its extents enclose a volume).
+        [Fact]
+        public void PipeWithoutSizeIsWrittenOnceAsItsSolid()
+        {
+            LINKo7PLANTCurrentGlobalVars._savedState = new LINKo7PLANTGlobalVars();
+            Pipe pipe = new Pipe(new Point3d(0, 0, 0), new Point3d(1000, 1000, 1000), 114.3);
+            pipe.PartSizeProperties.NominalDiameter = new Autodesk.ProcessPower.PartsRepository.NominalDiameter("mm", 0);
+            NewDrawing(pipe);
+            ExportFile file = new ExportFile();
+            file.AddEntityPlant(pipe, new ExportEntity { ID = pipe.ObjectId, _ExportedEntityType = ExportedEntityType.Pipe }, new StringCollection());
+            Assert.IsType<CESolid3D>(file._AllExportEntity.Single()._Curve);
+        }
+
+        // Export: an entity in a block inside a block is placed through both references.
+        [Fact]
+        public void NestedBlockEntityTakesBothBlockTransforms()
+        {
+            Database db = NewDrawing();
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                BlockTable bt = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForWrite);
+                BlockTableRecord inner = new BlockTableRecord { Name = "Inner" }, outer = new BlockTableRecord { Name = "Outer" };
+                bt.Add(inner);
+                bt.Add(outer);
+                inner.AppendEntity(new Line(new Point3d(0, 0, 0), new Point3d(1, 0, 0)));
+                outer.AppendEntity(new BlockReference(new Point3d(10, 0, 0), inner.ObjectId));
+                BlockTableRecord ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
+                ms.AppendEntity(new BlockReference(new Point3d(100, 0, 0), outer.ObjectId));
+                tr.Commit();
+            }
+            List<SelectedEntity> ids = new List<SelectedEntity>();
+            GeneralUtils.SetAllEntIds(db, ref ids, false);
+            Assert.Equal(new Point3d(110, 0, 0), Point3d.Origin.TransformBy(ids.Single().Mat));
         }
 
         // Units: the multiplier picked for the drawing units scales what the exporter writes.
@@ -116,6 +165,16 @@ namespace Acad.Tests
             Assert.Equal(20, md.Price, 6);
             Assert.Equal("20.00", md.Cost);
             Assert.Equal("[10.00]/ft3", md.UnitPrice);
+        }
+
+        // Language: choosing English deletes the stored language, so the next start does not translate.
+        [Fact]
+        public void DeletedLanguageIsNoLongerRead()
+        {
+            GeneralUtils.WriteToRegistry("Language", "Key", "de");
+            GeneralUtils.DeleteRegistry("Language");
+            string key = "";
+            Assert.False(GeneralUtils.ReadFromRegistry("Language", "Key", ref key));
         }
 
         // Weld numbering: numbers run with the ids, so an unlinked id leaves a gap.

@@ -99,6 +99,7 @@ namespace Exchange.Tests
             wrapper.CreateLevels(new StringCollection { "Level 2" }, new DoubleCollection { 3000 }, bids[0]);
 
             A.LINKo7PLANTGV._databaseIds.Clear();
+            A.LINKo7PLANTGV._bIncludeAcadEntities = true;
             List<acad::FenveLor.Models.SelectedEntity> ids = new List<acad::FenveLor.Models.SelectedEntity>();
             A.GeneralUtils.SetPlantEntities(ref ids, db, false, new List<acad::FenveLor.HelperClasses.Topic>());
             string path = Path.Combine(Path.GetTempPath(), "exchange-test.l7sf");

@@ -215,8 +215,8 @@ namespace FenveLor.HelperClasses
             }
             else
             {
-                // This solid is appended as a separate entity. The same ent is then reused and
-                // appended again below as a pipe.
+                // The solid is appended in place of the pipe, and the pipe record below is not
+                // written.
                 List<List<StringCollection>> _PartSolid01 = new List<List<StringCollection>>();
                 GeneralUtils.ProcessSolidEntity(id, "Solid", _PartSolid01, ent);
                 if (_PartSolid01.Count > 0)
@@ -224,12 +224,12 @@ namespace FenveLor.HelperClasses
                     ent._Curve = new CESolid3D(_PartSolid01, LINKo7PLANTGV.m_Centroid);
                     ent._Curve.Tesselate = ent.IsMesh;
                     Append(ent, acEnt);
+                    return;
                 }
             }
             List<PortData> portDataList = new List<PortData>();
             SetPorts(pipe, dia, ref portDataList);
-            // The curve is replaced here, so the solid assigned above survives only in the entry
-            // that was already appended.
+            // Reached with a usable diameter, or when the part gave no solid.
             ent._Curve = new CEPipe(ptStart, ptEnd, diameter, portDataList);
             // Names and descriptions already filled in by the caller take priority. Part data only
             // fills the blanks.
@@ -798,6 +798,8 @@ namespace FenveLor.HelperClasses
         public bool AddedAcadEntity(Entity acEnt, ExportEntity ent)
         {
             if (ent.IsPlant3d || ent.IsStructural) return false;
+            // With "Include AutoCAD entities" off, the entity is taken as handled and not written.
+            if (!LINKo7PLANTGV._bIncludeAcadEntities) return true;
             switch (ent._ExportedEntityType)
             {
                 case ExportedEntityType.Line:

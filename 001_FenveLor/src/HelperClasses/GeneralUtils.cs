@@ -548,7 +548,7 @@ namespace FenveLor.HelperClasses
         {
             try
             {
-                Registry.CurrentUser.DeleteSubKey(@"SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\" + csSection, false);
+                Registry.CurrentUser.DeleteSubKey(@"SOFTWARE\VELRENIA Software Solutions LLC\PLANTo3\Settings\" + csSection, false);
             }
             catch
             {
@@ -1813,12 +1813,12 @@ namespace FenveLor.HelperClasses
                                 if (enti == null) continue;
                                 // Nested block references are expanded recursively through
                                 // GetBlockrefEntities, which stamps each entity with the nested
-                                // reference's own transform.
+                                // reference's transform composed with its parents'.
                                 if (ent1.ObjectClass.Name == RXObject.GetClass(typeof(BlockReference)).Name)
                                 {
                                     BlockReference innerBr = (BlockReference)enti;
                                     ObjectIdCollection blockIds = new ObjectIdCollection();
-                                    GetBlockrefEntities(innerBr, acTrans, ref ids);
+                                    GetBlockrefEntities(innerBr, acTrans, ref ids, br.BlockTransform);
                                 }
                                 else
                                 {
@@ -2313,7 +2313,7 @@ namespace FenveLor.HelperClasses
                                     // Nested blocks go through GetBlockrefEntities, which applies
                                     // no name filter. Every leaf inside a nested block is
                                     // returned.
-                                    GetBlockrefEntities(innerBr, acTrans, ref ids);
+                                    GetBlockrefEntities(innerBr, acTrans, ref ids, br.BlockTransform);
                                 }
                                 else
                                 {
@@ -3181,7 +3181,7 @@ namespace FenveLor.HelperClasses
             return true;
         }
 
-        public static void GetBlockrefEntities(BlockReference blRef, Transaction acTrans, ref List<SelectedEntity> coll)
+        public static void GetBlockrefEntities(BlockReference blRef, Transaction acTrans, ref List<SelectedEntity> coll, Matrix3d parentMat)
         {
             try
             {
@@ -3195,7 +3195,7 @@ namespace FenveLor.HelperClasses
                     // geometry.
                     if (ent is BlockReference && !blockDefinition.IsFromExternalReference)
                     {
-                        GetBlockrefEntities(ent as BlockReference, acTrans, ref coll);
+                        GetBlockrefEntities(ent as BlockReference, acTrans, ref coll, parentMat * blRef.BlockTransform);
                     }
                     else if (ent is AttributeDefinition) continue;
                     else
@@ -3203,9 +3203,9 @@ namespace FenveLor.HelperClasses
                         SelectedEntity ent1 = new SelectedEntity();
                         ent1.Id = ent.ObjectId;
                         ent1.IsBlock = true;
-                        // Each leaf gets the transform of its immediate block reference only.
-                        // Parent transforms are not multiplied in.
-                        ent1.Mat = blRef.BlockTransform;
+                        // Each leaf gets its block reference's transform composed with the
+                        // transforms of the references that hold it.
+                        ent1.Mat = parentMat * blRef.BlockTransform;
                         coll.Add(ent1);
                     }
                 }

@@ -285,8 +285,8 @@ namespace FenveLor.Views
         }
 
         /// <summary>
-        /// The lookup always queries PipeLineGroup, even for signal lines. When no row matches,
-        /// including rowId -1, the placeholder text is returned.
+        /// Signal lines are looked up in SignalLineGroup, other lines in PipeLineGroup. When no row
+        /// matches, including rowId -1, the placeholder text is returned.
         /// </summary>
         private string GetLineNumber(ObjectId objId, DataLinksManager m_dlm)
         {
@@ -298,7 +298,9 @@ namespace FenveLor.Views
 
             if (db != null)
             {
-                PnPTable tblPipeLineGroup = db.Tables["PipeLineGroup"];
+                StringCollection clsHier;
+                GetClassHierarchy(out clsHier, m_dlm.GetObjectClassname(m_dlm.FindAcPpRowId(objId)), m_dlm);
+                PnPTable tblPipeLineGroup = db.Tables[clsHier.Contains("SignalLines") ? "SignalLineGroup" : "PipeLineGroup"];
 
                 if (tblPipeLineGroup != null)
                 {
@@ -416,9 +418,7 @@ namespace FenveLor.Views
         }
 
         /// <summary>
-        /// Adds each owned asset when the parent asset's segment list contains the original line.
-        /// The membership test reads oAsset, not the owned asset, so every owned asset is added or
-        /// none is.
+        /// Adds each owned asset whose own segment list contains the original line.
         /// </summary>
         List<Entity> CheckAssetForAsset(Transaction oTx, LineSegment originalSelectedLine, Asset oAsset)
         {
@@ -429,7 +429,7 @@ namespace FenveLor.Views
 
                 if (oOwnedAsset != null)
                 {
-                    ObjectIdCollection ownedLinesCollection = oAsset.LineSegmentIds;
+                    ObjectIdCollection ownedLinesCollection = oOwnedAsset.LineSegmentIds;
 
                     bool bFound = false;
 
@@ -930,8 +930,7 @@ namespace FenveLor.Views
         }
 
         /// <summary>
-        /// One StringCollection is shared by all attributes and added to col once per attribute.
-        /// Every added entry refers to the same growing collection.
+        /// Each attribute is added to col as its own StringCollection.
         /// </summary>
         private void SetAttributes(BlockReference brChild, ref List<StringCollection> col)
         {
@@ -940,7 +939,6 @@ namespace FenveLor.Views
             if (attCol.Count == 0)
                 return;
 
-            data1 = new StringCollection();
             bool bAttRef = false;
             ObjectId oid = attCol[0];
 
@@ -955,6 +953,7 @@ namespace FenveLor.Views
             {
                 foreach (AttributeReference aRef in attCol)
                 {
+                    data1 = new StringCollection();
                     data1.Add("ATTRIBUTE");
                     data1.Add(ConvertPoint(aRef.Position));
                     data1.Add(ConvertDouble(aRef.Height));
@@ -970,6 +969,7 @@ namespace FenveLor.Views
 
                     if (aRef != null)
                     {
+                        data1 = new StringCollection();
                         data1.Add("ATTRIBUTE");
                         data1.Add(ConvertPoint(aRef.Position));
                         data1.Add(ConvertDouble(aRef.Rotation));

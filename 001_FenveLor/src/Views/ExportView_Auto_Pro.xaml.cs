@@ -1009,8 +1009,6 @@ namespace FenveLor.Views
                                             lstall.Add(v);
                                         }
                                         GeneralUtils.SetPlantEntities(ref _Ids, xDb, false, lstall);
-
-                                        GeneralUtils.SetAllPlantBasicDateData(ref CompleteData, xDb, _Ids, false, lstall, true);
                                         //Save partial..
                                         if (Combined.IsChecked == false)
                                         {
@@ -1054,9 +1052,7 @@ namespace FenveLor.Views
                                         lstall.Add(v);
                                     }
 
-                                    GeneralUtils.SetPlantEntities(ref _Ids, db, true, lstall);
-
-                                    GeneralUtils.SetAllPlantBasicDateData(ref CompleteData, db, _Ids, false, lstall, true);
+                                    GeneralUtils.SetPlantEntities(ref _Ids, db, false, lstall);
                                     //Save partial..
                                     if (Combined.IsChecked == false)
                                     {
@@ -1214,7 +1210,6 @@ namespace FenveLor.Views
                             }
 
                             GeneralUtils.SetPlantEntities(ref _Ids, acCurDb, false, lstall);
-                            GeneralUtils.SetAllPlantBasicDateData(ref CompleteData, acCurDb, _Ids, false, lstall, true);
                         }
                         else
                         {
@@ -1233,8 +1228,6 @@ namespace FenveLor.Views
                         }
 
                         GeneralUtils.SetPlantEntities(ref _Ids, acCurDb, false, lstall);
-
-                        GeneralUtils.SetAllPlantBasicDateData(ref CompleteData, acCurDb, _Ids, false, lstall, true);
                     }
                     // The helpers above fill _databaseIds, which is cleared earlier in this
                     // method. An empty list means nothing matched.
