@@ -5,14 +5,18 @@ using System.Runtime.InteropServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
+using Autodesk.ProcessPower.P3dUI;
 using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnP3dDataLinks;
 using Autodesk.ProcessPower.PnP3dObjects;
+using Autodesk.ProcessPower.PnP3dTagUtil;
 
 internal unsafe partial class Module1
 {
 	/// <summary>
 	/// Places the spec part of the given type, long description (PartFamilyLongDesc) and size at
-	/// the point the user picks, as an inline asset of the drawing.
+	/// the point the user picks, as an inline asset of the drawing in the current line number.
 	/// </summary>
 	internal static unsafe void LRCInterface_InsertFitting(LRCInterface* iface, string partType, string longdesc, string spec, string currentSize)
 	{
@@ -39,7 +43,11 @@ internal unsafe partial class Module1
 			fitting.PartSizeProperties.SetPropValue(name, part.PropValue(name));
 		}
 		fitting.Position = picked.Value;
-		AppendEntity(fitting);
+		using (PipingObjectAdder adder = new PipingObjectAdder(DataLinksManager3d.Get3dManager(PlantApplication.CurrentProject.ProjectParts["Piping"].DataLinksManager), CurrentDocument().Database))
+		{
+			adder.LineGroupId = PnP3dTagFormat.findOrCreateNewLineGroup(new UISettings().CurrentLineNumber);
+			adder.Add(part, fitting);
+		}
 	}
 
 	/// <summary>

@@ -179,11 +179,11 @@ namespace Autodesk.ProcessPower.PnP3dObjects
             new SpecPartReader(Parts(spec, type).OrderBy(p => Convert.ToString(p.PropValue(sortBy ?? ""))));
     }
 
-    // A Plant 3D part in the drawing: its size properties, ports and placement.
+    // A Plant 3D part in the drawing: its size properties (a spec part), ports and placement.
     [Wrapper("AcPpDb3dPart", DxfName = "ACPPPART")]
     public class Part : Entity
     {
-        public PartSizeProperties PartSizeProperties { get; set; } = new PartSizeProperties();
+        public PartSizeProperties PartSizeProperties { get; set; } = new SpecPart();
         public PortCollection Ports { get; set; } = new PortCollection();
         public Point3d Position { get; set; }
         public Vector3d XAxis { get; set; } = Vector3d.XAxis;
@@ -216,11 +216,12 @@ namespace Autodesk.ProcessPower.PnP3dObjects
     [Wrapper("AcPpDb3dPipe", DxfName = "ACPPPIPE")]
     public class Pipe : Part
     {
-        public Pipe() { }
+        // A pipe's ends are its static ports S1 and S2.
+        public Pipe() : this(Point3d.Origin, Point3d.Origin, 0) { }
         public Pipe(Point3d start, Point3d end, double outerDiameter)
         {
-            Ports.Add(new Port("S1", start, (start - end).GetNormal()));
-            Ports.Add(new Port("S2", end, (end - start).GetNormal()));
+            Ports.Add(new Port("S1", start, (start - end).GetNormal()) { Type = PortType.Static });
+            Ports.Add(new Port("S2", end, (end - start).GetNormal()) { Type = PortType.Static });
             OuterDiameter = outerDiameter; Position = start;
         }
         public Point3d StartPoint { get => Ports.Count > 0 ? Ports[0].Position : Position; set { if (Ports.Count > 0) Ports[0].Position = value; } }

@@ -155,9 +155,9 @@ namespace Acad.Tests
 
             DataLinksManager dlm = PlantApplication.CurrentProject.ProjectParts["Piping"].DataLinksManager;
             StringCollection tag = new StringCollection { "Tag" };
-            // Two supports in the drawing: the first new one is 10 + (2 + 1) + 1.
+            // Two supports in the drawing: the first new one is 10 + (2 + 1) + 1, the next 10 + 4 + 1.
             Assert.Equal("S-014", dlm.GetProperties(TestCommands.Placed[0], tag, false)[0]);
-            Assert.StartsWith("S-", dlm.GetProperties(TestCommands.Placed[1], tag, false)[0]);
+            Assert.Equal("S-015", dlm.GetProperties(TestCommands.Placed[1], tag, false)[0]);
             Assert.Empty(LINKo7PLANTGV._supportIds);
         }
     }

@@ -11,6 +11,7 @@ using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnP3dObjects;
 using FenveLor;
 using FenveLor.HelperClasses;
+using FenveLor.Models;
 using GARBELIA.MixedMode;
 using Xunit;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
@@ -92,9 +93,9 @@ namespace Acad.Tests
 
             Commands.TagAndNumber();
 
-            // Two supports: the first is 10 + (2 + 1) + 1, the next 10 + 15 + 1.
+            // Two supports: the first is 10 + (2 + 1) + 1, the next 10 + 4 + 1.
             Assert.Equal("S-014", dlm.GetProperties(supports[0], new StringCollection { "Tag" }, false)[0]);
-            Assert.Equal("S-026", dlm.GetProperties(supports[1], new StringCollection { "Tag" }, false)[0]);
+            Assert.Equal("S-015", dlm.GetProperties(supports[1], new StringCollection { "Tag" }, false)[0]);
             Assert.Equal("5", dlm.GetProperties(weld, new StringCollection { "WeldNumber" }, false)[0]);
         }
 
@@ -115,6 +116,15 @@ namespace Acad.Tests
             Assert.Empty(InDrawing<Line>());
             DataLinksManager dlm = PlantApplication.CurrentProject.ProjectParts["Piping"].DataLinksManager;
             Assert.Equal("L-100", dlm.GetProperties(pipes[0].ObjectId, new StringCollection { "LineNumberTag" }, false)[0]);
+        }
+
+        // Insert fitting: Plant's current size stays the size of the fitting inserted.
+        [Fact]
+        public void InsertedFittingKeepsItsSizeCurrent()
+        {
+            new PlaceFitting().RunAsync("CS150", "4\"", "L-7", "Gate Valve", "Valve", "Gate valve").Wait();
+
+            Assert.Equal("4\"", new UISettings().CurrentSize);
         }
 
         // Replace: a member goes back between each pair of kept beam ends.

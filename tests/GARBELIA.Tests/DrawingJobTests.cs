@@ -277,6 +277,7 @@ namespace GARBELIA.Tests
             part.SetPropValue("PartFamilyLongDesc", "Gate valve");
             part.SetPropValue("Size", "4\"");
             SpecManager.GetSpecManager().AddPart("CS150", part);
+            new Autodesk.ProcessPower.P3dUI.UISettings().CurrentLineNumber = "L-7";
             Editor.EnqueuePoint(new Point3d(5, 6, 7));
             wrapper.LockDocument();
             Assert.Equal(1, doc.LockCount);
@@ -287,6 +288,8 @@ namespace GARBELIA.Tests
             var fitting = InDrawing<PipeInlineAsset>().Single();
             Assert.Equal(new Point3d(5, 6, 7), fitting.Position);
             Assert.Equal("Gate valve", fitting.PartSizeProperties.PropValue("PartFamilyLongDesc"));
+            var dlm = Autodesk.ProcessPower.PlantInstance.PlantApplication.CurrentProject.ProjectParts["Piping"].DataLinksManager;
+            Assert.Equal("L-7", dlm.GetProperties(fitting.ObjectId, new StringCollection { "LineNumberTag" }, false)[0]);
             ObjectId id = ObjectId.Null; Point3d pt = Point3d.Origin;
             Editor.EnqueueEntity(fitting.ObjectId, new Point3d(5, 6, 7));
             Assert.True(wrapper.GetSingleSelect("\nSelect: ", ref id, ref pt));

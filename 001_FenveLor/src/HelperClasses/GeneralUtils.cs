@@ -441,10 +441,9 @@ namespace FenveLor.HelperClasses
             DataLinksManager _dlm = PlantInstance.PlantApplication.CurrentProject.ProjectParts["Piping"].DataLinksManager;
             if (_dlm != null)
             {
-                // Numbering starts past the count of existing supports, and each step adds more on
-                // top. Example: with 5 supports in allIds and m_bAutoTag_Number "10", the first
-                // tag is 10+6+1=17, then n1++ makes 18. The next support computes 10+18+1=29. Each
-                // iteration both reassigns and increments n1, so the numbers are not consecutive.
+                // Numbering starts past the count of existing supports and runs on by one. Example:
+                // with 5 supports in allIds and m_bAutoTag_Number "10", the first tag is 10+6+1=17,
+                // then n1++ makes the next 10+7+1=18.
                 int n1 = allIds.Count + 1;
                 List<int> ints = new List<int>();
                 List<string> strnums = new List<string>();
@@ -474,11 +473,9 @@ namespace FenveLor.HelperClasses
                             int wn;
                             if (int.TryParse(LINKo7PLANTGV.m_bAutoTag_Number, out wn))
                             {
-                                n1 = wn + n1 + 1;
-
                                 // The "000" format pads to at least three digits, so 17 becomes
                                 // "017". Numbers of 1000 or more print in full.
-                                ss = LINKo7PLANTGV.m_bAutoTag_Prefix + n1.ToString("000");
+                                ss = LINKo7PLANTGV.m_bAutoTag_Prefix + (wn + n1 + 1).ToString("000");
                             }
                             else
                             {
@@ -488,10 +485,10 @@ namespace FenveLor.HelperClasses
                             }
                             StringCollection pts = new StringCollection();
                             pts.Add(ss);
-                            // strnums is never filled in this method, so this check passes for
-                            // every support.
+                            // A tag already given in this run is not given again.
                             if (!strnums.Contains(ss))
                             {
+                                strnums.Add(ss);
 
                                 PnP3dTagFormat.getTagFormatName("Support");
                                 _dlm.SetProperties(objId, stringColProps, pts);

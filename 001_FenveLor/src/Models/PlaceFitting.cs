@@ -42,7 +42,7 @@ namespace FenveLor.Models
 
                 uiSettings.CurrentLineNumber = CurrentLineNumber;
                 uiSettings.CurrentSpec = spec;
-                uiSettings.CurrentSize = shortdesc;
+                uiSettings.CurrentSize = CurrentSize;
 
                 string s = "";
                 // CMDNAMES lists the active commands separated by apostrophes.

@@ -2057,10 +2057,9 @@ namespace FenveLor.Views
                             double reqZ = 0.0;
                             if (prSelection.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
                             {
-                                // The second selection only acts as a confirmation. The first pipe
-                                // of the original set sets the target elevation, and the loop
-                                // breaks after one pass.
-                                foreach (SelectedObject selObj in sset)
+                                // The first pipe of the reference selection sets the target
+                                // elevation, and the loop breaks after one pass.
+                                foreach (SelectedObject selObj in prSelection.Value)
                                 {
 
                                     ObjectId id = selObj.ObjectId;
@@ -2100,7 +2099,8 @@ namespace FenveLor.Views
                                         // The plane through the picked point, normal to the
                                         // reference pipe, cuts every selected pipe line. Each pipe
                                         // is then translated so its nearer end moves onto that cut
-                                        // point at reqZ. Pipes parallel to the plane have no
+                                        // point, its top (Top) or bottom (Bop) or centre line (Cop)
+                                        // at reqZ. Pipes parallel to the plane have no
                                         // intersection and stay where they are.
                                         Plane pn = new Plane(prp.Value, v1);
  
@@ -2116,7 +2116,7 @@ namespace FenveLor.Views
                                             if (intPt != null && intPt.Count() > 0)
                                             {
                                                 Point3d mid1 = intPt[0];
-                                                Point3d intersection = new Point3d(mid1.X, mid1.Y, reqZ);
+                                                Point3d intersection = new Point3d(mid1.X, mid1.Y, option == 0 ? reqZ - dia1 / 2.0 : option == 1 ? reqZ + dia1 / 2.0 : reqZ);
                                                 Vector3d vj = intersection - pt11;
                                                 // The end closer to the target point is the one that
                                                 // moves onto it. Translating from the farther end
@@ -2258,10 +2258,10 @@ namespace FenveLor.Views
                                 double reqZ = 0.0;
                                 if (prSelection.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
                                 {
-                                    // The reference-pipe selection is not used. The loop handles
-                                    // the first pipe in the original set and then breaks, so the
-                                    // spacing runs once.
-                                    foreach (SelectedObject selObj in sset)
+                                    // The first pipe of the reference selection is the reference.
+                                    // The loop handles it and then breaks, so the spacing runs
+                                    // once.
+                                    foreach (SelectedObject selObj in prSelection.Value)
                                     {
 
                                         ObjectId id = selObj.ObjectId;
@@ -2272,21 +2272,21 @@ namespace FenveLor.Views
                                             Point3d pt1 = pipe1.StartPoint;
                                             Point3d pt2 = pipe1.EndPoint;
                                             Point3d mid1 = GeneralUtils.GetMidPoint(pt1, pt2);
-                                            Point3d mid = GeneralUtils.GetMidPoint(tpt, ptInt);
+                                            Point3d mid = GeneralUtils.GetMidPoint(pt1, pt2);
                                             // After sorting, index 0 is the pipe whose midpoint
-                                            // lies nearest the midpoint of the last pipe read in
-                                            // the first loop. That pipe stays in place, and every
-                                            // other pipe is spaced from it.
+                                            // lies nearest the midpoint of the reference pipe.
+                                            // That pipe stays in place, and every other pipe is
+                                            // spaced from it.
                                             SortPoints(ref midPts, ref allIds, mid);
-                                            // The plane runs through the last pipe read and the
+                                            // The plane runs through the reference pipe and the
                                             // farthest midpoint. Its normal crossed with the pipe
                                             // direction gives the spacing direction v1, which is
                                             // perpendicular to the pipe in that plane. If all the
                                             // pipes are coplanar and collinear, the plane is
                                             // degenerate.
-                                            Plane plane = new Plane(tpt, ptInt, midPts[midPts.Count - 1]);
-                                             Vector3d v1 = plane.Normal.CrossProduct((ptInt - tpt).GetNormal());
-                                            Plane pn = new Plane(tpt, v1);
+                                            Plane plane = new Plane(pt1, pt2, midPts[midPts.Count - 1]);
+                                             Vector3d v1 = plane.Normal.CrossProduct((pt2 - pt1).GetNormal());
+                                            Plane pn = new Plane(pt1, v1);
                                             for (int i = 1; i < allIds.Count; i++)
                                             {
                                                 ObjectId pid = allIds[i];
@@ -2301,13 +2301,12 @@ namespace FenveLor.Views
                                                 Point3d[] intPt = pn.IntersectWith(line1);
                                                 if (intPt != null && intPt.Count() > 0)
                                                 {
-                                                    Point3d intersection = new Point3d(intPt[0].X, intPt[0].Y, reqZ);
+                                                    Point3d intersection = intPt[0];
                                                     // Pipe i is moved so its midpoint sits i gaps from
                                                     // the reference plane, along its own side. For
                                                     // example, with a gap of 100 the third sorted pipe
-                                                    // (i = 2) ends up 200 from the plane. The Z of the
-                                                    // target point comes from reqZ, which is 0 here, so
-                                                    // pipes are also moved to Z = 0.
+                                                    // (i = 2) ends up 200 from the plane. The target
+                                                    // point keeps its own Z.
                                                     Vector3d vj = (mida - intersection).GetNormal() * etd.Value * i;
                                                     Matrix3d xf = Matrix3d.Displacement(intersection + vj - mida);
                                                     pTh.TransformBy(xf);
