@@ -118,6 +118,16 @@ namespace Acad.Tests
             Assert.Equal("[10.00]/ft3", md.UnitPrice);
         }
 
+        // BOM: with no options file of the user's own, the options come from the one shipped next
+        // to the plug-in.
+        [Fact]
+        public void BomOptionsComeFromTheFileShippedWithThePlugIn()
+        {
+            LINKo7PLANTGV.Topics.Clear();
+            GeneralUtils.GetBOMTotalsOptions();
+            Assert.Contains(LINKo7PLANTGV.Topics, t => t.Name == "PartSizeLongDesc" && t.IsChecked);
+        }
+
         // Weld numbering: numbers run with the ids, so an unlinked id leaves a gap.
         [Fact]
         public void WeldNumbersRunWithTheIdsAndSkipUnlinkedOnes()

@@ -134,9 +134,9 @@ namespace FenveLor.HelperClasses
             try
             {
                 string sfile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\CyleNor\\PLANTo3\\BomFilterOptions.P3PO";
-                // The roaming profile copy is preferred. The bundle folder is the fallback
-                // location.
-                if (!File.Exists(sfile)) sfile = "C:\\Users\\plantuser\\AppData\\Roaming\\Autodesk\\ApplicationPlugins\\PLANTo3.bundle\\Contents\\AUTOCAD\\BomFilterOptions.P3PO";
+                // The roaming profile copy is preferred. The copy shipped next to the plug-in is the
+                // fallback.
+                if (!File.Exists(sfile)) sfile = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "BomFilterOptions.P3PO");
                 if (!File.Exists(sfile))
                 {
                     DisplayMessage("Error: Couldn't find file BomFilterOptions.P3PO");

@@ -363,8 +363,9 @@ namespace FenveLor.Views
                 GeneralUtils.acedSetStatusBarProgressMeter("Setting " + filteredIds.Count.ToString() + " Entities", 0, filteredIds.Count);
 
                 int index = 0;
-                // One name/value pair is built once and reused for every id. Every component gets
-                // the same value for the selected column.
+                // One name/value pair is built once and reused for every id. With a new value every
+                // component gets that value; in find/replace mode each component's own value gets
+                // the found text replaced.
                 StringCollection collName = new StringCollection();
                 StringCollection collValue = new StringCollection();
                 collName.Add(key);
@@ -377,6 +378,8 @@ namespace FenveLor.Views
                     // teller2 and does not stop the rest.
                     try
                     {
+                        if (AllValueRadio.IsChecked != true)
+                            collValue[0] = _dlm.GetProperties(item, collName, false)[0].Replace(oldValue, newValue);
                         _dlm.SetProperties(item, collName, collValue);
                         teller++;
                     }

@@ -815,7 +815,8 @@ namespace FenveLor.Views
         /// </summary>
         void SetStructuralProperty(ref MaterialData MatData, int ij)
         {
-            string ss = MatData.GetValueFromKey("Length");
+            // The data-link Length: the lookup with a transaction reads Keys, not LengthS.
+            string ss = MatData.GetValueFromKey("Length", null);
             double d1 = 0.0;
             // When Length is empty, CutLength is used. With neither, the length stays 0.
             if (ss.Length == 0)
@@ -1079,6 +1080,9 @@ namespace FenveLor.Views
                             }
 
                             ed1.PnpClasses = sdata;
+                            ed1.TotalVolume = mytem.VolumeD;
+                            ed1.TotalWeight = mytem.WeightD;
+                            ed1.TotalLength = mytem.LengthD;
                             AllNames.Add(sdata, ed1);
                         }
                         else
@@ -1210,8 +1214,8 @@ namespace FenveLor.Views
         }
 
         /// <summary>
-        /// Copies the plant filters and collects the matching plant entities from Db. _databaseIds
-        /// is cleared first so the list only holds results from this call.
+        /// Copies the plant filters and adds the matching plant entities from Db to _databaseIds,
+        /// which each run clears once before its first drawing.
         /// </summary>
         void SelectAllinDWG(Database Db)
         {
@@ -1222,7 +1226,6 @@ namespace FenveLor.Views
             {
                 _filterList.Add(top);
             }
-            LINKo7PLANTGV._databaseIds.Clear();
             GeneralUtils.SetPlantEntities(ref DBIds, Db, true, _filterList);
         }
 
