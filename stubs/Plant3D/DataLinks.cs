@@ -28,6 +28,28 @@ namespace Autodesk.ProcessPower.DataLinks
 
         public DataLinksManager(string name) { Name = name; }
 
+        // A saved drawing takes the data rows of its linked objects along; read back, each object is linked to a new row
+        // of the same class and values in the same part of the current project.
+        static DataLinksManager() => Database.KeepOutsideData("DataLinks", SaveRow, ReadRow);
+
+        private static object SaveRow(ObjectId id)
+        {
+            var parts = PlantInstance.PlantApplication.CurrentProject?.ProjectParts;
+            if (parts == null) return null;
+            foreach (var part in parts)
+            {
+                var row = part.Value.DataLinksManager.Db.GetRow(part.Value.DataLinksManager.FindAcPpRowId(id));
+                if (row != null) return new object[] { part.Key, row.Table.Name, new Dictionary<string, string>(row.Values) };
+            }
+            return null;
+        }
+
+        private static void ReadRow(ObjectId id, object data)
+        {
+            var a = (object[])data;
+            PlantInstance.PlantApplication.CurrentProject.ProjectParts[(string)a[0]].DataLinksManager.Link(id, (string)a[1], (Dictionary<string, string>)a[2]);
+        }
+
         public string Name { get; }
         private PnPDatabase Db { get; } = new PnPDatabase();
         public PnPDatabase GetPnPDatabase() => Db;

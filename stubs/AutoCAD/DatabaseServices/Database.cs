@@ -12,7 +12,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum FileOpenMode { OpenForReadAndReadShare = 1, OpenForReadAndWriteNoShare = 2, OpenForReadAndAllShare = 3, OpenTryForReadShare = 4 }
     public enum DuplicateRecordCloning { NotApplicable = 0, Ignore = 1, Replace = 2, XrefMangleName = 3, MangleName = 4, Merge = 5 }
 
-    public class Database : RXObject
+    public partial class Database : RXObject
     {
         private static long _nextHandle = 0x100;
         private readonly List<ObjectId> _ids = new List<ObjectId>();
@@ -113,6 +113,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password)
         {
             if (!File.Exists(fileName)) throw new Runtime.Exception(ErrorStatus.FileNotFound, fileName);
+            ReadFile(fileName);
             Filename = fileName;
         }
         public void ReadDwgFile(string fileName, FileShare share, bool allowCPConversion, string password)
@@ -120,13 +121,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void CloseInput(bool closeFile) { }
 
-        // Writes a plain listing of the drawing's entities (the stand-in has no DWG writer).
+        // Writes the drawing's objects to a file that ReadDwgFile reads back (the stand-in has no DWG writer).
         public void SaveAs(string fileName, DwgVersion version)
         {
-            var lines = new List<string> { "STAND-IN DRAWING " + version };
-            foreach (var id in _ids)
-                if (id.Object is Entity e && !e.IsErased) lines.Add(id.Handle + " " + e.GetRXClass().Name + " " + e.Layer);
-            File.WriteAllLines(fileName, lines);
+            WriteFile(fileName, version);
             Filename = fileName;
         }
         public void SaveAs(string fileName, bool bBakAndRename, DwgVersion version, object security) => SaveAs(fileName, version);
