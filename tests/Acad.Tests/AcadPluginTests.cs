@@ -167,6 +167,16 @@ namespace Acad.Tests
             Assert.Equal("[10.00]/ft3", md.UnitPrice);
         }
 
+        // BOM: with no options file of the user's own, the options come from the one shipped next
+        // to the plug-in.
+        [Fact]
+        public void BomOptionsComeFromTheFileShippedWithThePlugIn()
+        {
+            LINKo7PLANTGV.Topics.Clear();
+            GeneralUtils.GetBOMTotalsOptions();
+            Assert.Contains(LINKo7PLANTGV.Topics, t => t.Name == "PartSizeLongDesc" && t.IsChecked);
+        }
+
         // Language: choosing English deletes the stored language, so the next start does not translate.
         [Fact]
         public void DeletedLanguageIsNoLongerRead()
