@@ -265,7 +265,7 @@ namespace FenveLor
                 _app = this;
 
                 //register a ViewActivated event Handler to save and load settings when user enters a new model
-                application.ViewActivated += LINKo7OnViewActivated;
+                application.ViewActivated += LINKo7application_ViewActivated;
 
                 //save a reference to the controlled application object
                 m_CtrlApp = application.ControlledApplication;
@@ -277,7 +277,7 @@ namespace FenveLor
                 m_CtrlApp.DocumentChanged += LINKo7CtrlApp_DocumentChanged;
                 m_CtrlApp.DocumentOpened += LINKo7CtrlApp_DocumentOpened;
                 application.Idling += LINKo7application_Idling;
-                application.ViewActivated += LINKo7application_ViewActivated;
+                application.ViewActivated += LINKo7OnViewActivated;
                 
                 application.ControlledApplication.DocumentCreated += DocumentCreated;
 

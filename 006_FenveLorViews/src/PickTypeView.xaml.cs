@@ -152,9 +152,9 @@ namespace FenveLor.Views
             }
             if (OnlyList)
             {
-                // Uses the list index directly, which assumes the list is unfiltered, because a
-                // filtered list no longer lines up with PipeTypes.
-                thisType = PipeTypes[iSelected];
+                // Looked up by the displayed name, since a filtered list no longer lines up with
+                // PipeTypes.
+                thisType = PipeTypes.Find(t => t.Name == TypeListBox.SelectedItem.ToString());
             }
         }
 

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using FenveLor.HelperClasses;
 using FenveLor.Models;
@@ -20,6 +22,12 @@ namespace Revit.Tests
     [Collection("Revit document")]
     public class ExportFileImportTests
     {
+        // The plug-in's rows and globals hold WPF-typed fields; Mono loads them once the names resolve.
+        public ExportFileImportTests()
+        {
+            WpfTypes.TypeNames.Install();
+        }
+
         private static string SamplePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "sample.l7sf");
 
         private static ExportFile ReadExportFile()
@@ -71,6 +79,26 @@ namespace Revit.Tests
         {
             DirectShape ds = All<DirectShape>(doc).Single();
             return ds.get_Geometry(new Options()).OfType<Solid>().Sum(s => s.Volume);
+        }
+
+        /// <summary>
+        /// Runs one of RevitElementCreator's per-row steps on the row in one transaction, as its
+        /// CreateCurrentInstances loop does (that method opens a WPF progress window Mono lacks).
+        /// </summary>
+        private static object Step(Document doc, ElementMapping map, string step, XYZ pt1 = null)
+        {
+            RevitElementCreator creator = new RevitElementCreator();
+            void Set(string name, object value) => typeof(RevitElementCreator).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(creator, value);
+            object Call(string name, params object[] args) => typeof(RevitElementCreator).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(creator, args);
+            Call("SetExistingConnectors");
+            Set("_OneElement", map); Set("csUID", map.UID); Set("Category", map.iCategory); Set("pt1", pt1 ?? XYZ.Zero);
+            using (Transaction t = new Transaction(doc, "CreateImportedAcad"))
+            {
+                t.Start();
+                object result = step == "CreateOneGemotry" ? Call(step, map) : Call(step);
+                t.Commit();
+                return result;
+            }
         }
 
         /// <summary>
@@ -194,6 +222,133 @@ namespace Revit.Tests
 
             Assert.Equal(new[] { "CYL-1" }, LINKo7CurrentGlobalVars._savedState.PASSEDUIDS);
             Assert.Equal(new[] { ds.Id }, LINKo7CurrentGlobalVars._savedState.PASSEDUIDS_ElementIds);
+        }
+
+        [Fact]
+        public void PlantPartIsFoundAgainByItsUID()
+        {
+            Document doc = Generate("CYL-1");
+            DirectShape ds = All<DirectShape>(doc).Single();
+            using (Transaction t = new Transaction(doc, "CreateImportedAcad"))
+            {
+                t.Start();
+                // The tag the import writes on pipes, fittings and shapes (AddDataToFitting1).
+                Entity entity = null;
+                SchemaUtils.SetPlantGuid(ref entity, "CYL-1", "L1", "Nozzle", "", "", 0, 0, 0);
+                ds.SetEntity(entity);
+                t.Commit();
+            }
+
+            GeneralUtils.GetAllImportedEntities();
+
+            Assert.Equal(new[] { ds.Id }, LINKo7CurrentGlobalVars._savedState.PASSEDUIDS_ElementIds);
+        }
+
+        [Fact]
+        public void GeneratedLineIsTaggedWithItsUID()
+        {
+            Document doc = OpenProject(ReadExportFile());
+            CELine line = new CELine(new PointXYZ(0, 0, 0), new PointXYZ(10, 0, 0)) { UId = "L-1", Time = "t", Draw = true };
+            using (Transaction t = new Transaction(doc, "CreateFromAcad"))
+            {
+                t.Start();
+                line.Generate();
+                t.Commit();
+            }
+
+            GeneralUtils.GetAllImportedEntities();
+
+            Assert.Equal(new[] { All<ModelLine>(doc).Single().Id }, LINKo7CurrentGlobalVars._savedState.PASSEDUIDS_ElementIds);
+        }
+
+        [Fact]
+        public void CircleAndEllipseAreScaledOnceByTheUnitMultiplier()
+        {
+            Document doc = OpenProject(ReadExportFile());
+            LINKo7CurrentGlobalVars._savedState.UnitMultiplier = 0.0032808400000000002; // Units: Millimeter
+            CECircle circle = new CECircle { UId = "C-1", Time = "t", Position = new PointXYZ(1000, 0, 0), Radius = 500, Draw = true };
+            CEEllipse ellipse = new CEEllipse { UId = "E-1", Time = "t", Position = new PointXYZ(1000, 0, 0), MajorRadius = 500, MinorRadius = 250,
+                MajorAxis = new PointXYZ(1, 0, 0), MinorAxis = new PointXYZ(0, 1, 0), Draw = true };
+            using (Transaction t = new Transaction(doc, "CreateFromAcad"))
+            {
+                t.Start();
+                circle.Generate();
+                circle.Generate(); // a Sync draws it again from the same record
+                ellipse.Generate();
+                t.Commit();
+            }
+            LINKo7CurrentGlobalVars._savedState.UnitMultiplier = 1;
+
+            List<Arc> arcs = All<ModelArc>(doc).Select(a => (Arc)a.GeometryCurve).ToList();
+            Assert.Equal(2, arcs.Count);
+            Assert.All(arcs, a => Assert.True(a.Center.IsAlmostEqualTo(new XYZ(3.28084, 0, 0)) && Math.Abs(a.Radius - 1.64042) < 1e-6));
+            Assert.True(((Ellipse)All<ModelEllipse>(doc).Single().GeometryCurve).Center.IsAlmostEqualTo(new XYZ(3.28084, 0, 0)));
+        }
+
+        [Fact]
+        public void TalrinoCylinderBecomesOneShapeHoldingItOnce()
+        {
+            ExportFile file = ReadExportFile();
+            Document doc = OpenProject(file);
+            ExportEntity ent = file._AllExportEntity.Single(e => e._Curve.UId == "CYL-1");
+            ent._ExportedEntityType = ExportedEntityType.TALRINOEntity;
+
+            Assert.True((bool)Step(doc, new ElementMapping { ExportEnt = ent, UID = "CYL-1" }, "CreateOneGemotry"));
+
+            AssertVolume(Math.PI * 0.25 * 3, ShapeVolume(doc));
+        }
+
+        [Fact]
+        public void FootingRowKeepsItsInstance()
+        {
+            Document doc = OpenProject(ReadExportFile());
+            Host.AddFamily(doc, "Footing", BuiltInCategory.OST_StructuralFoundation, "F1");
+            ElementMapping map = new ElementMapping { ExportEnt = new ExportEntity { _Curve = new CEFooting { UId = "F-1" }, IsStructural = true },
+                UID = "F-1", EleType = All<FamilySymbol>(doc).Single(f => f.Name == "F1") };
+
+            Assert.True((bool)Step(doc, map, "CreateFoundationInstance", new XYZ(1, 2, 0)));
+
+            Assert.IsType<FamilyInstance>(doc.GetElement(map.ElementId));
+        }
+
+        [Fact]
+        public void UnconnectedTeeIsPlacedAloneWithTheChosenSystemType()
+        {
+            Document doc = OpenProject(ReadExportFile());
+            Host.AddPipingSystemType(doc, "Domestic Cold Water");
+            LINKo7CurrentGlobalVars._savedState._pipingSystemType = Host.AddPipingSystemType(doc, "Hydronic Supply"); // ElementSelectView
+            LINKo7CurrentGlobalVars._savedState._PipeType = Host.AddPipeType(doc, "Default");
+            Host.AddFamily(doc, "Tee", BuiltInCategory.OST_PipeFitting, "Standard");
+            PointXYZ[] ports = { new PointXYZ(-1, 0, 0), new PointXYZ(1, 0, 0), new PointXYZ(0, 1, 0) };
+            CEPipeFitting tee = new CEPipeFitting { UId = "TEE-1", Position = new PointXYZ(0, 0, 0), _dia = 0.5,
+                PortsData = ports.Select((p, i) => new PortData { Position = p, Index = i + 1 }).ToList() };
+            ElementMapping map = new ElementMapping { ExportEnt = new ExportEntity { _Curve = tee, IsPlant3d = true, PnPClass = "Tee" },
+                UID = "TEE-1", iCategory = BuiltInCategory.OST_PipeFitting, FamilyName = "Tee", TypeName = "Standard" };
+
+            // No pipe meets its ports, so the tee is placed through its own temporary pipes.
+            Assert.True((bool)Step(doc, map, "CreatePlantInstance"));
+
+            Assert.Contains("TEE-1", LINKo7CurrentGlobalVars._savedState.PASSEDUIDS);
+            Assert.Equal("Hydronic Supply", LINKo7CurrentGlobalVars._savedState._pipingSystemType.Name);
+        }
+
+        [Fact]
+        public void DoorPointFindsTheWallAboveIt()
+        {
+            Document doc = OpenProject(ReadExportFile());
+            WallType type = Host.AddWallType(doc, "Generic", 0.5);
+            ElementId level = All<Level>(doc).Single().Id;
+            Wall above;
+            using (Transaction t = new Transaction(doc, "CreateFromAcad"))
+            {
+                t.Start();
+                Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type.Id, level, 10, 0, false, false);
+                above = Wall.Create(doc, Line.CreateBound(new XYZ(0, 20, 0), new XYZ(10, 20, 0)), type.Id, level, 10, 0, false, false);
+                View3D.CreateIsometric(doc, All<ViewFamilyType>(doc).First(v => v.ViewFamily == ViewFamily.ThreeDimensional).Id);
+                t.Commit();
+            }
+
+            Assert.Same(above, GeneralUtils.GetWallFromPoint(new XYZ(5, 20, 0)));
         }
     }
 }

@@ -1,6 +1,8 @@
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
+using FenveLor;
 using FenveLor.Commands;
 using FenveLor.Events;
 using FenveLor.HelperClasses;
@@ -17,6 +19,12 @@ namespace Revit.Tests
     [Collection("Revit document")]
     public class PaneRequestTests
     {
+        // The plug-in's application and globals hold WPF-typed fields; Mono loads them once the names resolve.
+        public PaneRequestTests()
+        {
+            WpfTypes.TypeNames.Install();
+        }
+
         private static Document OpenProject()
         {
             WpfTypes.TypeNames.Install();
@@ -107,6 +115,47 @@ namespace Revit.Tests
             View3D view = Assert.IsType<View3D>(doc.ActiveView);
             Assert.Equal(LINKo7GV.View3D, view.Name);
             Assert.Single(Host.Elements<View3D>(doc));
+        }
+
+        [Fact]
+        public void SwitchingProjectsFollowsTheActiveDocument()
+        {
+            UIControlledApplication app = Host.StartSession();
+            new PLANTo3Application().OnStartup(app);
+
+            // Each new project becomes the active one (ViewActivated).
+            Host.NewProject(Host.CurrentUIApplication, "Plant A");
+            Document b = Host.NewProject(Host.CurrentUIApplication, "Plant B");
+
+            Assert.Same(b, LINKo7CurrentGlobalVars.m_UIDocument?.Document);
+        }
+
+        [Fact]
+        public void ConnectionPointTakesTheNearestConnectorsDiameter()
+        {
+            Document doc = OpenProject();
+            PipeType type = Host.AddPipeType(doc, "Default");
+            ElementId system = Host.AddPipingSystemType(doc, "Domestic Cold Water").Id, level = Host.Elements<Level>(doc).Single().Id;
+            Host.AddFamily(doc, "Reducer", BuiltInCategory.OST_PipeFitting);
+            FamilyInstance reducer;
+            using (Transaction t = new Transaction(doc, "CreatePipe"))
+            {
+                t.Start();
+                type.RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Transitions, new RoutingPreferenceRule(Host.Elements<FamilySymbol>(doc).Single().Id, ""));
+                Pipe wide = Pipe.Create(doc, system, type.Id, level, new XYZ(-5, 0, 0), XYZ.Zero);
+                Pipe narrow = Pipe.Create(doc, system, type.Id, level, new XYZ(1, 0, 0), new XYZ(5, 0, 0));
+                wide.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(2.0);
+                narrow.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(1.0);
+                reducer = doc.Create.NewTransitionFitting(wide.ConnectorManager.Lookup(1), narrow.ConnectorManager.Lookup(0));
+                t.Commit();
+            }
+
+            // The Import pane's manual pipe starts at the reducer's end nearest the pick.
+            XYZ pick = new XYZ(-0.1, 0, 0);
+            GeneralUtils.GetConnectionPt(reducer, ref pick);
+
+            Assert.True(pick.IsAlmostEqualTo(XYZ.Zero));
+            Assert.Equal(2.0, LINKo7CurrentGlobalVars._savedState.TempDia);
         }
     }
 }

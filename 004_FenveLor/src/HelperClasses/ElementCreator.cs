@@ -60,7 +60,7 @@ namespace FenveLor.HelperClasses
             Line geomline = Line.CreateBound(pt1, pt2);
 
             // White is swapped for green. The resulting colour is built below but never applied to
-            // the curve, and this line is also not tagged with the drawing id.
+            // the curve.
             if (Red == 255 && Green == 255 && Blue == 255)
             {
                 Red = 0; Green = 255; Blue = 0;
@@ -73,6 +73,8 @@ namespace FenveLor.HelperClasses
             SketchPlane projectPlane = GeneralUtils.GetSketchPlane(Normal, pt1); 
 
             ModelCurve model = LINKo7CurrentGlobalVars.m_UIDocument.Document.Create.NewModelCurve(geomline, projectPlane);
+
+            GeneralUtils.AddAutoCADGUID((model as ModelLine), _UId, _Time, false);
 
             Autodesk.Revit.DB.Color col = new Autodesk.Revit.DB.Color((byte)Red, (byte)Green, (byte)Blue);
 

@@ -1757,7 +1757,6 @@ namespace FenveLor.Models
                     if(CylinderSolid != null && CylinderSolid != null && CylinderSolid.Volume > LINKo7GV.MinVol)
                     {
                         pGeomArr.Add(CylinderSolid);
-                        AddCuttingPlanes(CylinderSolid, strtype);
                         bRes = true; 
                     }
                 }

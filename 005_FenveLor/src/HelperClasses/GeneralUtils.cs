@@ -48,8 +48,7 @@ namespace FenveLor.HelperClasses
     {
         /// <summary>
         /// Moves pt to the nearest round connector and stores that connector's diameter (2 ×
-        /// Radius) in TempDia. TempDia ends up holding the diameter of the last round connector in
-        /// enumeration order, not necessarily the nearest one.
+        /// Radius) in TempDia.
         /// </summary>
         public static bool GetConnectionPt(FamilyInstance fam, ref XYZ pt)
         {
@@ -61,6 +60,7 @@ namespace FenveLor.HelperClasses
                     List<double> distances = new List<double>();
                     List<int> Indexes = new List<int>();
                     List<XYZ> savePts = new List<XYZ>();
+                    List<double> radii = new List<double>();
                     int i = 0;
                     foreach (Connector c in connectors)
                     {
@@ -70,7 +70,7 @@ namespace FenveLor.HelperClasses
                             savePts.Add(c.Origin);
                             Indexes.Add(i);
                             i++;
-                            LINKo7CurrentGlobalVars._savedState.TempDia = c.Radius * 2.0;
+                            radii.Add(c.Radius);
                         }
                     }
 
@@ -81,6 +81,7 @@ namespace FenveLor.HelperClasses
                     // If there are no round connectors the lists are empty and this throws. The
                     // catch below then returns true with pt unchanged.
                     pt = savePts[Indexes[0]];
+                    LINKo7CurrentGlobalVars._savedState.TempDia = radii[Indexes[0]] * 2.0;
                     return true;
                 }
 
@@ -939,8 +940,7 @@ namespace FenveLor.HelperClasses
 
         /// <summary>
         /// For each wall, casts a ray upward from pt against wall faces in the first non-template
-        /// 3D view. The wall that is returned is the one being looped over, not the one the ray
-        /// hit.
+        /// 3D view, and returns the wall the ray hit.
         /// </summary>
         public static Wall GetWallFromPoint(XYZ pt)
         {
@@ -977,7 +977,7 @@ namespace FenveLor.HelperClasses
                             if (reference != null)
                             {
                                 XYZ rePt = reference.GlobalPoint;
-                                return w;
+                                return LINKo7GV.Doc.GetElement(reference.ElementId) as Wall;
                             }
                         }
                     }
@@ -1436,6 +1436,8 @@ namespace FenveLor.HelperClasses
 
         public static void ScalePoint(ref PointXYZ pt)
         {
+            // Scales a copy: the caller's variable gets the scaled point, the record keeps its own.
+            pt = new PointXYZ(pt.x, pt.y, pt.z);
             pt.x *= LINKo7CurrentGlobalVars._savedState.UnitMultiplier;
             pt.y *= LINKo7CurrentGlobalVars._savedState.UnitMultiplier;
             pt.z *= LINKo7CurrentGlobalVars._savedState.UnitMultiplier;

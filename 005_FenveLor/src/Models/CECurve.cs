@@ -61,8 +61,8 @@ namespace FenveLor.Models
             if (!Draw)
                 return false;
 
-            // If PointXYZ is a reference type, this scales the stored StartPt and EndPt
-            // themselves, and a second call scales them again.
+            // ScalePoint scales copies, so StartPt and EndPt keep the file's values and a second
+            // call (a Sync) scales them once, not twice.
             PointXYZ pt1 = StartPt;
             PointXYZ pt2 = EndPt;
 
@@ -124,7 +124,7 @@ namespace FenveLor.Models
                 Blue = 0;
             }
 
-            // The same in-place scaling concern applies here as in CELine.Generate.
+            // Scaled copies, as in CELine.Generate.
             PointXYZ pt1 = StartPt;
             PointXYZ pt2 = EndPt;
 
@@ -283,8 +283,7 @@ namespace FenveLor.Models
                 Blue = 0;
             }
 
-            // Position is scaled before use, and if PointXYZ is a reference type it is scaled in
-            // place.
+            // Position is scaled into a copy before use.
             PointXYZ pt1 = Position;
 
             GeneralUtils.ScalePoint(ref pt1);
@@ -351,9 +350,7 @@ namespace FenveLor.Models
             GeneralUtils.ScalePoint(ref pt1);
 
             ElementCreator creator = new ElementCreator(UId, Time, Red, Green, Blue);
-            // The scaled pt1 is computed but not passed. The unscaled Position is what reaches
-            // CreateEllips.
-            bool bellisCreated = creator.CreateEllips(GeneralUtils.LKoConvert(Position), GeneralUtils.LKoConvert(MajorAxis), GeneralUtils.LKoConvert(MinorAxis),
+            bool bellisCreated = creator.CreateEllips(GeneralUtils.LKoConvert(pt1), GeneralUtils.LKoConvert(MajorAxis), GeneralUtils.LKoConvert(MinorAxis),
                 MajorRadius * LINKo7CurrentGlobalVars._savedState.UnitMultiplier, MinorRadius * LINKo7CurrentGlobalVars._savedState.UnitMultiplier, GeneralUtils.LKoConvert(Normal));
             return bellisCreated;
         }

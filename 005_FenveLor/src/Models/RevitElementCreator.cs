@@ -703,11 +703,11 @@ namespace FenveLor.Models
                     SetLevel(pt1);
                     if (_Level != null)
                     {
-                        // The instance id is not stored on the mapping. The caller finds the
-                        // element through ElementId and then treats the footing as not created.
-                        if (LINKo7GV.Doc.Create.NewFamilyInstance(pt1, fs, _Level, structuralType) != null)
+                        FamilyInstance inst = LINKo7GV.Doc.Create.NewFamilyInstance(pt1, fs, _Level, structuralType);
+                        if (inst != null)
                         {
                             bret = true;
+                            _OneElement.ElementId = inst.Id;
                         }
                     }
                     else
@@ -1386,17 +1386,11 @@ namespace FenveLor.Models
             return bret;
         }
         /// <summary>
-        /// Dispatches one mapping to the creator for its exported entity type. An TALRINOEntity is
-        /// built here once, and built again by the general branch further down, so it reaches
-        /// CreateDirectShape twice.
+        /// Dispatches one mapping to the creator for its exported entity type.
         /// </summary>
         private bool CreateOneGemotry(ref ElementMapping map)
         {
             bool bret = false;
-            if (map.ExportEnt._ExportedEntityType == ExportedEntityType.TALRINOEntity)
-            {
-                bret = CreateDirectShape(ref map);
-            }
             // Red, Green and Blue must hold this entity's colour before any creator runs, because
             // every creator reads these shared fields when it stamps colour on new elements.
             SetColors(map);
@@ -2315,7 +2309,7 @@ namespace FenveLor.Models
             {
                 return;
             }
-            SetPipeSystemType1();
+            SetPipeSystemType();
             LINKo7GV.AllPipes.Clear();
             LINKo7GV.AllEbows.Clear();
             LINKo7GV.AllTees.Clear();
@@ -3495,9 +3489,7 @@ namespace FenveLor.Models
             }
             else
             {
-                // The result of the fallback is discarded, so this path always returns false even
-                // when a free fitting was placed.
-                CreateFreeElement();
+                return CreateFreeElement();
             }
             return false;
         }
@@ -3532,8 +3524,8 @@ namespace FenveLor.Models
             return false;
         }
         /// <summary>
-        /// Tries several connector orders with the fourth connector held last. The final two
-        /// attempts use the same order, so the last failure propagates to the outer catch.
+        /// Tries every order of the first three connectors with the fourth connector held last. The
+        /// last failure propagates to the outer catch.
         /// </summary>
         private bool CreateCross()
         {
@@ -3594,7 +3586,7 @@ namespace FenveLor.Models
                                     }
                                     catch (Exception)
                                     {
-                                        newTee = LINKo7GV.Doc.Create.NewCrossFitting(conn3, conn2, conn1, conn4);
+                                        newTee = LINKo7GV.Doc.Create.NewCrossFitting(conn3, conn1, conn2, conn4);
                                     }
                                 }
                             }
@@ -3884,7 +3876,7 @@ namespace FenveLor.Models
                     pt4 = new XYZ(fit.PortsData[3].Position.x, fit.PortsData[3].Position.y, fit.PortsData[3].Position.z);
 
                 }
-                SetPipeSystemType1();
+                SetPipeSystemType();
                 if (_OneElement.ExportEnt.PnPClass.Equals("Elbow"))
                 {
                     // Each stub runs from the port away from the centre, 10 units long. For

@@ -91,11 +91,17 @@ namespace FenveLor.Models
 
         /// <summary>
         /// Records the UID and id of every element of the active document that carries the basic
-        /// entity, keeping PASSEDUIDS and PASSEDUIDS_ElementIds the same length.
+        /// or the Plant 3D entity, keeping PASSEDUIDS and PASSEDUIDS_ElementIds the same length.
         /// </summary>
         public static void SetAllUID()
         {
-            Schema schema = Schema.Lookup(new Guid(m_csBasicGUID));
+            SetAllUID(m_csBasicGUID);
+            SetAllUID(m_csAutoCADPlant3DGUID);
+        }
+
+        private static void SetAllUID(string csSchemaGUID)
+        {
+            Schema schema = Schema.Lookup(new Guid(csSchemaGUID));
             if (schema == null || LINKo7GV.Doc == null || LINKo7CurrentGlobalVars._savedState == null)
             {
                 return;

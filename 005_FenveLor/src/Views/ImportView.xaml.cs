@@ -440,15 +440,15 @@ namespace FenveLor.Views
                     return false;
                 }
                
-                // If the target file does not exist, the user is asked for a location. The data is
-                // still written to MappingFilePath, the path passed in.
+                // If the target file does not exist, the user is asked for a location, and the
+                // data is written there.
                 if (!File.Exists(MappingFilePath))
                 {
                     if (!GetSaveLocation())
                     {
                         return false;
                     }
-
+                    MappingFilePath = _MappingFilePath;
                 }
                 XmlSerializer xSer = new XmlSerializer(typeof(List<MapperObject>));
                 StreamWriter tw2 = new StreamWriter(MappingFilePath);

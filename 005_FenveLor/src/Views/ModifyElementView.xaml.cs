@@ -121,12 +121,12 @@ namespace FenveLor.Views
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
-            // The text is parsed the same way in every mode, angles included, and is stored
-            // without checks before the request is raised.
+            // Lengths are parsed in the project's length units, the angle as a plain number of
+            // degrees; values are stored without checks before the request is raised.
             double dLength = FenveLor.HelperClasses.GeneralUtils.GetLengthD1(NewValueEdit.Text);
             if (_mode == ElementModifyMode.Angle)
             { // Modifying the Rotation Angle
-                FenveLor.HelperClasses.LINKo7CurrentGlobalVars._savedState.m_dRotationAngle = dLength;
+                double.TryParse(NewValueEdit.Text, out FenveLor.HelperClasses.LINKo7CurrentGlobalVars._savedState.m_dRotationAngle);
             }
             else if (_mode == ElementModifyMode.Height)
             { // Modifying the Height

@@ -217,6 +217,15 @@ namespace Autodesk.Revit.DB
             return new Wall(document, Line.CreateBound(a, b), wallTypeId, levelId, zmax - zmin, 0, false, structural) { Profile = profile.ToList() };
         }
         internal List<Curve> Profile { get; private set; }
+
+        /// <summary>The wall's box: its location curve's box grown by half its width in plan, from its base offset up its
+        /// height (a ray intersector meets walls through it).</summary>
+        public override BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            var bb = base.get_BoundingBox(view);
+            double w = Width / 2, h = get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble();
+            return new BoundingBoxXYZ { Min = bb.Min + new XYZ(-w, -w, Offset), Max = bb.Max + new XYZ(w, w, Offset + h) };
+        }
     }
 
     public class FloorType : ElementType
