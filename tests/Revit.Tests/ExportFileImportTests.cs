@@ -41,7 +41,6 @@ namespace Revit.Tests
 
         private static Document OpenProject(ExportFile file)
         {
-            WpfTypes.TypeNames.Install();
             Host.StartSession();
             UIApplication uiapp = Host.CurrentUIApplication;
             Document doc = Host.NewProject(uiapp);

@@ -27,7 +27,6 @@ namespace Revit.Tests
 
         private static Document OpenProject()
         {
-            WpfTypes.TypeNames.Install();
             Host.StartSession();
             UIApplication uiapp = Host.CurrentUIApplication;
             Document doc = Host.NewProject(uiapp);
