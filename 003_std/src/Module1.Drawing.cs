@@ -31,7 +31,7 @@ internal unsafe partial class Module1
 
 		internal string Guid = "";
 
-		internal bool IncludeGrids = true;
+		internal bool IncludeGrids;
 
 		internal bool IncludeMembers;
 

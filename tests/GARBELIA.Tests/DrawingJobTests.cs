@@ -258,6 +258,19 @@ namespace GARBELIA.Tests
             Assert.All(InDrawing<Entity>(), e => Assert.True(e.Visible));
         }
 
+        // The palette's Include grids box starts unticked: its grids are hidden only once it is ticked.
+        [Fact]
+        public void FrameGridsAreHiddenOnlyWhenIncluded()
+        {
+            ObjectId bid = PropertyLine();
+            var grid = (Entity)Grid(true, 20, "A", bid).GetObject(OpenMode.ForRead);
+            wrapper.ViewFrameElements(1, new ObjectIdCollection(), new ObjectIdCollection(), Doubles(0), Doubles(0), bid);
+            Assert.True(grid.Visible);
+            wrapper.SetIncludeGrids(true);
+            wrapper.ViewFrameElements(1, new ObjectIdCollection(), new ObjectIdCollection(), Doubles(0), Doubles(0), bid);
+            Assert.False(grid.Visible);
+        }
+
         // Show grids brings back the grids that Hide grids hid.
         [Fact]
         public void HiddenGridsAreShownAgain()

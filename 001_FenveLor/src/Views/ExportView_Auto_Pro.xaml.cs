@@ -621,7 +621,6 @@ namespace FenveLor.Views
         /// </summary>
         private void SelectAllinDWG(Database Db)
         {
-            string CompleteData = "";
             List<SelectedEntity> _Ids = new List<SelectedEntity>();
             List<Topic> lstall = new List<Topic>();
             foreach (var v in PlantFilterList)
@@ -644,7 +643,6 @@ namespace FenveLor.Views
                         // loads everything, so the file is not held afterwards.
                         xDb.ReadDwgFile(xpath, AcadDb.FileOpenMode.OpenForReadAndReadShare, true, "");
                         xDb.CloseInput(true);
-                        CompleteData = "";
                         _DBIds = ExportUtils.GetCurrentDrawingIds(xDb, acDoc, 1, false);
                         _Ids = new List<SelectedEntity>();
                         lstall = new List<Topic>();
@@ -653,8 +651,6 @@ namespace FenveLor.Views
                             lstall.Add(v);
                         }
                         GeneralUtils.SetPlantEntities(ref _Ids, xDb, false, lstall);
-
-                        GeneralUtils.SetAllPlantBasicDateData(ref CompleteData, xDb, _Ids, false, lstall, true);
                     }
                     catch { }
                 }
@@ -1202,7 +1198,7 @@ namespace FenveLor.Views
                         {
                             //for this we need to go thru all the three plant filters since items could be duplicated in the tree since while sorting we use the same id to  multiple forest trees
                             CompleteData = "";
-                            List<SelectedEntity> _Ids = new List<SelectedEntity>();
+                            List<SelectedEntity> _Ids = _DBIds;
                             List<Topic> lstall = new List<Topic>();
                             foreach (var v in PlantFilterList)
                             {
@@ -1219,8 +1215,8 @@ namespace FenveLor.Views
                     else if (Visible.IsChecked == true)
                     {
                         CompleteData = "";
-                        _DBIds = ExportUtils.GetCurrentDrawingIds(acCurDb, acDoc, 1, false);
-                        List<SelectedEntity> _Ids = new List<SelectedEntity>();
+                        _DBIds = ExportUtils.GetCurrentDrawingIds(acCurDb, acDoc, 2, false);
+                        List<SelectedEntity> _Ids = _DBIds;
                         List<Topic> lstall = new List<Topic>();
                         foreach (var v in PlantFilterList)
                         {

@@ -2036,8 +2036,6 @@ namespace FenveLor.Views
             _DisplayedfamilyData_SupportAll.Clear();
 
 
-            string sOptions = "";
-
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Autodesk.AutoCAD.DatabaseServices.Database db = doc.Database;
 
@@ -2047,9 +2045,8 @@ namespace FenveLor.Views
 
             List<SelectedEntity> Entities = new List<SelectedEntity>();
             List<Topic> dbTopics = new List<Topic>();
+            LINKo7PLANTGV._databaseIds.Clear();
             GeneralUtils.SetPlantEntities(ref Entities, db, false, dbTopics);
-
-            GeneralUtils.SetAllPlantBasicDateData(ref sOptions, db, Entities, false, dbTopics, true);
             DisplayedfamilyData.Clear();
             DisplayedfamilyData_Structure.Clear();
             DisplayedfamilyData_Acad.Clear();
