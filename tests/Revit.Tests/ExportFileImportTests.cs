@@ -284,17 +284,20 @@ namespace Revit.Tests
             Assert.True(((Ellipse)All<ModelEllipse>(doc).Single().GeometryCurve).Center.IsAlmostEqualTo(new XYZ(3.28084, 0, 0)));
         }
 
-        [Fact]
-        public void TalrinoCylinderBecomesOneShapeHoldingItOnce()
+        // A sphere is also recorded for slicing, and the shape still holds it once.
+        [Theory]
+        [InlineData("CYL-1", Math.PI * 0.25 * 3)]
+        [InlineData("SPH-1", 4.0 / 3.0 * Math.PI * 8)]
+        public void TalrinoSolidBecomesOneShapeHoldingItOnce(string uid, double volume)
         {
             ExportFile file = ReadExportFile();
             Document doc = OpenProject(file);
-            ExportEntity ent = file._AllExportEntity.Single(e => e._Curve.UId == "CYL-1");
+            ExportEntity ent = file._AllExportEntity.Single(e => e._Curve.UId == uid);
             ent._ExportedEntityType = ExportedEntityType.TALRINOEntity;
 
-            Assert.True((bool)Step(doc, new ElementMapping { ExportEnt = ent, UID = "CYL-1" }, "CreateOneGemotry"));
+            Assert.True((bool)Step(doc, new ElementMapping { ExportEnt = ent, UID = uid }, "CreateOneGemotry"));
 
-            AssertVolume(Math.PI * 0.25 * 3, ShapeVolume(doc));
+            AssertVolume(volume, ShapeVolume(doc));
         }
 
         [Fact]

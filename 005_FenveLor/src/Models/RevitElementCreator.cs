@@ -1191,7 +1191,8 @@ namespace FenveLor.Models
                     {
                     }
                 }
-                if (solid != null)
+                // Spheres and full tori are already in shapes; only cones are added here.
+                if (solid != null && !shapes.Contains(solid))
                 {
                     shapes.Add(solid);
                 }
