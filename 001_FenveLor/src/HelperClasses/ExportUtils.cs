@@ -383,7 +383,7 @@ namespace FenveLor.HelperClasses
             {
                 TALRINOIds.Add(id);
             }
-            else if (id.ObjectClass.Name.StartsWith("AEC"))
+            else if (id.ObjectClass.Name.StartsWith("AEC", StringComparison.OrdinalIgnoreCase))
             {
                 ADTIds.Add(id);
             }
