@@ -83,6 +83,9 @@ namespace FenveLor.HelperClasses
             {
                 jigOpts.Message = "\nPipe end point:";
                 PromptPointResult res = prompts.AcquirePoint(jigOpts);
+                if (res.Status == PromptStatus.Cancel)
+                    // the prompt was cancelled
+                    return SamplerStatus.Cancel;
                 Point3d acquiredPoint = res.Value;
 
                 // Returning NoChange when the point has not moved means the solid is not rebuilt
