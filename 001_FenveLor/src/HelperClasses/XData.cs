@@ -42,15 +42,16 @@ namespace FenveLor.HelperClasses
             catch { }
         }
         /// <summary>
-        /// Fills prop from the "!`!"-joined string and returns whether an application-name entry
-        /// came before it. prop is changed only when the split gives exactly nine parts, so a value
-        /// that holds "!`!" itself adds a part and the record is skipped.
+        /// Fills prop from the "!`!"-joined string and returns whether this add-in's own
+        /// application-name entry was found. prop is changed only when the split gives exactly
+        /// nine parts, so a value that holds "!`!" itself adds a part and the record is skipped.
         /// </summary>
         public static bool GetUserXData(DBObject obj, ref UserProp prop)
         {
             try
             {
                 bool found = false;
+                bool inApp = false;
                 ResultBuffer rb = obj.XData;
                 if (rb != null)
                 {
@@ -58,17 +59,17 @@ namespace FenveLor.HelperClasses
                     {
                         try
                         {
-                            // Once any application-name code is seen, found stays true, so the
-                            // ASCII string of any application that follows can also be parsed
-                            // here.
+                            // Only the ASCII string that follows this add-in's own application
+                            // name is parsed here; data of other applications is skipped.
                             if (tv.TypeCode.Equals((short)DxfCode.ExtendedDataRegAppName))
                             {
-                                if (!tv.TypeCode.Equals("LINKo7PLANTUserXData"))
+                                inApp = "LINKo7PLANTUserXData".Equals(tv.Value);
+                                if (inApp)
                                 {
                                     found = true;
                                 }
                             }
-                            if (tv.TypeCode.Equals((short)DxfCode.ExtendedDataAsciiString) && found)
+                            if (tv.TypeCode.Equals((short)DxfCode.ExtendedDataAsciiString) && inApp)
                             {
                                 // StringSplitOptions.None keeps empty fields, so a blank property
                                 // still takes its slot and the count of nine holds.
@@ -111,6 +112,7 @@ namespace FenveLor.HelperClasses
             {
                 string strUom = "";
                 bool found = false;
+                bool inApp = false;
                 ResultBuffer rb = obj.XData;
                 if (rb != null)
                 {
@@ -120,12 +122,13 @@ namespace FenveLor.HelperClasses
                         {
                             if (tv.TypeCode.Equals((short)DxfCode.ExtendedDataRegAppName))
                             {
-                                if (!tv.TypeCode.Equals("LINKo7PLANTXDataBOM"))
+                                inApp = "LINKo7PLANTXDataBOM".Equals(tv.Value);
+                                if (inApp)
                                 {
                                     found = true;
                                 }
                             }
-                            if (tv.TypeCode.Equals((short)DxfCode.ExtendedDataAsciiString) && found)
+                            if (tv.TypeCode.Equals((short)DxfCode.ExtendedDataAsciiString) && inApp)
                             {
                                 // For example "EA||12.50" splits into "EA", "" and "12.50", giving
                                 // a unit of "EA" and a cost of "12.50".
