@@ -25,7 +25,7 @@ namespace FenveLor.Models
                                 Vector3d.XAxis
                                         .GetAngleTo(fitting.XAxis, fitting.ZAxis);
             m_Position = fitting.Position;
-            m_ZAxis = fitting.XAxis;
+            m_ZAxis = fitting.ZAxis;
             m_Trans = Matrix3d.Identity;
 
             // NullResponseAccepted lets Enter end the prompt without an angle.
@@ -60,7 +60,7 @@ namespace FenveLor.Models
                 // the fitting's position. Example: from 30 to 90 degrees rotates by the difference
                 // of 60 degrees.
                 m_Trans = Matrix3d.Rotation(
-                  m_CurrentAngle - res.Value,
+                  res.Value - m_CurrentAngle,
                   m_ZAxis,
                   m_Position
                 );
@@ -81,7 +81,7 @@ namespace FenveLor.Models
             // Update the dragged objects accordingly
 
             Entity.TransformBy(m_Trans);
-            return SamplerStatus.NoChange;
+            return SamplerStatus.OK;
         }
 
         /// <summary>
