@@ -118,13 +118,23 @@ namespace Acad.Tests
             Assert.Equal("L-100", dlm.GetProperties(pipes[0].ObjectId, new StringCollection { "LineNumberTag" }, false)[0]);
         }
 
-        // Insert fitting: Plant's current size stays the size of the fitting inserted.
+        // Insert fitting: Plant's current size stays the size of the fitting inserted, and the
+        // command is sent after one cancel for each command still running.
         [Fact]
         public void InsertedFittingKeepsItsSizeCurrent()
         {
-            new PlaceFitting().RunAsync("CS150", "4\"", "L-7", "Gate Valve", "Valve", "Gate valve").Wait();
+            Application.SetSystemVariable("CMDNAMES", "LINE");
+            try
+            {
+                new PlaceFitting().RunAsync("CS150", "4\"", "L-7", "Gate Valve", "Valve", "Gate valve").Wait();
+            }
+            finally
+            {
+                Application.SetSystemVariable("CMDNAMES", "");
+            }
 
             Assert.Equal("4\"", new UISettings().CurrentSize);
+            Assert.Equal("\u0003Plo3InsertFitting ", doc.SentStrings.Last());
         }
 
         // Replace: a member goes back between each pair of kept beam ends.

@@ -66,7 +66,7 @@ namespace FenveLor.Models
                 LINKo7PLANTGV.CurrentSize = CurrentSize;
                 // The trailing space acts as Enter. Arguments: activate the document, do not wrap
                 // up an inactive document, do not echo the command.
-                doc2d.SendStringToExecute("Plo3InsertFitting " , true, false, false);
+                doc2d.SendStringToExecute(s + "Plo3InsertFitting " , true, false, false);
 
             }
             catch (System.Exception ex)
