@@ -2,6 +2,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 namespace FenveLor.Models
 {
@@ -40,102 +41,102 @@ namespace FenveLor.Models
                     if (type.Equals("Width"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.Width = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.Width = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Height"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.Height = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.Height = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Flange Thickness"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.FlangeThickness = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.FlangeThickness = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Web Thickness"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.WebThickness = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.WebThickness = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Flange Fillet"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.FlangeFillet = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.FlangeFillet = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Web Fillet"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.WebFillet = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.WebFillet = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Centroid Horizontal"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.CentroidHorizontal = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.CentroidHorizontal = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Flange Thickness Location"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.FlangeThicknessLocation = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.FlangeThicknessLocation = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Section Area"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.SectionArea = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.SectionArea = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Nominal Weight"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.NominalWeight = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.NominalWeight = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Moment of Inertia strong axis"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.MomentofInertiastrongaxis = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.MomentofInertiastrongaxis = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Moment of Inertia weak axis"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.MomentofInertiaweakaxis = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.MomentofInertiaweakaxis = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Elastic Modulus strong axis"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.ElasticModulusstrongaxis = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.ElasticModulusstrongaxis = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Elastic Modulus weak axis"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.ElasticModulusweakaxis = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.ElasticModulusweakaxis = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Plastic Modulus strong axis"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.PlasticModulusstrongaxis = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.PlasticModulusstrongaxis = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Plastic Modulus weak axis"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.PlasticModulusweakaxis = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.PlasticModulusweakaxis = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Torsional Moment of Inertia"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.TorsionalMomentofInertia = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.TorsionalMomentofInertia = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Warping Constant"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.WarpingConstant = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.WarpingConstant = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Principal Axes Angle"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.PrincipalAxesAngle = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.PrincipalAxesAngle = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Bolt Spacing"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.BoltSpacing = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.BoltSpacing = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Section Name Key"))
                     {
@@ -145,54 +146,54 @@ namespace FenveLor.Models
                     else if (type.Equals("Wall Nominal Thickness"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.WallNominalThickness = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.WallNominalThickness = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Wall Design Thickness"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.WallDesignThickness = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.WallDesignThickness = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Outer Fillet"))
                     {
 
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.OuterFillet = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.OuterFillet = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Inner Fillet"))
                     {
 
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.InnerFillet = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.InnerFillet = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Diameter"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.Diameter = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.Diameter = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Top Web Fillet"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.TopWebFillet = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.TopWebFillet = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Bolt Spacing Shorter Flange"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.BoltSpacingShorterFlange = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.BoltSpacingShorterFlange = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Bolt Spacing 1 Longer Flange"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.BoltSpacing1LongerFlange = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.BoltSpacing1LongerFlange = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Bolt Spacing 2 Longer Flange"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.BoltSpacing2LongerFlange = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.BoltSpacing2LongerFlange = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                     else if (type.Equals("Perimeter"))
                     {
                         if (sLineAll.Length + 1 > i)
-                            _SteelShape.Perimeter = Convert.ToDouble(sLineAll[i + 1]);
+                            _SteelShape.Perimeter = Convert.ToDouble(sLineAll[i + 1], CultureInfo.InvariantCulture);
                     }
                 }
                 catch { }
