@@ -59,7 +59,7 @@ namespace FenveLor
             //Now we can do the transformation just once at the end
             Entity.TransformBy(m_Trans);
 
-            return SamplerStatus.NoChange;
+            return SamplerStatus.OK;
         }
 
         protected override bool Update()
