@@ -222,20 +222,27 @@ namespace FenveLor.Views
         /// </summary>       
         private void Hide_Click(object sender, RoutedEventArgs e)
         {
+            bool locked = false;
             try
             {
                 if (_allBoundariesIds.Count > 0)
                 {
                     garbeliaAutoAppLoader.LockDocument();
+                    locked = true;
                     // 0 hides every known boundary; Show_Click passes 1. The window closes whether
                     // or not this succeeds.
                     garbeliaAutoAppLoader._garbeliaWrapper.PropertyLineShow(_allBoundariesIds, 0);
+                    locked = false;
                     garbeliaAutoAppLoader.UnLockDocument(true);
                 }
                 this.Close();
             }
             catch
             {
+                if (locked)
+                {
+                    garbeliaAutoAppLoader.UnLockDocument(true);
+                }
                 this.Close();
             }
         }
@@ -245,18 +252,25 @@ namespace FenveLor.Views
         /// </summary>       
         private void Show_Click(object sender, RoutedEventArgs e)
         {
+            bool locked = false;
             try
             {
                 if (_allBoundariesIds.Count > 0)
                 {
                     garbeliaAutoAppLoader.LockDocument();
+                    locked = true;
                     garbeliaAutoAppLoader._garbeliaWrapper.PropertyLineShow(_allBoundariesIds, 1);
+                    locked = false;
                     garbeliaAutoAppLoader.UnLockDocument(true);
                 }
                 this.Close();
             }
             catch
             {
+                if (locked)
+                {
+                    garbeliaAutoAppLoader.UnLockDocument(true);
+                }
                 this.Close();
             }
         }
