@@ -33,6 +33,7 @@ namespace FenveLor.Views
         /// Set by CreateFile: true after a file is serialized, false on cancel or a write failure.
         /// </summary>
         bool _bSccuess = false;
+        bool _bWriteFailed = false;
         /// <summary>
         /// Plain flag set on the UI thread by CancelButton_Click and polled by the worker between
         /// drawings and between entities.
@@ -163,6 +164,10 @@ namespace FenveLor.Views
                 {
                     return false;
                 }
+                if (databaseId.db == null)
+                {
+                    continue;
+                }
                 // Per-drawing mode starts a fresh ExportFile, so entities from earlier drawings
                 // are not written again.
                 if (LINKo7PLANTGV.m_bCombineFiles == false)
@@ -249,6 +254,16 @@ namespace FenveLor.Views
             _bDone = true;
             TextLabel.Text = "Done Processing " + j.ToString() + " components in " + (elapsedMs / 1000).ToString() + " seconds";
             TextLabel.Foreground = Brushes.Green;
+            if (e.Error != null)
+            {
+                TextLabel.Text = "Processing failed: " + e.Error.Message;
+                TextLabel.Foreground = Brushes.Red;
+            }
+            else if (_bWriteFailed)
+            {
+                TextLabel.Text = "Processed " + j.ToString() + " components, but an output file could not be written";
+                TextLabel.Foreground = Brushes.Red;
+            }
             if (bAllDone)
             {
                 Close();
@@ -305,6 +320,7 @@ namespace FenveLor.Views
                 catch (System.Exception Ex)
                 {
                     _bSccuess = false;
+                    _bWriteFailed = true;
                 }
             }
         }
