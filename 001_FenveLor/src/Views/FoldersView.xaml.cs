@@ -137,13 +137,14 @@ namespace FenveLor.Views
 
             TVDWGNode node = (e.Source as CheckBox).DataContext as TVDWGNode;
             if (node == null) return;
-            // Clearing a child raises its own Unchecked event through the two-way binding, so
-            // unchecking cascades down the whole subtree.
+            // Every nested node is cleared directly, since children whose checkboxes are not yet
+            // created raise no Unchecked event of their own.
             if (node.Nodes.Count > 0)
             {
                 foreach (TVDWGNode childnode in node.Nodes)
                 {
                     childnode.IsSelected = false;
+                    SelectAllNested(childnode.Nodes, false);
                 }
             }
         }
@@ -155,16 +156,26 @@ namespace FenveLor.Views
 
             TVDWGNode node = (e.Source as CheckBox).DataContext as TVDWGNode;
             if (node == null) return;
-            // Checking a child raises its own Checked event, so checking a folder cascades to
-            // every nested drawing.
+            // Every nested node is set directly, since children whose checkboxes are not yet
+            // created raise no Checked event of their own.
             if (node.Nodes.Count > 0)
             {
                 foreach (TVDWGNode childnode in node.Nodes)
                 {
                     childnode.IsSelected = true;
+                    SelectAllNested(childnode.Nodes);
                 }
             }
 
+        }
+
+        private void SelectAllNested(ObservableCollection<TVDWGNode> Nodes, bool bSelect = true)
+        {
+            foreach (TVDWGNode childnode in Nodes)
+            {
+                childnode.IsSelected = bSelect;
+                SelectAllNested(childnode.Nodes, bSelect);
+            }
         }
         private void DWGbrowse_Click(object sender, RoutedEventArgs e)
         {
