@@ -191,14 +191,20 @@ namespace FenveLor.Views
                 // a second click from starting another edit while this one runs.
                 IsEnabled = false;
                 garbeliaAutoAppLoader.LockDocument();
-                garbeliaAutoAppLoader._garbeliaWrapper.CreateBrace(levels, (int)_BraceType, vertexWidth);
-                garbeliaAutoAppLoader.UnLockDocument(true);
-                IsEnabled = true;
+                try
+                {
+                    garbeliaAutoAppLoader._garbeliaWrapper.CreateBrace(levels, (int)_BraceType, vertexWidth);
+                }
+                finally
+                {
+                    garbeliaAutoAppLoader.UnLockDocument(true);
+                    IsEnabled = true;
+                }
 
             }
-            catch
+            catch (System.Exception ex)
             {
-
+                GeneralUtils.DisplayMessage("Error: " + ex.Message);
             }
         }
 
@@ -252,13 +258,19 @@ namespace FenveLor.Views
                 garbeliaAutoAppLoader.LockDocument();
                 // Elevations and heights are added in the same loop, so index i in both
                 // collections refers to the same level.
-                garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnSelectGrid(levels, heights, offset, colOffset);
-                garbeliaAutoAppLoader.UnLockDocument(true);
-                IsEnabled = true;
+                try
+                {
+                    garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnSelectGrid(levels, heights, offset, colOffset);
+                }
+                finally
+                {
+                    garbeliaAutoAppLoader.UnLockDocument(true);
+                    IsEnabled = true;
+                }
             }
-            catch
+            catch (System.Exception ex)
             {
-
+                GeneralUtils.DisplayMessage("Error: " + ex.Message);
             }
         }
 
@@ -323,8 +335,10 @@ namespace FenveLor.Views
             if (!GetSelectedLevels())
                 return;
 
-            // Text that cannot be parsed throws out of this handler, because it has no try block.
+            // Text that cannot be parsed reads as 1.0 (GetLengthD does not throw).
             // A value of zero or less is refused before any levels are collected.
+            try
+            {
             double lenD = GeneralUtils.GetLengthD(CantileverEdit.Text);
             if (lenD <= 0)
             {
@@ -339,9 +353,20 @@ namespace FenveLor.Views
 
             IsEnabled = false;
             garbeliaAutoAppLoader.LockDocument();
-            garbeliaAutoAppLoader._garbeliaWrapper.CreateCantileverWithLevels(levels, lenD);
-            garbeliaAutoAppLoader.UnLockDocument(true);
-            IsEnabled = true;
+            try
+            {
+                garbeliaAutoAppLoader._garbeliaWrapper.CreateCantileverWithLevels(levels, lenD);
+            }
+            finally
+            {
+                garbeliaAutoAppLoader.UnLockDocument(true);
+                IsEnabled = true;
+            }
+            }
+            catch (System.Exception ex)
+            {
+                GeneralUtils.DisplayMessage("Error: " + ex.Message);
+            }
         }
 
         private bool GetSelectedLevels()
@@ -409,18 +434,23 @@ namespace FenveLor.Views
                 levels.Add(level.Elevation);
             }
 
-            // Both offsets are parsed outside the try, so a bad offset throws before the panel is
-            // disabled.
+            try
+            {
+            // Offsets that cannot be parsed read as 1.0 (GetLengthD does not throw).
             double z1 = GeneralUtils.GetLengthD(Zoffset1.Text);
             double z2 = GeneralUtils.GetLengthD(Zoffset2.Text);
 
-            try
-            {
             IsEnabled = false;
             garbeliaAutoAppLoader.LockDocument();
-            garbeliaAutoAppLoader._garbeliaWrapper.CreateGirderWithLevels(levels, z1, z2);
-            garbeliaAutoAppLoader.UnLockDocument(true);
-            IsEnabled = true;
+            try
+            {
+                garbeliaAutoAppLoader._garbeliaWrapper.CreateGirderWithLevels(levels, z1, z2);
+            }
+            finally
+            {
+                garbeliaAutoAppLoader.UnLockDocument(true);
+                IsEnabled = true;
+            }
             }
             catch (Exception)
             {
@@ -451,13 +481,20 @@ namespace FenveLor.Views
             {
                 IsEnabled = false;
             garbeliaAutoAppLoader.LockDocument();
-            garbeliaAutoAppLoader._garbeliaWrapper.CreateBeamByGridWithLevels(levels, len, z1, z2);
-            garbeliaAutoAppLoader.UnLockDocument(true);
-            IsEnabled = true;
+            try
+            {
+                garbeliaAutoAppLoader._garbeliaWrapper.CreateBeamByGridWithLevels(levels, len, z1, z2);
             }
-            catch
+            finally
+            {
+                garbeliaAutoAppLoader.UnLockDocument(true);
+                IsEnabled = true;
+            }
+            }
+            catch (System.Exception ex)
             {
                 IsEnabled = true;
+                GeneralUtils.DisplayMessage("Error: " + ex.Message);
             }
         }
 
@@ -489,13 +526,20 @@ namespace FenveLor.Views
                 {
                     IsEnabled = false;
                     garbeliaAutoAppLoader.LockDocument();
-                    garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnRefrenece(angle, offset, colOffset);
-                    garbeliaAutoAppLoader.UnLockDocument(true);
-                    IsEnabled = true;
+                    try
+                    {
+                        garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnRefrenece(angle, offset, colOffset);
+                    }
+                    finally
+                    {
+                        garbeliaAutoAppLoader.UnLockDocument(true);
+                        IsEnabled = true;
+                    }
                 }
                 catch
                 {
                     IsEnabled = true;
+                    throw;
                 }
             }
             catch (System.Exception ex)
@@ -540,13 +584,20 @@ namespace FenveLor.Views
             {
                 IsEnabled = false;
                 garbeliaAutoAppLoader.LockDocument();
-                garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnHeightWithLevels(levels, heights, offset, colOffset);
-                garbeliaAutoAppLoader.UnLockDocument(true);
-                IsEnabled = true;
+                try
+                {
+                    garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnHeightWithLevels(levels, heights, offset, colOffset);
+                }
+                finally
+                {
+                    garbeliaAutoAppLoader.UnLockDocument(true);
+                    IsEnabled = true;
+                }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 IsEnabled = true;
+                GeneralUtils.DisplayMessage("Error: " + ex.Message);
             }
         }
 
@@ -583,9 +634,15 @@ namespace FenveLor.Views
 
             IsEnabled = false;
             garbeliaAutoAppLoader.LockDocument();
-            garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnHeightGridIntersectWithLevels(levels, heights, offset, colOffset);
-            garbeliaAutoAppLoader.UnLockDocument(true);
-            IsEnabled = true;
+            try
+            {
+                garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnHeightGridIntersectWithLevels(levels, heights, offset, colOffset);
+            }
+            finally
+            {
+                garbeliaAutoAppLoader.UnLockDocument(true);
+                IsEnabled = true;
+            }
             }
             catch (System.Exception ex)
             {
@@ -619,9 +676,15 @@ namespace FenveLor.Views
                 {
                     IsEnabled = false;
                     garbeliaAutoAppLoader.LockDocument();
-                    garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnHeightGridIntersect(hgtD, offset, colOffset);
-                    garbeliaAutoAppLoader.UnLockDocument(true);
-                    IsEnabled = true;
+                    try
+                    {
+                        garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnHeightGridIntersect(hgtD, offset, colOffset);
+                    }
+                    finally
+                    {
+                        garbeliaAutoAppLoader.UnLockDocument(true);
+                        IsEnabled = true;
+                    }
                 }
                 else
                 {
@@ -661,9 +724,15 @@ namespace FenveLor.Views
                 {
                     IsEnabled = false;
                     garbeliaAutoAppLoader.LockDocument();
-                    garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnHeight(hgtD, offset, colOffset);
-                    garbeliaAutoAppLoader.UnLockDocument(true);
-                    IsEnabled = true;
+                    try
+                    {
+                        garbeliaAutoAppLoader._garbeliaWrapper.CreateColumnHeight(hgtD, offset, colOffset);
+                    }
+                    finally
+                    {
+                        garbeliaAutoAppLoader.UnLockDocument(true);
+                        IsEnabled = true;
+                    }
 
                 }
                 else
@@ -697,13 +766,26 @@ namespace FenveLor.Views
 
         private void DeleteColumn_Click_1(object sender, RoutedEventArgs e)
         {
+            try
+            {
             IsEnabled = false;
             garbeliaAutoAppLoader.LockDocument();
             // Delete does not use the level selection. The wrapper decides which frame elements to
             // remove.
-            garbeliaAutoAppLoader._garbeliaWrapper.DelteFrameElement();
-            garbeliaAutoAppLoader.UnLockDocument(true);
-            IsEnabled = true;
+            try
+            {
+                garbeliaAutoAppLoader._garbeliaWrapper.DelteFrameElement();
+            }
+            finally
+            {
+                garbeliaAutoAppLoader.UnLockDocument(true);
+                IsEnabled = true;
+            }
+            }
+            catch (System.Exception ex)
+            {
+                GeneralUtils.DisplayMessage("Error: " + ex.Message);
+            }
         }
 
         private void CheckAllBox_Unchecked(object sender, RoutedEventArgs e)
@@ -738,9 +820,15 @@ namespace FenveLor.Views
 
                 IsEnabled = false;
             garbeliaAutoAppLoader.LockDocument();
-            garbeliaAutoAppLoader._garbeliaWrapper.CreateBeamBy2Points(z1, z2, levels);
-            garbeliaAutoAppLoader.UnLockDocument(true);
-            IsEnabled = true;
+            try
+            {
+                garbeliaAutoAppLoader._garbeliaWrapper.CreateBeamBy2Points(z1, z2, levels);
+            }
+            finally
+            {
+                garbeliaAutoAppLoader.UnLockDocument(true);
+                IsEnabled = true;
+            }
 
             }
             catch (System.Exception ex)
