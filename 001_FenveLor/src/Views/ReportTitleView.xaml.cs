@@ -137,6 +137,7 @@ namespace FenveLor.Views
             ApprovedBy = ApprovedByBox.Text;
             Revision = RevisionBox.Text;
             Date = DateBox.Text;
+            TitleText = TitleBox.Text;
 
             // The text values and the purpose choice are stored only on OK. The logo paths are
             // stored earlier, in GetLogoFile.
