@@ -829,8 +829,10 @@ namespace FenveLor.Views
             }
             else if (cu == CostUnit.Weight)
             {
-                // Weight is priced as stored, with no unit conversion.
+                // Weight is stored in kilograms and priced per pound for imperial report units.
                 double d = MatData.WeightD;
+                if (_unitType == REVUnits.Foot || _unitType == REVUnits.Inch)
+                    d *= 2.20462;
 
                 d = System.Math.Round(d, 2);
                 string sCost = currency + (d * dcost).ToString();
@@ -859,13 +861,17 @@ namespace FenveLor.Views
             try
             {
                 _PricingXML.XMLFileName = _sPricingFile;
+                // With no pricing file chosen (the report runs without pricing) nothing is written.
+                if (_sPricingFile.Trim().Length == 0)
+                    return;
                 XmlSerializer reader = new XmlSerializer(typeof(PricingXML));
                 StreamWriter file = new StreamWriter(_sPricingFile);
                 reader.Serialize(file, _PricingXML);
                 file.Close();
             }
-            catch
+            catch (Exception ex)
             { 
+                GeneralUtils.DisplayMessage(ex.Message);
             }
         }
         private void SavePricing()
@@ -2019,6 +2025,15 @@ namespace FenveLor.Views
                     this.ResultData = new TableData(CurrentHeader, _CutMaterialDataArray, _unitType);
 
                     DataGridHelper.SetTableData(ScheduleListViewGrid, ResultData);
+
+                    _CutMaterialDataArray_Sorted.Clear();
+                    foreach (var md3 in ResultData.Rows)
+                    {
+                        RowSortedItem r1 = new RowSortedItem();
+                        r1.RowItems = md3.Cells;
+                        r1.Columns = this.CurrentHeader;
+                        _CutMaterialDataArray_Sorted.Add(r1);
+                    }
                 }
                 else
                 {
@@ -3144,7 +3159,9 @@ namespace FenveLor.Views
                         (SetName(mData.GetValueFromKey("PartSizeLongDesc")) &&
                          SetMaterial(mData.GetValueFromKey("Material")) &&
                          SetFamilyName(mData.GetValueFromKey("Spec")) &&
-                         SetLineNumber(mData.GetValueFromKey("LineNumberTag"))))
+                         SetLineNumber(mData.GetValueFromKey("LineNumberTag")) &&
+                         SetSizeNumber(mData.GetValueFromKey("Size")) &&
+                         SetServiceNumber(mData.GetValueFromKey("Service"))))
                     {
                         mData.Cost = "";
                         mData.UnitPrice = "";
@@ -3222,6 +3239,15 @@ namespace FenveLor.Views
 
             // In cut-list mode the table is built from prepared rows, unlike the Totals branch.
             ResultData = new TableData(CurrentHeader, Rows);
+
+            _CutMaterialDataArray_Sorted.Clear();
+            foreach (var md3 in ResultData.Rows)
+            {
+                RowSortedItem r1 = new RowSortedItem();
+                r1.RowItems = md3.Cells;
+                r1.Columns = this.CurrentHeader;
+                _CutMaterialDataArray_Sorted.Add(r1);
+            }
 
             DataGridHelper.SetTableData(ScheduleListViewGrid, ResultData);
 
