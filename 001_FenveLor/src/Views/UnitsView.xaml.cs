@@ -12,6 +12,7 @@ namespace FenveLor.Views
         /// window.
         /// </summary>
         public bool OK = false;
+        private int _iInitialIndex = -1;
         public UnitsView()
         {
             InitializeComponent();
@@ -34,14 +35,14 @@ namespace FenveLor.Views
                         LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = (REVUnits)iVal;
                         // The list index is used directly as the REVUnits value, so the order of
                         // the items added in Window_Loaded must follow REVUnits.
-                        UnitsListBox.SelectedIndex = iVal;
+                        _iInitialIndex = iVal;
                     }
                 }
                 else
                 {
                     // With no stored setting, Inch is the default, which is list index 4.
                     LINKo7PLANTCurrentGlobalVars._savedState._REVUnits = REVUnits.Inch;
-                    UnitsListBox.SelectedIndex = 4;
+                    _iInitialIndex = 4;
                 }
             }
             catch { }
@@ -59,6 +60,7 @@ namespace FenveLor.Views
             UnitsListBox.Items.Add(LINKo7PLANTGV.Translate("Millimeter [mm]"));
             UnitsListBox.Items.Add(LINKo7PLANTGV.Translate("Foot [ft]"));
             UnitsListBox.Items.Add(LINKo7PLANTGV.Translate("Inch [in]"));
+            UnitsListBox.SelectedIndex = _iInitialIndex;
         }
 
         private void OKButton1_Click(object sender, RoutedEventArgs e)
@@ -74,8 +76,14 @@ namespace FenveLor.Views
             try
             {
                 garbeliaAutoAppLoader.LockDocument();
-                garbeliaAutoAppLoader._garbeliaWrapper.SetUnits((int)LINKo7PLANTCurrentGlobalVars._savedState._REVUnits, 0);
-                garbeliaAutoAppLoader.UnLockDocument(true);
+                try
+                {
+                    garbeliaAutoAppLoader._garbeliaWrapper.SetUnits((int)LINKo7PLANTCurrentGlobalVars._savedState._REVUnits, 0);
+                }
+                finally
+                {
+                    garbeliaAutoAppLoader.UnLockDocument(true);
+                }
             }
             catch (Exception)
             {
