@@ -345,11 +345,17 @@ namespace FenveLor
         {
             try
             {
-                // Unlike the other palettes, reopening this one never checks PipingViewDocChanges,
-                // so it can show data from a previous document.
+                // PipingViewDocChanges is read by the level palette, so this pane has its own flag.
                 if (_psPipe != null)
                 {
                     _psPipe.Visible = !_psPipe.Visible;
+                    if (_psPipe.Visible &&
+                        _PipingView != null &&
+                        LINKo7PLANTGV.PipePaletteDocChanges)
+                    {
+                        _PipingView.RefreshPallete();
+                        LINKo7PLANTGV.PipePaletteDocChanges = false;
+                    }
                     return;
                 }
                 _psPipe = new PaletteSet("[Planto3]PipingView",
@@ -361,8 +367,8 @@ namespace FenveLor
                 _psPipe.Save += new PalettePersistEventHandler(ps_Save);
                 _PipingView = new PipingView();
                 _psPipe.AddVisual("PipingView", (Visual)_PipingView);
-                // Here the view is added before it is refreshed, unlike the level palette; the
-                // piping palette has no reopen refresh, so this is its only refresh on creation.
+                // Here the view is added before it is refreshed, unlike the level palette; this is
+                // its only refresh on creation.
                 _PipingView.RefreshPallete();
                 _psPipe.Visible = true;
             }
@@ -536,6 +542,7 @@ namespace FenveLor
                     LINKo7PLANTGV.PipingViewDocChanges = true;
                     LINKo7PLANTGV.GridViewDocChanges = true;
                     LINKo7PLANTGV.ModifyViewDocChanges = true;
+                    LINKo7PLANTGV.PipePaletteDocChanges = true;
 
                     if (_psGrid != null)
                     {
@@ -559,6 +566,14 @@ namespace FenveLor
                         {
                             m_ModifyView.Refresh();
                             LINKo7PLANTGV.ModifyViewDocChanges = false;
+                        }
+                    }
+                    if (_psPipe != null)
+                    {
+                        if (_psPipe.Visible && _PipingView != null)
+                        {
+                            _PipingView.RefreshPallete();
+                            LINKo7PLANTGV.PipePaletteDocChanges = false;
                         }
                     }
                 }

@@ -424,6 +424,7 @@ namespace FenveLor.HelperClasses
         internal static bool _bIncludeXrefs = false;
         internal static bool PipingViewDocChanges = false;
         internal static bool ModifyViewDocChanges = false;
+        internal static bool PipePaletteDocChanges = false;
 
         internal static Autodesk.AutoCAD.Geometry.Point3d m_Centroid = Autodesk.AutoCAD.Geometry.Point3d.Origin;
 
