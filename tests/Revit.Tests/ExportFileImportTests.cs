@@ -202,6 +202,7 @@ namespace Revit.Tests
             Assert.True(curve.Center.IsAlmostEqualTo(XYZ.Zero));
             Assert.Equal(1.0, curve.Radius, 6);
             Assert.True(curve.GetEndPoint(0).IsAlmostEqualTo(new XYZ(1, 0, 0)));
+            Assert.True(curve.GetEndPoint(1).IsAlmostEqualTo(new XYZ(0, 1, 0)));
         }
 
         [Fact]

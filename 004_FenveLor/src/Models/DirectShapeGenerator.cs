@@ -1635,11 +1635,11 @@ namespace FenveLor.Models
                 {
                     if (pt1.DistanceTo(pt2) > LINKo7GV._dMinLength && pt2.DistanceTo(pt3) > LINKo7GV._dMinLength)
                     {
-                        // Revit treats the third argument as a point on the arc, so pt2 becomes
-                        // the second end and pt3 the interior point.
-                        var ar = Arc.Create(pt1, pt2, pt3);
-                        // The sketch plane is always horizontal, with a Z normal through pt1.
-                        var sketchPlane = GeneralUtils.GetSketchPlane(xnorm, pt1);
+                        // Revit treats the third argument as a point on the arc, so pt3 becomes
+                        // the second end and pt2 the interior point.
+                        var ar = Arc.Create(pt1, pt3, pt2);
+                        // The sketch plane uses the arc's own normal through pt1.
+                        var sketchPlane = GeneralUtils.GetSketchPlane(ar.Normal, pt1);
                         if (LINKo7CurrentGlobalVars.m_UIDocument.Document.Create.NewModelCurve(ar, sketchPlane) is ModelArc newModelCurve)
                         {
                             return newModelCurve;
@@ -1815,18 +1815,18 @@ namespace FenveLor.Models
                 }
             }
 
-            // pPlaneSolidArr is cleared only in the constructor. It therefore holds every plane
-            // solid this instance has made, and each one with positive volume is appended to
-            // pGeomArr here.
+            // pPlaneSolidArr holds the plane solids made during this call. Each one with positive
+            // volume that is not already in pGeomArr is appended here, and the list is then cleared.
             if (pPlaneSolidArr.Count > 0)
             {
                 foreach (Solid solid in pPlaneSolidArr)
                 {
-                    if (solid != null && solid.Volume > 0)
+                    if (solid != null && solid.Volume > 0 && !pGeomArr.Contains(solid))
                     {
                         pGeomArr.Add(solid);
                     }
                 }
+                pPlaneSolidArr.Clear();
             }
             else
                 if (pGeomArr.Count > 0)
