@@ -273,6 +273,8 @@ namespace FenveLor.Views
                             }
                         }
 
+                        if (_ElementMappingCol == null)
+                            continue;
                         foreach (string familyType in FamilyTypes)
                         {
                             // Needs _ElementMappingCol to be filled, which happens once a class
