@@ -9,8 +9,7 @@ namespace FenveLor.Views
     public partial class EditOneField : Window
     {
         /// <summary>
-        /// True only when the dialog was closed through OK, which also happens after an error
-        /// message from the conversion.
+        /// True only when the dialog was closed through OK after the value was accepted.
         /// </summary>
         public bool OK { get; set; }
         public string DlgTitle { get; set; }
@@ -71,7 +70,7 @@ namespace FenveLor.Views
                 else if (ModeValue == 1)
                 {
                     // Throws on text that is not a whole number or that overflows Int32. The catch
-                    // shows "Error 71" and the dialog still closes with OK set to true.
+                    // shows "Error 71" and the dialog stays open.
                     IntValue = Convert.ToInt32(Newvalue);
                 }
                 if (ModeValue == 0)
@@ -82,6 +81,7 @@ namespace FenveLor.Views
             catch (Exception ex)
             {
                 GeneralUtils.DisplayMessage("Error 71: " + ex.Message);
+                return;
             }
             OK = true;
             Close();
