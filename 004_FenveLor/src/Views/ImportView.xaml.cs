@@ -280,9 +280,9 @@ namespace FenveLor.Views
         }
 
         /// <summary>
-        /// Fills the property and geometry lists for the selected row. This assumes the row's index
-        /// in ElementListView matches the same index in _CurrentDisplayedEntity. GetNextDataSet
-        /// filters and sorts the rows, so the two indexes can point at different entities.
+        /// Fills the property and geometry lists for the selected row. The data is read from the
+        /// row's own export entity, because GetNextDataSet filters and sorts the rows, so the row
+        /// index does not follow _CurrentDisplayedEntity.
         /// </summary>
         void SetCurrentItem()
         {
@@ -315,7 +315,7 @@ namespace FenveLor.Views
                 if (_Selecteditm.Description.Equals("TALRINO") == false)
                 {
                     _ListedEntProperties = new List<EntProperties>();
-                    foreach (string prop in _CurrentDisplayedEntity[iSelectedIndex].Properties)
+                    foreach (string prop in _Selecteditm.ExportEnt.Properties)
                     {
                         // A property string is only shown when it is in the form "name=value" with
                         // exactly one '='. Values that contain another '=' are dropped.
@@ -332,9 +332,9 @@ namespace FenveLor.Views
 
                     GeometryListBox.Items.Clear();
 
-                    if (_CurrentDisplayedEntity[iSelectedIndex]._Curve._objData5 != null)
+                    if (_Selecteditm.ExportEnt._Curve._objData5 != null)
                     {
-                        foreach (List<StringCollection> objs in _CurrentDisplayedEntity[iSelectedIndex]._Curve._objData5)
+                        foreach (List<StringCollection> objs in _Selecteditm.ExportEnt._Curve._objData5)
                         {
                             foreach (StringCollection objs1 in objs)
                             {
@@ -466,14 +466,15 @@ namespace FenveLor.Views
                         ent.TypeName = "";
                         ent.EleType = null;
                         ent.FilePath = "";
+                        _uniquenames.Remove(ent._MappingUID);
                         ent._MappingUID = "";
                         ent.FamilyName = "";
                     }
                 }
             }
 
-            // Only the UID of the current item is removed from the set. Other selected rows keep
-            // their UID in _uniquenames even though their record was cleared.
+            // The UIDs of the selected rows were removed from the set above, before the rows were
+            // cleared.
             _uniquenames.Remove(_Selecteditm._MappingUID);
             SaveMappingToFile();
         }
@@ -513,13 +514,14 @@ namespace FenveLor.Views
                     return false;
                 }
                 // When the target file does not exist, the user is asked for a location. That sets
-                // _MappingFilePath, but the writer still uses the MappingFilePath argument.
+                // _MappingFilePath, and the writer then uses that location.
                 if (File.Exists(MappingFilePath) == false)
                 {
                     if (GetSaveLocation() == false)
                     {
                         return false;
                     }
+                    MappingFilePath = _MappingFilePath;
                 }
                 XmlSerializer x = new XmlSerializer(typeof(List<MapperObject>));
                 StreamWriter writer = new StreamWriter(MappingFilePath);
@@ -1433,9 +1435,9 @@ namespace FenveLor.Views
 
         /// <summary>
         /// Chooses columns when the two end heights differ by more than 0.010, and framing
-        /// otherwise. cat is passed by value, so the caller's variable does not change.
+        /// otherwise. cat is passed by reference, so the caller's variable gets the choice.
         /// </summary>
-        void SetTALRINOMapping(BuiltInCategory cat)
+        void SetTALRINOMapping(ref BuiltInCategory cat)
         {
             if (_Selecteditm.ExportEnt.Properties.Count == 8)
             {
@@ -1486,7 +1488,7 @@ namespace FenveLor.Views
                 BuiltInCategory cat = BuiltInCategory.INVALID;
                 if (_Selecteditm.ExportEnt.Description.Equals("TALRINO"))
                 {
-                    SetTALRINOMapping(cat);
+                    SetTALRINOMapping(ref cat);
                 }
                 else
                 {
@@ -1689,8 +1691,8 @@ namespace FenveLor.Views
 
         /// <summary>
         /// Finds the project type whose family and type names match the mapping. The category is
-        /// pipe fitting, or pipe accessory for valves. Any other category stays INVALID and the
-        /// search returns null.
+        /// pipe fitting, or pipe accessory for valves. Any other category stays INVALID and every
+        /// element type is searched.
         /// </summary>
         ElementType GetElementType(ElementMapping map, MapperObject elmap)
         {
@@ -1705,10 +1707,12 @@ namespace FenveLor.Views
             {
                 builtInCategory = BuiltInCategory.OST_PipeAccessory;
             }
-            FilteredElementCollector collector =
-             new FilteredElementCollector(LINKo7GV.Doc).
-             OfCategory(builtInCategory).
-             OfClass(typeof(ElementType));
+            FilteredElementCollector collector = new FilteredElementCollector(LINKo7GV.Doc);
+            if (builtInCategory != BuiltInCategory.INVALID)
+            {
+                collector.OfCategory(builtInCategory);
+            }
+            collector.OfClass(typeof(ElementType));
 
             foreach (ElementType elementtype in collector)
             {
@@ -2062,9 +2066,8 @@ namespace FenveLor.Views
                 {
                     sSaveFilePath = savedlg.FileName;
                     GeneralUtils.WriteToRegistry("ElementMapperAs", "Path", sSaveFilePath);
-                    // The file is written only when it is new or when nothing is mapped. Choosing
-                    // an existing file while mappings are loaded does nothing.
-                    if ((File.Exists(sSaveFilePath) == false) || (_MapperObjectCollection.Count == 0))
+                    // The file is written only when mappings are loaded.
+                    if (_MapperObjectCollection.Count > 0)
                     {
                         SaveMappingOptions(sSaveFilePath);
                     }
@@ -2152,8 +2155,11 @@ namespace FenveLor.Views
                 if (File.Exists(ExportPath))
                 {
                     XmlSerializer x1 = new XmlSerializer(typeof(ExportFile));
-                    StreamReader reader = new StreamReader(ExportPath);
-                    ExportFile exportedfile = (ExportFile)x1.Deserialize(reader);
+                    ExportFile exportedfile;
+                    using (StreamReader reader = new StreamReader(ExportPath))
+                    {
+                        exportedfile = (ExportFile)x1.Deserialize(reader);
+                    }
                     LINKo7GV.MixedMode = false;
                     LINKo7GV.bTessellate = false;
                     _AcadEntityExportedFile = new AcadEntityExportedFile();
@@ -2174,7 +2180,7 @@ namespace FenveLor.Views
                     _AllExportEntities.Clear();
                     _AcadEntityExportedFile._AcadEntityDataCol = new List<AcadEntityData>();
                     // Units is set to "Inch" right before being parsed as a number. TryParse fails
-                    // on that text and writes 0 into dFactor.
+                    // on that text, and dFactor then keeps 1.0.
                     _AcadEntityExportedFile.Units = "Inch";
                     foreach (ExportEntity ent in exportedfile._AllExportEntity)
                     {
@@ -2184,7 +2190,11 @@ namespace FenveLor.Views
                     {
                         AutoMapButton.IsEnabled = true;
                     }
-                    double.TryParse(_AcadEntityExportedFile.Units, out LINKo7GV.dFactor);
+                    double dUnitFactor;
+                    if (double.TryParse(_AcadEntityExportedFile.Units, out dUnitFactor))
+                    {
+                        LINKo7GV.dFactor = dUnitFactor;
+                    }
 
                     LINKo7CurrentGlobalVars._savedState._IFCUnits = IFCUnits.Millimetre;
                     if (_AcadEntityExportedFile.Units.Equals("Meter"))
@@ -2204,8 +2214,9 @@ namespace FenveLor.Views
                         LINKo7CurrentGlobalVars._savedState._IFCUnits = IFCUnits.Inch;
                     }
                     AutoGenerateInstance.IsEnabled = true;
-                    // PID files turn off generating instances. _bPid is never reset here, so after
-                    // a PID import it stays true when a later file is loaded.
+                    _bPid = false;
+                    // PID files turn off generating instances. _bPid is reset above, so a later
+                    // non-PID file is not treated as PID.
                     if (_AcadEntityExportedFile.FileType.Equals("PID"))
                     {
                         AutoGenerateInstance.IsEnabled = false;
