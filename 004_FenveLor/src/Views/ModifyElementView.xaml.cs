@@ -373,10 +373,10 @@ namespace FenveLor.Views
                     double topOffsetV = topOffsetP.AsDouble();
                     double baseLevel = level.Elevation;
                     double topLevelV = topLevel.Elevation;
-                    // Each offset is added to the other level's elevation. Example: base 0, top
-                    // 10, base offset 1, top offset 2 gives 10+1-(0+2)=9, while top minus base
-                    // would be 11.
-                    h = topLevelV + baseOffsetV - (baseLevel + topOffsetV);
+                    // Each offset is added to its own level's elevation. Example: base 0, top
+                    // 10, base offset 1, top offset 2 gives (10+2)-(0+1)=11, which is top minus
+                    // base.
+                    h = (topLevelV + topOffsetV) - (baseLevel + baseOffsetV);
                 }
             }
         }
