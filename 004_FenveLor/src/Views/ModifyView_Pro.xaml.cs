@@ -1098,6 +1098,7 @@ namespace FenveLor.Views
             DisplayedfamilyData.Clear();
             SetAllFamiliesData();
             ListFilterOptions();
+            tempDisplayedfamilyData = new ObservableCollection<FamilyInstancedata>(_DisplayedfamilyData);
         }
         /// <summary>
         /// Runs after a replace or delete finishes. For a delete, it drops displayed entries whose
@@ -2120,6 +2121,7 @@ namespace FenveLor.Views
             {
                 FamilyInstancedata fmd = _SelectedfamilyData[i];
                 string smyCategory = fmd.Category;
+                ElementData smyData = fmd.ElementData;
                 ElementId eid = fmd.Eid;
                 Element ele = _doc.GetElement(eid);
                 if (ele == null) continue;
@@ -2127,7 +2129,8 @@ namespace FenveLor.Views
                 // SetMaterialData makes a new _Guid. The same object is stored in both
                 // _AllfamilyData and tempDisplayedfamilyData, so SetFilter's Guid match still
                 // holds.
-                fmd = SetMaterialData(ele);
+                if (smyData != null) SetFamilyInstance(smyData, out fmd, ele);
+                else fmd = SetMaterialData(ele);
                 fmd.Category = smyCategory;
                 _SelectedfamilyData[i] = fmd;
                 for (int j = 0; j < this._AllfamilyData.Count; j++)
@@ -2175,16 +2178,17 @@ namespace FenveLor.Views
             }
         }
         /// <summary>
-        /// The text search only narrows the set last produced by UpdateModifyFilter. It matches by
-        /// _Guid against tempDisplayedfamilyData, so an element not in that set never shows,
-        /// whatever the search text. tempDisplayedfamilyData is only assigned in
-        /// UpdateModifyFilter. Before that it is null, the foreach throws, and the empty catch
-        /// leaves the list as it was.
+        /// The text search only narrows the set last produced by UpdateModifyFilter or Refresh. It
+        /// matches by _Guid against tempDisplayedfamilyData, so an element not in that set never
+        /// shows, whatever the search text. tempDisplayedfamilyData is assigned in
+        /// UpdateModifyFilter and Refresh. While it is null the search does nothing and the list
+        /// stays as it was.
         /// </summary>
         void SetFilter()
         {
             try
             {
+                if (tempDisplayedfamilyData == null) return;
                 string sfilter = FilterBox.Text.ToUpper();
                 this._DisplayedfamilyData = new ObservableCollection<FamilyInstancedata>();
                 foreach (FamilyInstancedata fm in _AllfamilyData)
