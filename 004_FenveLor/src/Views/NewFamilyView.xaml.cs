@@ -206,8 +206,18 @@ namespace FenveLor.Views
                 NewFamilyPath.Text = dlg.FileName;
                 // The chosen family becomes the similar document too, so its own types are listed
                 // for copying.
-                LINKo7GV._SimilarDoc = GeneralUtils.GetExternalDocument(dlg.FileName);
-                _Unts = LINKo7GV._SimilarDoc.GetUnits();
+                try
+                {
+                    LINKo7GV._SimilarDoc = GeneralUtils.GetExternalDocument(dlg.FileName);
+                }
+                catch (Exception ex)
+                {
+                    LINKo7GV._SimilarDoc = null;
+                    GeneralUtils.DisplayMessage(ex.Message);
+                }
+
+                if (LINKo7GV._SimilarDoc != null)
+                    _Unts = LINKo7GV._SimilarDoc.GetUnits();
 
                 ListFamilyTypes();
             }
