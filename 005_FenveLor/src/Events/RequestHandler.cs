@@ -304,7 +304,7 @@ public class RequestHandler : IExternalEventHandler
 		}
 		catch (Exception e)
 		{
-
+			HelperClasses.GeneralUtils.DisplayMessage(e.Message);
 		}
 		finally
 		{
