@@ -153,7 +153,7 @@ namespace FenveLor.HelperClasses
                                                 // first Properties entry, not by the requested name.
                                                 if (mode0001.Document.GetElement(idd) is FamilySymbol fs && fs.Name == name2)
                                                 {
-                                                    using (Transaction t2 = new Transaction(LINKo7GV.Doc, "Change Symbol Assignment"))
+                                                    using (SubTransaction t2 = new SubTransaction(LINKo7GV.Doc))
                                                     {
                                                         t2.Start();
                                                         etype = fs;
