@@ -66,9 +66,9 @@ namespace FenveLor.Models
                     ds.SetShape(new GeometryObject[] { solid });
 
                     // The marked point is stored as comma-joined X,Y,Z text, for example
-                    // "1.5,0,-2", in the current culture's number format.
+                    // "1.5,0,-2", in the invariant culture's number format.
                     Entity currentEntity = new Entity(new System.Guid(SchemaUtils.m_csElementMarkerGUID));
-                    currentEntity.Set<string>("ELMARKER", pt.X.ToString() + "," + pt.Y.ToString() + "," + pt.Z.ToString());
+                    currentEntity.Set<string>("ELMARKER", pt.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + pt.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + pt.Z.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     ds.SetEntity(currentEntity);
                     // The shape was modelled about the origin, so moving it by pt minus the origin
                     // puts its center on pt.
