@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -206,6 +207,23 @@ namespace Revit.Tests
         }
 
         [Fact]
+        public void PlaneRecordBecomesOneSolid()
+        {
+            Document doc = OpenProject(ReadExportFile());
+            DirectShapeGenerator generator = new DirectShapeGenerator(doc);
+            ICollection<ElementId> ids = new List<ElementId>();
+            StringCollection plane = new StringCollection { "PLANES", "LINE:0,0,0,10,0,0", "LINE:10,0,0,10,10,0", "LINE:10,10,0,0,10,0", "LINE:0,10,0,0,0,0" };
+            using (Transaction t = new Transaction(doc, "CreateFromAcad"))
+            {
+                t.Start();
+                generator.ProcessOneElement(new CECurve(), new List<StringCollection> { plane }, ref ids);
+                t.Commit();
+            }
+
+            Assert.Single(generator.pGeomArr);
+        }
+
+        [Fact]
         public void ImportedElementIsFoundAgainByItsUID()
         {
             Document doc = Generate("CYL-1");
@@ -299,6 +317,28 @@ namespace Revit.Tests
             Assert.True((bool)Step(doc, new ElementMapping { ExportEnt = ent, UID = uid }, "CreateOneGemotry"));
 
             AssertVolume(volume, ShapeVolume(doc));
+        }
+
+        // A new family type's shape stays where its ports are.
+        [Fact]
+        public void NewTypeShapeStaysAtItsExportedPlace()
+        {
+            ExportFile file = ReadExportFile();
+            Document doc = OpenProject(file);
+            LINKo7CurrentGlobalVars.m_revit = doc.Application;
+            LINKo7GV.ExtDoc = doc.Application.NewFamilyDocument(Path.GetTempFileName());
+            FamilyCreator creator = new FamilyCreator();
+            ElementMapping map = new ElementMapping { ExportEnt = file._AllExportEntity.Single(e => e._Curve.UId == "CYL-1"), iCategory = BuiltInCategory.OST_GenericModel };
+            typeof(FamilyCreator).GetField("_ExportedEnt", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(creator, map);
+            using (Transaction t = new Transaction(LINKo7GV.ExtDoc, "GenerateNewType"))
+            {
+                t.Start();
+                Assert.True((bool)typeof(FamilyCreator).GetMethod("CreateDirectShape", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(creator, null));
+                t.Commit();
+            }
+
+            BoundingBoxXYZ box = All<DirectShape>(LINKo7GV.ExtDoc).Single().get_BoundingBox(null);
+            Assert.True(box.Min.IsAlmostEqualTo(new XYZ(-0.5, -0.5, 2), 0.05), box.Min.ToString());
         }
 
         [Fact]

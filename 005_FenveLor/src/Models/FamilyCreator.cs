@@ -49,7 +49,7 @@ namespace FenveLor.Models
                         TransactionStatus txStatus = t.Start("GenerateNewType");
                         if (txStatus == TransactionStatus.Started)
                         {
-                            _Category = _ExportedEnt.iCategory;
+                            _Category = _ExportedEnt.iCategory == BuiltInCategory.INVALID ? BuiltInCategory.OST_GenericModel : _ExportedEnt.iCategory;
                             // A description containing "VALVE", in any case, overrides the
                             // exported category with pipe accessory.
                             if (_ExportedEnt.Description.ToUpper().Contains("VALVE"))
@@ -126,8 +126,7 @@ namespace FenveLor.Models
                                         && _ExportedEnt.ExportEnt._Curve.PortsData.Count > 0)
                                     {
                                         // side starts at 1 and goes up for each connector placed,
-                                        // so the first port is In and every later one has a higher
-                                        // value.
+                                        // so the first port is In and every later one is Out.
                                         int side = 1; // 1 = In 2 = Out
                                         int i = 0;
                                         foreach (PortData p in _ExportedEnt.ExportEnt._Curve.PortsData)
@@ -281,7 +280,7 @@ namespace FenveLor.Models
 
             ConnectorElement ce = ConnectorElement.CreatePipeConnector(HelperClasses.LINKo7GV.ExtDoc, PipeSystemType.Fitting, face1.Reference);
             ce.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(dia); // diameter
-            ce.get_Parameter(BuiltInParameter.CONNECTOR_RADIUS_PARAM).Set(side); // flow direction In = 1
+            ce.get_Parameter(BuiltInParameter.RBS_PIPE_FLOW_DIRECTION_PARAM).Set(Math.Min(side, 2)); // flow direction In = 1
 
         }
         /// <summary>
@@ -432,10 +431,9 @@ namespace FenveLor.Models
                     {
                         DS.ApplicationId = "PLANTo3";
                         DS.ApplicationDataId = "PLANTo3Geom";
-                        DS.SetShape(shapes, DirectShapeTargetViewType.Plan);
-                        // Items that are neither fittings nor equipment are moved by one unit
-                        // along X.
-                        XYZ moveTR = XYZ.BasisX;
+                        DS.SetShape(shapes, DirectShapeTargetViewType.Default);
+                        // Items that are neither fittings nor equipment are not moved.
+                        XYZ moveTR = XYZ.Zero;
                         if (_ExportedEnt.ExportEnt._ExportedEntityType == ExportedEntityType.PipeFitting)
                         {
                             CEPipeFitting d = _ExportedEnt.ExportEnt._Curve as CEPipeFitting;
