@@ -132,7 +132,7 @@ namespace FenveLor.Models
                     {
                         DS.ApplicationId = "PLANTo3";
                         DS.ApplicationDataId = "PLANTo3Geom";
-                        DS.SetShape(shapes, DirectShapeTargetViewType.Plan);
+                        DS.SetShape(shapes, DirectShapeTargetViewType.Default);
                         return true;
                     }
                 }
