@@ -118,6 +118,7 @@ namespace FenveLor.Models
                             {
                                 GeneralUtils.ApplyColorInVew(foundationInstance.Id, Red * 255, Green * 255, Blue * 255);
                                 GeneralUtils.AddAutoCADGUID(foundationInstance, UId, Time, LINKo7GV._bFromCommand);
+                                return true;
 
                             }
 
