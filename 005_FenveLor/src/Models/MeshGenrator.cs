@@ -140,19 +140,22 @@ namespace FenveLor.Models
 
                 facel.m_AllPoints.Add(pts);
                 facel.m_AllIndexes.Add(indexes);
-                Faces.Add(facel);
 
             }
+            Faces.Add(facel);
 
         }
         /// <summary>
-        /// Walks the symbol geometry of an instance. Solid faces use the instance transform. Nested
-        /// instances are recursed into, and line curves go to Solids.Curves.
+        /// Walks the symbol geometry of an instance. Solid faces and meshes use the instance
+        /// transform combined with its parents'. Nested instances are recursed into, and line
+        /// curves go to Solids.Curves.
         /// </summary>
         private void DoSolids(GeometryInstance geomInst)
         {
+            Transform combined = instTransform.Multiply(geomInst.Transform);
             foreach (GeometryObject actObj in geomInst.SymbolGeometry)
             {
+                instTransform = combined;
                 if (actObj is Mesh)
                 {
                     Mesh mesh = (Mesh)actObj;
@@ -163,9 +166,8 @@ namespace FenveLor.Models
                     if (actObj is Solid)
                     {
                         Solid solid = actObj as Solid;
-                        // instTransform is set only when a solid is met. Meshes coming before
-                        // that, and later siblings, use whatever transform was left from earlier.
-                        instTransform = geomInst.Transform;
+                        // Every object uses this instance's transform combined with its parent's.
+                        instTransform = combined;
                         foreach (Face face in solid.Faces)
                         {
                             SetFaceMesh(face);
@@ -568,6 +570,7 @@ namespace FenveLor.Models
                     }
                     else
                     {
+                        instTransform = Transform.Identity;
                         if (actObj is Mesh)
                         {
                             Mesh mesh = (Mesh)actObj;
@@ -1503,8 +1506,8 @@ namespace FenveLor.Models
         }
         /// <summary>
         /// For category value -2001330 that has a single location point, replaces it with a
-        /// vertical segment. The segment runs from (base level - base offset) to (top level + top
-        /// offset). Example: base 0 with offset 1, top 10 with offset 0.5, gives Z from -1 to 10.5.
+        /// vertical segment. The segment runs from (base level + base offset) to (top level + top
+        /// offset). Example: base 0 with offset 1, top 10 with offset 0.5, gives Z from 1 to 10.5.
         /// It returns true only when that replacement happened.
         /// </summary>
         private bool GetElementLevels(Element ele)
@@ -1552,7 +1555,7 @@ namespace FenveLor.Models
                 {
 
 
-                    double start = dBaseLevel - dbaseOffset;
+                    double start = dBaseLevel + dbaseOffset;
                     XYZ start1 = new XYZ(Location.Points[0].x, Location.Points[0].y, start);
                     XYZ end1 = new XYZ(Location.Points[0].x, Location.Points[0].y, dTopLevel + dTopOffset);
                     Location.Points = new List<PointXYZ>();
@@ -1906,10 +1909,11 @@ namespace FenveLor.Models
         {
             _oneRef = refer;
             _ele = LINKo7GV.Doc.GetElement(refer);
-            // Only Faces and bSetSpecTypeOne are reset per call. Solids, Location and the colour
-            // flag keep their earlier contents.
+            // Faces, bSetSpecTypeOne and Location are reset per call. Solids and the colour flag
+            // keep their earlier contents.
             Faces.Clear();
             bSetSpecTypeOne = false;
+            Location = new CECurveLight();
             if(!GenerateOneElement())
             {
                 return false;
@@ -1942,8 +1946,8 @@ namespace FenveLor.Models
                 return false;
         }
         /// <summary>
-        /// Framing (category value -2001320) looks for faces normal to X. Others use vDirection,
-        /// which starts as Z. The value set here stays on the instance.
+        /// Framing (category value -2001320) looks for faces normal to X. Others look for faces
+        /// normal to Z.
         /// </summary>
         private void DoSolidsForCrossSection(GeometryElement solids)
         {
@@ -1951,6 +1955,10 @@ namespace FenveLor.Models
             if ((int)Category == -2001320)
             {
                 vDirection = new XYZ(1,0,0);
+            }
+            else
+            {
+                vDirection = XYZ.BasisZ;
             }
 
 
