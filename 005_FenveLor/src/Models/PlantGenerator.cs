@@ -380,8 +380,8 @@ namespace FenveLor.Models
                                     if (pt.DistanceTo(pt0) > pt.DistanceTo(pt1))
                                         offset = pt.DistanceTo(pt0);
                                     else offset = pt.DistanceTo(pt1);
-                                    // The bound line between the pipe ends is used below as the
-                                    // flip axis, so the flange turns end-for-end along the pipe.
+                                    // The bound line between the pipe ends is kept as the pipe
+                                    // axis.
                                     lnOrigin = Line.CreateBound(pt0, pt1);
                                     
 
@@ -424,9 +424,9 @@ namespace FenveLor.Models
                             }
                             if (GeneralUtils.MessageAsk("Do you want to flip the flange") == true)
                             {
-                                // A half turn about the pipe axis reverses the flange facing along
-                                // the pipe.
-                                ElementTransformUtils.RotateElement(LINKo7GV.Doc, fi.Id, lnOrigin, Math.PI);
+                                // A half turn about an axis through the connector origin, across
+                                // the connector direction, reverses the flange facing.
+                                ElementTransformUtils.RotateElement(LINKo7GV.Doc, fi.Id, Line.CreateUnbound(pt, LINKo7GV.con1.CoordinateSystem.BasisX), Math.PI);
 
                             }
 
