@@ -63,13 +63,14 @@ namespace FenveLor.HelperClasses
         public ObservableCollection<TVNode> Nodes { get; set; }
         public int CompareTo(object obj)
         {
-            // The cast throws if obj is not a TVNode. FullPath and Name must be non-null on both
-            // nodes.
+            // Orders by SpecType, FullPath, Name and IsType in turn; 0 when all match. The cast
+            // throws if obj is not a TVNode.
             var t = (TVNode)obj;
-            if (t.SpecType == SpecType && t.FullPath.Equals(FullPath) && t.Name.Equals(Name) && t.IsType == IsType)
-                return 1;
-            else
-                return 0;
+            int c = SpecType.CompareTo(t.SpecType);
+            if (c == 0) c = string.CompareOrdinal(FullPath, t.FullPath);
+            if (c == 0) c = string.CompareOrdinal(Name, t.Name);
+            if (c == 0) c = IsType.CompareTo(t.IsType);
+            return c;
         }
     }
 

@@ -22,17 +22,15 @@ namespace FenveLor.ViewModels
         public ObservableCollection<TVNode> Nodes { get; set; } 
 
         /// <summary>
-        /// Returns 1 when both family and part names match, otherwise 0. The cast throws for any
-        /// object that is not a TVNode.
+        /// Orders by family name, then part name; returns 0 when both match. The cast throws for
+        /// any object that is not a TVNode.
         /// </summary>
         public int CompareTo(object obj)
         {
             TVNode node = (TVNode)obj;
-            if(node.FamilyName.Equals(this.FamilyName) && node.PartName.Equals(this.PartName))
-            {
-                return 1;
-            }
-            return 0;
+            int c = string.CompareOrdinal(FamilyName, node.FamilyName);
+            if (c == 0) c = string.CompareOrdinal(PartName, node.PartName);
+            return c;
         }
     }
 }

@@ -90,21 +90,18 @@ namespace FenveLor.ViewModels
 		public string Name { get; set; } = "";
 		public int PileType { get; set; } = -1;
 		/// <summary>
-		/// Returns 1 when SpecType, FullPath, Name, IsType and Category all match, else 0. The cast
+		/// Orders by SpecType, FullPath, Name, IsType and Category in turn; returns 0 when all match. The cast
 		/// throws if obj is not a TVNode.
 		/// </summary>
 		public int CompareTo(object obj)
 		{
 			var ti = (TVNode)obj;
-			if (ti.SpecType == SpecType && ti.FullPath.Equals(FullPath) && ti.Name.Equals(Name) &&
-				ti.IsType == IsType && ti.Category == Category)
-			{
-				return 1;
-			}
-			else
-			{
-				return 0;
-			}
+			int c = SpecType.CompareTo(ti.SpecType);
+			if (c == 0) c = string.CompareOrdinal(FullPath, ti.FullPath);
+			if (c == 0) c = string.CompareOrdinal(Name, ti.Name);
+			if (c == 0) c = IsType.CompareTo(ti.IsType);
+			if (c == 0) c = ((int)Category).CompareTo((int)ti.Category);
+			return c;
 		}
 	}
 }
