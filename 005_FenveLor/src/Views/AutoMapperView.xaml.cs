@@ -555,7 +555,7 @@ namespace FenveLor.Views
             ElementListView.ItemsSource = _ElementMappingCol;
         }
 
-        List<ElementMapping> _ElementMappingCol;
+        List<ElementMapping> _ElementMappingCol = new List<ElementMapping>();
         private void RootListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (RootListBox.SelectedIndex < 0) return;
