@@ -170,7 +170,8 @@ namespace FenveLor.Views
         {
             // Reads the second row of the list, so it depends on the order and presence of rows
             // built in RetrievePipeDetails.
-            LINKo7CurrentGlobalVars._savedState._PipeType.get_Parameter((BuiltInParameter)(-1114110)).Set(ParameterDetails[1].Par.Id);
+            if (ParameterDetails.Count > 1)
+                LINKo7CurrentGlobalVars._savedState._PipeType.get_Parameter((BuiltInParameter)(-1114110)).Set(ParameterDetails[1].Par.AsElementId());
             OK = true;
             this.Close();
         }
