@@ -257,12 +257,12 @@ namespace FenveLor.Views
                 {
                     return;
                 }
-                // TALRINO rows show no properties or geometry. For other rows, the list position
-                // indexes _CurrentDisplayedEntity directly.
+                // TALRINO rows show no properties or geometry. For other rows, the selected row's
+                // own export entity is shown.
                 if (!_Selecteditm.Description.Equals("TALRINO"))
                 {
                     _ListedEntProperties = new List<EntProperties>();
-                    foreach (string sVal in _CurrentDisplayedEntity[iIndex].Properties)
+                    foreach (string sVal in _Selecteditm.ExportEnt.Properties)
                     {
                         // Only properties shaped "name=value" with exactly one '=' are shown. A
                         // value that itself contains '=' is dropped.
@@ -278,9 +278,9 @@ namespace FenveLor.Views
                     }
                     PropertyListView.ItemsSource = _ListedEntProperties;
                     GeometryListBox.Items.Clear();
-                    if (_CurrentDisplayedEntity[iIndex]._Curve._objData5 != null)
+                    if (_Selecteditm.ExportEnt._Curve._objData5 != null)
                     {
-                        foreach (List<StringCollection> val in _CurrentDisplayedEntity[iIndex]._Curve._objData5)
+                        foreach (List<StringCollection> val in _Selecteditm.ExportEnt._Curve._objData5)
                         {
                             foreach (StringCollection vd in val)
                             {
@@ -384,6 +384,7 @@ namespace FenveLor.Views
                         obj.FilePath = "";
                         obj.EleType = null;
                         obj.FilePath = "";
+                        _uniquenames.Remove(obj._MappingUID);
                         obj._MappingUID = "";
                         obj.FamilyName = "";
                     } 
@@ -1550,7 +1551,10 @@ namespace FenveLor.Views
                 category = BuiltInCategory.OST_PipeAccessory;
             }
             FilteredElementCollector collector1 = new FilteredElementCollector(LINKo7GV.Doc);
-            collector1.OfCategory(category);
+            if (category != BuiltInCategory.INVALID)
+            {
+                collector1.OfCategory(category);
+            }
             collector1.OfClass(typeof(ElementType));
             foreach (ElementType t in collector1)
             {
@@ -1899,7 +1903,7 @@ namespace FenveLor.Views
                     sVa = openFileDialog.FileName;
                     GeneralUtils.WriteToRegistry("ElementMapperAs", "Path", sVa);
 
-                    if (!File.Exists(sVa) || _MapperObjectCollection.Count == 0)
+                    if (_MapperObjectCollection.Count > 0)
                     {
                         SaveMappingOptions(sVa);
                     }
@@ -1986,8 +1990,11 @@ namespace FenveLor.Views
                 if (System.IO.File.Exists(ExportPath))
                 {
                     XmlSerializer xSer = new XmlSerializer(typeof(ExportFile));
-                    StreamReader tw2 = new StreamReader(ExportPath);
-                    ExportFile _ExportFile = (ExportFile)xSer.Deserialize(tw2);
+                    ExportFile _ExportFile;
+                    using (StreamReader tw2 = new StreamReader(ExportPath))
+                    {
+                        _ExportFile = (ExportFile)xSer.Deserialize(tw2);
+                    }
                     // Mixed mode, tessellation, colour and factor are reset on every load, so
                     // values from a previous file never carry over.
                     LINKo7GV.MixedMode = false;
@@ -2019,7 +2026,11 @@ namespace FenveLor.Views
                     {
                         AutoMapButton.IsEnabled = true;
                     }
-                    double.TryParse(_AcadEntityExportedFile.Units, out LINKo7GV.dFactor);
+                    double dUnitFactor;
+                    if (double.TryParse(_AcadEntityExportedFile.Units, out dUnitFactor))
+                    {
+                        LINKo7GV.dFactor = dUnitFactor;
+                    }
                    LINKo7CurrentGlobalVars._savedState._IFCUnits = IFCUnits.Millimetre;
                     if (_AcadEntityExportedFile.Units.Equals("Meter"))
                     {
