@@ -213,7 +213,8 @@ namespace FenveLor.Views
                 GeneralUtils.WriteToRegistry("FamilyFilePath", "Path", dirx.Parent.FullName);
                 NewFamilyPath.Text = objBW.FileName;
                 LINKo7GV._SimilarDoc = GeneralUtils.GetExternalDocument(objBW.FileName);
-                _Unts = LINKo7GV._SimilarDoc.GetUnits();
+                if (LINKo7GV._SimilarDoc != null)
+                    _Unts = LINKo7GV._SimilarDoc.GetUnits();
                 ListFamilyTypes();
             }
         }
