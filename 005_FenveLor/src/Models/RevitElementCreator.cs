@@ -203,7 +203,6 @@ namespace FenveLor.Models
         {
             try
             {
-                XYZ norm = XYZ.BasisZ;
                 XYZ pt3 = XYZ.Zero;
                 CEArc pce = map.ExportEnt._Curve as CEArc;
                 if (pce == null)
@@ -218,7 +217,7 @@ namespace FenveLor.Models
                 if (pt1.DistanceTo(pt2) > LINKo7GV._dMinLength && pt2.DistanceTo(pt3) > LINKo7GV._dMinLength)
                 {
                     Arc arc = Arc.Create(pt1, pt2, pt3);
-                    SketchPlane sp1 = GeneralUtils.GetSketchPlane(norm, pt1);
+                    SketchPlane sp1 = GeneralUtils.GetSketchPlane(arc.Normal, pt1);
                     ModelArc CModelLine1 = LINKo7CurrentGlobalVars.m_UIDocument.Document.Create.NewModelCurve(arc, sp1) as ModelArc;
                     if (CModelLine1 != null)
                     {
@@ -275,7 +274,7 @@ namespace FenveLor.Models
                 {
                     ds.ApplicationId = "PLANTo3";
                     ds.ApplicationDataId = "PLANTo3Geom";
-                    ds.SetShape(geoms, DirectShapeTargetViewType.Plan);
+                    ds.SetShape(geoms, DirectShapeTargetViewType.Default);
                     // The id is written to the shared _OneElement and not to map. Callers always
                     // pass _OneElement, so the two are the same object here.
                     _OneElement.ElementId = ds.Id;
@@ -1364,7 +1363,7 @@ namespace FenveLor.Models
                         {
                             ds.ApplicationId = "PLANTo3";
                             ds.ApplicationDataId = "PLANTo3Geom";
-                            ds.SetShape(shapes, DirectShapeTargetViewType.Plan);
+                            ds.SetShape(shapes, DirectShapeTargetViewType.Default);
                             _OneElement.ElementId = ds.Id;
                             bret = true;
                         }
