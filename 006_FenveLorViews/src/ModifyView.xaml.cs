@@ -1095,6 +1095,7 @@ namespace FenveLor.Views
             DisplayedfamilyData.Clear();
             SetAllFamiliesData();
             ListFilterOptions();
+            tempDisplayedfamilyData = new ObservableCollection<FamilyInstancedata>(_DisplayedfamilyData);
         }
         /// <summary>
         /// Called from WakeUp after a delete or replace has run. After a delete, rows whose element
@@ -2169,7 +2170,9 @@ namespace FenveLor.Views
                 {
                     // SetMaterialData produces a new Guid. Any of the three lists not updated here
                     // would stop matching the other two in SetFilter.
-                    fOld = SetMaterialData(ele);
+                    ElementData oldData = fOld.ElementData;
+                    if (oldData != null) SetFamilyInstance(oldData, out fOld, ele);
+                    else fOld = SetMaterialData(ele);
                     fOld.Category = oldCategory;
                     _SelectedfamilyData[i] = fOld;
                     for (int j = 0; j < _AllfamilyData.Count; j++)
@@ -2218,14 +2221,14 @@ namespace FenveLor.Views
         }
         /// <summary>
         /// Filters by a case-insensitive substring of Name, but only within the rows in
-        /// tempDisplayedfamilyData. That collection is only set by UpdateModifyFilter, so before a
-        /// filter has been applied it is null and the exception is swallowed, leaving the list
-        /// unchanged.
+        /// tempDisplayedfamilyData. That collection is set by UpdateModifyFilter and Refresh; while
+        /// it is null the search does nothing and the list stays unchanged.
         /// </summary>
         private void SetFilter()
         {
             try
             {
+                if (tempDisplayedfamilyData == null) return;
                 string sFilter = FilterBox.Text.ToUpper();
                 _DisplayedfamilyData = new ObservableCollection<FamilyInstancedata>();
                 foreach (FamilyInstancedata fm in _AllfamilyData)
