@@ -191,7 +191,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe PL3DefaultValues* dol(AcDb.OpenMode a0)
+	internal static unsafe PL3DefaultValues* OpenDefaultsObject(AcDb.OpenMode a0)
 	{
 		throw new NotImplementedException();
 	}
@@ -236,7 +236,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void esd(AcDbObject* a0)
+	internal static unsafe void CloseOpenedObject(AcDbObject* a0)
 	{
 		throw new NotImplementedException();
 	}

@@ -1,4 +1,4 @@
-// The plug-in's own store of drawing defaults (PL3DefaultValues): one object per drawing, opened by hro, closed by jfe, held in native memory; plus the unit and document-lock functions of LRCInterface.
+// The plug-in's own store of drawing defaults (PL3DefaultValues): one object per drawing, opened by OpenDefaultValues, closed by CloseObject, held in native memory; plus the unit and document-lock functions of LRCInterface.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -55,7 +55,7 @@ internal unsafe partial class Module1
 	/// to read (null), and gets one when first opened for write. An object already open for write,
 	/// or asked for write while open, can't be opened again (null).
 	/// </summary>
-	internal static PL3DefaultValues* hro(AcDb.OpenMode mode)
+	internal static PL3DefaultValues* OpenDefaultValues(AcDb.OpenMode mode)
 	{
 		IntPtr drawing = (IntPtr)acdbCurDwg();
 		if (!defaultsByDrawing.TryGetValue(drawing, out IntPtr block))
@@ -79,7 +79,7 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// AcDbObject::close: the object is no longer open.
 	/// </summary>
-	internal static void jfe(AcDbObject* obj)
+	internal static void CloseObject(AcDbObject* obj)
 	{
 		openObjects.Remove((IntPtr)obj);
 	}
@@ -130,12 +130,12 @@ internal unsafe partial class Module1
 	/// </summary>
 	internal static void LRCInterface_SetUnits(LRCInterface* iface, int iunits, int unitsRevit)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			ptr->units = iunits;
 			ptr->unitsRevit = unitsRevit;
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 			iUnits = iunits;
 			bUnitSet = true;
 		}

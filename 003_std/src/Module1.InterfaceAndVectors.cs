@@ -482,13 +482,13 @@ internal unsafe partial class Module1
 	{
 		bool result = false;
 		// The defaults object is opened for reading only. A null result leaves the answer false.
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForRead);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
 			result = frf(ptr);
-			// The object is handed to jfe only on the path where it was opened, and only after frf
+			// The object is handed to CloseObject only on the path where it was opened, and only after frf
 			// has read it.
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 		return result;
 	}
@@ -644,12 +644,12 @@ internal unsafe partial class Module1
 	{
 		// When the defaults object cannot be opened, none of the output pointers are written, so
 		// callers should set them beforehand.
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForRead);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
 			frt(ptr, bEast, distance, BubbleSize, csGridName, bHasFrame);
-			// This follows the same open, read, then jfe order as IsDefaultPl3Set.
-			jfe((AcDbObject*)ptr);
+			// This follows the same open, read, then CloseObject order as IsDefaultPl3Set.
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 

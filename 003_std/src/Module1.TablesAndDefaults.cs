@@ -499,17 +499,17 @@ internal partial class Module1
 
 	/// <summary>
 	/// Every reader and writer of the stored defaults follows one pattern: open the object, touch
-	/// one field, then close it with jfe before returning. When the object cannot be opened, the
+	/// one field, then close it with CloseObject before returning. When the object cannot be opened, the
 	/// read returns its hard-coded fallback and the write is silently dropped.
 	/// </summary>
 	internal static unsafe bool GetBoolDefaultA()
 	{
 		bool result = false;
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForRead);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
 			result = frb(ptr);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 
 		return result;
@@ -518,11 +518,11 @@ internal partial class Module1
 	internal static unsafe bool GetBoolDefaultB()
 	{
 		bool result = false;
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForRead);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
 			result = fqz(ptr);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 
 		return result;
@@ -530,21 +530,21 @@ internal partial class Module1
 
 	internal static unsafe void SetBoolDefaultA(bool* bVal)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			fra(ptr, bVal);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
 	internal static unsafe void SetBoolDefaultB(bool* bVal)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			frc(ptr, bVal);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
@@ -658,14 +658,14 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe int GetUnitsIndex()
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForRead);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		int num = 0;
 		if (ptr != null)
 		{
 			num = fqv(ptr);
 			iUnits = num;
 			bUnitSet = true;
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 
 		return num;
@@ -674,11 +674,11 @@ internal partial class Module1
 	internal static unsafe int GetIntDefaultA()
 	{
 		int num = 0;
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForRead);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
 			num = fqw(ptr);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 
 		return num;
@@ -686,11 +686,11 @@ internal partial class Module1
 
 	internal static unsafe void SetStringDefaultA(AtlNativeHandle* csName)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			fre(ptr, csName);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
@@ -698,11 +698,11 @@ internal partial class Module1
 	{
 		// This default starts at 1 rather than 0, so a drawing without stored defaults reports 1.
 		int num = 1;
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForRead);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
 			num = fro(ptr);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 
 		return num;
@@ -711,11 +711,11 @@ internal partial class Module1
 	internal static unsafe bool GetBoolDefaultC()
 	{
 		bool result = false;
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForRead);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
 			result = frl(ptr);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 
 		return result;
@@ -723,21 +723,21 @@ internal partial class Module1
 
 	internal static unsafe void SetBoolDefaultC(bool* bval)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			frm(ptr, bval);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
 	internal static unsafe void SetIntDefaultA(int* i)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			frp(ptr, i);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
@@ -825,32 +825,32 @@ internal partial class Module1
 
 	internal static unsafe void SetStringDefaultB(AtlNativeHandle* s)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			frr(ptr, s);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
 	internal static unsafe void SetIntDefaultB(int* iNum)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			frj(ptr, iNum);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
 	internal static unsafe int GetIntDefaultC()
 	{
 		int num = 0;
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForRead);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
 			num = fqr(ptr);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 
 		return num;
@@ -858,22 +858,22 @@ internal partial class Module1
 
 	internal static unsafe void SetIntDefaultC(int* iVal)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			fqs(ptr, iVal);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
 	internal static unsafe double GetDoubleDefaultA()
 	{
 		double result = 0.0;
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForRead);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
 			result = fqt(ptr);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 
 		return result;
@@ -881,11 +881,11 @@ internal partial class Module1
 
 	internal static unsafe void SetDoubleDefaultA(double* dVal)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			fqu(ptr, dVal);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
@@ -971,11 +971,11 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void SetTextDefaults(double AngleD, double dXOffset, double dYOffset, double dZOffset_T, double dZOffset_B, double dHeight)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			fql(ptr, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
@@ -985,11 +985,11 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void GetTextDefaults(double* AngleD, double* dXOffset, double* dYOffset, double* dZOffset_T, double* dZOffset_B, double* dHeight)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForRead);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
 			fqm(ptr, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
@@ -1022,12 +1022,12 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void SetGuidAndName(AtlNativeHandle* guid, AtlNativeHandle* name)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			fqn(ptr, guid);
 			fqo(ptr, name);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 
@@ -1052,11 +1052,11 @@ internal partial class Module1
 
 	internal static unsafe void SetPropsDefault(std.GroupBlock* props)
 	{
-		PL3DefaultValues* ptr = hro(AcDb.OpenMode.kForWrite);
+		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
 			frv(ptr, props);
-			jfe((AcDbObject*)ptr);
+			CloseObject((AcDbObject*)ptr);
 		}
 	}
 

@@ -255,13 +255,13 @@ namespace CdotNet_GARBELIA_2024
         {
             bool result = false;
             // Every accessor below follows the same pattern: open the settings object, use it,
-            // then close it with esd before returning. If the object cannot be opened, the getter
+            // then close it with CloseOpenedObject before returning. If the object cannot be opened, the getter
             // returns its default value and the setter does nothing.
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForRead);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForRead);
             if (defaults != null)
             {
                 result = bos(defaults);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
             return result;
         }
@@ -270,32 +270,32 @@ namespace CdotNet_GARBELIA_2024
         internal static unsafe bool IsAlternateFlagSet()
         {
             bool result = false;
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForRead);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForRead);
             if (defaults != null)
             {
                 result = boq(defaults);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
             return result;
         }
 
         internal static unsafe void SetLegacyFlag(bool* bVal)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 bor(defaults, bVal);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
         internal static unsafe void SetAlternateFlag(bool* bVal)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 bot(defaults, bVal);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
@@ -410,7 +410,7 @@ namespace CdotNet_GARBELIA_2024
         internal static unsafe int GetUnitsSetting()
         {
             int units = 0;
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForRead);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForRead);
             if (defaults != null)
             {
                 units = bom(defaults);
@@ -418,7 +418,7 @@ namespace CdotNet_GARBELIA_2024
                 // object.
                 iUnits = units;
                 bUnitSet = true;
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
             return units;
         }
@@ -426,22 +426,22 @@ namespace CdotNet_GARBELIA_2024
         internal static unsafe int GetDefaultIntSetting()
         {
             int result = 0;
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForRead);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForRead);
             if (defaults != null)
             {
                 result = bon(defaults);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
             return result;
         }
 
         internal static unsafe void SetDefaultCsName(Element* csName)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 bov(defaults, csName);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
@@ -452,11 +452,11 @@ namespace CdotNet_GARBELIA_2024
         internal static unsafe int GetDefaultCode()
         {
             int result = 1;
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForRead);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForRead);
             if (defaults != null)
             {
                 result = bpf(defaults);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
             return result;
         }
@@ -465,32 +465,32 @@ namespace CdotNet_GARBELIA_2024
         internal static unsafe bool IsDefaultFlagEnabled()
         {
             bool result = false;
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForRead);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForRead);
             if (defaults != null)
             {
                 result = bpc(defaults);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
             return result;
         }
 
         internal static unsafe void SetDefaultBoolValue(bool* bval)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 bpd(defaults, bval);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
         internal static unsafe void SetDefaultIntValue(int* i)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 bpg(defaults, i);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
@@ -553,43 +553,43 @@ namespace CdotNet_GARBELIA_2024
 
         internal static unsafe void SetDefaultString(Element* s)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 bpi(defaults, s);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
         internal static unsafe void SetDefaultNumber(int* iNum)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 bpa(defaults, iNum);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
         internal static unsafe int GetDefaultPrecision()
         {
             int result = 0;
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForRead);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForRead);
             if (defaults != null)
             {
                 result = boi(defaults);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
             return result;
         }
 
         internal static unsafe void SetDefaultPrecision(int* iVal)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 boj(defaults, iVal);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
@@ -600,22 +600,22 @@ namespace CdotNet_GARBELIA_2024
         internal static unsafe double GetDefaultScale()
         {
             double result = 0d;
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForRead);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForRead);
             if (defaults != null)
             {
                 result = bok(defaults);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
             return result;
         }
 
         internal static unsafe void SetDefaultScale(double* dVal)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 bol(defaults, dVal);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
@@ -694,11 +694,11 @@ namespace CdotNet_GARBELIA_2024
         /// </summary>
         internal static unsafe void SetTextOffsets(double AngleD, double dXOffset, double dYOffset, double dZOffset_T, double dZOffset_B, double dHeight)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 boc(defaults, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
@@ -708,11 +708,11 @@ namespace CdotNet_GARBELIA_2024
         /// </summary>
         internal static unsafe void GetTextOffsets(double* AngleD, double* dXOffset, double* dYOffset, double* dZOffset_T, double* dZOffset_B, double* dHeight)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForRead);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForRead);
             if (defaults != null)
             {
                 bod(defaults, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
@@ -746,12 +746,12 @@ namespace CdotNet_GARBELIA_2024
         /// </summary>
         internal static unsafe void SetDefaultGuidName(Element* guid, Element* name)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 boe(defaults, guid);
                 bof(defaults, name);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
@@ -775,11 +775,11 @@ namespace CdotNet_GARBELIA_2024
 
         internal static unsafe void SetDefaultProperties(NativeRecord24Q* props)
         {
-            PL3DefaultValues* defaults = dol(AcDb.OpenMode.kForWrite);
+            PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
                 bpm(defaults, props);
-                esd((AcDbObject*)defaults);
+                CloseOpenedObject((AcDbObject*)defaults);
             }
         }
 
