@@ -36,22 +36,22 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void boc(PL3DefaultValues* a0, double a1, double a2, double a3, double a4, double a5, double a6)
+	internal static unsafe void SetStoredTextOffsets(PL3DefaultValues* a0, double a1, double a2, double a3, double a4, double a5, double a6)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void bod(PL3DefaultValues* a0, double* a1, double* a2, double* a3, double* a4, double* a5, double* a6)
+	internal static unsafe void GetStoredTextOffsets(PL3DefaultValues* a0, double* a1, double* a2, double* a3, double* a4, double* a5, double* a6)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void boe(PL3DefaultValues* a0, Element* a1)
+	internal static unsafe void SetStoredGuid(PL3DefaultValues* a0, Element* a1)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void bof(PL3DefaultValues* a0, Element* a1)
+	internal static unsafe void SetStoredName(PL3DefaultValues* a0, Element* a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -76,7 +76,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe int bom(PL3DefaultValues* a0)
+	internal static unsafe int GetStoredUnits(PL3DefaultValues* a0)
 	{
 		throw new NotImplementedException();
 	}
@@ -141,7 +141,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void bpm(PL3DefaultValues* a0, NativeRecord24Q* a1)
+	internal static unsafe void SetStoredProperties(PL3DefaultValues* a0, NativeRecord24Q* a1)
 	{
 		throw new NotImplementedException();
 	}

@@ -84,27 +84,27 @@ internal unsafe partial class Module1
 		openObjects.Remove((IntPtr)obj);
 	}
 
-	internal static int fqv(PL3DefaultValues* defaults)
+	internal static int ReadUnits(PL3DefaultValues* defaults)
 	{
 		return defaults->units;
 	}
 
-	internal static int fqw(PL3DefaultValues* defaults)
+	internal static int ReadUnitsRevit(PL3DefaultValues* defaults)
 	{
 		return defaults->unitsRevit;
 	}
 
-	internal static bool frl(PL3DefaultValues* defaults)
+	internal static bool ReadUnitsSetFlag(PL3DefaultValues* defaults)
 	{
 		return defaults->flagC;
 	}
 
-	internal static void frm(PL3DefaultValues* defaults, bool* bval)
+	internal static void WriteUnitsSetFlag(PL3DefaultValues* defaults, bool* bval)
 	{
 		defaults->flagC = *bval;
 	}
 
-	internal static void fql(PL3DefaultValues* defaults, double angle, double xOffset, double yOffset, double zOffsetTop, double zOffsetBottom, double height)
+	internal static void WriteTextDefaults(PL3DefaultValues* defaults, double angle, double xOffset, double yOffset, double zOffsetTop, double zOffsetBottom, double height)
 	{
 		defaults->angle = angle;
 		defaults->xOffset = xOffset;
@@ -114,7 +114,7 @@ internal unsafe partial class Module1
 		defaults->height = height;
 	}
 
-	internal static void fqm(PL3DefaultValues* defaults, double* angle, double* xOffset, double* yOffset, double* zOffsetTop, double* zOffsetBottom, double* height)
+	internal static void ReadTextDefaults(PL3DefaultValues* defaults, double* angle, double* xOffset, double* yOffset, double* zOffsetTop, double* zOffsetBottom, double* height)
 	{
 		*angle = defaults->angle;
 		*xOffset = defaults->xOffset;

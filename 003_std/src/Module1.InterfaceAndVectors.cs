@@ -485,8 +485,8 @@ internal unsafe partial class Module1
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
-			result = frf(ptr);
-			// The object is handed to CloseObject only on the path where it was opened, and only after frf
+			result = ReadIsDefaultPl3Set(ptr);
+			// The object is handed to CloseObject only on the path where it was opened, and only after ReadIsDefaultPl3Set
 			// has read it.
 			CloseObject((AcDbObject*)ptr);
 		}
@@ -647,7 +647,7 @@ internal unsafe partial class Module1
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
-			frt(ptr, bEast, distance, BubbleSize, csGridName, bHasFrame);
+			ReadGridBubbleSettings(ptr, bEast, distance, BubbleSize, csGridName, bHasFrame);
 			// This follows the same open, read, then CloseObject order as IsDefaultPl3Set.
 			CloseObject((AcDbObject*)ptr);
 		}

@@ -497,12 +497,12 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void fqn(PL3DefaultValues* a0, ATL.AtlNativeHandle* a1)
+	internal static unsafe void WriteGuid(PL3DefaultValues* a0, ATL.AtlNativeHandle* a1)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void fqo(PL3DefaultValues* a0, ATL.AtlNativeHandle* a1)
+	internal static unsafe void WriteName(PL3DefaultValues* a0, ATL.AtlNativeHandle* a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -572,7 +572,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe bool frf(PL3DefaultValues* a0)
+	internal static unsafe bool ReadIsDefaultPl3Set(PL3DefaultValues* a0)
 	{
 		throw new NotImplementedException();
 	}
@@ -582,7 +582,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe int fro(PL3DefaultValues* a0)
+	internal static unsafe int ReadTextSize(PL3DefaultValues* a0)
 	{
 		throw new NotImplementedException();
 	}
@@ -597,12 +597,12 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void frt(PL3DefaultValues* a0, bool* a1, double* a2, double* a3, ATL.AtlNativeHandle* a4, bool* a5)
+	internal static unsafe void ReadGridBubbleSettings(PL3DefaultValues* a0, bool* a1, double* a2, double* a3, ATL.AtlNativeHandle* a4, bool* a5)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void frv(PL3DefaultValues* a0, std.GroupBlock* a1)
+	internal static unsafe void WritePropertiesList(PL3DefaultValues* a0, std.GroupBlock* a1)
 	{
 		throw new NotImplementedException();
 	}

@@ -662,7 +662,7 @@ internal partial class Module1
 		int num = 0;
 		if (ptr != null)
 		{
-			num = fqv(ptr);
+			num = ReadUnits(ptr);
 			iUnits = num;
 			bUnitSet = true;
 			CloseObject((AcDbObject*)ptr);
@@ -677,7 +677,7 @@ internal partial class Module1
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
-			num = fqw(ptr);
+			num = ReadUnitsRevit(ptr);
 			CloseObject((AcDbObject*)ptr);
 		}
 
@@ -701,7 +701,7 @@ internal partial class Module1
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
-			num = fro(ptr);
+			num = ReadTextSize(ptr);
 			CloseObject((AcDbObject*)ptr);
 		}
 
@@ -714,7 +714,7 @@ internal partial class Module1
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
-			result = frl(ptr);
+			result = ReadUnitsSetFlag(ptr);
 			CloseObject((AcDbObject*)ptr);
 		}
 
@@ -726,7 +726,7 @@ internal partial class Module1
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
-			frm(ptr, bval);
+			WriteUnitsSetFlag(ptr, bval);
 			CloseObject((AcDbObject*)ptr);
 		}
 	}
@@ -974,7 +974,7 @@ internal partial class Module1
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
-			fql(ptr, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
+			WriteTextDefaults(ptr, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
 			CloseObject((AcDbObject*)ptr);
 		}
 	}
@@ -988,7 +988,7 @@ internal partial class Module1
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
 		if (ptr != null)
 		{
-			fqm(ptr, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
+			ReadTextDefaults(ptr, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
 			CloseObject((AcDbObject*)ptr);
 		}
 	}
@@ -1025,8 +1025,8 @@ internal partial class Module1
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
-			fqn(ptr, guid);
-			fqo(ptr, name);
+			WriteGuid(ptr, guid);
+			WriteName(ptr, name);
 			CloseObject((AcDbObject*)ptr);
 		}
 	}
@@ -1055,7 +1055,7 @@ internal partial class Module1
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)
 		{
-			frv(ptr, props);
+			WritePropertiesList(ptr, props);
 			CloseObject((AcDbObject*)ptr);
 		}
 	}

@@ -413,7 +413,7 @@ namespace CdotNet_GARBELIA_2024
             PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForRead);
             if (defaults != null)
             {
-                units = bom(defaults);
+                units = GetStoredUnits(defaults);
                 // Caches the code so that GetDrawingScaleFactor can skip reopening the settings
                 // object.
                 iUnits = units;
@@ -697,7 +697,7 @@ namespace CdotNet_GARBELIA_2024
             PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
-                boc(defaults, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
+                SetStoredTextOffsets(defaults, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
                 CloseOpenedObject((AcDbObject*)defaults);
             }
         }
@@ -711,7 +711,7 @@ namespace CdotNet_GARBELIA_2024
             PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForRead);
             if (defaults != null)
             {
-                bod(defaults, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
+                GetStoredTextOffsets(defaults, AngleD, dXOffset, dYOffset, dZOffset_T, dZOffset_B, dHeight);
                 CloseOpenedObject((AcDbObject*)defaults);
             }
         }
@@ -749,8 +749,8 @@ namespace CdotNet_GARBELIA_2024
             PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
-                boe(defaults, guid);
-                bof(defaults, name);
+                SetStoredGuid(defaults, guid);
+                SetStoredName(defaults, name);
                 CloseOpenedObject((AcDbObject*)defaults);
             }
         }
@@ -778,7 +778,7 @@ namespace CdotNet_GARBELIA_2024
             PL3DefaultValues* defaults = OpenDefaultsObject(AcDb.OpenMode.kForWrite);
             if (defaults != null)
             {
-                bpm(defaults, props);
+                SetStoredProperties(defaults, props);
                 CloseOpenedObject((AcDbObject*)defaults);
             }
         }
