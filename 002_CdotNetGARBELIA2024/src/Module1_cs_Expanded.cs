@@ -29,45 +29,45 @@ internal partial class Module1
 
     internal static unsafe Acad.ErrorStatus GetDictionaryEntry(AcDbDictionary* dictionary, char* entryName, AcDbObject** entryObj, AcDb.OpenMode mode)
     {
-        return duc(dictionary, entryName, entryObj, mode);
+        return OpenDictionaryEntry(dictionary, entryName, entryObj, mode);
     }
 
     internal static unsafe Acad.ErrorStatus OpenViewportTableRecord(AcDbViewportTable* table, char* entryName, AcDbViewportTableRecord** pRec, AcDb.OpenMode openMode, [MarshalAs(UnmanagedType.U1)] bool openErasedRec)
     {
         // The viewport table is passed as its AcDbSymbolTable base. openErasedRec decides whether
         // an erased record may still be opened.
-        return duf((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
+        return OpenViewportTableRecordByName((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
     }
 
     internal static unsafe Acad.ErrorStatus GetUcsRecordById(AcDbUCSTable* table, AcDbObjectId* recordId, AcDbUCSTableRecord* pRecord)
     {
-        return eyr((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
+        return AddRecordToTable((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
     }
 
     internal static unsafe Acad.ErrorStatus OpenUcsTableRecord(AcDbUCSTable* table, char* entryName, AcDbUCSTableRecord** pRec, AcDb.OpenMode openMode, [MarshalAs(UnmanagedType.U1)] bool openErasedRec)
     {
-        return duj((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
+        return OpenUcsTableRecordByName((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
     }
 
     /// <summary>
-    /// The same esf call serves both the UCS table and the viewport table, and only the type of the
+    /// The same GetTableFromDatabase call serves both the UCS table and the viewport table, and only the type of the
     /// output pointer differs.
     /// </summary>
     internal static unsafe Acad.ErrorStatus GetUcsTable(AcDbDatabase* database, AcDbUCSTable** pTable, AcDb.OpenMode mode)
     {
-        return esf(database, pTable, mode);
+        return GetTableFromDatabase(database, pTable, mode);
     }
 
     internal static unsafe Acad.ErrorStatus GetViewportRecordFromIterator(AcDbViewportTableIterator* iterator, AcDbViewportTableRecord** pRecord, AcDb.OpenMode openMode, [MarshalAs(UnmanagedType.U1)] bool openErasedRec)
     {
         // The iterator is passed through its AcDbSymbolTableIterator base. The record is opened in
         // openMode, and erased records are opened only when openErasedRec is true.
-        return dun((AcDbSymbolTableIterator*)iterator, pRecord, openMode, openErasedRec);
+        return OpenIteratorViewportRecord((AcDbSymbolTableIterator*)iterator, pRecord, openMode, openErasedRec);
     }
 
     internal static unsafe Acad.ErrorStatus GetViewportTable(AcDbDatabase* database, AcDbViewportTable** pTable, AcDb.OpenMode mode)
     {
-        return esf(database, pTable, mode);
+        return GetTableFromDatabase(database, pTable, mode);
     }
 
     /// <summary>

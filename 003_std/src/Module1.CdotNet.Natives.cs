@@ -186,7 +186,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus dmq(AcDbSymbolTable* a0, char* a1, AcDbLayerTableRecord** a2, AcDb.OpenMode a3, bool a4)
+	internal static unsafe Acad.ErrorStatus OpenLayerTableRecordByName(AcDbSymbolTable* a0, char* a1, AcDbLayerTableRecord** a2, AcDb.OpenMode a3, bool a4)
 	{
 		throw new NotImplementedException();
 	}
@@ -241,37 +241,37 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus ese(AcDbSymbolTable* a0, char* a1, AcDbObjectId* a2, bool a3)
+	internal static unsafe Acad.ErrorStatus LookUpRecordIdByName(AcDbSymbolTable* a0, char* a1, AcDbObjectId* a2, bool a3)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus esf(AcDbDatabase* a0, AcDbTextStyleTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetTableFromDatabase(AcDbDatabase* a0, AcDbTextStyleTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus esf(AcDbDatabase* a0, AcDbDimStyleTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetTableFromDatabase(AcDbDatabase* a0, AcDbDimStyleTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus esf(AcDbDatabase* a0, AcDbLayerTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetTableFromDatabase(AcDbDatabase* a0, AcDbLayerTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus esf(AcDbDatabase* a0, AcDbLinetypeTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetTableFromDatabase(AcDbDatabase* a0, AcDbLinetypeTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus eyr(AcDbSymbolTable* a0, AcDbObjectId* a1, AcDbSymbolTableRecord* a2)
+	internal static unsafe Acad.ErrorStatus AddRecordToTable(AcDbSymbolTable* a0, AcDbObjectId* a1, AcDbSymbolTableRecord* a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus eyr(AcDbSymbolTable* a0, AcDbSymbolTableRecord* a1)
+	internal static unsafe Acad.ErrorStatus AddRecordToTable(AcDbSymbolTable* a0, AcDbSymbolTableRecord* a1)
 	{
 		throw new NotImplementedException();
 	}

@@ -357,22 +357,22 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus duc(AcDbDictionary* a0, char* a1, AcDbObject** a2, AcDb.OpenMode a3)
+	internal static unsafe Acad.ErrorStatus OpenDictionaryEntry(AcDbDictionary* a0, char* a1, AcDbObject** a2, AcDb.OpenMode a3)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus duf(AcDbSymbolTable* a0, char* a1, AcDbViewportTableRecord** a2, AcDb.OpenMode a3, bool a4)
+	internal static unsafe Acad.ErrorStatus OpenViewportTableRecordByName(AcDbSymbolTable* a0, char* a1, AcDbViewportTableRecord** a2, AcDb.OpenMode a3, bool a4)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus duj(AcDbSymbolTable* a0, char* a1, AcDbUCSTableRecord** a2, AcDb.OpenMode a3, bool a4)
+	internal static unsafe Acad.ErrorStatus OpenUcsTableRecordByName(AcDbSymbolTable* a0, char* a1, AcDbUCSTableRecord** a2, AcDb.OpenMode a3, bool a4)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus dun(AcDbSymbolTableIterator* a0, AcDbViewportTableRecord** a1, AcDb.OpenMode a2, bool a3)
+	internal static unsafe Acad.ErrorStatus OpenIteratorViewportRecord(AcDbSymbolTableIterator* a0, AcDbViewportTableRecord** a1, AcDb.OpenMode a2, bool a3)
 	{
 		throw new NotImplementedException();
 	}
@@ -452,17 +452,17 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus esf(AcDbDatabase* a0, AcDbUCSTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetTableFromDatabase(AcDbDatabase* a0, AcDbUCSTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus esf(AcDbDatabase* a0, AcDbViewportTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetTableFromDatabase(AcDbDatabase* a0, AcDbViewportTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus eyr(AcDbSymbolTable* a0, AcDbObjectId* a1, AcDbSymbolTableRecord* a2)
+	internal static unsafe Acad.ErrorStatus AddRecordToTable(AcDbSymbolTable* a0, AcDbObjectId* a1, AcDbSymbolTableRecord* a2)
 	{
 		throw new NotImplementedException();
 	}
@@ -712,7 +712,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus hps(AcDbSymbolTable* a0, char* a1, AcDbLayerTableRecord** a2, AcDb.OpenMode a3, bool a4)
+	internal static unsafe Acad.ErrorStatus OpenLayerRecordByName(AcDbSymbolTable* a0, char* a1, AcDbLayerTableRecord** a2, AcDb.OpenMode a3, bool a4)
 	{
 		throw new NotImplementedException();
 	}
@@ -752,17 +752,17 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus hxi(AcDbSymbolTable* a0, char* a1, AcDbViewportTableRecord** a2, AcDb.OpenMode a3, bool a4)
+	internal static unsafe Acad.ErrorStatus OpenViewportRecordByName(AcDbSymbolTable* a0, char* a1, AcDbViewportTableRecord** a2, AcDb.OpenMode a3, bool a4)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus hxm(AcDbSymbolTable* a0, char* a1, AcDbUCSTableRecord** a2, AcDb.OpenMode a3, bool a4)
+	internal static unsafe Acad.ErrorStatus OpenUcsRecordByName(AcDbSymbolTable* a0, char* a1, AcDbUCSTableRecord** a2, AcDb.OpenMode a3, bool a4)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus hxq(AcDbSymbolTableIterator* a0, AcDbViewportTableRecord** a1, AcDb.OpenMode a2, bool a3)
+	internal static unsafe Acad.ErrorStatus GetIteratorViewportRecord(AcDbSymbolTableIterator* a0, AcDbViewportTableRecord** a1, AcDb.OpenMode a2, bool a3)
 	{
 		throw new NotImplementedException();
 	}
@@ -822,47 +822,47 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus jff(AcDbSymbolTable* a0, char* a1, AcDbObjectId* a2, bool a3)
+	internal static unsafe Acad.ErrorStatus GetRecordIdByName(AcDbSymbolTable* a0, char* a1, AcDbObjectId* a2, bool a3)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus jfg(AcDbDatabase* a0, AcDbTextStyleTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetSymbolTable(AcDbDatabase* a0, AcDbTextStyleTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus jfg(AcDbDatabase* a0, AcDbDimStyleTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetSymbolTable(AcDbDatabase* a0, AcDbDimStyleTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus jfg(AcDbDatabase* a0, AcDbLayerTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetSymbolTable(AcDbDatabase* a0, AcDbLayerTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus jfg(AcDbDatabase* a0, AcDbLinetypeTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetSymbolTable(AcDbDatabase* a0, AcDbLinetypeTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus jfg(AcDbDatabase* a0, AcDbUCSTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetSymbolTable(AcDbDatabase* a0, AcDbUCSTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus jfg(AcDbDatabase* a0, AcDbViewportTable** a1, AcDb.OpenMode a2)
+	internal static unsafe Acad.ErrorStatus GetSymbolTable(AcDbDatabase* a0, AcDbViewportTable** a1, AcDb.OpenMode a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus jmx(AcDbSymbolTable* a0, AcDbObjectId* a1, AcDbSymbolTableRecord* a2)
+	internal static unsafe Acad.ErrorStatus AddTableRecord(AcDbSymbolTable* a0, AcDbObjectId* a1, AcDbSymbolTableRecord* a2)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Acad.ErrorStatus jmx(AcDbSymbolTable* a0, AcDbSymbolTableRecord* a1)
+	internal static unsafe Acad.ErrorStatus AddTableRecord(AcDbSymbolTable* a0, AcDbSymbolTableRecord* a1)
 	{
 		throw new NotImplementedException();
 	}

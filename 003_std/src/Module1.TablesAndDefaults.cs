@@ -88,17 +88,17 @@ internal partial class Module1
 
 	internal static unsafe Acad.ErrorStatus AddTextStyle(AcDbTextStyleTable* table, AcDbObjectId* recordId, AcDbTextStyleTableRecord* pRecord)
 	{
-		return jmx((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
+		return AddTableRecord((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
 	}
 
 	internal static unsafe Acad.ErrorStatus GetTextStyleId(AcDbTextStyleTable* table, char* entryName, AcDbObjectId* recordId, bool getErasedRecord)
 	{
-		return jff((AcDbSymbolTable*)table, entryName, recordId, getErasedRecord);
+		return GetRecordIdByName((AcDbSymbolTable*)table, entryName, recordId, getErasedRecord);
 	}
 
 	internal static unsafe Acad.ErrorStatus OpenTextStyleTable(AcDbDatabase* database, AcDbTextStyleTable** pTable, AcDb.OpenMode mode)
 	{
-		return jfg(database, pTable, mode);
+		return GetSymbolTable(database, pTable, mode);
 	}
 
 	/// <summary>
@@ -112,22 +112,22 @@ internal partial class Module1
 
 	internal static unsafe Acad.ErrorStatus GetLayerId(AcDbLayerTable* table, char* entryName, AcDbObjectId* recordId, bool getErasedRecord)
 	{
-		return jff((AcDbSymbolTable*)table, entryName, recordId, getErasedRecord);
+		return GetRecordIdByName((AcDbSymbolTable*)table, entryName, recordId, getErasedRecord);
 	}
 
 	internal static unsafe Acad.ErrorStatus AddDimStyle(AcDbDimStyleTable* table, AcDbObjectId* recordId, AcDbDimStyleTableRecord* pRecord)
 	{
-		return jmx((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
+		return AddTableRecord((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
 	}
 
 	internal static unsafe Acad.ErrorStatus GetDimStyleId(AcDbDimStyleTable* table, char* entryName, AcDbObjectId* recordId, bool getErasedRec)
 	{
-		return jff((AcDbSymbolTable*)table, entryName, recordId, getErasedRec);
+		return GetRecordIdByName((AcDbSymbolTable*)table, entryName, recordId, getErasedRec);
 	}
 
 	internal static unsafe Acad.ErrorStatus OpenDimStyleTable(AcDbDatabase* database, AcDbDimStyleTable** pTable, AcDb.OpenMode mode)
 	{
-		return jfg(database, pTable, mode);
+		return GetSymbolTable(database, pTable, mode);
 	}
 
 	/// <summary>
@@ -145,7 +145,7 @@ internal partial class Module1
 
 	internal static unsafe Acad.ErrorStatus AddLayer(AcDbLayerTable* table, AcDbLayerTableRecord* pRecord)
 	{
-		return jmx((AcDbSymbolTable*)table, (AcDbSymbolTableRecord*)pRecord);
+		return AddTableRecord((AcDbSymbolTable*)table, (AcDbSymbolTableRecord*)pRecord);
 	}
 
 	internal static unsafe double* asDblArray(AcGePoint3d* pnt)
@@ -399,22 +399,22 @@ internal partial class Module1
 
 	internal static unsafe Acad.ErrorStatus GetLayerRecord(AcDbLayerTable* table, char* entryName, AcDbLayerTableRecord** pRec, AcDb.OpenMode openMode, bool openErasedRec)
 	{
-		return hps((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
+		return OpenLayerRecordByName((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
 	}
 
 	internal static unsafe Acad.ErrorStatus OpenLayerTable(AcDbDatabase* database, AcDbLayerTable** pTable, AcDb.OpenMode mode)
 	{
-		return jfg(database, pTable, mode);
+		return GetSymbolTable(database, pTable, mode);
 	}
 
 	internal static unsafe Acad.ErrorStatus GetLinetypeId(AcDbLinetypeTable* table, char* entryName, AcDbObjectId* recordId, bool getErasedRec)
 	{
-		return jff((AcDbSymbolTable*)table, entryName, recordId, getErasedRec);
+		return GetRecordIdByName((AcDbSymbolTable*)table, entryName, recordId, getErasedRec);
 	}
 
 	internal static unsafe Acad.ErrorStatus OpenLinetypeTable(AcDbDatabase* database, AcDbLinetypeTable** pTable, AcDb.OpenMode mode)
 	{
-		return jfg(database, pTable, mode);
+		return GetSymbolTable(database, pTable, mode);
 	}
 
 	/// <summary>
@@ -1278,7 +1278,7 @@ internal partial class Module1
 
 	internal static unsafe Acad.ErrorStatus GetViewportRecord(AcDbViewportTable* table, char* entryName, AcDbViewportTableRecord** pRec, AcDb.OpenMode openMode, bool openErasedRec)
 	{
-		return hxi((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
+		return OpenViewportRecordByName((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
 	}
 
 	internal static unsafe void delete(void* memory, void* place, PlacementTagB.__clr_placement_new_t tag)
@@ -1292,27 +1292,27 @@ internal partial class Module1
 
 	internal static unsafe Acad.ErrorStatus AddUcsRecord(AcDbUCSTable* table, AcDbObjectId* recordId, AcDbUCSTableRecord* pRecord)
 	{
-		return jmx((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
+		return AddTableRecord((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
 	}
 
 	internal static unsafe Acad.ErrorStatus GetUcsRecord(AcDbUCSTable* table, char* entryName, AcDbUCSTableRecord** pRec, AcDb.OpenMode openMode, bool openErasedRec)
 	{
-		return hxm((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
+		return OpenUcsRecordByName((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
 	}
 
 	internal static unsafe Acad.ErrorStatus OpenUcsTable(AcDbDatabase* database, AcDbUCSTable** pTable, AcDb.OpenMode mode)
 	{
-		return jfg(database, pTable, mode);
+		return GetSymbolTable(database, pTable, mode);
 	}
 
 	internal static unsafe Acad.ErrorStatus GetViewportFromIterator(AcDbViewportTableIterator* iterator, AcDbViewportTableRecord** pRecord, AcDb.OpenMode openMode, bool openErasedRec)
 	{
-		return hxq((AcDbSymbolTableIterator*)iterator, pRecord, openMode, openErasedRec);
+		return GetIteratorViewportRecord((AcDbSymbolTableIterator*)iterator, pRecord, openMode, openErasedRec);
 	}
 
 	internal static unsafe Acad.ErrorStatus OpenViewportTable(AcDbDatabase* database, AcDbViewportTable** pTable, AcDb.OpenMode mode)
 	{
-		return jfg(database, pTable, mode);
+		return GetSymbolTable(database, pTable, mode);
 	}
 
 	internal static unsafe double* asDblArray(AcGeVector3d* vec)

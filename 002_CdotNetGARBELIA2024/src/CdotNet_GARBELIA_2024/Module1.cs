@@ -23,7 +23,7 @@ namespace CdotNet_GARBELIA_2024
 
         internal static unsafe Acad.ErrorStatus GetTextStyleById(AcDbTextStyleTable* table, AcDbObjectId* recordId, AcDbTextStyleTableRecord* pRecord)
         {
-            return eyr((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
+            return AddRecordToTable((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
         }
 
         /// <summary>
@@ -31,12 +31,12 @@ namespace CdotNet_GARBELIA_2024
         /// </summary>
         internal static unsafe Acad.ErrorStatus GetTextStyleByName(AcDbTextStyleTable* table, char* entryName, AcDbObjectId* recordId, [MarshalAs(UnmanagedType.U1)] bool getErasedRecord)
         {
-            return ese((AcDbSymbolTable*)table, entryName, recordId, getErasedRecord);
+            return LookUpRecordIdByName((AcDbSymbolTable*)table, entryName, recordId, getErasedRecord);
         }
 
         internal static unsafe Acad.ErrorStatus OpenTextStyleTable(AcDbDatabase* database, AcDbTextStyleTable** pTable, AcDb.OpenMode mode)
         {
-            return esf(database, pTable, mode);
+            return GetTableFromDatabase(database, pTable, mode);
         }
 
         /// <summary>
@@ -49,22 +49,22 @@ namespace CdotNet_GARBELIA_2024
 
         internal static unsafe Acad.ErrorStatus GetLayerByName(AcDbLayerTable* table, char* entryName, AcDbObjectId* recordId, [MarshalAs(UnmanagedType.U1)] bool getErasedRecord)
         {
-            return ese((AcDbSymbolTable*)table, entryName, recordId, getErasedRecord);
+            return LookUpRecordIdByName((AcDbSymbolTable*)table, entryName, recordId, getErasedRecord);
         }
 
         internal static unsafe Acad.ErrorStatus GetDimStyleById(AcDbDimStyleTable* table, AcDbObjectId* recordId, AcDbDimStyleTableRecord* pRecord)
         {
-            return eyr((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
+            return AddRecordToTable((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
         }
 
         internal static unsafe Acad.ErrorStatus GetDimStyleByName(AcDbDimStyleTable* table, char* entryName, AcDbObjectId* recordId, [MarshalAs(UnmanagedType.U1)] bool getErasedRec)
         {
-            return ese((AcDbSymbolTable*)table, entryName, recordId, getErasedRec);
+            return LookUpRecordIdByName((AcDbSymbolTable*)table, entryName, recordId, getErasedRec);
         }
 
         internal static unsafe Acad.ErrorStatus OpenDimStyleTable(AcDbDatabase* database, AcDbDimStyleTable** pTable, AcDb.OpenMode mode)
         {
-            return esf(database, pTable, mode);
+            return GetTableFromDatabase(database, pTable, mode);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -98,7 +98,7 @@ namespace CdotNet_GARBELIA_2024
         /// </summary>
         internal static unsafe Acad.ErrorStatus AddLayerRecord(AcDbLayerTable* table, AcDbLayerTableRecord* pRecord)
         {
-            return eyr((AcDbSymbolTable*)table, (AcDbSymbolTableRecord*)pRecord);
+            return AddRecordToTable((AcDbSymbolTable*)table, (AcDbSymbolTableRecord*)pRecord);
         }
 
         internal static unsafe void* PlacementNew(ulong size, void* where, j.__clr_placement_new_t tag)
@@ -158,22 +158,22 @@ namespace CdotNet_GARBELIA_2024
         /// </summary>
         internal static unsafe Acad.ErrorStatus OpenLayerByName(AcDbLayerTable* table, char* entryName, AcDbLayerTableRecord** pRec, AcDb.OpenMode openMode, [MarshalAs(UnmanagedType.U1)] bool openErasedRec)
         {
-            return dmq((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
+            return OpenLayerTableRecordByName((AcDbSymbolTable*)table, entryName, pRec, openMode, openErasedRec);
         }
 
         internal static unsafe Acad.ErrorStatus OpenLayerTable(AcDbDatabase* database, AcDbLayerTable** pTable, AcDb.OpenMode mode)
         {
-            return esf(database, pTable, mode);
+            return GetTableFromDatabase(database, pTable, mode);
         }
 
         internal static unsafe Acad.ErrorStatus GetLinetypeByName(AcDbLinetypeTable* table, char* entryName, AcDbObjectId* recordId, [MarshalAs(UnmanagedType.U1)] bool getErasedRec)
         {
-            return ese((AcDbSymbolTable*)table, entryName, recordId, getErasedRec);
+            return LookUpRecordIdByName((AcDbSymbolTable*)table, entryName, recordId, getErasedRec);
         }
 
         internal static unsafe Acad.ErrorStatus OpenLinetypeTable(AcDbDatabase* database, AcDbLinetypeTable** pTable, AcDb.OpenMode mode)
         {
-            return esf(database, pTable, mode);
+            return GetTableFromDatabase(database, pTable, mode);
         }
 
         /// <summary>
