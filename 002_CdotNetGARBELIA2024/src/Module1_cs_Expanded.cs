@@ -851,12 +851,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// A null inPtr yields null without calling bnd. Otherwise, the pointer is cast only when bnd
-    /// accepts the class returned by bnx.
+    /// A null inPtr yields null without calling IsKindOfClass. Otherwise, the pointer is cast only when IsKindOfClass
+    /// accepts the class returned by DefaultValuesDesc.
     /// </summary>
     internal static unsafe PL3DefaultValues* AsPL3DefaultValues(AcRxObject* inPtr)
     {
-        return inPtr != null && bnd(inPtr, bnx()) ? ((PL3DefaultValues*)inPtr) : null;
+        return inPtr != null && IsKindOfClass(inPtr, DefaultValuesDesc()) ? ((PL3DefaultValues*)inPtr) : null;
     }
 
     /// <summary>
@@ -870,19 +870,19 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Returns null for a null pointer or for an object that fails the bnd check against cgi().
+    /// Returns null for a null pointer or for an object that fails the IsKindOfClass check against BoundaryDesc().
     /// </summary>
     internal static unsafe PL3Boundary* AsPL3Boundary(AcRxObject* inPtr)
     {
-        return inPtr != null && bnd(inPtr, cgi()) ? ((PL3Boundary*)inPtr) : null;
+        return inPtr != null && IsKindOfClass(inPtr, BoundaryDesc()) ? ((PL3Boundary*)inPtr) : null;
     }
 
     /// <summary>
-    /// Returns null for a null pointer or for an object that fails the bnd check against chs().
+    /// Returns null for a null pointer or for an object that fails the IsKindOfClass check against LevelDesc().
     /// </summary>
     internal static unsafe PL3Level* AsPL3Level(AcRxObject* inPtr)
     {
-        return inPtr != null && bnd(inPtr, chs()) ? ((PL3Level*)inPtr) : null;
+        return inPtr != null && IsKindOfClass(inPtr, LevelDesc()) ? ((PL3Level*)inPtr) : null;
     }
 
     internal static unsafe PL3Utils* PassThroughPL3Utils(PL3Utils* utils, PL3Utils* other)

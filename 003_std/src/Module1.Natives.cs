@@ -182,12 +182,12 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe bool bnd(AcRxObject* a0, void* a1)
+	internal static unsafe bool IsKindOfClass(AcRxObject* a0, void* a1)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe AcRxClass* bnx()
+	internal static unsafe AcRxClass* DefaultValuesDesc()
 	{
 		throw new NotImplementedException();
 	}
@@ -202,7 +202,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe AcRxClass* cgi()
+	internal static unsafe AcRxClass* BoundaryDesc()
 	{
 		throw new NotImplementedException();
 	}
@@ -222,7 +222,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe AcRxClass* chs()
+	internal static unsafe AcRxClass* LevelDesc()
 	{
 		throw new NotImplementedException();
 	}
