@@ -860,12 +860,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The leading bytes of the member are treated as an AcGeVector3d and passed to ceq together
+    /// The leading bytes of the member are treated as an AcGeVector3d and passed to CopyVector3d together
     /// with result. The caller's result buffer is returned.
     /// </summary>
     internal static unsafe AcGeVector3d* GetFrameMemberVector(LRC2DFrameMember* member, AcGeVector3d* result)
     {
-        ceq(result, (AcGeVector3d*)member);
+        CopyVector3d(result, (AcGeVector3d*)member);
         return result;
     }
 

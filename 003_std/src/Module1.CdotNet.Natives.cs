@@ -26,7 +26,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void bmf(AcGeLinearEnt3d* a0)
+	internal static unsafe void DestroyLinearEnt(AcGeLinearEnt3d* a0)
 	{
 		throw new NotImplementedException();
 	}
@@ -231,7 +231,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void epr(AcGeCircArc3d* a0, AcGeCircArc3d* a1)
+	internal static unsafe void ConstructCircArcCopy(AcGeCircArc3d* a0, AcGeCircArc3d* a1)
 	{
 		throw new NotImplementedException();
 	}

@@ -13,9 +13,9 @@ namespace CdotNet_GARBELIA_2024
         /// <summary>
         /// AcGePoint3d::distanceTo.
         /// </summary>
-        internal static double ewb(AcGePoint3d* from, AcGePoint3d* to)
+        internal static double PointDistance(AcGePoint3d* from, AcGePoint3d* to)
         {
-            return global::Module1.jju(from, to);
+            return global::Module1.DistanceBetween(from, to);
         }
 
         internal static Acad.ErrorStatus acdbOpenObject(AcDbObject** pObj, AcDbObjectId id, AcDb.OpenMode mode, bool openErased, long reserved)

@@ -385,9 +385,9 @@ internal unsafe partial class Module1
 
 	internal static unsafe void PrintStringToAcad(LRCInterface* iface, ATL.AtlNativeHandle* s)
 	{
-		// The string goes through jbq before printing, so it reaches acutPrintf as a format
+		// The string goes through GetStringBuffer before printing, so it reaches acutPrintf as a format
 		// string.
-		acutPrintf(jbq((ATL.ha*)s));
+		acutPrintf(GetStringBuffer((ATL.ha*)s));
 	}
 
 	internal static unsafe void ReadVectorPair(LRCInterface* iface, AcGeVector3d* vx, AcGeVector3d* vy)
@@ -495,7 +495,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void ReleaseBoundBlock(AcGeBoundBlock3d* block)
 	{
-		jbj((AcGeEntity3d*)block);
+		DestroyGeEntity((AcGeEntity3d*)block);
 	}
 
 	internal static unsafe void ReadSpecificationData(LRCInterface* iface, int* _SpecType, ATL.AtlNativeHandle* _FullPath, int* _StructuralMaterialType, int* _StructuralSectionShape, DoubleBuffer* geomData, double* dElevation1, double* dElevation2, int cardinal, int cat)
@@ -716,13 +716,13 @@ internal unsafe partial class Module1
 		// A null curve gives a bulge of 0, which is a straight segment.
 		if (cv != null)
 		{
-			// Atan(1) * 8 is 2π. When the value from jnk is larger than the one from jnj, 2π is
+			// Atan(1) * 8 is 2π. When the value from ArcStartAngle is larger than the one from ArcEndAngle, 2π is
 			// taken off it, so the difference used below is never negative for inputs within one
 			// turn.
-			double num = ((jnk((AcDbArc*)cv) > jnj((AcDbArc*)cv)) ? (jnk((AcDbArc*)cv) - Math.Atan(1.0) * 8.0) : jnk((AcDbArc*)cv));
+			double num = ((ArcStartAngle((AcDbArc*)cv) > ArcEndAngle((AcDbArc*)cv)) ? (ArcStartAngle((AcDbArc*)cv) - Math.Atan(1.0) * 8.0) : ArcStartAngle((AcDbArc*)cv));
 			// The bulge is the tangent of a quarter of the swept angle. A quarter turn, π/2, gives
 			// tan(π/8) ≈ 0.4142, and a half turn gives tan(π/4) = 1.
-			result = Math.Tan((jnj((AcDbArc*)cv) - num) * 0.25);
+			result = Math.Tan((ArcEndAngle((AcDbArc*)cv) - num) * 0.25);
 			// Flipping the sign reverses the direction of the bulge. The size stays the same.
 			if (clockwise)
 			{
@@ -877,7 +877,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void ReleasePlane(AcGePlane* plane)
 	{
-		jbj((AcGeEntity3d*)plane);
+		DestroyGeEntity((AcGeEntity3d*)plane);
 	}
 
 	internal static unsafe void SetProfileRegion(LRCInterface* iface, AcDbCurve* pCurveClone, AcDbRegion* pRegion, AcGePoint3d* pt1, AcGePoint3d* pt2, [MarshalAs(UnmanagedType.U1)] bool bcustom, AcDbCurve* ProfileCurve)
@@ -982,7 +982,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void ReleaseCircArc(std.lf* allocator, AcGeCircArc3d* _Ptr)
 	{
-		jbj((AcGeEntity3d*)_Ptr);
+		DestroyGeEntity((AcGeEntity3d*)_Ptr);
 	}
 
 	internal static unsafe void CopyPointerArray(void** pDest, int nBufLen, void** pSource, int nCount)
@@ -1023,7 +1023,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void InsertCircArcAt(std.lf* allocator, AcGeCircArc3d* _Ptr, AcGeCircArc3d* source)
 	{
-		jce(_Ptr, source);
+		CopyCircArc(_Ptr, source);
 	}
 
 	internal static unsafe AcGeCircArc3d* AllocateCircArcs(std.lf* _Al, ulong* _Count)

@@ -197,7 +197,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void ceq(AcGeVector3d* a0, AcGeVector3d* a1)
+	internal static unsafe void CopyVector3d(AcGeVector3d* a0, AcGeVector3d* a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -802,7 +802,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void jbj(AcGeEntity3d* a0)
+	internal static unsafe void DestroyGeEntity(AcGeEntity3d* a0)
 	{
 		throw new NotImplementedException();
 	}
@@ -812,12 +812,12 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void jcd(AcGeLineSeg3d* a0, AcGeLineSeg3d* a1)
+	internal static unsafe void CopyLineSeg(AcGeLineSeg3d* a0, AcGeLineSeg3d* a1)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void jce(AcGeCircArc3d* a0, AcGeCircArc3d* a1)
+	internal static unsafe void CopyCircArc(AcGeCircArc3d* a0, AcGeCircArc3d* a1)
 	{
 		throw new NotImplementedException();
 	}

@@ -11,7 +11,7 @@ internal unsafe partial class Module1 : CppRuntime
 	/// <summary>
 	/// AcGePoint3d::distanceTo.
 	/// </summary>
-	internal static double jju(AcGePoint3d* from, AcGePoint3d* to)
+	internal static double DistanceBetween(AcGePoint3d* from, AcGePoint3d* to)
 	{
 		double dx = to->x - from->x;
 		double dy = to->y - from->y;
@@ -22,7 +22,7 @@ internal unsafe partial class Module1 : CppRuntime
 	/// <summary>
 	/// AcDbArc::startAngle.
 	/// </summary>
-	internal static double jnk(AcDbArc* arc)
+	internal static double ArcStartAngle(AcDbArc* arc)
 	{
 		return arc->startAngle;
 	}
@@ -30,7 +30,7 @@ internal unsafe partial class Module1 : CppRuntime
 	/// <summary>
 	/// AcDbArc::endAngle.
 	/// </summary>
-	internal static double jnj(AcDbArc* arc)
+	internal static double ArcEndAngle(AcDbArc* arc)
 	{
 		return arc->endAngle;
 	}
@@ -38,7 +38,7 @@ internal unsafe partial class Module1 : CppRuntime
 	/// <summary>
 	/// CString::GetString: the character buffer sits at offset 0.
 	/// </summary>
-	internal static char* jbq(ATL.ha* s)
+	internal static char* GetStringBuffer(ATL.ha* s)
 	{
 		return *(char**)s;
 	}

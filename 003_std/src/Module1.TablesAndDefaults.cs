@@ -13,7 +13,7 @@ internal partial class Module1
 
 	internal static unsafe void AssignLineSeg(std.Allocator16* allocator, AcGeLineSeg3d* _Ptr, AcGeLineSeg3d* source)
 	{
-		jcd(_Ptr, source);
+		CopyLineSeg(_Ptr, source);
 	}
 
 	internal static unsafe void CopySubentIds(bool bSameBuffer, AcDbSubentId* pDest, int nBufLen, AcDbSubentId* pSource, int nCount)
@@ -73,7 +73,7 @@ internal partial class Module1
 
 	internal static unsafe void CopyCircArcFromSource(std.ArcAllocator* allocator, AcGeCircArc3d* _Ptr, AcGeCircArc3d* source)
 	{
-		jce(_Ptr, source);
+		CopyCircArc(_Ptr, source);
 	}
 
 	internal static unsafe AcGeCircArc3d* PassThroughCircArcAlt(AcGeCircArc3d* _Arg)
@@ -83,7 +83,7 @@ internal partial class Module1
 
 	internal static unsafe void CopyCircArcToTarget(std.ArcAllocator* allocator, AcGeCircArc3d* _Ptr, AcGeCircArc3d* source)
 	{
-		jce(_Ptr, source);
+		CopyCircArc(_Ptr, source);
 	}
 
 	internal static unsafe Acad.ErrorStatus AddTextStyle(AcDbTextStyleTable* table, AcDbObjectId* recordId, AcDbTextStyleTableRecord* pRecord)
@@ -793,7 +793,7 @@ internal partial class Module1
 	internal static unsafe bool IsFirstPointCloser(AcGePoint3d* startPt, AcGePoint3d* tempPt1, AcGePoint3d* tempPt2)
 	{
 		int result;
-		if (jju(startPt, tempPt1) < jju(startPt, tempPt2))
+		if (DistanceBetween(startPt, tempPt1) < DistanceBetween(startPt, tempPt2))
 		{
 			result = 1;
 		}
@@ -1041,7 +1041,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void* DeleteLinearEnt(AcGeLinearEnt3d* entity, uint flags)
 	{
-		jbj((AcGeEntity3d*)entity);
+		DestroyGeEntity((AcGeEntity3d*)entity);
 		if ((flags & 1u) != 0)
 		{
 			delete((void*)entity, 16uL);
@@ -1216,12 +1216,12 @@ internal partial class Module1
 
 	internal static unsafe void PlaceBoundedPlane(std.PlaneAllocator* allocator, AcGeBoundedPlane* _Ptr)
 	{
-		jbj((AcGeEntity3d*)_Ptr);
+		DestroyGeEntity((AcGeEntity3d*)_Ptr);
 	}
 
 	internal static unsafe void* DeleteBoundedPlane(AcGeBoundedPlane* plane, uint flags)
 	{
-		jbj((AcGeEntity3d*)plane);
+		DestroyGeEntity((AcGeEntity3d*)plane);
 		if ((flags & 1u) != 0)
 		{
 			delete((void*)plane, 16uL);

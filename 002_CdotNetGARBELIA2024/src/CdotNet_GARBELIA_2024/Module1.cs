@@ -18,7 +18,7 @@ namespace CdotNet_GARBELIA_2024
         {
             // Constructs the copy in place at the target's storage. PlacementNew only returns the
             // address it is given and allocates nothing.
-            epr((AcGeCircArc3d*)PlacementNew(16ul, AddressOfArc(target), default(j.__clr_placement_new_t)), AsCircArcPtr(source));
+            ConstructCircArcCopy((AcGeCircArc3d*)PlacementNew(16ul, AddressOfArc(target), default(j.__clr_placement_new_t)), AsCircArcPtr(source));
         }
 
         internal static unsafe Acad.ErrorStatus GetTextStyleById(AcDbTextStyleTable* table, AcDbObjectId* recordId, AcDbTextStyleTableRecord* pRecord)
@@ -532,7 +532,7 @@ namespace CdotNet_GARBELIA_2024
         [return: MarshalAs(UnmanagedType.U1)]
         internal static unsafe bool IsFirstPointCloser(AcGePoint3d* startPt, AcGePoint3d* tempPt1, AcGePoint3d* tempPt2)
         {
-            return ewb(startPt, tempPt1) < ewb(startPt, tempPt2);
+            return PointDistance(startPt, tempPt1) < PointDistance(startPt, tempPt2);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -765,7 +765,7 @@ namespace CdotNet_GARBELIA_2024
         /// </summary>
         internal static unsafe void* DeleteLinearEnt(AcGeLinearEnt3d* entity, uint flags)
         {
-            bmf(entity);
+            DestroyLinearEnt(entity);
             if ((flags & 1u) != 0u)
             {
                 @delete((void*)entity, 16ul);
