@@ -201,7 +201,7 @@ internal partial class Module1
 
     internal static unsafe Point3dArray* CopyRangeUninitialized(AllocatorHolder* holder, Point3dArray* _First, Point3dArray* _Last, Point3dArray* _Dest)
     {
-        return ctz(_First, _Last, _Dest, GetPointStorage(holder));
+        return UninitializedCopyPoints(_First, _Last, _Dest, GetPointStorage(holder));
     }
 
     internal static unsafe AllocatorRef* ForwardArg(AllocatorRef* _Arg)

@@ -16,7 +16,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void blv(void* a0, ulong a1)
+	internal static unsafe void DeallocateBytes(void* a0, ulong a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -31,7 +31,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void bna(Point3dArray* a0, int a1)
+	internal static unsafe void SetPointArrayLength(Point3dArray* a0, int a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -161,12 +161,12 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void cgf(Point3dArray* a0, Point3dArray* a1)
+	internal static unsafe void CopyPointsInto(Point3dArray* a0, Point3dArray* a1)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void dmh(DoubleArray* a0, DoubleArray* a1)
+	internal static unsafe void CopyDoubleArray(DoubleArray* a0, DoubleArray* a1)
 	{
 		throw new NotImplementedException();
 	}

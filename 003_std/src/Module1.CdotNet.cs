@@ -36,7 +36,7 @@ namespace CdotNet_GARBELIA_2024
             throw new NotImplementedException();
         }
 
-        internal static AcGeLineSeg3d* ccc(AcGeLineSeg3d* first, AcGeLineSeg3d* last, AcGeLineSeg3d* dest, void* allocator)
+        internal static AcGeLineSeg3d* UninitializedCopyLineSegs(AcGeLineSeg3d* first, AcGeLineSeg3d* last, AcGeLineSeg3d* dest, void* allocator)
         {
             throw new NotImplementedException();
         }

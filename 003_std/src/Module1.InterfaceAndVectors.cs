@@ -88,13 +88,13 @@ internal unsafe partial class Module1
 		// must come before the multiplication.
 		if (_Count > 230584300921369395uL)
 		{
-			fnh();
+			ThrowAllocationTooLarge();
 		}
 		// An 80-byte stride per member, so 3 members need 240 bytes.
 		ulong num = _Count * 80uL;
-		// A zero count yields null with no allocation. Sizes of 4096 bytes or more go through fni
+		// A zero count yields null with no allocation. Sizes of 4096 bytes or more go through AllocateLarge
 		// and smaller ones through @new, so a release path must split on the same 4096 threshold.
-		void* ptr = ((num >= 4096) ? fni(num) : ((num == 0L) ? ((void*)null) : @new(num)));
+		void* ptr = ((num >= 4096) ? AllocateLarge(num) : ((num == 0L) ? ((void*)null) : @new(num)));
 		return (LRC2DFrameMember*)ptr;
 	}
 
@@ -107,13 +107,13 @@ internal unsafe partial class Module1
 		// The limit is 2^58 - 1, the largest count whose size times 64 still fits in 64 bits.
 		if (_Count > 288230376151711743uL)
 		{
-			fnh();
+			ThrowAllocationTooLarge();
 		}
 		// A 64-byte stride per node, so 10 nodes need 640 bytes.
 		ulong num = _Count * 64uL;
-		// The same rule as for members: zero gives null, 4096 bytes or more go to fni, anything
+		// The same rule as for members: zero gives null, 4096 bytes or more go to AllocateLarge, anything
 		// smaller goes to @new.
-		void* ptr = ((num >= 4096) ? fni(num) : ((num == 0L) ? ((void*)null) : @new(num)));
+		void* ptr = ((num >= 4096) ? AllocateLarge(num) : ((num == 0L) ? ((void*)null) : @new(num)));
 		return (LRC2DFrameNode*)ptr;
 	}
 
@@ -162,7 +162,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void InsertFrameMembers(std.FrameMemberVectorBase* allocator, LRC2DFrameMember* _Ptr, LRC2DFrameMember* source)
 	{
-		gsa(_Ptr, source);
+		CopyFrameMember(_Ptr, source);
 	}
 
 	internal static unsafe LRC2DFrameMember* DerefMemberIterValue(LRC2DFrameMember** _It)
@@ -172,7 +172,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void InsertFrameNodes(std.FrameNodeVectorBase* allocator, LRC2DFrameNode* _Ptr, LRC2DFrameNode* source)
 	{
-		grp(_Ptr, source);
+		CopyFrameNode(_Ptr, source);
 	}
 
 	internal static unsafe LRC2DFrameNode* DerefNodeIterValue(LRC2DFrameNode** _It)
@@ -186,7 +186,7 @@ internal unsafe partial class Module1
 		// stride.
 		if (_Count > 230584300921369395uL)
 		{
-			fnh();
+			ThrowAllocationTooLarge();
 		}
 		return _Count * 80uL;
 	}
@@ -196,7 +196,7 @@ internal unsafe partial class Module1
 		// This must stay in step with AllocateNodeArray, and both assume the same 64-byte stride.
 		if (_Count > 288230376151711743uL)
 		{
-			fnh();
+			ThrowAllocationTooLarge();
 		}
 		return _Count * 64uL;
 	}
@@ -207,12 +207,12 @@ internal unsafe partial class Module1
 		// size times 24 fits in 64 bits.
 		if (_Count > 768614336404564650uL)
 		{
-			fnh();
+			ThrowAllocationTooLarge();
 		}
 		// Each point takes 24 bytes, so 100 points need 2400 bytes and go to @new, while 200
-		// points need 4800 bytes and go to fni.
+		// points need 4800 bytes and go to AllocateLarge.
 		ulong num = _Count * 24uL;
-		void* ptr = ((num >= 4096) ? fni(num) : ((num == 0L) ? ((void*)null) : @new(num)));
+		void* ptr = ((num >= 4096) ? AllocateLarge(num) : ((num == 0L) ? ((void*)null) : @new(num)));
 		return (PointBuffer*)ptr;
 	}
 
@@ -233,7 +233,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void InsertMembersAt(std.FrameMemberVectorBase* allocator, LRC2DFrameMember* _Ptr, LRC2DFrameMember* source)
 	{
-		gsa(_Ptr, source);
+		CopyFrameMember(_Ptr, source);
 	}
 
 	internal static unsafe LRC2DFrameMember* PassMemberPtr(LRC2DFrameMember* _Arg)
@@ -248,7 +248,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void InsertNodesAt(std.FrameNodeVectorBase* allocator, LRC2DFrameNode* _Ptr, LRC2DFrameNode* source)
 	{
-		grp(_Ptr, source);
+		CopyFrameNode(_Ptr, source);
 	}
 
 	internal static unsafe LRC2DFrameNode* PassNodePtr(LRC2DFrameNode* _Arg)
@@ -268,7 +268,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void InsertPointsAt(std.kn* allocator, PointBuffer* _Ptr, PointBuffer* source)
 	{
-		meb(_Ptr, source);
+		ConstructPointBufferCopy(_Ptr, source);
 	}
 
 	internal static unsafe LRC2DFrameMember* PassMemberRef(LRC2DFrameMember* _Arg)
@@ -278,7 +278,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void InsertMembersRange(std.FrameMemberVectorBase* allocator, LRC2DFrameMember* _Ptr, LRC2DFrameMember* source)
 	{
-		gsa(_Ptr, source);
+		CopyFrameMember(_Ptr, source);
 	}
 
 	internal static unsafe LRC2DFrameNode* PassNodeRef(LRC2DFrameNode* _Arg)
@@ -288,7 +288,7 @@ internal unsafe partial class Module1
 
 	internal static unsafe void InsertNodesRange(std.FrameNodeVectorBase* allocator, LRC2DFrameNode* _Ptr, LRC2DFrameNode* source)
 	{
-		grp(_Ptr, source);
+		CopyFrameNode(_Ptr, source);
 	}
 
 	internal static unsafe void* PlacementNew(ulong size, void* _Where, af.__clr_placement_new_t tag)
@@ -991,7 +991,7 @@ internal unsafe partial class Module1
 		// turned into bytes at 8 each, so 4 pointers are 32 bytes.
 		if (nCount > 0)
 		{
-			hpx((void*)pDest, (ulong)nBufLen * 8uL, (void*)pSource, (ulong)nCount * 8uL);
+			CopyElementsChecked((void*)pDest, (ulong)nBufLen * 8uL, (void*)pSource, (ulong)nCount * 8uL);
 		}
 	}
 

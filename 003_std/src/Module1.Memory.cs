@@ -31,12 +31,12 @@ internal unsafe partial class Module1
 		CopyBytesChecked(destination, destSize, source, count);
 	}
 
-	internal static void hpx(void* destination, ulong destSize, void* source, ulong count)
+	internal static void CopyElementsChecked(void* destination, ulong destSize, void* source, ulong count)
 	{
 		CopyBytesChecked(destination, destSize, source, count);
 	}
 
-	internal static void hxv(void* destination, ulong destSize, void* source, ulong count)
+	internal static void CopyVector2dsChecked(void* destination, ulong destSize, void* source, ulong count)
 	{
 		CopyBytesChecked(destination, destSize, source, count);
 	}
@@ -50,7 +50,7 @@ internal unsafe partial class Module1
 		return @new(size);
 	}
 
-	internal static void* fni(ulong size)
+	internal static void* AllocateLarge(ulong size)
 	{
 		return @new(size);
 	}
@@ -124,12 +124,12 @@ internal unsafe partial class Module1
 		memcpy(target, source, 64UL);
 	}
 
-	internal static void gsa(LRC2DFrameMember* target, LRC2DFrameMember* source)
+	internal static void CopyFrameMember(LRC2DFrameMember* target, LRC2DFrameMember* source)
 	{
 		memcpy(target, source, 80UL);
 	}
 
-	internal static void grp(LRC2DFrameNode* target, LRC2DFrameNode* source)
+	internal static void CopyFrameNode(LRC2DFrameNode* target, LRC2DFrameNode* source)
 	{
 		memcpy(target, source, 64UL);
 	}

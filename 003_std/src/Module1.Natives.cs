@@ -292,7 +292,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe Point3dArray* ctz(Point3dArray* a0, Point3dArray* a1, Point3dArray* a2, std.AllocatorRef* a3)
+	internal static unsafe Point3dArray* UninitializedCopyPoints(Point3dArray* a0, Point3dArray* a1, Point3dArray* a2, std.AllocatorRef* a3)
 	{
 		throw new NotImplementedException();
 	}
@@ -477,7 +477,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void fnh()
+	internal static unsafe void ThrowAllocationTooLarge()
 	{
 		throw new NotImplementedException();
 	}
@@ -617,7 +617,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void gdp()
+	internal static unsafe void ThrowGenerationBlockLengthError()
 	{
 		throw new NotImplementedException();
 	}
@@ -642,7 +642,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void gwt()
+	internal static unsafe void ThrowBufferCoreLengthError()
 	{
 		throw new NotImplementedException();
 	}
@@ -707,7 +707,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void hpj(DoubleBuffer* a0, DoubleBuffer* a1)
+	internal static unsafe void CopyDoubleBufferContents(DoubleBuffer* a0, DoubleBuffer* a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -897,7 +897,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void meb(PointBuffer* a0, PointBuffer* a1)
+	internal static unsafe void ConstructPointBufferCopy(PointBuffer* a0, PointBuffer* a1)
 	{
 		throw new NotImplementedException();
 	}

@@ -27,20 +27,20 @@ internal partial class Module1
 
 	internal static unsafe AcGeCircArc3d* AllocateArray16(std.ArcAllocator* allocator, ulong _Count)
 	{
-		// The cap keeps _Count * 16 within 64 bits. Larger counts go to fnh before the
+		// The cap keeps _Count * 16 within 64 bits. Larger counts go to ThrowAllocationTooLarge before the
 		// multiplication could wrap.
 		if (_Count > 1152921504606846975uL)
 		{
-			fnh();
+			ThrowAllocationTooLarge();
 		}
 
 		ulong num = _Count * 16;
 		void* result;
-		// Requests of 4096 bytes or more take the fni path instead of plain new. The matching
+		// Requests of 4096 bytes or more take the AllocateLarge path instead of plain new. The matching
 		// release has to use the same split, or the block is freed through the wrong routine.
 		if (num >= 4096uL)
 		{
-			result = fni(num);
+			result = AllocateLarge(num);
 		}
 		else if (num != 0)
 		{
@@ -369,16 +369,16 @@ internal partial class Module1
 	{
 		if (nCount > 0)
 		{
-			hpx(pDest, (ulong)nBufLen * 8uL, pSource, (ulong)nCount * 8uL);
+			CopyElementsChecked(pDest, (ulong)nBufLen * 8uL, pSource, (ulong)nCount * 8uL);
 		}
 	}
 
 	internal static unsafe DoubleBuffer* AssignGy(DoubleBuffer* target, DoubleBuffer* source)
 	{
-		// Self-assignment is skipped so that hpj never copies a buffer onto itself.
+		// Self-assignment is skipped so that CopyDoubleBufferContents never copies a buffer onto itself.
 		if (target != source)
 		{
-			hpj(target, source);
+			CopyDoubleBufferContents(target, source);
 		}
 
 		return target;
@@ -1182,13 +1182,13 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Capacities above the cap go to gdp before hwk is reached.
+	/// Capacities above the cap go to ThrowGenerationBlockLengthError before hwk is reached.
 	/// </summary>
 	internal static unsafe void ReserveGe(std.GenerationBlock* block, ulong _Newcapacity)
 	{
 		if (_Newcapacity > 1152921504606846975uL)
 		{
-			gdp();
+			ThrowGenerationBlockLengthError();
 		}
 
 		hwk(block, _Newcapacity);
@@ -1244,7 +1244,7 @@ internal partial class Module1
 			}
 			else
 			{
-				hxv(pDest, (ulong)nBufLen * 16uL, pSource, (ulong)nCount * 16uL);
+				CopyVector2dsChecked(pDest, (ulong)nBufLen * 16uL, pSource, (ulong)nCount * 16uL);
 			}
 		}
 	}
@@ -1398,13 +1398,13 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Capacities above the cap go to gwt before hye is reached.
+	/// Capacities above the cap go to ThrowBufferCoreLengthError before hye is reached.
 	/// </summary>
 	internal static unsafe void ReserveKi(std.StdBufferCore* core, ulong _Newcapacity)
 	{
 		if (_Newcapacity > 768614336404564650uL)
 		{
-			gwt();
+			ThrowBufferCoreLengthError();
 		}
 
 		hye(core, _Newcapacity);

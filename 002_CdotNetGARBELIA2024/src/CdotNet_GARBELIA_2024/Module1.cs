@@ -86,9 +86,9 @@ namespace CdotNet_GARBELIA_2024
         {
             if ((nint)target != (nint)source)
             {
-                // The target is emptied first, so cgf copies into an empty array.
-                bna(target, 0);
-                cgf(target, source);
+                // The target is emptied first, so CopyPointsInto copies into an empty array.
+                SetPointArrayLength(target, 0);
+                CopyPointsInto(target, source);
             }
             return target;
         }
@@ -134,7 +134,7 @@ namespace CdotNet_GARBELIA_2024
         {
             if ((nint)target != (nint)source)
             {
-                dmh(target, source);
+                CopyDoubleArray(target, source);
             }
             return target;
         }
@@ -868,7 +868,7 @@ namespace CdotNet_GARBELIA_2024
         /// </summary>
         internal static unsafe void DeallocatePlanes(std.ic* allocator, AcGeBoundedPlane* ptr, ulong count)
         {
-            blv((void*)ptr, count * 16ul);
+            DeallocateBytes((void*)ptr, count * 16ul);
         }
 
         internal static unsafe std.ic* CastToPlaneBase(std.ie* value)
@@ -932,7 +932,7 @@ namespace CdotNet_GARBELIA_2024
 
         internal static unsafe AcGeLineSeg3d* CopyLineSegments(NativeRecord24T* container, AcGeLineSeg3d* first, AcGeLineSeg3d* last, AcGeLineSeg3d* dest)
         {
-            return ccc(first, last, dest, bmm(container));
+            return UninitializedCopyLineSegs(first, last, dest, bmm(container));
         }
 
         internal static unsafe NativeRecord24Q* AsContainerPointer(NativeRecord24Q* value)
