@@ -148,13 +148,13 @@ internal partial class Module1
 
     /// <summary>
     /// The first 8 bytes of the owner hold the owned pointer. A zero value means nothing is owned,
-    /// and then dfy is not called. The slot is not cleared afterwards.
+    /// and then DestroyOwnedObject is not called. The slot is not cleared afterwards.
     /// </summary>
     internal static unsafe void ReleaseOwnedPointer(OwnedPointer* owner)
     {
         if (*(long*)owner != 0L)
         {
-            dfy(*(long*)owner);
+            DestroyOwnedObject(*(long*)owner);
         }
     }
 
@@ -437,13 +437,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The position is written before blg links the iterator to its container, so that the
+    /// The position is written before AdoptIterator links the iterator to its container, so that the
     /// container sees an iterator that already holds its final address.
     /// </summary>
     internal static unsafe NativeRecord8C* SetSetIteratorPosition(NativeRecord8C* iterator, NativeRecord24AC* _Parg, std._Container_base0* _Pvector)
     {
         *(NativeRecord24AC**)iterator = _Parg;
-        blg((std._Iterator_base0*)iterator, _Pvector);
+        AdoptIterator((std._Iterator_base0*)iterator, _Pvector);
         return iterator;
     }
 
@@ -467,7 +467,7 @@ internal partial class Module1
     internal static unsafe NativeRecord8A* SetListIteratorPosition(NativeRecord8A* iterator, Element* _Parg, std._Container_base0* _Pvector)
     {
         *(Element**)iterator = _Parg;
-        blg((std._Iterator_base0*)iterator, _Pvector);
+        AdoptIterator((std._Iterator_base0*)iterator, _Pvector);
         return iterator;
     }
 
@@ -491,7 +491,7 @@ internal partial class Module1
     internal static unsafe NativeRecord8B* SetMapIteratorPosition(NativeRecord8B* iterator, NativeRecord24Q* _Parg, std._Container_base0* _Pvector)
     {
         *(NativeRecord24Q**)iterator = _Parg;
-        blg((std._Iterator_base0*)iterator, _Pvector);
+        AdoptIterator((std._Iterator_base0*)iterator, _Pvector);
         return iterator;
     }
 

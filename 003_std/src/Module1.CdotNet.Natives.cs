@@ -181,7 +181,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe long dmn(CStringArray* a0)
+	internal static unsafe long StringArrayCount(CStringArray* a0)
 	{
 		throw new NotImplementedException();
 	}

@@ -591,8 +591,8 @@ internal unsafe partial class Module1
 
 	internal static unsafe void RegisterExitHandler()
 	{
-		// hce is registered to run when the process exits.
-		_atexit_m((delegate*<void>)(&hce));
+		// TeardownRegisteredStatic is registered to run when the process exits.
+		_atexit_m((delegate*<void>)(&TeardownRegisteredStatic));
 	}
 
 	internal static unsafe void SetObjectMode(LRCInterface* iface, AcDbObjectId id, int iMode)

@@ -172,7 +172,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void blg(std._Iterator_base0* a0, std._Container_base0* a1)
+	internal static unsafe void AdoptIterator(std._Iterator_base0* a0, std._Container_base0* a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -337,7 +337,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void dfy(long a0)
+	internal static unsafe void DestroyOwnedObject(long a0)
 	{
 		throw new NotImplementedException();
 	}
@@ -687,12 +687,12 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void hob(garbeliaStickFrameElement* a0)
+	internal static unsafe void DestructStickFrameElement(garbeliaStickFrameElement* a0)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void hoh(std.MatrixBlock* a0)
+	internal static unsafe void DestructLevel(std.MatrixBlock* a0)
 	{
 		throw new NotImplementedException();
 	}
@@ -867,7 +867,7 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void jrn(CStringArray* a0, long a1, long a2)
+	internal static unsafe void RemoveStringRange(CStringArray* a0, long a1, long a2)
 	{
 		throw new NotImplementedException();
 	}

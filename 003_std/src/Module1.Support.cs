@@ -85,15 +85,15 @@ internal unsafe partial class Module1 : CppRuntime
 	{
 	}
 
-	internal static void hce()
+	internal static void TeardownRegisteredStatic()
 	{
 	}
 
-	internal static void hpz()
+	internal static void TeardownRegisteredStaticA()
 	{
 	}
 
-	internal static void hqb()
+	internal static void TeardownRegisteredStaticB()
 	{
 	}
 

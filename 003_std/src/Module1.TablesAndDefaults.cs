@@ -170,7 +170,7 @@ internal partial class Module1
 
 	internal static unsafe void DestroyBeamLevel(garbeliaBeamLevel* level)
 	{
-		hoh((std.MatrixBlock*)level);
+		DestructLevel((std.MatrixBlock*)level);
 	}
 
 	/// <summary>
@@ -180,7 +180,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void* DeleteBeamLevel(garbeliaBeamLevel* level, uint flags)
 	{
-		hoh((std.MatrixBlock*)level);
+		DestructLevel((std.MatrixBlock*)level);
 		if ((flags & 1u) != 0)
 		{
 			delete((void*)level, 24uL);
@@ -191,7 +191,7 @@ internal partial class Module1
 
 	internal static unsafe void PlaceBeamLevel(std.AllocatorLo* allocator, garbeliaBeamLevel* _Ptr)
 	{
-		hoh((std.MatrixBlock*)_Ptr);
+		DestructLevel((std.MatrixBlock*)_Ptr);
 	}
 
 	internal static unsafe garbeliaBeamLevel* PassThroughBeamLevel(garbeliaBeamLevel* _Ptr)
@@ -221,12 +221,12 @@ internal partial class Module1
 
 	internal static unsafe void DestroyColumnLevel(garbeliaColumnLevel* level)
 	{
-		hoh((std.MatrixBlock*)level);
+		DestructLevel((std.MatrixBlock*)level);
 	}
 
 	internal static unsafe void* DeleteColumnLevel(garbeliaColumnLevel* level, uint flags)
 	{
-		hoh((std.MatrixBlock*)level);
+		DestructLevel((std.MatrixBlock*)level);
 		if ((flags & 1u) != 0)
 		{
 			delete((void*)level, 24uL);
@@ -237,7 +237,7 @@ internal partial class Module1
 
 	internal static unsafe void PlaceColumnLevel(std.AllocatorLu* allocator, garbeliaColumnLevel* _Ptr)
 	{
-		hoh((std.MatrixBlock*)_Ptr);
+		DestructLevel((std.MatrixBlock*)_Ptr);
 	}
 
 	internal static unsafe garbeliaColumnLevel* PassThroughColumnLevel(garbeliaColumnLevel* _Ptr)
@@ -281,7 +281,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void* DeleteStickFrameElement(garbeliaStickFrameElement* element, uint flags)
 	{
-		hob(element);
+		DestructStickFrameElement(element);
 		if ((flags & 1u) != 0)
 		{
 			delete((void*)element, 560uL);
@@ -292,7 +292,7 @@ internal partial class Module1
 
 	internal static unsafe void PlaceStickFrameElement(std.AllocatorMe* allocator, garbeliaStickFrameElement* _Ptr)
 	{
-		hob(_Ptr);
+		DestructStickFrameElement(_Ptr);
 	}
 
 	internal static unsafe garbeliaStickFrameElement* PassThroughStickFrameElement(garbeliaStickFrameElement* _Ptr)
@@ -302,17 +302,17 @@ internal partial class Module1
 
 	internal static unsafe void DestroyMfBuffer(std.MatrixBlock* block)
 	{
-		hoh(block);
+		DestructLevel(block);
 	}
 
 	internal static unsafe void DestroyBraceLevel(garbeliaBraceLevel* level)
 	{
-		hoh((std.MatrixBlock*)level);
+		DestructLevel((std.MatrixBlock*)level);
 	}
 
 	internal static unsafe void* DeleteBraceLevel(garbeliaBraceLevel* level, uint flags)
 	{
-		hoh((std.MatrixBlock*)level);
+		DestructLevel((std.MatrixBlock*)level);
 		if ((flags & 1u) != 0)
 		{
 			delete((void*)level, 24uL);
@@ -323,7 +323,7 @@ internal partial class Module1
 
 	internal static unsafe void PlaceBraceLevel(std.AllocatorLz* allocator, garbeliaBraceLevel* _Ptr)
 	{
-		hoh((std.MatrixBlock*)_Ptr);
+		DestructLevel((std.MatrixBlock*)_Ptr);
 	}
 
 	internal static unsafe garbeliaBraceLevel* PassThroughBraceLevel(garbeliaBraceLevel* _Ptr)
@@ -458,12 +458,12 @@ internal partial class Module1
 
 	internal static unsafe void RegisterExitHandlerA()
 	{
-		_atexit_m((delegate*<void>)(&hpz));
+		_atexit_m((delegate*<void>)(&TeardownRegisteredStaticA));
 	}
 
 	internal static unsafe void RegisterExitHandlerB()
 	{
-		_atexit_m((delegate*<void>)(&hqb));
+		_atexit_m((delegate*<void>)(&TeardownRegisteredStaticB));
 	}
 
 	/// <summary>
@@ -1268,7 +1268,7 @@ internal partial class Module1
 	internal static unsafe void ClearStringArray(CStringArray* array)
 	{
 		// Removes every element, starting at index 0 and using a count of -1.
-		jrn(array, 0L, -1L);
+		RemoveStringRange(array, 0L, -1L);
 	}
 
 	internal static unsafe int MessageBox(HWND__* hWnd, char* lpText, char* lpCaption, uint uType)

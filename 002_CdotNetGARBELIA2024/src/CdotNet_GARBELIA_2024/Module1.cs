@@ -548,7 +548,7 @@ namespace CdotNet_GARBELIA_2024
         [return: MarshalAs(UnmanagedType.U1)]
         internal static unsafe bool HasNamedEntries(CStringArray* names)
         {
-            return dmn(names) > 0L;
+            return StringArrayCount(names) > 0L;
         }
 
         internal static unsafe void SetDefaultString(Element* s)
