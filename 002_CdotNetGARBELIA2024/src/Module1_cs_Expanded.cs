@@ -558,7 +558,7 @@ internal partial class Module1
 
     internal static unsafe void DrawStickFrameElement(garbeliaStickFrameElement* element, AcGiWorldDraw* mode)
     {
-        dyi((CurveData*)element, mode);
+        DrawCurveData((CurveData*)element, mode);
     }
 
     internal static unsafe void CollectStickSnapPoints(garbeliaStickFrameElement* element, Point3dArray* snapPoints)
@@ -583,7 +583,7 @@ internal partial class Module1
 
     internal static unsafe void TransformStickFrameElement(garbeliaStickFrameElement* element, AcGeMatrix3d* xform)
     {
-        dyf((CurveData*)element, xform);
+        TransformCurveData((CurveData*)element, xform);
     }
 
     /// <summary>
@@ -593,7 +593,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe garbeliaColumnLevel* ConstructColumnLevel(garbeliaColumnLevel* level)
     {
-        ecl((NativeRecord24AB*)level);
+        ConstructLevelElements((NativeRecord24AB*)level);
         return level;
     }
 
@@ -603,7 +603,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void DrawColumnLevels(garbeliaColumnLevel* level, AcGiWorldDraw* mode)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             DrawStickFrameElement(GetStickFrameElementAtAlt((NativeRecord24AB*)level, (ulong)((long)i)), mode);
         }
@@ -614,7 +614,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void CollectColumnSnapPoints(garbeliaColumnLevel* level, Point3dArray* snapPoints)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickSnapPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints);
         }
@@ -622,7 +622,7 @@ internal partial class Module1
 
     internal static unsafe void CollectColumnGripPoints(garbeliaColumnLevel* level, Point3dArray* snapPoints)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickGripPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints);
         }
@@ -630,7 +630,7 @@ internal partial class Module1
 
     internal static unsafe void CollectColumnOsnapPoints(garbeliaColumnLevel* level, Point3dArray* snapPoints, AcGePoint3d* pickPoint, AcGeMatrix3d* viewXform)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickOsnapPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints, pickPoint, viewXform);
         }
@@ -638,7 +638,7 @@ internal partial class Module1
 
     internal static unsafe void CollectColumnStretchPoints(garbeliaColumnLevel* level, Point3dArray* snapPoints, AcGePoint3d* lastPoint, AcGeMatrix3d* viewXform)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickStretchPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints, lastPoint, viewXform);
         }
@@ -650,44 +650,44 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void TransformColumnLevels(garbeliaColumnLevel* level, AcGeMatrix3d* xform)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             TransformStickFrameElement(GetStickFrameElementAtAlt((NativeRecord24AB*)level, (ulong)((long)i)), xform);
         }
     }
 
     /// <summary>
-    /// Writes source into the existing level through ecl. The moving variants use fvt and fvs
+    /// Writes source into the existing level through AssignLevelElements. The moving variants use MoveAssignLevelElements and MoveLevelElements
     /// instead.
     /// </summary>
     [SpecialName]
     internal static unsafe garbeliaColumnLevel* AssignColumnLevel(garbeliaColumnLevel* level, garbeliaColumnLevel* source)
     {
-        ecl((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        AssignLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 
     internal static unsafe garbeliaColumnLevel* MoveAssignColumnLevel(garbeliaColumnLevel* level, garbeliaColumnLevel* source)
     {
-        fvt((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        MoveAssignLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 
     internal static unsafe garbeliaColumnLevel* CopyColumnLevel(garbeliaColumnLevel* level, garbeliaColumnLevel* source)
     {
-        ech((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        CopyLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 
     internal static unsafe garbeliaColumnLevel* MoveColumnLevel(garbeliaColumnLevel* level, garbeliaColumnLevel* source)
     {
-        fvs((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        MoveLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 
     internal static unsafe garbeliaBraceLevel* ConstructBraceLevel(garbeliaBraceLevel* level)
     {
-        ecl((NativeRecord24AB*)level);
+        ConstructLevelElements((NativeRecord24AB*)level);
         return level;
     }
 
@@ -697,7 +697,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void DrawBraceLevels(garbeliaBraceLevel* level, AcGiWorldDraw* mode)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             DrawStickFrameElement(GetStickFrameElementAtAlt((NativeRecord24AB*)level, (ulong)((long)i)), mode);
         }
@@ -705,7 +705,7 @@ internal partial class Module1
 
     internal static unsafe void CollectBraceSnapPoints(garbeliaBraceLevel* level, Point3dArray* snapPoints)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickSnapPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints);
         }
@@ -713,7 +713,7 @@ internal partial class Module1
 
     internal static unsafe void CollectBraceGripPoints(garbeliaBraceLevel* level, Point3dArray* snapPoints)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickGripPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints);
         }
@@ -721,7 +721,7 @@ internal partial class Module1
 
     internal static unsafe void CollectBraceOsnapPoints(garbeliaBraceLevel* level, Point3dArray* snapPoints, AcGePoint3d* pickPoint, AcGeMatrix3d* viewXform)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickOsnapPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints, pickPoint, viewXform);
         }
@@ -729,7 +729,7 @@ internal partial class Module1
 
     internal static unsafe void CollectBraceStretchPoints(garbeliaBraceLevel* level, Point3dArray* snapPoints, AcGePoint3d* lastPoint, AcGeMatrix3d* viewXform)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickStretchPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints, lastPoint, viewXform);
         }
@@ -737,7 +737,7 @@ internal partial class Module1
 
     internal static unsafe void TransformBraceLevels(garbeliaBraceLevel* level, AcGeMatrix3d* xform)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             TransformStickFrameElement(GetStickFrameElementAtAlt((NativeRecord24AB*)level, (ulong)((long)i)), xform);
         }
@@ -746,31 +746,31 @@ internal partial class Module1
     [SpecialName]
     internal static unsafe garbeliaBraceLevel* AssignBraceLevel(garbeliaBraceLevel* level, garbeliaBraceLevel* source)
     {
-        ecl((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        AssignLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 
     internal static unsafe garbeliaBraceLevel* MoveAssignBraceLevel(garbeliaBraceLevel* level, garbeliaBraceLevel* source)
     {
-        fvt((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        MoveAssignLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 
     internal static unsafe garbeliaBraceLevel* CopyBraceLevel(garbeliaBraceLevel* level, garbeliaBraceLevel* source)
     {
-        ech((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        CopyLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 
     internal static unsafe garbeliaBraceLevel* MoveBraceLevel(garbeliaBraceLevel* level, garbeliaBraceLevel* source)
     {
-        fvs((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        MoveLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 
     internal static unsafe garbeliaBeamLevel* ConstructBeamLevel(garbeliaBeamLevel* level)
     {
-        ecl((NativeRecord24AB*)level);
+        ConstructLevelElements((NativeRecord24AB*)level);
         return level;
     }
 
@@ -779,7 +779,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void DrawBeamLevels(garbeliaBeamLevel* level, AcGiWorldDraw* mode)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             DrawStickFrameElement(GetStickFrameElementAtAlt((NativeRecord24AB*)level, (ulong)((long)i)), mode);
         }
@@ -787,7 +787,7 @@ internal partial class Module1
 
     internal static unsafe void CollectBeamSnapPoints(garbeliaBeamLevel* level, Point3dArray* snapPoints)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickSnapPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints);
         }
@@ -795,7 +795,7 @@ internal partial class Module1
 
     internal static unsafe void CollectBeamGripPoints(garbeliaBeamLevel* level, Point3dArray* snapPoints)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickGripPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints);
         }
@@ -803,7 +803,7 @@ internal partial class Module1
 
     internal static unsafe void CollectBeamOsnapPoints(garbeliaBeamLevel* level, Point3dArray* snapPoints, AcGePoint3d* pickPoint, AcGeMatrix3d* viewXform)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickOsnapPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints, pickPoint, viewXform);
         }
@@ -811,7 +811,7 @@ internal partial class Module1
 
     internal static unsafe void CollectBeamStretchPoints(garbeliaBeamLevel* level, Point3dArray* snapPoints, AcGePoint3d* lastPoint, AcGeMatrix3d* viewXform)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             CollectStickStretchPoints(GetStickFrameElementAt((NativeRecord24AB*)level, (ulong)((long)i)), snapPoints, lastPoint, viewXform);
         }
@@ -819,7 +819,7 @@ internal partial class Module1
 
     internal static unsafe void TransformBeamLevels(garbeliaBeamLevel* level, AcGeMatrix3d* xform)
     {
-        for (int i = 0; (ulong)((long)i) < ecf((NativeRecord24AB*)level); i++)
+        for (int i = 0; (ulong)((long)i) < LevelElementCount((NativeRecord24AB*)level); i++)
         {
             TransformStickFrameElement(GetStickFrameElementAtAlt((NativeRecord24AB*)level, (ulong)((long)i)), xform);
         }
@@ -828,25 +828,25 @@ internal partial class Module1
     [SpecialName]
     internal static unsafe garbeliaBeamLevel* AssignBeamLevel(garbeliaBeamLevel* level, garbeliaBeamLevel* source)
     {
-        ecl((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        AssignLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 
     internal static unsafe garbeliaBeamLevel* MoveAssignBeamLevel(garbeliaBeamLevel* level, garbeliaBeamLevel* source)
     {
-        fvt((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        MoveAssignLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 
     internal static unsafe garbeliaBeamLevel* CopyBeamLevel(garbeliaBeamLevel* level, garbeliaBeamLevel* source)
     {
-        ech((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        CopyLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 
     internal static unsafe garbeliaBeamLevel* MoveBeamLevel(garbeliaBeamLevel* level, garbeliaBeamLevel* source)
     {
-        fvs((NativeRecord24AB*)level, (NativeRecord24AB*)source);
+        MoveLevelElements((NativeRecord24AB*)level, (NativeRecord24AB*)source);
         return level;
     }
 

@@ -397,12 +397,12 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void dyf(CurveData* a0, AcGeMatrix3d* a1)
+	internal static unsafe void TransformCurveData(CurveData* a0, AcGeMatrix3d* a1)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void dyi(CurveData* a0, AcGiWorldDraw* a1)
+	internal static unsafe void DrawCurveData(CurveData* a0, AcGiWorldDraw* a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -422,22 +422,22 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe ulong ecf(NativeRecord24AB* a0)
+	internal static unsafe ulong LevelElementCount(NativeRecord24AB* a0)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void ech(NativeRecord24AB* a0, NativeRecord24AB* a1)
+	internal static unsafe void CopyLevelElements(NativeRecord24AB* a0, NativeRecord24AB* a1)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void ecl(NativeRecord24AB* a0)
+	internal static unsafe void ConstructLevelElements(NativeRecord24AB* a0)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void ecl(NativeRecord24AB* a0, NativeRecord24AB* a1)
+	internal static unsafe void AssignLevelElements(NativeRecord24AB* a0, NativeRecord24AB* a1)
 	{
 		throw new NotImplementedException();
 	}
@@ -607,12 +607,12 @@ internal unsafe partial class Module1
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void fvs(NativeRecord24AB* a0, NativeRecord24AB* a1)
+	internal static unsafe void MoveLevelElements(NativeRecord24AB* a0, NativeRecord24AB* a1)
 	{
 		throw new NotImplementedException();
 	}
 
-	internal static unsafe void fvt(NativeRecord24AB* a0, NativeRecord24AB* a1)
+	internal static unsafe void MoveAssignLevelElements(NativeRecord24AB* a0, NativeRecord24AB* a1)
 	{
 		throw new NotImplementedException();
 	}
