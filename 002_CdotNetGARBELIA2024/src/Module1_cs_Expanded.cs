@@ -174,11 +174,9 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Point3dArray* ExchangePointer(Point3dArray** _Val, void** _New_val)
     {
-        Point3dArray* result;
         Point3dArray* array = *_Val;
         *_Val = (Point3dArray*)*_New_val;
-        result = array;
-        return result;
+        return array;
     }
 
     /// <summary>

@@ -991,7 +991,7 @@ internal unsafe partial class Module1
 		// turned into bytes at 8 each, so 4 pointers are 32 bytes.
 		if (nCount > 0)
 		{
-			CopyElementsChecked((void*)pDest, (ulong)nBufLen * 8uL, (void*)pSource, (ulong)nCount * 8uL);
+			CopyElementsChecked(pDest, (ulong)nBufLen * 8uL, pSource, (ulong)nCount * 8uL);
 		}
 	}
 

@@ -123,7 +123,7 @@ namespace CdotNet_GARBELIA_2024
             // unsigned byte size.
             if (nCount > 0)
             {
-                SafeMemoryCopy((void*)pDest, (ulong)nBufLen * 8ul, (void*)pSource, (ulong)nCount * 8ul);
+                SafeMemoryCopy(pDest, (ulong)nBufLen * 8ul, pSource, (ulong)nCount * 8ul);
             }
         }
 
@@ -770,7 +770,7 @@ namespace CdotNet_GARBELIA_2024
             {
                 @delete((void*)entity, 16ul);
             }
-            return (void*)entity;
+            return entity;
         }
 
         internal static unsafe void SetDefaultProperties(NativeRecord24Q* props)
@@ -868,7 +868,7 @@ namespace CdotNet_GARBELIA_2024
         /// </summary>
         internal static unsafe void DeallocatePlanes(std.ic* allocator, AcGeBoundedPlane* ptr, ulong count)
         {
-            DeallocateBytes((void*)ptr, count * 16ul);
+            DeallocateBytes(ptr, count * 16ul);
         }
 
         internal static unsafe std.ic* CastToPlaneBase(std.ie* value)
