@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// The defaults object a drawing keeps (units, text offsets, flags). The fq*/fr* accessors
+/// The defaults object a drawing keeps (units, text offsets, flags). Its accessors
 /// read and write its fields while it is open.
 /// </summary>
 internal unsafe struct PL3DefaultValues
