@@ -440,20 +440,20 @@ internal unsafe partial class Module1
 		return false;
 	}
 
-	internal static unsafe int GetEntityCount(LRCInterface* iface)
+	internal static unsafe int LRCInterface_GetTextSize(LRCInterface* iface)
 	{
-		return GetIntDefaultB();
+		return GetDefaultTextSize();
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool GetFlagState(LRCInterface* iface)
+	internal static unsafe bool LRCInterface_GetUnitsSet(LRCInterface* iface)
 	{
-		return GetBoolDefaultC();
+		return GetDefaultUnitsSet();
 	}
 
-	internal static unsafe void SetFlagState(LRCInterface* iface, bool* bval)
+	internal static unsafe void LRCInterface_SetUnitsSet(LRCInterface* iface, bool* bval)
 	{
-		SetBoolDefaultC(bval);
+		SetDefaultUnitsSet(bval);
 	}
 
 	internal static unsafe void ReadNameString(LRCInterface* iface, ATL.AtlNativeHandle* s)
@@ -884,12 +884,12 @@ internal unsafe partial class Module1
 	{
 	}
 
-	internal static unsafe int GetRegionCount(LRCInterface* iface)
+	internal static unsafe int LRCInterface_GetUnitsRevit(LRCInterface* iface)
 	{
-		return GetIntDefaultA();
+		return GetDefaultUnitsRevit();
 	}
 
-	internal static unsafe int GetLevelCount(LRCInterface* iface)
+	internal static unsafe int LRCInterface_GetUnits(LRCInterface* iface)
 	{
 		return GetUnitsIndex();
 	}

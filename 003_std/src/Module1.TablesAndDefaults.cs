@@ -671,7 +671,7 @@ internal partial class Module1
 		return num;
 	}
 
-	internal static unsafe int GetIntDefaultA()
+	internal static unsafe int GetDefaultUnitsRevit()
 	{
 		int num = 0;
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
@@ -694,7 +694,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe int GetIntDefaultB()
+	internal static unsafe int GetDefaultTextSize()
 	{
 		// This default starts at 1 rather than 0, so a drawing without stored defaults reports 1.
 		int num = 1;
@@ -708,7 +708,7 @@ internal partial class Module1
 		return num;
 	}
 
-	internal static unsafe bool GetBoolDefaultC()
+	internal static unsafe bool GetDefaultUnitsSet()
 	{
 		bool result = false;
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForRead);
@@ -721,7 +721,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe void SetBoolDefaultC(bool* bval)
+	internal static unsafe void SetDefaultUnitsSet(bool* bval)
 	{
 		PL3DefaultValues* ptr = OpenDefaultValues(AcDb.OpenMode.kForWrite);
 		if (ptr != null)

@@ -21,7 +21,7 @@ namespace CdotNet_GARBELIA_2024
             ConstructCircArcCopy((AcGeCircArc3d*)PlacementNew(16ul, AddressOfArc(target), default(j.__clr_placement_new_t)), AsCircArcPtr(source));
         }
 
-        internal static unsafe Acad.ErrorStatus GetTextStyleById(AcDbTextStyleTable* table, AcDbObjectId* recordId, AcDbTextStyleTableRecord* pRecord)
+        internal static unsafe Acad.ErrorStatus AddTextStyleRecord(AcDbTextStyleTable* table, AcDbObjectId* recordId, AcDbTextStyleTableRecord* pRecord)
         {
             return AddRecordToTable((AcDbSymbolTable*)table, recordId, (AcDbSymbolTableRecord*)pRecord);
         }

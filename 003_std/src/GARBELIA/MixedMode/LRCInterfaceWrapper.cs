@@ -250,13 +250,13 @@ namespace GARBELIA.MixedMode
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetUnitsSet()
         {
-            bool ret = GetFlagState(m_Interface);
+            bool ret = LRCInterface_GetUnitsSet(m_Interface);
             GC.KeepAlive(this);
             return ret;
         }
         public int GetTextSize()
         {
-            int ret = GetEntityCount(m_Interface);
+            int ret = LRCInterface_GetTextSize(m_Interface);
             GC.KeepAlive(this);
             return ret;
         }
@@ -269,14 +269,14 @@ namespace GARBELIA.MixedMode
 
         public int GetUnits1()
         {
-            int ret = GetLevelCount(m_Interface);
+            int ret = LRCInterface_GetUnits(m_Interface);
             GC.KeepAlive(this);
             return ret;
         }
 
         public int GetUnitsRevit()
         {
-            int ret = GetRegionCount(m_Interface);
+            int ret = LRCInterface_GetUnitsRevit(m_Interface);
             GC.KeepAlive(this);
             return ret;
         }
