@@ -195,10 +195,10 @@ namespace FenveLor
                     _ps.Visible = !_ps.Visible;
                     if (_ps.Visible &&
                         _LevelCreationView != null &&
-                        LINKo7PLANTGV.PipingViewDocChanges)
+                        LINKo7PLANTGV.LevelViewDocChanges)
                     {
                         _LevelCreationView.RefreshPane();
-                        LINKo7PLANTGV.PipingViewDocChanges = false;
+                        LINKo7PLANTGV.LevelViewDocChanges = false;
                     }
                     return;
                 }
@@ -345,16 +345,16 @@ namespace FenveLor
         {
             try
             {
-                // PipingViewDocChanges is read by the level palette, so this pane has its own flag.
+                // The pane is refreshed on reopen only when the document changed while it was hidden.
                 if (_psPipe != null)
                 {
                     _psPipe.Visible = !_psPipe.Visible;
                     if (_psPipe.Visible &&
                         _PipingView != null &&
-                        LINKo7PLANTGV.PipePaletteDocChanges)
+                        LINKo7PLANTGV.PipingViewDocChanges)
                     {
                         _PipingView.RefreshPallete();
-                        LINKo7PLANTGV.PipePaletteDocChanges = false;
+                        LINKo7PLANTGV.PipingViewDocChanges = false;
                     }
                     return;
                 }
@@ -537,12 +537,11 @@ namespace FenveLor
                         this._ManageDB.Do();
                     }
                     // All flags are raised first, then cleared just for panes refreshed now, so
-                    // hidden panes refresh the next time they are toggled open. The level pane
-                    // clears PipingViewDocChanges, which the level palette also reads.
-                    LINKo7PLANTGV.PipingViewDocChanges = true;
+                    // hidden panes refresh the next time they are toggled open.
+                    LINKo7PLANTGV.LevelViewDocChanges = true;
                     LINKo7PLANTGV.GridViewDocChanges = true;
                     LINKo7PLANTGV.ModifyViewDocChanges = true;
-                    LINKo7PLANTGV.PipePaletteDocChanges = true;
+                    LINKo7PLANTGV.PipingViewDocChanges = true;
 
                     if (_psGrid != null)
                     {
@@ -557,7 +556,7 @@ namespace FenveLor
                         if (_ps.Visible && _LevelCreationView != null)
                         {
                             _LevelCreationView.RefreshPane();
-                            LINKo7PLANTGV.PipingViewDocChanges = false;
+                            LINKo7PLANTGV.LevelViewDocChanges = false;
                         }
                     }
                     if (_psModify != null)
@@ -573,7 +572,7 @@ namespace FenveLor
                         if (_psPipe.Visible && _PipingView != null)
                         {
                             _PipingView.RefreshPallete();
-                            LINKo7PLANTGV.PipePaletteDocChanges = false;
+                            LINKo7PLANTGV.PipingViewDocChanges = false;
                         }
                     }
                 }

@@ -422,9 +422,9 @@ namespace FenveLor.HelperClasses
         internal static bool SentFromBOM = false;
 
         internal static bool _bIncludeXrefs = false;
-        internal static bool PipingViewDocChanges = false;
+        internal static bool LevelViewDocChanges = false;
         internal static bool ModifyViewDocChanges = false;
-        internal static bool PipePaletteDocChanges = false;
+        internal static bool PipingViewDocChanges = false;
 
         internal static Autodesk.AutoCAD.Geometry.Point3d m_Centroid = Autodesk.AutoCAD.Geometry.Point3d.Origin;
 
