@@ -174,7 +174,7 @@ namespace Exchange.Tests
             Assert.True(actual.IsAlmostEqualTo(new XYZ(xMm * Ft, yMm * Ft, zMm * Ft), 0.01), actual + " is not at " + xMm + "," + yMm + "," + zMm + " mm");
         }
 
-        // Issue 8: a drawing exported by the AutoCAD plug-in is read by the Revit plug-in's import
+        // A drawing exported by the AutoCAD plug-in is read by the Revit plug-in's import
         // and its entities become Revit elements, in feet.
         [Fact]
         public void ExportedDrawingImportsIntoRevit()
