@@ -2026,14 +2026,7 @@ namespace FenveLor.Views
 
                     DataGridHelper.SetTableData(ScheduleListViewGrid, ResultData);
 
-                    _CutMaterialDataArray_Sorted.Clear();
-                    foreach (var md3 in ResultData.Rows)
-                    {
-                        RowSortedItem r1 = new RowSortedItem();
-                        r1.RowItems = md3.Cells;
-                        r1.Columns = this.CurrentHeader;
-                        _CutMaterialDataArray_Sorted.Add(r1);
-                    }
+                    SetSortedRows();
                 }
                 else
                 {
@@ -3107,14 +3100,7 @@ namespace FenveLor.Views
 
                     // The sorted copy feeds writeItem and DisplayReportSchedule; it is rebuilt on
                     // every listing, so any earlier column sort is lost.
-                    _CutMaterialDataArray_Sorted.Clear();
-                    foreach (var md3 in ResultData.Rows)
-                    {
-                        RowSortedItem r1 = new RowSortedItem();
-                        r1.RowItems = md3.Cells;
-                        r1.Columns = this.CurrentHeader;
-                        _CutMaterialDataArray_Sorted.Add(r1);
-                    }
+                    SetSortedRows();
                 }
                 else
                 {
@@ -3126,6 +3112,22 @@ namespace FenveLor.Views
             {
             }
            
+        }
+
+        /// <summary>
+        /// Rebuilds the sorted row list, which the CSV export and the report read, from the
+        /// rows of ResultData.
+        /// </summary>
+        private void SetSortedRows()
+        {
+            _CutMaterialDataArray_Sorted.Clear();
+            foreach (var md3 in ResultData.Rows)
+            {
+                RowSortedItem r1 = new RowSortedItem();
+                r1.RowItems = md3.Cells;
+                r1.Columns = this.CurrentHeader;
+                _CutMaterialDataArray_Sorted.Add(r1);
+            }
         }
 
         private void BOMFirstTimeCut()
@@ -3240,14 +3242,7 @@ namespace FenveLor.Views
             // In cut-list mode the table is built from prepared rows, unlike the Totals branch.
             ResultData = new TableData(CurrentHeader, Rows);
 
-            _CutMaterialDataArray_Sorted.Clear();
-            foreach (var md3 in ResultData.Rows)
-            {
-                RowSortedItem r1 = new RowSortedItem();
-                r1.RowItems = md3.Cells;
-                r1.Columns = this.CurrentHeader;
-                _CutMaterialDataArray_Sorted.Add(r1);
-            }
+            SetSortedRows();
 
             DataGridHelper.SetTableData(ScheduleListViewGrid, ResultData);
 
