@@ -112,7 +112,6 @@ namespace FenveLor.HelperClasses
             {
                 string strUom = "";
                 bool found = false;
-                bool inApp = false;
                 ResultBuffer rb = obj.XData;
                 if (rb != null)
                 {
@@ -122,13 +121,9 @@ namespace FenveLor.HelperClasses
                         {
                             if (tv.TypeCode.Equals((short)DxfCode.ExtendedDataRegAppName))
                             {
-                                inApp = "LINKo7PLANTXDataBOM".Equals(tv.Value);
-                                if (inApp)
-                                {
-                                    found = true;
-                                }
+                                found = "LINKo7PLANTXDataBOM".Equals(tv.Value);
                             }
-                            if (tv.TypeCode.Equals((short)DxfCode.ExtendedDataAsciiString) && inApp)
+                            if (tv.TypeCode.Equals((short)DxfCode.ExtendedDataAsciiString) && found)
                             {
                                 // For example "EA||12.50" splits into "EA", "" and "12.50", giving
                                 // a unit of "EA" and a cost of "12.50".
