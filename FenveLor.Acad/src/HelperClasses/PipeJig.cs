@@ -95,12 +95,8 @@ namespace FenveLor.HelperClasses
                 else
                     return SamplerStatus.NoChange;
 
-                if (res.Status == PromptStatus.Cancel)
-                    // the prompt was cancelled
-                    return SamplerStatus.Cancel;
-                else
-                    // otherwise treat as a normal OK/right mouse case
-                    return SamplerStatus.OK;
+                // A cancel has returned above; otherwise treat as a normal OK/right mouse case
+                return SamplerStatus.OK;
             }
             else
                 // went to other Cases besides 0
