@@ -155,6 +155,8 @@ namespace FenveLor.Models
             Transform combined = instTransform.Multiply(geomInst.Transform);
             foreach (GeometryObject actObj in geomInst.SymbolGeometry)
             {
+                // Every object uses this instance's transform combined with its parent's; a nested
+                // instance leaves its own in instTransform, so it is set again for each object.
                 instTransform = combined;
                 if (actObj is Mesh)
                 {
@@ -166,8 +168,6 @@ namespace FenveLor.Models
                     if (actObj is Solid)
                     {
                         Solid solid = actObj as Solid;
-                        // Every object uses this instance's transform combined with its parent's.
-                        instTransform = combined;
                         foreach (Face face in solid.Faces)
                         {
                             SetFaceMesh(face);
