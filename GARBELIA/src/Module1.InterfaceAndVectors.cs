@@ -385,9 +385,11 @@ internal unsafe partial class Module1
 
 	internal static unsafe void PrintStringToAcad(LRCInterface* iface, ATL.AtlNativeHandle* s)
 	{
-		// The string goes through GetStringBuffer before printing, so it reaches acutPrintf as a format
-		// string.
-		acutPrintf(GetStringBuffer((ATL.ha*)s));
+		// The string is passed as the argument of a "%s" format, so a percent sign in it prints as is.
+		fixed (char* format = "%s")
+		{
+			acutPrintf(format, GetStringBuffer((ATL.ha*)s));
+		}
 	}
 
 	internal static unsafe void ReadVectorPair(LRCInterface* iface, AcGeVector3d* vx, AcGeVector3d* vy)

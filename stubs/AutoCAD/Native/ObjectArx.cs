@@ -23,6 +23,14 @@ public static unsafe partial class ObjectArx
 		Console.Write(new string(format));
 	}
 
+	/// <summary>
+	/// acutPrintf with one string argument; only the "%s" conversion is filled in.
+	/// </summary>
+	public static void acutPrintf(char* format, char* text)
+	{
+		Console.Write(new string(format).Replace("%s", new string(text)));
+	}
+
 	public static Acad.ErrorStatus acdbOpenObject(AcDbObject** pObj, AcDbObjectId id, AcDb.OpenMode mode, bool openErased)
 	{
 		throw new NotImplementedException();
