@@ -65,6 +65,11 @@ internal unsafe partial class Module1 : CppRuntime
 		return brep;
 	}
 
+	internal static void ExplodedSolidsBrep_dtor(ExplodedSolidsBrep* brep)
+	{
+		brepData.Remove((IntPtr)brep);
+	}
+
 	internal static void ___CxxCallUnwindDelDtor(delegate*<void*, void> dtor, void* obj)
 	{
 		dtor(obj);

@@ -84,10 +84,16 @@ namespace GARBELIA.ExplodedSolids
         }
 
         /// <summary>
-        /// Does nothing, so Dispose releases neither brep nor its 400-byte block.
+        /// Destroys brep and frees its 400-byte block; a second call finds brep null and does nothing.
         /// </summary>
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
+            if (brep != null)
+            {
+                ExplodedSolidsBrep_dtor(brep);
+                delete((void*)brep, 400ul);
+                brep = null;
+            }
         }
 
         public void Dispose()
