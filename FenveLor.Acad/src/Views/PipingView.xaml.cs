@@ -886,7 +886,7 @@ namespace FenveLor.Views
                         Plane pn = new Plane(p1.StartPt, p1.EndPt, p2.StartPt);
                         xaxis = (p1.EndPt - p1.StartPt).GetNormal();
                         Vector3d ZAxis = pn.Normal;
-                        Matrix3d matScale = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, pt, xaxis, ZAxis.CrossProduct(yaxis), ZAxis);
+                        Matrix3d matScale = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, pt, xaxis, ZAxis.CrossProduct(xaxis), ZAxis);
                         fitting.TransformBy(matScale);
  
                         return true;
