@@ -247,9 +247,9 @@ namespace FenveLor.HelperClasses
             }
             catch
             {
-                // Any access failure inside this folder returns null. ListDirectory ignores the
-                // return value, so the folder still appears, possibly partly filled.
-                return null;
+                // Any access failure inside this folder stops its listing; the folder still
+                // appears, possibly partly filled.
+                return item;
             }
         }
 

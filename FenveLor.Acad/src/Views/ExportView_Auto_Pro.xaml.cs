@@ -905,7 +905,7 @@ namespace FenveLor.Views
             }
             catch
             {
-                return null;
+                return item;
             }
         }
 
