@@ -279,6 +279,47 @@ namespace Revit.Tests
             Assert.Equal(new[] { All<ModelLine>(doc).Single().Id }, LINKo7CurrentGlobalVars._savedState.PASSEDUIDS_ElementIds);
         }
 
+        // The mapped type's id is used as it is, and the beam sits on the level of its line.
+        [Fact]
+        public void BeamOfAMappedTypeIsDrawnOnItsLevel()
+        {
+            Document doc = OpenProject(ReadExportFile());
+            Host.AddFamily(doc, "W-Wide Flange", BuiltInCategory.OST_StructuralFraming, "W10x12");
+            int typeId = All<FamilySymbol>(doc).Single().Id.IntegerValue;
+            CELine line = new CELine(new PointXYZ(0, 0, 0), new PointXYZ(10, 0, 0));
+            using (Transaction t = new Transaction(doc, "CreateFromAcad"))
+            {
+                t.Start();
+                Assert.True(new ElementCreator("B-1", "t", 0, 0, 0).CreateCurveBeam(line, typeId, "", BuiltInCategory.OST_StructuralFraming, "W10x12", null));
+                t.Commit();
+            }
+
+            Assert.Equal(All<Level>(doc).Single().Id, All<FamilyInstance>(doc).Single().LevelId);
+        }
+
+        // A circle becomes two half-circle walls (and beams), and each half carries the drawing id.
+        [Fact]
+        public void BothHalvesOfACircleAreTaggedWithItsUID()
+        {
+            Document doc = OpenProject(ReadExportFile());
+            int wallType = Host.AddWallType(doc, "Generic", 0.5).Id.IntegerValue;
+            Host.AddFamily(doc, "W-Wide Flange", BuiltInCategory.OST_StructuralFraming, "W10x12");
+            CECircle circle = new CECircle { Position = new PointXYZ(0, 0, 0), Radius = 5 };
+            ElementCreator creator = new ElementCreator("C-1", "t", 0, 0, 0);
+            using (Transaction t = new Transaction(doc, "CreateFromAcad"))
+            {
+                t.Start();
+                creator.CreateCurveWall(circle, wallType, "", BuiltInCategory.OST_Walls, "Generic", null, 10);
+                creator.CreateCurveBeam(circle, All<FamilySymbol>(doc).Single().Id.IntegerValue, "", BuiltInCategory.OST_StructuralFraming, "W10x12", null);
+                t.Commit();
+            }
+
+            Schema schema = Schema.Lookup(new Guid(SchemaUtils.m_csBasicGUID));
+            List<Element> halves = All<Wall>(doc).Cast<Element>().Concat(All<FamilyInstance>(doc)).ToList();
+            Assert.Equal(4, halves.Count);
+            Assert.All(halves, h => Assert.Equal("C-1", h.GetEntity(schema).Get<string>("GUID")));
+        }
+
         [Fact]
         public void CircleAndEllipseAreScaledOnceByTheUnitMultiplier()
         {

@@ -434,61 +434,59 @@ namespace FenveLor.HelperClasses
 
             Level lvl = null;
 
-            // EID is tried first as an existing element type. Every later step sits inside the
-            // null branch, so when EID already names a type this method creates nothing and still
-            // returns true.
+            // EID is tried first as an existing element type, then the symbol by name.
             ElementId eid = new ElementId(EID);
             ElementType eType = LINKo7GV.Doc.GetElement(eid) as ElementType;
-            if (eType == null)
+            if (eType != null || GetFamilySymbol(ref eType, FullPath, Category, symbolname))
             {
-                if (GetFamilySymbol(ref eType, FullPath, Category, symbolname))
+                Autodesk.Revit.DB.Structure.StructuralType sType = Autodesk.Revit.DB.Structure.StructuralType.Beam;
+
+                FamilySymbol fs = eType as FamilySymbol;
+                // A symbol has to be active before instances of it can be placed. The same
+                // rule applies in CreateColumn.
+                if (!fs.IsActive)
                 {
-                    Autodesk.Revit.DB.Structure.StructuralType sType = Autodesk.Revit.DB.Structure.StructuralType.Beam;
+                    fs.Activate();
+                }
 
-                    FamilySymbol fs = eType as FamilySymbol;
-                    // A symbol has to be active before instances of it can be placed. The same
-                    // rule applies in CreateColumn.
-                    if (!fs.IsActive)
+                XYZ midPoint = new XYZ(
+                       Circle.Position.x,
+                       Circle.Position.y,
+                       Circle.Position.z);
+
+                if (GeneralUtils.GetLevelFromPoint1(midPoint, ref level))
+                {
+                    GeneralUtils.GetLevelFromName(level.Name, ref lvl);
+
+                    Plane geomPlane = Plane.CreateByNormalAndOrigin(new XYZ(0, 0, 1), midPoint);
+
+                    // The full circle is split into two half arcs, from 0 to π and from π to
+                    // 2π, and each half becomes its own beam tagged with the drawing's id and
+                    // time.
+                    Arc geomArc = Arc.Create(geomPlane,
+                             Circle.Radius, 0.0, Math.PI);
+
+                    FamilyInstance fi = LINKo7GV.Doc.Create.NewFamilyInstance(geomArc, fs, lvl, sType);
+
+                    GeneralUtils.AddAutoCADGUID(fi, _UId,
+                            _Time, false);
+
+                    geomArc = Arc.Create(geomPlane,
+                            Circle.Radius, Math.PI, 2 * Math.PI);
+
+                    fi = LINKo7GV.Doc.Create.NewFamilyInstance(geomArc, fs, lvl, sType);
+
+                    if (fi != null)
                     {
-                        fs.Activate();
-                    }
-
-                    XYZ midPoint = new XYZ(
-                           Circle.Position.x,
-                           Circle.Position.y,
-                           Circle.Position.z);
-
-                    if (GeneralUtils.GetLevelFromPoint1(midPoint, ref level))
-                    {
-                        GeneralUtils.GetLevelFromName(level.Name, ref lvl);
-
-                        Plane geomPlane = Plane.CreateByNormalAndOrigin(new XYZ(0, 0, 1), midPoint);
-
-                        // The full circle is split into two half arcs, from 0 to π and from π to
-                        // 2π, and each half becomes its own beam. Only the second instance is kept
-                        // in fi, so only that half gets tagged with the drawing's id and time.
-                        Arc geomArc = Arc.Create(geomPlane,
-                                 Circle.Radius, 0.0, Math.PI);
-
-                        FamilyInstance fi = LINKo7GV.Doc.Create.NewFamilyInstance(geomArc, fs, lvl, sType);
-
-                        geomArc = Arc.Create(geomPlane,
-                                Circle.Radius, Math.PI, 2 * Math.PI);
-
-                        fi = LINKo7GV.Doc.Create.NewFamilyInstance(geomArc, fs, lvl, sType);
-
-                        if (fi != null)
-                        {
-                            GeneralUtils.AddAutoCADGUID(fi, _UId,
-                                    _Time, false);
-                        }
+                        GeneralUtils.AddAutoCADGUID(fi, _UId,
+                                _Time, false);
                     }
                 }
-                else
-                {
-                    GeneralUtils.SymbolErrorMessage(symbolname);
-                    return false;
-                }
+            }
+            else
+            {
+                GeneralUtils.SymbolErrorMessage(symbolname);
+                return false;
             }
 
             return true;
@@ -497,64 +495,59 @@ namespace FenveLor.HelperClasses
         internal bool CreateCurveBeam(Models.CEArc arc, int EID, string FullPath, BuiltInCategory Category1,
                                 string symbolname, FenveLor.Models.LINKo7Level level)
         {
-            // Same shape as the circle overload: when EID already resolves to a type, nothing is
-            // drawn and the method returns true.
             BuiltInCategory Category = GeneralUtils.GetCategoryFromInt(Category1);
 
             Level lvl = null;
 
             ElementId eid = new ElementId(EID);
             ElementType eType = LINKo7GV.Doc.GetElement(eid) as ElementType;
-            if (eType == null)
+            if (eType != null || GetFamilySymbol(ref eType, FullPath, Category, symbolname))
             {
-                if (GetFamilySymbol(ref eType, FullPath, Category, symbolname))
+                Autodesk.Revit.DB.Structure.StructuralType sType = Autodesk.Revit.DB.Structure.StructuralType.Beam;
+
+                FamilySymbol fs = eType as FamilySymbol;
+
+                if (!fs.IsActive)
                 {
-                    Autodesk.Revit.DB.Structure.StructuralType sType = Autodesk.Revit.DB.Structure.StructuralType.Beam;
+                    fs.Activate();
+                }
 
-                    FamilySymbol fs = eType as FamilySymbol;
+                if (GeneralUtils.GetLevelFromPoint1(new XYZ(
+                        arc.Pt1.x,
+                        arc.Pt1.y,
+                        arc.Pt1.z), ref level))
+                {
+                    GeneralUtils.GetLevelFromName
+                        (level.Name, ref lvl);
 
-                    if (!fs.IsActive)
+                    PointXYZ ptStart = arc.Pt1;
+                    PointXYZ ptMid = arc.Pt2;
+                    PointXYZ ptEnd = arc.Pt3;
+
+
+                    GeneralUtils.ScalePoint(ref ptStart);
+                    GeneralUtils.ScalePoint(ref ptMid);
+                    GeneralUtils.ScalePoint(ref ptEnd);
+
+                    XYZ pnt_Start = new XYZ(ptStart.x, ptStart.y, ptStart.z);
+                    XYZ pnt_Mid = new XYZ(ptMid.x, ptMid.y, ptMid.z);
+                    XYZ pnt_End = new XYZ(ptEnd.x, ptEnd.y, ptEnd.z);
+
+                    Arc geomArc = Arc.Create(pnt_Start, pnt_Mid, pnt_End);
+
+                    FamilyInstance fi = LINKo7GV.Doc.Create.NewFamilyInstance(geomArc, fs, lvl, sType);
+
+                    if (fi != null)
                     {
-                        fs.Activate();
-                    }
-
-                    if (GeneralUtils.GetLevelFromPoint1(new XYZ(
-                            arc.Pt1.x,
-                            arc.Pt1.y,
-                            arc.Pt1.z), ref level))
-                    {
-                        GeneralUtils.GetLevelFromName
-                            (level.Name, ref lvl);
-
-                        PointXYZ ptStart = arc.Pt1;
-                        PointXYZ ptMid = arc.Pt2;
-                        PointXYZ ptEnd = arc.Pt3;
-
-
-                        GeneralUtils.ScalePoint(ref ptStart);
-                        GeneralUtils.ScalePoint(ref ptMid);
-                        GeneralUtils.ScalePoint(ref ptEnd);
-
-                        XYZ pnt_Start = new XYZ(ptStart.x, ptStart.y, ptStart.z);
-                        XYZ pnt_Mid = new XYZ(ptMid.x, ptMid.y, ptMid.z);
-                        XYZ pnt_End = new XYZ(ptEnd.x, ptEnd.y, ptEnd.z);
-
-                        Arc geomArc = Arc.Create(pnt_Start, pnt_Mid, pnt_End);
-
-                        FamilyInstance fi = LINKo7GV.Doc.Create.NewFamilyInstance(geomArc, fs, lvl, sType);
-
-                        if (fi != null)
-                        {
-                            GeneralUtils.AddAutoCADGUID(fi, _UId,
-                                    _Time, false);
-                        }
+                        GeneralUtils.AddAutoCADGUID(fi, _UId,
+                                _Time, false);
                     }
                 }
-                else
-                {
-                    GeneralUtils.SymbolErrorMessage(symbolname);
-                    return false;
-                }
+            }
+            else
+            {
+                GeneralUtils.SymbolErrorMessage(symbolname);
+                return false;
             }
 
             return true;
@@ -569,8 +562,8 @@ namespace FenveLor.HelperClasses
 
             ElementId eid = new ElementId(EID);
             ElementType eType = LINKo7GV.Doc.GetElement(eid) as ElementType;
-            // Unlike the beam overloads, a type found by EID is used directly here. A failed
-            // lookup returns false without showing the symbol error message.
+            // A type found by EID is used directly here. A failed lookup returns false without
+            // showing the symbol error message.
             if (eType == null)
             {
                 if (!GetFamilySymbol(ref eType, FullPath, Category, symbolname))
@@ -598,9 +591,8 @@ namespace FenveLor.HelperClasses
             {
                 GeneralUtils.GetLevelFromName(level.Name, ref lvl);
 
-                // A circular wall is built as two half-circle walls sharing one plane and centre.
-                // Only the second wall is kept and tagged, so the first half carries no drawing
-                // id.
+                // A circular wall is built as two half-circle walls sharing one plane and centre,
+                // and each half is tagged with the drawing id.
                 Arc geomArc = Arc.Create(geomPlane,
                         Circle.Radius, 0.0, Math.PI);
 
@@ -608,6 +600,9 @@ namespace FenveLor.HelperClasses
 
                 Wall wall = Wall.Create(LINKo7GV.Doc,
                         geomArc, wType.Id, lvl.Id, Height, 0, true, false);
+
+                GeneralUtils.AddAutoCADGUID(wall, _UId,
+                            _Time, false);
 
                 
                 geomArc = Arc.Create(geomPlane,
@@ -763,61 +758,61 @@ namespace FenveLor.HelperClasses
 
             ElementId eid = new ElementId(EID);
             ElementType eType = LINKo7GV.Doc.GetElement(eid) as ElementType;
-            if (eType == null)
+            if (eType != null || GetFamilySymbol(ref eType, FullPath, Category, symbolname))
             {
-                if (GetFamilySymbol(ref eType, FullPath, Category, symbolname))
+                Autodesk.Revit.DB.Structure.StructuralType sType = Autodesk.Revit.DB.Structure.StructuralType.Beam;
+
+                FamilySymbol fs = eType as FamilySymbol;
+                if (!fs.IsActive)
                 {
-                    Autodesk.Revit.DB.Structure.StructuralType sType = Autodesk.Revit.DB.Structure.StructuralType.Beam;
+                    fs.Activate();
+                }
 
-                    FamilySymbol fs = eType as FamilySymbol;
-                    if (!fs.IsActive)
+                XYZ midPoint = new XYZ(
+                       ellipse.Position.x,
+                       ellipse.Position.y,
+                       ellipse.Position.z);
+
+                if (GeneralUtils.GetLevelFromPoint1(midPoint, ref level))
+                {
+                    GeneralUtils.GetLevelFromName(level.Name, ref lvl);
+
+
+                    // As with the circle, the ellipse becomes two beams, one per half, each
+                    // tagged. curve1 is reused for the second half.
+                    Curve curve1 = Ellipse.CreateCurve(
+                             midPoint,
+                                ellipse.MajorRadius,
+                               ellipse.MinorRadius,
+                               (GeneralUtils.LKoConvert(ellipse.MajorAxis)).Normalize(),
+                               (GeneralUtils.LKoConvert(ellipse.MinorAxis)).Normalize(),
+                               0.0, Math.PI);
+
+                    FamilyInstance fi = LINKo7GV.Doc.Create.NewFamilyInstance(curve1, fs, lvl, sType);
+
+                    GeneralUtils.AddAutoCADGUID(fi, _UId,
+                            _Time, false);
+
+                    curve1 = Ellipse.CreateCurve(midPoint,
+                                       ellipse.MajorRadius,
+                                      ellipse.MinorRadius,
+                                      (GeneralUtils.LKoConvert(ellipse.MajorAxis)).Normalize(),
+                                      (GeneralUtils.LKoConvert(ellipse.MinorAxis)).Normalize(),
+                                      Math.PI, 2 * Math.PI);
+
+                    fi = LINKo7GV.Doc.Create.NewFamilyInstance(curve1, fs, lvl, sType);
+
+                    if (fi != null)
                     {
-                        fs.Activate();
-                    }
-
-                    XYZ midPoint = new XYZ(
-                           ellipse.Position.x,
-                           ellipse.Position.y,
-                           ellipse.Position.z);
-
-                    if (GeneralUtils.GetLevelFromPoint1(midPoint, ref level))
-                    {
-                        GeneralUtils.GetLevelFromName(level.Name, ref lvl);
-
-
-                        // As with the circle, the ellipse becomes two beams, one per half. curve1
-                        // is reused for the second half, and only the second instance is tagged.
-                        Curve curve1 = Ellipse.CreateCurve(
-                                 midPoint,
-                                    ellipse.MajorRadius,
-                                   ellipse.MinorRadius,
-                                   (GeneralUtils.LKoConvert(ellipse.MajorAxis)).Normalize(),
-                                   (GeneralUtils.LKoConvert(ellipse.MinorAxis)).Normalize(),
-                                   0.0, Math.PI);
-
-                        FamilyInstance fi = LINKo7GV.Doc.Create.NewFamilyInstance(curve1, fs, lvl, sType);
-
-                        curve1 = Ellipse.CreateCurve(midPoint,
-                                           ellipse.MajorRadius,
-                                          ellipse.MinorRadius,
-                                          (GeneralUtils.LKoConvert(ellipse.MajorAxis)).Normalize(),
-                                          (GeneralUtils.LKoConvert(ellipse.MinorAxis)).Normalize(),
-                                          Math.PI, 2 * Math.PI);
-
-                        fi = LINKo7GV.Doc.Create.NewFamilyInstance(curve1, fs, lvl, sType);
-
-                        if (fi != null)
-                        {
-                            GeneralUtils.AddAutoCADGUID(fi, _UId,
-                                    _Time, false);
-                        }
+                        GeneralUtils.AddAutoCADGUID(fi, _UId,
+                                _Time, false);
                     }
                 }
-                else
-                {
-                    GeneralUtils.SymbolErrorMessage(symbolname);
-                    return false;
-                }
+            }
+            else
+            {
+                GeneralUtils.SymbolErrorMessage(symbolname);
+                return false;
             }
 
             return true;
@@ -890,47 +885,49 @@ namespace FenveLor.HelperClasses
 
             ElementId eid = new ElementId(EID);
             ElementType eType = LINKo7GV.Doc.GetElement(eid) as ElementType;
-            if (eType == null)
+            if (eType != null || GetFamilySymbol(ref eType, FullPath, Category, symbolname))
             {
-                if (GetFamilySymbol(ref eType, FullPath, Category, symbolname))
-                {
-                    Autodesk.Revit.DB.Structure.StructuralType sType = Autodesk.Revit.DB.Structure.StructuralType.Beam;
+                Autodesk.Revit.DB.Structure.StructuralType sType = Autodesk.Revit.DB.Structure.StructuralType.Beam;
 
-                    FamilySymbol fs = eType as FamilySymbol;
-                    if (!fs.IsActive)
+                FamilySymbol fs = eType as FamilySymbol;
+                if (!fs.IsActive)
+                {
+                    fs.Activate();
+                }
+
+                PointXYZ ptStart = line.StartPt;
+                PointXYZ ptEnd = line.EndPt;
+
+                GeneralUtils.ScalePoint(ref ptStart);
+                GeneralUtils.ScalePoint(ref ptEnd);
+
+                XYZ pnt_Start = new XYZ(ptStart.x, ptStart.y, ptStart.z);
+                XYZ pnt_End = new XYZ(ptEnd.x, ptEnd.y, ptEnd.z);
+
+                double dst = pnt_Start.DistanceTo(pnt_End);
+
+                if (dst > 0.0)
+                {
+                    if (GeneralUtils.GetLevelFromPoint1(pnt_Start, ref level))
                     {
-                        fs.Activate();
+                        GeneralUtils.GetLevelFromName(level.Name, ref lvl);
                     }
 
-                    PointXYZ ptStart = line.StartPt;
-                    PointXYZ ptEnd = line.EndPt;
+                    Curve geomArc = Line.CreateBound(pnt_Start, pnt_End);
 
-                    GeneralUtils.ScalePoint(ref ptStart);
-                    GeneralUtils.ScalePoint(ref ptEnd);
+                    FamilyInstance fi = LINKo7GV.Doc.Create.NewFamilyInstance(geomArc, fs, lvl, sType);
 
-                    XYZ pnt_Start = new XYZ(ptStart.x, ptStart.y, ptStart.z);
-                    XYZ pnt_End = new XYZ(ptEnd.x, ptEnd.y, ptEnd.z);
-
-                    double dst = pnt_Start.DistanceTo(pnt_End);
-
-                    if (dst > 0.0)
+                    if (fi != null)
                     {
-                        Curve geomArc = Line.CreateBound(pnt_Start, pnt_End);
-
-                        FamilyInstance fi = LINKo7GV.Doc.Create.NewFamilyInstance(geomArc, fs, lvl, sType);
-
-                        if (fi != null)
-                        {
-                            GeneralUtils.AddAutoCADGUID(fi, _UId,
-                                    _Time, false);
-                        }
+                        GeneralUtils.AddAutoCADGUID(fi, _UId,
+                                _Time, false);
                     }
                 }
-                else
-                {
-                    GeneralUtils.SymbolErrorMessage(symbolname);
-                    return false;
-                }
+            }
+            else
+            {
+                GeneralUtils.SymbolErrorMessage(symbolname);
+                return false;
             }
 
             return true;
