@@ -1915,7 +1915,7 @@ namespace FenveLor.HelperClasses
                                                         _One.Value = val;
                                                         string unitString = "";
                                                         unitString =
-                                                            LabelUtils.GetLabelForUnit(fp.GetUnitTypeId());
+                                                            LabelUtils.GetLabelForUnit(par.GetUnitTypeId());
                                                         _One.Units = unitString;
                                                     }
 

@@ -34,6 +34,8 @@ namespace Autodesk.Revit.DB
         public int AsInteger() => Raw is int i ? i : 0;
         public string AsString() => StorageType == StorageType.String ? Raw as string : null;
         public ElementId AsElementId() => Raw as ElementId ?? ElementId.InvalidElementId;
+        public ForgeTypeId GetUnitTypeId() => Definition.GetDataType() == SpecTypeId.Angle ? new ForgeTypeId("autodesk.unit.unit:degrees-1.0.1")
+            : Definition.GetDataType() == SpecTypeId.Length ? new ForgeTypeId("autodesk.unit.unit:feet-1.0.1") : new ForgeTypeId();
 
         public string AsValueString()
         {
