@@ -127,6 +127,11 @@ namespace Revit.Tests
             Document b = Host.NewProject(Host.CurrentUIApplication, "Plant B");
 
             Assert.Same(b, LINKo7CurrentGlobalVars.m_UIDocument?.Document);
+            // An imperial project keeps feet; a metric one takes millimetres.
+            Assert.Equal(IFCUnits.Foot, LINKo7CurrentGlobalVars._savedState._IFCUnitsRevit);
+            b.DisplayUnitSystem = DisplayUnit.METRIC;
+            LINKo7CurrentGlobalVars.Update(b);
+            Assert.Equal(IFCUnits.Millimetre, LINKo7CurrentGlobalVars._savedState._IFCUnitsRevit);
         }
 
         [Fact]

@@ -77,9 +77,9 @@ namespace FenveLor.HelperClasses
 
             LINKo7GV.Doc.GetUnits().GetType();
 
-            // Only imperial models change this value here. Because states are reused, the value
+            // Only metric models change this value here. Because states are reused, the value
             // persists for that model across later calls.
-            if (LINKo7GV.Doc.DisplayUnitSystem == DisplayUnit.IMPERIAL)
+            if (LINKo7GV.Doc.DisplayUnitSystem == DisplayUnit.METRIC)
             {
                 _savedState._IFCUnitsRevit = IFCUnits.Millimetre;
             }

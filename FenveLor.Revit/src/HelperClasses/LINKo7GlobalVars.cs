@@ -78,7 +78,7 @@ namespace FenveLor.HelperClasses
         internal bool bMessageFromImport;
         /// <summary>
         /// The defaults are Foot for the model and Inch for exchange. Update changes the model
-        /// value for imperial models.
+        /// value for metric models.
         /// </summary>
         internal FenveLor.Models.IFCUnits _IFCUnitsRevit = FenveLor.Models.IFCUnits.Foot;
         internal FenveLor.Models.IFCUnits _IFCUnits = FenveLor.Models.IFCUnits.Inch;
