@@ -1097,12 +1097,6 @@ namespace FenveLor.Models
                                 }
                                 current++;
                                 _OneElement = map;
-                                // The colour is read before the null checks below, so a mapping
-                                // with a null ExportEnt or _Curve throws here, outside the try
-                                // block.
-                                Red = _OneElement.ExportEnt._Curve.Red;
-                                Green = _OneElement.ExportEnt._Curve.Green;
-                                Blue = _OneElement.ExportEnt._Curve.Blue;
                                 try
                                 {
                                     if (map.ExportEnt == null)
@@ -1113,6 +1107,9 @@ namespace FenveLor.Models
                                     {
                                         continue;
                                     }
+                                    Red = _OneElement.ExportEnt._Curve.Red;
+                                    Green = _OneElement.ExportEnt._Curve.Green;
+                                    Blue = _OneElement.ExportEnt._Curve.Blue;
                                     if (CreateOneGemotry(ref _OneElement))
                                     {
                                         map.bCreated = true;
@@ -2658,19 +2655,17 @@ namespace FenveLor.Models
                                 current++;
                                 _OneElement = map;
                                 csUID = _OneElement.UID;
-                                // Colour is read before the null check below, so a null ExportEnt
-                                // or _Curve throws and ends the whole run without committing.
-                                Red = _OneElement.ExportEnt._Curve.Red;
-                                Green = _OneElement.ExportEnt._Curve.Green;
-                                Blue = _OneElement.ExportEnt._Curve.Blue;
-                                LINKo7GV.Reds.Clear();
-                                LINKo7GV.Greens.Clear();
-                                LINKo7GV.Blues.Clear();
-                                LINKo7GV.Reds.Add(Red);
-                                LINKo7GV.Greens.Add(Green);
-                                LINKo7GV.Blues.Add(Blue);
                                 if (map.ExportEnt != null && map.ExportEnt._Curve != null)
                                 {
+                                    Red = _OneElement.ExportEnt._Curve.Red;
+                                    Green = _OneElement.ExportEnt._Curve.Green;
+                                    Blue = _OneElement.ExportEnt._Curve.Blue;
+                                    LINKo7GV.Reds.Clear();
+                                    LINKo7GV.Greens.Clear();
+                                    LINKo7GV.Blues.Clear();
+                                    LINKo7GV.Reds.Add(Red);
+                                    LINKo7GV.Greens.Add(Green);
+                                    LINKo7GV.Blues.Add(Blue);
                                     LINKo7GV._sErrorMessage = "";
                                     map.ErrorMessage = "";
                                     // The preprocessor is re-set for each mapping on the shared
