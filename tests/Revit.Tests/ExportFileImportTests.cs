@@ -297,27 +297,36 @@ namespace Revit.Tests
             Assert.Equal(All<Level>(doc).Single().Id, All<FamilyInstance>(doc).Single().LevelId);
         }
 
-        // A circle becomes two half-circle walls (and beams), and each half carries the drawing id.
+        // A circle becomes two half-circle walls (and beams), each half carrying the drawing id; in a
+        // millimetre drawing its centre and radius are scaled, and an arc wall takes the level at
+        // its scaled height.
         [Fact]
-        public void BothHalvesOfACircleAreTaggedWithItsUID()
+        public void CircleHalvesAreTaggedAndScaledByTheUnitMultiplier()
         {
             Document doc = OpenProject(ReadExportFile());
             int wallType = Host.AddWallType(doc, "Generic", 0.5).Id.IntegerValue;
             Host.AddFamily(doc, "W-Wide Flange", BuiltInCategory.OST_StructuralFraming, "W10x12");
-            CECircle circle = new CECircle { Position = new PointXYZ(0, 0, 0), Radius = 5 };
+            LINKo7CurrentGlobalVars._savedState.UnitMultiplier = 0.0032808400000000002; // Units: Millimeter
+            CECircle circle = new CECircle { Position = new PointXYZ(1000, 0, 0), Radius = 500 };
+            CEArc arc = new CEArc(new PointXYZ(0, 0, 3048), new PointXYZ(500, 500, 3048), new PointXYZ(1000, 0, 3048));
             ElementCreator creator = new ElementCreator("C-1", "t", 0, 0, 0);
             using (Transaction t = new Transaction(doc, "CreateFromAcad"))
             {
                 t.Start();
+                Level.Create(doc, 10);
                 creator.CreateCurveWall(circle, wallType, "", BuiltInCategory.OST_Walls, "Generic", null, 10);
                 creator.CreateCurveBeam(circle, All<FamilySymbol>(doc).Single().Id.IntegerValue, "", BuiltInCategory.OST_StructuralFraming, "W10x12", null);
+                creator.CreateCurveWall(arc, wallType, "", BuiltInCategory.OST_Walls, "Generic", null, 10);
                 t.Commit();
             }
+            LINKo7CurrentGlobalVars._savedState.UnitMultiplier = 1;
 
             Schema schema = Schema.Lookup(new Guid(SchemaUtils.m_csBasicGUID));
-            List<Element> halves = All<Wall>(doc).Cast<Element>().Concat(All<FamilyInstance>(doc)).ToList();
+            List<Element> halves = All<Wall>(doc).Cast<Element>().Concat(All<FamilyInstance>(doc)).Where(e => Math.Abs(((LocationCurve)e.Location).Curve.GetEndPoint(0).Z) < 1e-9).ToList();
             Assert.Equal(4, halves.Count);
             Assert.All(halves, h => Assert.Equal("C-1", h.GetEntity(schema).Get<string>("GUID")));
+            Assert.All(halves.Select(h => (Arc)((LocationCurve)h.Location).Curve), a => Assert.True(a.Center.IsAlmostEqualTo(new XYZ(3.28084, 0, 0)) && Math.Abs(a.Radius - 1.64042) < 1e-6));
+            Assert.Equal(2, All<Level>(doc).Count());
         }
 
         [Fact]

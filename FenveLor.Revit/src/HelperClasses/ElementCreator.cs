@@ -449,10 +449,13 @@ namespace FenveLor.HelperClasses
                     fs.Activate();
                 }
 
+                PointXYZ ptCircle = Circle.Position;
+                GeneralUtils.ScalePoint(ref ptCircle);
+
                 XYZ midPoint = new XYZ(
-                       Circle.Position.x,
-                       Circle.Position.y,
-                       Circle.Position.z);
+                       ptCircle.x,
+                       ptCircle.y,
+                       ptCircle.z);
 
                 if (GeneralUtils.GetLevelFromPoint1(midPoint, ref level))
                 {
@@ -464,7 +467,7 @@ namespace FenveLor.HelperClasses
                     // 2π, and each half becomes its own beam tagged with the drawing's id and
                     // time.
                     Arc geomArc = Arc.Create(geomPlane,
-                             Circle.Radius, 0.0, Math.PI);
+                             Circle.Radius1(), 0.0, Math.PI);
 
                     FamilyInstance fi = LINKo7GV.Doc.Create.NewFamilyInstance(geomArc, fs, lvl, sType);
 
@@ -472,7 +475,7 @@ namespace FenveLor.HelperClasses
                             _Time, false);
 
                     geomArc = Arc.Create(geomPlane,
-                            Circle.Radius, Math.PI, 2 * Math.PI);
+                            Circle.Radius1(), Math.PI, 2 * Math.PI);
 
                     fi = LINKo7GV.Doc.Create.NewFamilyInstance(geomArc, fs, lvl, sType);
 
@@ -515,7 +518,7 @@ namespace FenveLor.HelperClasses
                 if (GeneralUtils.GetLevelFromPoint1(new XYZ(
                         arc.Pt1.x,
                         arc.Pt1.y,
-                        arc.Pt1.z), ref level))
+                        arc.Pt1.z * LINKo7CurrentGlobalVars._savedState.UnitMultiplier), ref level))
                 {
                     GeneralUtils.GetLevelFromName
                         (level.Name, ref lvl);
@@ -574,9 +577,7 @@ namespace FenveLor.HelperClasses
 
             PointXYZ ptCircle = Circle.Position;
 
-            // The centre is scaled before the level lookup, while the circle beam overload looks
-            // up its level from the unscaled position. Keep this order if level matching depends
-            // on scaled coordinates.
+            // The centre is scaled before the level lookup, as in the circle beam overload.
             GeneralUtils.ScalePoint(ref ptCircle);
 
             XYZ midPoint = new XYZ(
@@ -594,7 +595,7 @@ namespace FenveLor.HelperClasses
                 // A circular wall is built as two half-circle walls sharing one plane and centre,
                 // and each half is tagged with the drawing id.
                 Arc geomArc = Arc.Create(geomPlane,
-                        Circle.Radius, 0.0, Math.PI);
+                        Circle.Radius1(), 0.0, Math.PI);
 
                 WallType wType = eType as WallType;
 
@@ -606,7 +607,7 @@ namespace FenveLor.HelperClasses
 
                 
                 geomArc = Arc.Create(geomPlane,
-                        Circle.Radius, Math.PI, 2 * Math.PI);
+                        Circle.Radius1(), Math.PI, 2 * Math.PI);
 
                 wall = Wall.Create(LINKo7GV.Doc,
                         geomArc, wType.Id, lvl.Id, Height, 0, true, false);
@@ -640,12 +641,12 @@ namespace FenveLor.HelperClasses
 
             Autodesk.Revit.DB.Level lvl = null;
 
-            // The level is taken from the unscaled start point, and the points are scaled only
-            // afterwards. The arc beam overload follows the same order.
+            // The level is taken from the scaled height of the start point, as in the arc beam
+            // overload.
             if (GeneralUtils.GetLevelFromPoint1(new XYZ(
                     arc.Pt1.x,
                     arc.Pt1.y,
-                    arc.Pt1.z), ref level))
+                    arc.Pt1.z * LINKo7CurrentGlobalVars._savedState.UnitMultiplier), ref level))
             {
                 GeneralUtils.GetLevelFromName(level.Name, ref lvl);
 
@@ -716,8 +717,8 @@ namespace FenveLor.HelperClasses
                 // two. That overload takes no height, unlike the arc and line overloads.
                 Curve curve1 = Ellipse.CreateCurve(
                          midPoint,
-                            ellipse.MajorRadius,
-                           ellipse.MinorRadius, 
+                            ellipse.Radius1(),
+                           ellipse.Radius2(), 
                            (GeneralUtils.LKoConvert(ellipse.MajorAxis)).Normalize(),
                            (GeneralUtils.LKoConvert(ellipse.MinorAxis)).Normalize(), 
                            0.0, Math.PI);
@@ -725,8 +726,8 @@ namespace FenveLor.HelperClasses
                 WallType wType = eType as WallType;
 
                 Curve curve2 = Ellipse.CreateCurve(midPoint,
-                                   ellipse.MajorRadius,
-                                  ellipse.MinorRadius, 
+                                   ellipse.Radius1(),
+                                  ellipse.Radius2(), 
                                   (GeneralUtils.LKoConvert(ellipse.MajorAxis)).Normalize(),
                                   (GeneralUtils.LKoConvert(ellipse.MinorAxis)).Normalize(),
                                   Math.PI, 2 * Math.PI);
@@ -768,10 +769,13 @@ namespace FenveLor.HelperClasses
                     fs.Activate();
                 }
 
+                PointXYZ ptEllipse = ellipse.Position;
+                GeneralUtils.ScalePoint(ref ptEllipse);
+
                 XYZ midPoint = new XYZ(
-                       ellipse.Position.x,
-                       ellipse.Position.y,
-                       ellipse.Position.z);
+                       ptEllipse.x,
+                       ptEllipse.y,
+                       ptEllipse.z);
 
                 if (GeneralUtils.GetLevelFromPoint1(midPoint, ref level))
                 {
@@ -782,8 +786,8 @@ namespace FenveLor.HelperClasses
                     // tagged. curve1 is reused for the second half.
                     Curve curve1 = Ellipse.CreateCurve(
                              midPoint,
-                                ellipse.MajorRadius,
-                               ellipse.MinorRadius,
+                                ellipse.Radius1(),
+                               ellipse.Radius2(),
                                (GeneralUtils.LKoConvert(ellipse.MajorAxis)).Normalize(),
                                (GeneralUtils.LKoConvert(ellipse.MinorAxis)).Normalize(),
                                0.0, Math.PI);
@@ -794,8 +798,8 @@ namespace FenveLor.HelperClasses
                             _Time, false);
 
                     curve1 = Ellipse.CreateCurve(midPoint,
-                                       ellipse.MajorRadius,
-                                      ellipse.MinorRadius,
+                                       ellipse.Radius1(),
+                                      ellipse.Radius2(),
                                       (GeneralUtils.LKoConvert(ellipse.MajorAxis)).Normalize(),
                                       (GeneralUtils.LKoConvert(ellipse.MinorAxis)).Normalize(),
                                       Math.PI, 2 * Math.PI);
