@@ -465,7 +465,7 @@ namespace FenveLor.Models
                         // Publishes the mapping being processed so that other code can see the
                         // current item.
                         LINKo7GV._Selecteditm = map;
-                        if (map.ExportEnt != null)
+                        if (map.ExportEnt != null && map.ExportEnt._Curve != null)
                         {
                             Red = _OneElement.ExportEnt._Curve.Red;
                             Green = _OneElement.ExportEnt._Curve.Green;
@@ -901,7 +901,7 @@ namespace FenveLor.Models
                             foreach (ElementMapping map in LINKo7GV._ElementMaps)
                             {
                                 _OneElement = map;
-                                if (map.ExportEnt != null)
+                                if (map.ExportEnt != null && map.ExportEnt._Curve != null)
                                 {
                                     Red = _OneElement.ExportEnt._Curve.Red;
                                     Green = _OneElement.ExportEnt._Curve.Green;
