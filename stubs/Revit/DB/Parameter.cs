@@ -34,8 +34,7 @@ namespace Autodesk.Revit.DB
         public int AsInteger() => Raw is int i ? i : 0;
         public string AsString() => StorageType == StorageType.String ? Raw as string : null;
         public ElementId AsElementId() => Raw as ElementId ?? ElementId.InvalidElementId;
-        public ForgeTypeId GetUnitTypeId() => Definition.GetDataType() == SpecTypeId.Angle ? new ForgeTypeId("autodesk.unit.unit:degrees-1.0.1")
-            : Definition.GetDataType() == SpecTypeId.Length ? new ForgeTypeId("autodesk.unit.unit:feet-1.0.1") : new ForgeTypeId();
+        public ForgeTypeId GetUnitTypeId() => Definition.UnitTypeId;
 
         public string AsValueString()
         {
@@ -90,6 +89,9 @@ namespace Autodesk.Revit.DB
         internal ForgeTypeId Group { get; set; } = new ForgeTypeId();
         internal ElementId Id { get; set; } = ElementId.InvalidElementId;
         public ForgeTypeId GetDataType() => DataType;
+        // The internal unit of a length (feet) or an angle (degrees); none for other data types.
+        internal ForgeTypeId UnitTypeId => DataType == SpecTypeId.Angle ? new ForgeTypeId("autodesk.unit.unit:degrees-1.0.1")
+            : DataType == SpecTypeId.Length ? new ForgeTypeId("autodesk.unit.unit:feet-1.0.1") : new ForgeTypeId();
         public ForgeTypeId GetGroupTypeId() => Group;
         internal static StorageType StorageOf(ForgeTypeId spec) => spec == SpecTypeId.String.Text ? StorageType.String : StorageType.Double;
     }
