@@ -299,7 +299,7 @@ namespace Revit.Tests
 
         // A circle becomes two half-circle walls (and beams), each half carrying the drawing id; in a
         // millimetre drawing its centre and radius are scaled, and an arc wall takes the level at
-        // its scaled height.
+        // its scaled height. An ellipse wall is two half walls of the given height too.
         [Fact]
         public void CircleHalvesAreTaggedAndScaledByTheUnitMultiplier()
         {
@@ -317,6 +317,8 @@ namespace Revit.Tests
                 creator.CreateCurveWall(circle, wallType, "", BuiltInCategory.OST_Walls, "Generic", null, 10);
                 creator.CreateCurveBeam(circle, All<FamilySymbol>(doc).Single().Id.IntegerValue, "", BuiltInCategory.OST_StructuralFraming, "W10x12", null);
                 creator.CreateCurveWall(arc, wallType, "", BuiltInCategory.OST_Walls, "Generic", null, 10);
+                creator.CreateCurveWall(new CEEllipse { Position = new PointXYZ(0, 0, 3048), MajorRadius = 500, MinorRadius = 250,
+                    MajorAxis = new PointXYZ(1, 0, 0), MinorAxis = new PointXYZ(0, 1, 0) }, wallType, "", BuiltInCategory.OST_Walls, "Generic", null, 10);
                 t.Commit();
             }
             LINKo7CurrentGlobalVars._savedState.UnitMultiplier = 1;
@@ -327,6 +329,9 @@ namespace Revit.Tests
             Assert.All(halves, h => Assert.Equal("C-1", h.GetEntity(schema).Get<string>("GUID")));
             Assert.All(halves.Select(h => (Arc)((LocationCurve)h.Location).Curve), a => Assert.True(a.Center.IsAlmostEqualTo(new XYZ(3.28084, 0, 0)) && Math.Abs(a.Radius - 1.64042) < 1e-6));
             Assert.Equal(2, All<Level>(doc).Count());
+            List<Wall> ellipseHalves = All<Wall>(doc).Where(w => ((LocationCurve)w.Location).Curve is Ellipse).ToList();
+            Assert.Equal(2, ellipseHalves.Count);
+            Assert.All(ellipseHalves, w => Assert.Equal(10, w.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble()));
         }
 
         [Fact]

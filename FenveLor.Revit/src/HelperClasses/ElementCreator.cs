@@ -712,9 +712,8 @@ namespace FenveLor.HelperClasses
                 GeneralUtils.GetLevelFromName(level.Name, ref lvl);
 
 
-                // The ellipse is split at π into two half curves. Both halves go into a single
-                // Wall.Create call as one profile list, so this shape yields one wall rather than
-                // two. That overload takes no height, unlike the arc and line overloads.
+                // The ellipse is split at π into two half curves, and each half becomes its own
+                // wall of the given height, tagged with the drawing id, as with the circle.
                 Curve curve1 = Ellipse.CreateCurve(
                          midPoint,
                             ellipse.Radius1(),
@@ -732,13 +731,14 @@ namespace FenveLor.HelperClasses
                                   (GeneralUtils.LKoConvert(ellipse.MinorAxis)).Normalize(),
                                   Math.PI, 2 * Math.PI);
 
-                IList<Curve> list = new List<Curve>();
-
-                list.Add(curve1);
-                list.Add(curve2);
-
                 Wall wall2 = Wall.Create(LINKo7GV.Doc,
-                                 list, wType.Id, lvl.Id, false);
+                                 curve1, wType.Id, lvl.Id, Height, 0, true, false);
+
+                GeneralUtils.AddAutoCADGUID(wall2, _UId,
+                               _Time, false);
+
+                wall2 = Wall.Create(LINKo7GV.Doc,
+                                 curve2, wType.Id, lvl.Id, Height, 0, true, false);
 
                 if (wall2 != null)
                 {
