@@ -55,9 +55,10 @@ namespace FenveLor.Views
             OKButton.Content = LINKo7PLANTGV.Translate("OK");
             CancelButton.Content = LINKo7PLANTGV.Translate("Cancel");
             _sFile = sFile;
-            // _DefaultFields is the caller's list, not a copy, so adds, removals and renames here
-            // change the caller's list even when the dialog is cancelled, until a reorder or load
-            // replaces or clears it.
+            // _DefaultFields is the caller's list, not a copy, so adds and removals here change
+            // that list even when the dialog is cancelled, until a reorder or load replaces or
+            // clears it; ReportView passes a copy of its own fields. A rename replaces the Topic,
+            // so the Topic objects the caller holds keep their names.
             _DefaultFields = DefaultFields;
             foreach (Topic k in _allkeys)
                 PropertyList.Add(k);
@@ -244,7 +245,7 @@ namespace FenveLor.Views
                 // or the file would hold a stale order.
                 AddSelectedItems();
                 var serializer = new XmlSerializer(typeof(List<Topic>));
-                // If Serialize throws, the writer is not closed and the error is swallowed, so the
+                // If Serialize throws, the writer is not closed and the error is shown, so the
                 // file may be left open or partly written.
                 var stream = new IO.StreamWriter(_sFile);
                 serializer.Serialize(stream, selectedItems);
@@ -254,8 +255,9 @@ namespace FenveLor.Views
                 GeneralUtils.WriteToRegistry("Settings", "FieldsDirectory", sDir);
                 bModified = false;
             }
-            catch
+            catch (Exception ex)
             {
+                GeneralUtils.DisplayMessage(ex.Message);
             }
         }
 
@@ -433,12 +435,14 @@ namespace FenveLor.Views
             if (dlg.OK)
             {
                 string fieldName = dlg.Value;
-                // Only the first field with the selected name is renamed; the new name is not
-                // checked against existing ones.
+                // Only the first field with the selected name is renamed, on a copy so that a
+                // cancel leaves the caller's Topic unchanged; the new name is not checked against
+                // existing ones.
                 for (int i = 0; i < _DefaultFields.Count; i++)
                     if (items[0].Equals(_DefaultFields[i].Name))
                     {
-                        _DefaultFields[i].Name = fieldName;
+                        _DefaultFields[i] = new Topic(_DefaultFields[i]) { Name = fieldName, StandardName = _DefaultFields[i].StandardName, ID = _DefaultFields[i].ID,
+                            RED = _DefaultFields[i].RED, GREEN = _DefaultFields[i].GREEN, BLUE = _DefaultFields[i].BLUE };
                         break;
                     }
 
