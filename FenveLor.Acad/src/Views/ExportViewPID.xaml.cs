@@ -145,15 +145,15 @@ namespace FenveLor.Views
             int scale;
             int.TryParse(PIDScales.SelectedItem as string, out scale);
 
-            // Convert.ToString uses the current culture, so the decimal separator in the file
-            // follows the machine's regional settings. For example, 2.5 at scale 10 gives "25".
-            string str = Convert.ToString(d * scale);
+            // The invariant culture keeps the decimal point a dot whatever the machine's regional
+            // settings, as the reader expects. For example, 2.5 at scale 10 gives "25".
+            string str = Convert.ToString(d * scale, System.Globalization.CultureInfo.InvariantCulture);
             return str;
         }
 
         private string ConvertDouble1(double d)
         {
-            string str = Convert.ToString(d);
+            string str = Convert.ToString(d, System.Globalization.CultureInfo.InvariantCulture);
             return str;
         }
 

@@ -239,12 +239,12 @@ namespace FenveLor.Views
             int.TryParse("", out nUnits);
             double v = Convert.ToDouble(d * (nUnits));
 
-            return Convert.ToString(v);
+            return Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         string ConvertDouble1(Double d)
         {
-            return Convert.ToString(d);
+            return Convert.ToString(d, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         string ConvertPoint(Point3d pt2)
@@ -1395,7 +1395,6 @@ namespace FenveLor.Views
         /// </summary>
         private void ProgressAllObjectIds_CADAsync(string FilePath)
         {
-            Database acCurDb = AcadApp.DocumentManager.MdiActiveDocument.Database;
             try
             {
                 // Create a new temporary AutoCAD database (destination):
@@ -1419,7 +1418,7 @@ namespace FenveLor.Views
 
                         if (srcIds.Count != 0)
                         {
-                            acCurDb.WblockCloneObjects(srcIds, destModelSpaceId, acIdMap1, DuplicateRecordCloning.Ignore, false);
+                            ids.db.WblockCloneObjects(srcIds, destModelSpaceId, acIdMap1, DuplicateRecordCloning.Ignore, false);
                             if (ExportXdata.IsChecked == true)
                             {
                                 ExportXData(destDb, acIdMap1, exprts);
