@@ -1999,6 +1999,7 @@ namespace FenveLor.Views
                 int option = 0;
                 if (pr.Status != PromptStatus.OK)
                 {
+                    garbeliaAutoAppLoader.UnLockDocument(true);
                     return;
                 }
                 if (pr.StringResult == "Top")
