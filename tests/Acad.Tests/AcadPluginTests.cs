@@ -60,6 +60,8 @@ namespace Acad.Tests
             List<SelectedEntity> ids = new List<SelectedEntity>();
             GeneralUtils.SetPlantEntities(ref ids, db, false, new List<Topic>());
             string path = Path.Combine(Path.GetTempPath(), "acad-export-test.l7sf");
+            // A path in a folder that does not exist cannot be written: the export reports failure.
+            Assert.False(GeneralUtils.ProgressAllObjectIds(Path.Combine(Path.GetTempPath(), "no-such-folder", "x.l7sf"), false));
             Assert.True(GeneralUtils.ProgressAllObjectIds(path, false));
 
             ExportFile back;
@@ -124,6 +126,28 @@ namespace Acad.Tests
             List<SelectedEntity> ids = new List<SelectedEntity>();
             GeneralUtils.SetAllEntIds(db, ref ids, false);
             Assert.Equal(new Point3d(110, 0, 0), Point3d.Origin.TransformBy(ids.Single().Mat));
+        }
+
+        // Ortho input: a cursor nearly straight above or below the start snaps onto the Y axis.
+        [Fact]
+        public void OrthoPointSnapsToTheNearerAxis()
+        {
+            Application.SetSystemVariable("ORTHOMODE", (short)1);
+            try
+            {
+                Point3d p = new Point3d(1, 10, 0);
+                Assert.True(GeneralUtils.GetOrthoPoint(ref p, Point3d.Origin));
+                Assert.Equal(0, p.X, 6);
+                Assert.Equal(System.Math.Sqrt(101), p.Y, 6);
+                p = new Point3d(10, -1, 0);
+                Assert.True(GeneralUtils.GetOrthoPoint(ref p, Point3d.Origin));
+                Assert.Equal(System.Math.Sqrt(101), p.X, 6);
+                Assert.Equal(0, p.Y, 6);
+            }
+            finally
+            {
+                Application.SetSystemVariable("ORTHOMODE", (short)0);
+            }
         }
 
         // Units: the multiplier picked for the drawing units scales what the exporter writes.

@@ -1699,26 +1699,26 @@ namespace FenveLor.HelperClasses
                     // GetAngleTo returns 0..π. An angle that is effectively zero keeps the point,
                     // because the direction is already along +X.
                     if (angle > -0.0001 && angle < 0.0001 || angle == Math.PI * 2.0) return true;
-                    // Angles up to π/2 snap to +X and angles up to π snap to -X, keeping the
-                    // original distance. Example: a start of (0,0,0) and a cursor at (3,4,0) snap
-                    // to (5,0,0).
-                    if (angle > 0 && angle <= Math.PI * 0.5)
+                    // Angles up to π/4 snap to +X, angles from 3π/4 to π snap to -X and the angles
+                    // between snap to +Y or -Y by the side of the cursor, keeping the original
+                    // distance. Example: a start of (0,0,0) and a cursor at (4,3,0) snap to (5,0,0),
+                    // and a cursor at (3,-4,0) snaps to (0,-5,0).
+                    if (angle > 0 && angle <= Math.PI * 0.25)
                     {
                         vec = new Autodesk.AutoCAD.Geometry.Vector3d(d, 0, 0);
                         m_CurrentPos = StartPoint + vec;
                         return true;
                     }
-                    if (angle > Math.PI * 0.5 && angle <= Math.PI * 1.0)
+                    if (angle >= Math.PI * 0.75 && angle <= Math.PI * 1.0)
                     {
                         vec = new Autodesk.AutoCAD.Geometry.Vector3d(-d, 0, 0);
                         m_CurrentPos = StartPoint + vec;
                         return true;
                     }
 
-                    // GetAngleTo never exceeds π, so this branch cannot be reached.
-                    if (angle > Math.PI * 1.0 && angle <= Math.PI * 1.5)
+                    if (angle > Math.PI * 0.25 && angle < Math.PI * 0.75)
                     {
-                        vec = new Autodesk.AutoCAD.Geometry.Vector3d(0, d, 0);
+                        vec = new Autodesk.AutoCAD.Geometry.Vector3d(0, vec.Y < 0 ? -d : d, 0);
                         m_CurrentPos = StartPoint + vec;
                         return true;
                     }
@@ -2225,7 +2225,7 @@ namespace FenveLor.HelperClasses
             return true;
         }
 
-        public static void CreateFile(ExportFile _ExportFile, string _FilePath, List<ExportEntity> _AllExportEntity)
+        public static bool CreateFile(ExportFile _ExportFile, string _FilePath, List<ExportEntity> _AllExportEntity)
         {
             // The parameter is ignored and replaced by the list collected on the export file.
             _AllExportEntity = _ExportFile._AllExportEntity;
@@ -2254,12 +2254,15 @@ namespace FenveLor.HelperClasses
                 }
                 catch (Exception dd)
                 {
+                    return false;
                 }
             }
             else
             {
                 GeneralUtils.DisplayMessage("No entities were detected to export.");
+                return false;
             }
+            return true;
         }
 
 
@@ -2269,11 +2272,11 @@ namespace FenveLor.HelperClasses
             ExportFile _ExportFile = new ExportFile();
             _ExportFile.MixedMode = LINKo7PLANTGV.MixedMode;
             // ProcessPlantEntities always returns true, so the file write is always attempted.
-            // CreateFile itself reports when there is nothing to write.
+            // CreateFile itself reports when there is nothing to write, and returns false when
+            // nothing was written.
             if (GeneralUtils.ProcessPlantEntities(ref _ExportFile, _bVisible))
             {
-                CreateFile(_ExportFile, _FilePath, _ExportFile._AllExportEntity);
-                return true;
+                return CreateFile(_ExportFile, _FilePath, _ExportFile._AllExportEntity);
             }
             return false;
         }
