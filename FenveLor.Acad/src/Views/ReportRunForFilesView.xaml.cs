@@ -270,11 +270,18 @@ namespace FenveLor.Views
                             // i, so the meter ends full.
                             GeneralUtils.acedSetStatusBarProgressMeterPos(cntRemider);
                             // Erased objects are opened as well, which is what the last true
-                            // argument asks for. Anything that is not an Entity is skipped.
-                            Entity acEnt = tr.GetObject(val1.ID, OpenMode.ForRead, false, true) as Entity;
-                            if (acEnt != null)
+                            // argument asks for. Anything that is not an Entity is skipped, and
+                            // so is an entity whose reading fails.
+                            try
                             {
-                                ProcessOneEntity(val1.ID, acEnt, ij);
+                                Entity acEnt = tr.GetObject(val1.ID, OpenMode.ForRead, false, true) as Entity;
+                                if (acEnt != null)
+                                {
+                                    ProcessOneEntity(val1.ID, acEnt, ij);
+                                }
+                            }
+                            catch
+                            {
                             }
                             _bSuccess = true;
                         }
