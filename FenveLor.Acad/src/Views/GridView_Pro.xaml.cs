@@ -175,8 +175,8 @@ namespace FenveLor.Views
             }
         }
         /// <summary>
-        /// Reads the grid distance. Zero and negative values are accepted, and a parse failure
-        /// throws to the caller.
+        /// Reads the grid distance. Zero and negative values are accepted, and text that does
+        /// not parse reads as 1.0 (GetLengthD).
         /// </summary>
         private bool GetDistance(ref double bubble)
         {
