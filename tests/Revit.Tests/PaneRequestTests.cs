@@ -1,6 +1,7 @@
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using FenveLor;
 using FenveLor.Commands;
@@ -100,6 +101,39 @@ namespace Revit.Tests
             OverrideGraphicSettings ogs = doc.ActiveView.GetElementOverrides(shape.Id);
             Assert.Equal(new[] { 200, 10, 20 }, new int[] { ogs.ProjectionLineColor.Red, ogs.ProjectionLineColor.Green, ogs.ProjectionLineColor.Blue });
             Assert.Equal("<Solid fill>", doc.GetElement(ogs.SurfaceForegroundPatternId).Name);
+        }
+
+        // A curved wall stays an arc and takes its height from the beam above its middle; the
+        // height mode puts a beam's end that far above its reference level.
+        [Fact]
+        public void AutoFitKeepsACurvedWallAnArcAndHeightModeSetsABeamsOffset()
+        {
+            Document doc = OpenProject();
+            ElementId level = Host.Elements<Level>(doc).Single().Id;
+            WallType type = Host.AddWallType(doc, "Generic", 0.5);
+            Host.AddFamily(doc, "W-Wide Flange", BuiltInCategory.OST_StructuralFraming, "W10x12");
+            Wall wall;
+            FamilyInstance beam;
+            using (Transaction t = new Transaction(doc, "CreateFromAcad"))
+            {
+                t.Start();
+                wall = Wall.Create(doc, Arc.Create(new XYZ(4, 0, 0), new XYZ(0, 4, 0), new XYZ(2.8284, 2.8284, 0)), type.Id, level, 8, 0, false, false);
+                beam = doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(0, 6, 10), new XYZ(6, 0, 10)), Host.Elements<FamilySymbol>(doc).Single(), doc.GetElement(level) as Level, StructuralType.Beam);
+                t.Commit();
+            }
+            LINKo7CurrentGlobalVars.m_UIDocument.ActiveView = GeneralUtils.CreateLINKo7View1();
+
+            LINKo7CurrentGlobalVars._savedState.m_SelectedObjects = new[] { (Element)wall }.ToList();
+            CommandExecuter.SetAutoFit();
+            Arc arc = Assert.IsType<Arc>((wall.Location as LocationCurve).Curve);
+            Assert.Equal(4, arc.Radius, 3);
+            Assert.Equal(10, wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble(), 6);
+
+            LINKo7CurrentGlobalVars._savedState.m_SelectedObjects = new[] { (Element)beam }.ToList();
+            LINKo7CurrentGlobalVars._savedState._ElementModifyMode = ElementModifyMode.Height;
+            LINKo7CurrentGlobalVars._savedState.WallHeight = 3;
+            CommandExecuter.UpdateElement();
+            Assert.Equal(3, beam.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END_LEVEL_OFFSET_PARAM).AsDouble(), 6);
         }
 
         [Fact]

@@ -1457,11 +1457,11 @@ namespace FenveLor.Views
                 else if (ele is FamilyInstance)
                 {
                     FamilyInstance fi = ele as FamilyInstance;
-                    bool bAdded = false;
+                    bool bAdded = fi.Host is Truss;
                     // The order of the tests matters. uniqueTruss.Add runs before the Truss type
                     // check, so any host id is recorded the first time it is seen, even when the
-                    // host is not a truss. A second family instance on the same truss then falls
-                    // through to the normal instance branch and is listed on its own.
+                    // host is not a truss. A second family instance on the same truss is not
+                    // listed again, as bAdded already holds for every truss member.
                     if(fi.Host != null && uniqueTruss.Add(fi.Host.Id.IntegerValue) && fi.Host is Truss)
                     {
                         // A truss is listed once under the host's id. Its member ids are stored as

@@ -490,7 +490,7 @@ namespace FenveLor.HelperClasses
             {
                 Arc a = LINKo7CurrentGlobalVars._savedState.curve as Arc;
 
-                MidPt = a.Evaluate(a.Length / 2, false);
+                MidPt = a.Evaluate(0.5, true);
             }
 
             // The ray start is lifted 0.1 ft so that a floor face lying exactly at the base level
@@ -543,7 +543,7 @@ namespace FenveLor.HelperClasses
             {
                 Arc a = LINKo7CurrentGlobalVars._savedState.curve as Arc;
 
-                MidPt = a.Evaluate(a.Length / 2, false);
+                MidPt = a.Evaluate(0.5, true);
 
 
                 XYZ pt2 = MidPt - LINKo7CurrentGlobalVars._savedState.Pt2;
@@ -567,9 +567,10 @@ namespace FenveLor.HelperClasses
                 LINKo7CurrentGlobalVars._savedState.Pt1 = MidPt + xp1;
                 LINKo7CurrentGlobalVars._savedState.Pt2 = MidPt + xp2;
 
-                // Line.CreateBound throws if the two ends coincide within Revit's short-curve
-                // tolerance. In SetAutoFit that rolls back the whole batch.
-                LINKo7CurrentGlobalVars._savedState.curve = Line.CreateBound(LINKo7CurrentGlobalVars._savedState.Pt1, LINKo7CurrentGlobalVars._savedState.Pt2);
+                // The fitted ends are joined by an arc through the old arc's middle. Arc.Create
+                // throws if the ends coincide or lie in line with that point. In SetAutoFit that
+                // rolls back the whole batch.
+                LINKo7CurrentGlobalVars._savedState.curve = Arc.Create(LINKo7CurrentGlobalVars._savedState.Pt1, LINKo7CurrentGlobalVars._savedState.Pt2, a.Evaluate(0.5, true));
 
             }
         }
@@ -1199,7 +1200,7 @@ namespace FenveLor.HelperClasses
             {
                 Parameter pt = e.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END_LEVEL_PARAM);
                 Parameter ptv = e.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END_LEVEL_OFFSET_PARAM);
-                Parameter pb = e.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END_ELEVATION);
+                Parameter pb = e.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END_LEVEL_PARAM);
                 Parameter pbv = e.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END_LEVEL_OFFSET_PARAM);
                 if (pt != null && pb != null && ptv != null && pbv != null)
 
@@ -1219,8 +1220,9 @@ namespace FenveLor.HelperClasses
                         double dbase_offset = pbv.AsDouble();
                         double dtop_offset = ptv.AsDouble();
                         // The current span is built from absolute elevations and offsets, then the
-                        // new offset is WallHeight minus it. For example, top 10, base 0 and both
-                        // offsets 1 give |11 - 1| = 10, so WallHeight 12 stores 2.
+                        // new offset is WallHeight minus it. A beam's top and base are both its
+                        // reference level and end offset, so the span is 0 and the end offset
+                        // takes WallHeight: reference level 10 and WallHeight 12 store 12.
                         double original = Math.Abs(Math.Abs(dtop) + Math.Abs(dtop_offset) - (Math.Abs(dbase) + Math.Abs(dbase_offset)));
                         double height = LINKo7CurrentGlobalVars._savedState.WallHeight - original;
 

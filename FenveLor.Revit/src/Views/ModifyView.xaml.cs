@@ -760,6 +760,7 @@ namespace FenveLor.Views
             string guid = SchemaUtils.m_csAutoCADPlant3DGUID;
             Entity entity = null;
             Schema schema = Schema.Lookup(new Guid(guid));
+            if (schema == null) return;
             foreach (Element element in LINKo7CurrentGlobalVars._savedState.m_SelectedObjects)
             {
                 if (!element.IsValidObject) continue;
@@ -1505,9 +1506,10 @@ namespace FenveLor.Views
                             else if (element is FamilyInstance)
                             {
                                 FamilyInstance fi = element as FamilyInstance;
-                                bool IsTruss = false;
+                                bool IsTruss = fi.Host is Autodesk.Revit.DB.Structure.Truss;
                                 // HashSet.Add returns false for a host already seen, so each truss
-                                // is listed once, however many of its members are collected.
+                                // is listed once, however many of its members are collected; its
+                                // later members are not listed on their own.
                                 if (fi.Host != null && ids.Add((int)fi.Host.Id.Value))
                                 {
                                     if (fi.Host is Autodesk.Revit.DB.Structure.Truss)
