@@ -430,6 +430,57 @@ namespace Revit.Tests
             Assert.Equal("Hydronic Supply", LINKo7CurrentGlobalVars._savedState._pipingSystemType.Name);
         }
 
+        // A shared parameter bound to one more category stays bound to the ones it had.
+        [Fact]
+        public void SharedParameterKeepsItsCategoriesWhenBoundToAnother()
+        {
+            Document doc = OpenProject(ReadExportFile());
+            doc.Application.SharedParametersFilename = Path.GetTempFileName();
+            Definition def = doc.Application.OpenSharedParameterFile().Groups.Create("Tee").Definitions.Create(new ExternalDefinitionCreationOptions("Tag", SpecTypeId.String.Text));
+            Category pipes = doc.Settings.Categories.get_Item(BuiltInCategory.OST_PipeCurves), fittings = doc.Settings.Categories.get_Item(BuiltInCategory.OST_PipeFitting);
+            MethodInfo bind = typeof(RevitElementCreator).GetMethod("BindSharedParam", BindingFlags.NonPublic | BindingFlags.Instance);
+            RevitElementCreator creator = new RevitElementCreator();
+            using (Transaction t = new Transaction(doc, "CreateImportedAcad"))
+            {
+                t.Start();
+                bind.Invoke(creator, new object[] { doc, def, pipes, true });
+                bind.Invoke(creator, new object[] { doc, def, fittings, true });
+                t.Commit();
+            }
+
+            CategorySet bound = ((ElementBinding)doc.ParameterBindings.get_Item(def)).Categories;
+            Assert.True(bound.Contains(pipes) && bound.Contains(fittings));
+        }
+
+        // A family instance's faces lie inside its geometry instance; the face found there is reported.
+        [Fact]
+        public void FaceInsideAFamilyInstanceIsFound()
+        {
+            Document doc = OpenProject(ReadExportFile());
+            Document fam = doc.Application.NewFamilyDocument(Path.GetTempFileName());
+            CurveLoop circle = CurveLoop.Create(new List<Curve> { Arc.Create(XYZ.Zero, 1, 0, Math.PI, XYZ.BasisX, XYZ.BasisY), Arc.Create(XYZ.Zero, 1, Math.PI, 2 * Math.PI, XYZ.BasisX, XYZ.BasisY) });
+            using (Transaction t = new Transaction(fam, "Shape"))
+            {
+                t.Start();
+                DirectShape.CreateElement(fam, new ElementId(BuiltInCategory.OST_GenericModel)).SetShape(new GeometryObject[] { GeometryCreationUtilities.CreateExtrusionGeometry(new[] { circle }, XYZ.BasisZ, 2) });
+                t.Commit();
+            }
+            FamilyInstance post;
+            using (Transaction t = new Transaction(doc, "Place"))
+            {
+                t.Start();
+                Family family = fam.LoadFamily(doc);
+                FamilySymbol symbol = All<FamilySymbol>(doc).Single(s => s.Family == family);
+                symbol.Activate();
+                post = doc.Create.NewFamilyInstance(XYZ.Zero, symbol, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                t.Commit();
+            }
+
+            Face face = null;
+            Assert.True(GeneralUtils.GetFaceFromElementByPoint(ref face, post, new XYZ(0, 0, 2)));
+            Assert.IsType<PlanarFace>(face);
+        }
+
         [Fact]
         public void DoorPointFindsTheWallAboveIt()
         {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
@@ -134,6 +135,34 @@ namespace Revit.Tests
             LINKo7CurrentGlobalVars._savedState.WallHeight = 3;
             CommandExecuter.UpdateElement();
             Assert.Equal(3, beam.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END_LEVEL_OFFSET_PARAM).AsDouble(), 6);
+        }
+
+        // The export takes an element's view override colour for that element only; the next
+        // element without one keeps its material colour.
+        [Fact]
+        public void OverrideColourStaysWithItsExportedElement()
+        {
+            Document doc = OpenProject();
+            DirectShape red = AddShape(doc), plain = AddShape(doc);
+            using (Transaction t = new Transaction(doc, "Shapes"))
+            {
+                t.Start();
+                ElementId steel = Material.Create(doc, "Steel");
+                ((Material)doc.GetElement(steel)).Color = new Color(10, 20, 30);
+                XYZ[] c = { XYZ.Zero, new XYZ(1, 0, 0), new XYZ(1, 1, 0), new XYZ(0, 1, 0) };
+                CurveLoop square = CurveLoop.Create(new List<Curve> { Line.CreateBound(c[0], c[1]), Line.CreateBound(c[1], c[2]), Line.CreateBound(c[2], c[3]), Line.CreateBound(c[3], c[0]) });
+                Solid box = GeometryCreationUtilities.CreateExtrusionGeometry(new[] { square }, XYZ.BasisZ, 1, new SolidOptions(steel, ElementId.InvalidElementId));
+                red.SetShape(new GeometryObject[] { box });
+                plain.SetShape(new GeometryObject[] { box });
+                doc.ActiveView.SetElementOverrides(red.Id, new OverrideGraphicSettings().SetSurfaceForegroundPatternColor(new Color(255, 0, 0)));
+                t.Commit();
+            }
+
+            MeshGenrator gen = new MeshGenrator();
+            Assert.True(gen.Generate(Host.ReferenceTo(red, XYZ.Zero)));
+            Assert.All(gen.Solids.Faces, f => Assert.Equal(255, f.Red));
+            Assert.True(gen.Generate(Host.ReferenceTo(plain, XYZ.Zero)));
+            Assert.All(gen.Solids.Faces, f => Assert.Equal(10, f.Red));
         }
 
         [Fact]

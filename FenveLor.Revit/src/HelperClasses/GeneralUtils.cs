@@ -128,8 +128,8 @@ namespace FenveLor.HelperClasses
 
         /// <summary>
         /// Walks nested geometry instances and solids. When a solid has exactly two planar faces,
-        /// retface is set by position in the face array. The method always returns false, so its
-        /// caller keeps searching, and retface ends up as the last match found.
+        /// retface is set by position in the face array. The search goes on to the end, so retface
+        /// ends up as the last match found, and the method returns true when any match was found.
         /// </summary>
         private static bool InquireGeometry(ref Face retface, GeometryElement geoElement, Element elem, XYZ pt)
         {
@@ -145,6 +145,7 @@ namespace FenveLor.HelperClasses
             }
 
 
+            bool found = false;
             geo2Enumerator.Reset();
             while (geo2Enumerator.MoveNext())
             {
@@ -152,7 +153,7 @@ namespace FenveLor.HelperClasses
                 if (current2 is GeometryInstance)
                 {
                     GeometryInstance instance = (GeometryInstance)current2;
-                    InquireGeometry(ref retface, instance.SymbolGeometry, elem, pt);
+                    found = InquireGeometry(ref retface, instance.SymbolGeometry, elem, pt) || found;
                 }
                 else if (!(current2 is Solid))
                 {
@@ -190,6 +191,7 @@ namespace FenveLor.HelperClasses
                         // picked according to which planar-face origin is nearer to pt.
                         if (indexList.Count == 2) //Get Largest area or larger distance
                         {
+                            found = true;
                             if (distances[1] < distances[0])
                             {
                                 i = 0;
@@ -221,7 +223,7 @@ namespace FenveLor.HelperClasses
                 }
             }
 
-            return false;
+            return found;
         }
 
         /// <summary>
@@ -236,9 +238,8 @@ namespace FenveLor.HelperClasses
             opt.ComputeReferences = true;
             GeometryElement geoElement = ele.get_Geometry(opt);
 
-            // GetEnumerator is called before the null check on the next line, so a null
-            // geometryElement throws here instead of returning false.
-            IEnumerator<GeometryObject> geoEnumerator = geoElement.GetEnumerator();
+            // A null geometryElement (nothing to show in the active view) returns false.
+            IEnumerator<GeometryObject> geoEnumerator = geoElement?.GetEnumerator();
             if (!(null != geoElement && geoEnumerator.MoveNext()))
             {
                 return false;

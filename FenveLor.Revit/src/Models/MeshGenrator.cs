@@ -514,8 +514,7 @@ namespace FenveLor.Models
                         Green = color.Green;
                         Blue = color.Blue;
                         // _bApplyColor makes SetFaceMesh use this colour instead of the face
-                        // material. It is never reset in this class, so it carries over to later
-                        // elements.
+                        // material. Generate resets it for each element.
                         _bApplyColor = true;
 
                     }
@@ -1909,10 +1908,11 @@ namespace FenveLor.Models
         {
             _oneRef = refer;
             _ele = LINKo7GV.Doc.GetElement(refer);
-            // Faces, bSetSpecTypeOne and Location are reset per call. Solids and the colour flag
-            // keep their earlier contents.
+            // Faces, bSetSpecTypeOne, Location and the colour flag are reset per call. Solids
+            // keeps its earlier contents.
             Faces.Clear();
             bSetSpecTypeOne = false;
+            _bApplyColor = false;
             Location = new CECurveLight();
             if(!GenerateOneElement())
             {

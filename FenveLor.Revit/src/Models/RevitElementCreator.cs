@@ -974,6 +974,15 @@ namespace FenveLor.Models
                 // The category set is built only after the scan, so a definition that is already
                 // bound never reaches Insert.
                 categories.Insert(cat);
+                // A definition already bound to other categories keeps them in the new set.
+                ElementBinding oldBinding = doc.ParameterBindings.get_Item(definition) as ElementBinding;
+                if (oldBinding != null)
+                {
+                    foreach (Autodesk.Revit.DB.Category oldCat in oldBinding.Categories)
+                    {
+                        categories.Insert(oldCat);
+                    }
+                }
                 Binding binding = null;
                 if (instanceBinding)
                 {
@@ -988,7 +997,7 @@ namespace FenveLor.Models
                     return BindSharedParamResult.eSuccessfullyBound;
                 }
                 // Insert returns false when the definition is already in the map under other
-                // categories. ReInsert replaces that binding with this category alone.
+                // categories. ReInsert then replaces that binding with the set built above.
                 if (doc.ParameterBindings.ReInsert(definition, binding))
                 {
                     return BindSharedParamResult.eSuccessfullyBound;
