@@ -1476,7 +1476,6 @@ namespace FenveLor.Views
                         }
                         elDat.LevelId = fi.LevelId;
                         EleData.Add(elDat);
-                        bAdded=true;
                     }
                     if(!bAdded)
                     {

@@ -1512,7 +1512,7 @@ namespace FenveLor.Views
                                 // later members are not listed on their own.
                                 if (fi.Host != null && ids.Add((int)fi.Host.Id.Value))
                                 {
-                                    if (fi.Host is Autodesk.Revit.DB.Structure.Truss)
+                                    if (IsTruss)
                                     {
                                         // The entry takes the truss id and records its members as
                                         // ChildrenIds. SetSelectedFilterItems later expands these
@@ -1528,7 +1528,6 @@ namespace FenveLor.Views
                                         }
                                         ed.LevelId = fi.LevelId;
                                         _AllInstances.Add(ed);
-                                        IsTruss = true;
                                     }
                                 }
                                 if (!IsTruss)
