@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
@@ -266,17 +268,22 @@ namespace Revit.Tests
         public void GeneratedLineIsTaggedWithItsUID()
         {
             Document doc = OpenProject(ReadExportFile());
-            CELine line = new CELine(new PointXYZ(0, 0, 0), new PointXYZ(10, 0, 0)) { UId = "L-1", Time = "t", Draw = true };
+            CELine line = new CELine(new PointXYZ(0, 0, 0), new PointXYZ(10, 0, 0)) { UId = "L-1", Time = "t", Draw = true, Red = 200, Green = 10, Blue = 20 };
+            LINKo7GV.IncludeColor = true; // the file says IncludeColor "Yes"
             using (Transaction t = new Transaction(doc, "CreateFromAcad"))
             {
                 t.Start();
                 line.Generate();
                 t.Commit();
             }
+            LINKo7GV.IncludeColor = false;
 
             GeneralUtils.GetAllImportedEntities();
 
-            Assert.Equal(new[] { All<ModelLine>(doc).Single().Id }, LINKo7CurrentGlobalVars._savedState.PASSEDUIDS_ElementIds);
+            ElementId id = All<ModelLine>(doc).Single().Id;
+            Assert.Equal(new[] { id }, LINKo7CurrentGlobalVars._savedState.PASSEDUIDS_ElementIds);
+            Color colour = doc.ActiveView.GetElementOverrides(id).ProjectionLineColor;
+            Assert.Equal(new[] { 200, 10, 20 }, new int[] { colour.Red, colour.Green, colour.Blue });
         }
 
         // The mapped type's id is used as it is, and the beam sits on the level of its line.
@@ -374,6 +381,28 @@ namespace Revit.Tests
             AssertVolume(volume, ShapeVolume(doc));
         }
 
+        // A P&ID circle's radius and a text's angle are written with a dot, whatever the regional settings.
+        [Fact]
+        public void PidCircleAndTextReadTheirNumbersWithADot()
+        {
+            Document doc = OpenProject(ReadExportFile());
+            StringCollection pid = new StringCollection { "CIRCLE", "0,0,0", "1.5", "TEXT", "0,0,0", "10.5", "P-101" };
+            ElementMapping map = new ElementMapping { ExportEnt = new ExportEntity { _Curve = new CEPID { _objData5 = new List<List<StringCollection>> { new List<StringCollection> { pid } } } }, UID = "PID-1" };
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True((bool)Step(doc, map, "CreateOneGemotry"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(1.5, ((Arc)All<ModelArc>(doc).Single().GeometryCurve).Radius, 6);
+            Assert.Equal(0, ((LocationPoint)All<TextNote>(doc).Single().Location).Rotation);
+        }
+
         // A new family type's shape stays where its ports are.
         [Fact]
         public void NewTypeShapeStaysAtItsExportedPlace()
@@ -404,9 +433,17 @@ namespace Revit.Tests
             ElementMapping map = new ElementMapping { ExportEnt = new ExportEntity { _Curve = new CEFooting { UId = "F-1" }, IsStructural = true },
                 UID = "F-1", EleType = All<FamilySymbol>(doc).Single(f => f.Name == "F1") };
 
+            LINKo7GV.LevelTolerance = 1; // the Import pane's default
+
             Assert.True((bool)Step(doc, map, "CreateFoundationInstance", new XYZ(1, 2, 0)));
 
             Assert.IsType<FamilyInstance>(doc.GetElement(map.ElementId));
+            // The project's one level takes the footing on it, and two footings below zero share
+            // one new level.
+            Step(doc, map, "CreateFoundationInstance", new XYZ(1, 2, -3));
+            Step(doc, map, "CreateFoundationInstance", new XYZ(5, 2, -3));
+            LINKo7GV.LevelTolerance = 0;
+            Assert.Equal(new[] { 0.0, -3.0 }, All<Level>(doc).Select(l => l.Elevation));
         }
 
         [Fact]

@@ -59,8 +59,7 @@ namespace FenveLor.HelperClasses
 
             Line geomline = Line.CreateBound(pt1, pt2);
 
-            // White is swapped for green. The resulting colour is built below but never applied to
-            // the curve.
+            // White is swapped for green before the colour is applied to the line in the active view.
             if (Red == 255 && Green == 255 && Blue == 255)
             {
                 Red = 0; Green = 255; Blue = 0;
@@ -76,7 +75,7 @@ namespace FenveLor.HelperClasses
 
             GeneralUtils.AddAutoCADGUID((model as ModelLine), _UId, _Time, false);
 
-            Autodesk.Revit.DB.Color col = new Autodesk.Revit.DB.Color((byte)Red, (byte)Green, (byte)Blue);
+            GeneralUtils.ApplyColorInVew(model.Id, Red, Green, Blue);
 
             return true;
         }

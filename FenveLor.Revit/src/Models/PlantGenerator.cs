@@ -301,22 +301,18 @@ namespace FenveLor.Models
         private bool SetLevelFromPointExact(XYZ pt)
         {
             List<Level> lvls = new List<Level>();
-            List<double> elevs = new List<double>();
             try
             {
-                RevmoLevel.GetAlllevels(LINKo7GV.Doc, ref lvls, ref elevs);
-                // With no levels, or only one, the result is false. SetLevel then creates a new
-                // level at the point's height.
+                // Levels below zero are matched too, unlike in RevmoLevel.GetAlllevels.
+                lvls = new FilteredElementCollector(LINKo7GV.Doc).OfClass(typeof(Level)).Cast<Level>().Where(l => !l.Name.Contains("Analytical")).OrderBy(l => l.Elevation).ToList();
+                // With no levels the result is false. SetLevel then creates a new level at the
+                // point's height.
                 if (lvls.Count == 0)
-                    return false;
-                if (lvls.Count == 1)
                     return false;
                 
                     for (int i = 0; i < lvls.Count; i++)
                 {
                     Level l = lvls[i];
-                    // Levels below zero elevation are never matched.
-                    if ((l.Elevation < 0)) continue;
                     double d = Math.Abs(l.Elevation - pt.Z);
                     // The first level within tolerance in list order wins, not the closest one.
                     if (d < LINKo7GV.LevelTolerance)

@@ -353,11 +353,10 @@ namespace FenveLor.Models
                                     }).FirstOrDefault();
                                     string s1 = stringCollection[jj + 3];
                                     double tt;
-                                    // The angle is parsed with the current culture, unlike
-                                    // GetDouble, which uses the invariant culture. Any value above
-                                    // 15 turns the text vertical, so 20 gives a rotation of π/2
-                                    // and 10 gives 0.
-                                    double.TryParse(stringCollection[jj + 2], out tt);
+                                    // The angle is parsed with the invariant culture, as in
+                                    // GetDouble. Any value above 15 turns the text vertical, so 20
+                                    // gives a rotation of π/2 and 10 gives 0.
+                                    double.TryParse(stringCollection[jj + 2], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out tt);
                                     if (tt > 15)
                                     {
                                         textNoteOption.Rotation = Math.PI / 2;
@@ -414,7 +413,7 @@ namespace FenveLor.Models
                                 if (GetPoint(stringCollection[jj + 1], ref pt1))
                                 {
                                     double dVal = 0;
-                                    if (double.TryParse(stringCollection[jj + 2], out dVal))
+                                    if (double.TryParse(stringCollection[jj + 2], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out dVal))
                                     {
                                         try
                                         {
@@ -450,7 +449,8 @@ namespace FenveLor.Models
         }
         /// <summary>
         /// Uses a single transaction for the whole _ElementMaps list. Any exception skips Commit,
-        /// so disposing the transaction rolls back everything, including elements already created.
+        /// so disposing the transaction rolls back everything, including elements already created,
+        /// and the error is shown.
         /// </summary>
         public void CreateFromGeometry()
         {
@@ -484,8 +484,9 @@ namespace FenveLor.Models
                     trans.Commit();
                     return;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    GeneralUtils.DisplayMessage(ex.Message);
                     return;
                 }
             }
@@ -1512,33 +1513,26 @@ namespace FenveLor.Models
         }
         /// <summary>
         /// Takes the first level whose elevation lies within LevelTolerance of the point's Z.
-        /// Levels below zero are never matched, and with only one level in the project the method
-        /// always reports no match.
+        /// Levels below zero are matched too, unlike in RevmoLevel.GetAlllevels, so a placement
+        /// there finds the level that an earlier one made.
         /// </summary>
         private bool SetLevelFromPointExact(XYZ pt)
         {
             List<Level> levels = new List<Level>();
-            List<double> dlevels = new List<double>();
             try
             {
-                RevmoLevel.GetAlllevels(LINKo7GV.Doc, ref levels, ref dlevels);
+                levels = new FilteredElementCollector(LINKo7GV.Doc).OfClass(typeof(Level)).Cast<Level>().Where(l => !l.Name.Contains("Analytical")).OrderBy(l => l.Elevation).ToList();
                 if (levels.Count == 0)
                 {
                     return false;
                 }
-                if (levels.Count > 1)
+                for (int ii = 0; ii < levels.Count; ii++)
                 {
-                    for (int ii = 0; ii < levels.Count; ii++)
+                    Level le = levels[ii];
+                    if (Math.Abs(le.Elevation - pt.Z) < LINKo7GV.LevelTolerance)
                     {
-                        Level le = levels[ii];
-                        if (le.Elevation >= 0)
-                        {
-                            if (Math.Abs(le.Elevation - pt.Z) < LINKo7GV.LevelTolerance)
-                            {
-                                _Level = le;
-                                return true;
-                            }
-                        }
+                        _Level = le;
+                        return true;
                     }
                 }
                 return false;
@@ -1550,8 +1544,8 @@ namespace FenveLor.Models
         }
         /// <summary>
         /// Every placement needs a level. When none matches, a new level is created at the point's
-        /// elevation, so repeated imports can keep adding levels. This also caches the piping
-        /// system type.
+        /// elevation, which later placements at that height then share. This also caches the
+        /// piping system type.
         /// </summary>
         private void SetLevel(XYZ pt1)
         {

@@ -472,8 +472,10 @@ namespace FenveLor.Views
                 tw2.Close();
                 return true;
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                GeneralUtils.DisplayMessage(ex.Message);
+            }
             return false;
         }
         private void SetMapper()
