@@ -774,6 +774,10 @@ namespace FenveLor.Views
                         GeneralUtils.DisplayMessage("Export Combined File Name cannot be null");
                         return;
                     }
+                    // The box shows the name without its extension, which is added as for a
+                    // single export.
+                    if (ExportToRevitRadio.IsChecked == true && !batchFilePath.ToUpper().Contains(".L7SF"))
+                        batchFilePath += ".l7sf";
                 }
                 else
                 {

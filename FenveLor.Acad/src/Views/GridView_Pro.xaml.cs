@@ -871,9 +871,9 @@ namespace FenveLor.Views
         private void GridManualDistanceEdit_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             string s1 = e.Text;
-            // Char.Parse throws when e.Text is not exactly one character, for example pasted or
-            // IME-composed text. That exception is not caught here.
-            Char ch = Char.Parse(s1);
+            // Text of more than one character, such as IME-composed text, leaves ch as '\0', which
+            // is blocked below.
+            Char.TryParse(s1, out Char ch);
             // Digits, '.', '-' and the feet and inch marks are accepted so that both metric and
             // imperial lengths can be typed. Any other character is blocked.
             if (ch != '.' && ch != '-' && ch != '\'' && ch != '"' && (Char.IsNumber(ch) == false))
@@ -885,7 +885,7 @@ namespace FenveLor.Views
         private void BubbleEdit_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             string s1 = e.Text;
-            Char ch = Char.Parse(s1);
+            Char.TryParse(s1, out Char ch);
             if (ch != '.' && ch != '-' && ch != '\'' && ch != '"' && (Char.IsNumber(ch) == false))
             {
                 e.Handled = true;
@@ -895,7 +895,7 @@ namespace FenveLor.Views
         private void MoveGridDistance_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             string s1 = e.Text;
-            Char ch = Char.Parse(s1);
+            Char.TryParse(s1, out Char ch);
             if (ch != '.' && ch != '-' && ch != '\'' && ch != '"' && (Char.IsNumber(ch)==false))
             {
                 e.Handled = true;

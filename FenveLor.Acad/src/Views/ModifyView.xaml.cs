@@ -2862,6 +2862,10 @@ namespace FenveLor.Views
         /// </summary>
         private void ImportButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
+            if (Autodesk.ProcessPower.PlantInstance.PlantApplication.CurrentProject == null)
+            {
+                return;
+            }
             if (!GetImportFolder())
             {
                 return;
