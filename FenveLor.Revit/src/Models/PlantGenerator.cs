@@ -300,11 +300,10 @@ namespace FenveLor.Models
         }
         private bool SetLevelFromPointExact(XYZ pt)
         {
-            List<Level> lvls = new List<Level>();
             try
             {
-                // Levels below zero are matched too, unlike in RevmoLevel.GetAlllevels.
-                lvls = new FilteredElementCollector(LINKo7GV.Doc).OfClass(typeof(Level)).Cast<Level>().Where(l => !l.Name.Contains("Analytical")).OrderBy(l => l.Elevation).ToList();
+                // Levels below zero are matched too.
+                List<Level> lvls = RevmoLevel.GetPlacementLevels(LINKo7GV.Doc);
                 // With no levels the result is false. SetLevel then creates a new level at the
                 // point's height.
                 if (lvls.Count == 0)

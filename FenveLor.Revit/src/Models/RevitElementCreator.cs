@@ -1512,16 +1512,14 @@ namespace FenveLor.Models
             }
         }
         /// <summary>
-        /// Takes the first level whose elevation lies within LevelTolerance of the point's Z.
-        /// Levels below zero are matched too, unlike in RevmoLevel.GetAlllevels, so a placement
-        /// there finds the level that an earlier one made.
+        /// Takes the first level whose elevation lies within LevelTolerance of the point's Z,
+        /// levels below zero included.
         /// </summary>
         private bool SetLevelFromPointExact(XYZ pt)
         {
-            List<Level> levels = new List<Level>();
             try
             {
-                levels = new FilteredElementCollector(LINKo7GV.Doc).OfClass(typeof(Level)).Cast<Level>().Where(l => !l.Name.Contains("Analytical")).OrderBy(l => l.Elevation).ToList();
+                List<Level> levels = RevmoLevel.GetPlacementLevels(LINKo7GV.Doc);
                 if (levels.Count == 0)
                 {
                     return false;

@@ -85,6 +85,15 @@ namespace FenveLor.ViewModels
         }
 
         /// <summary>
+        /// The levels a placement can take, in elevation order: those of the document overload,
+        /// with levels below zero kept, so a placement there finds the level an earlier one made.
+        /// </summary>
+        public static List<Level> GetPlacementLevels(Document doc)
+        {
+            return new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().Where(l => !l.Name.Contains("Analytical")).OrderBy(l => l.Elevation).ToList();
+        }
+
+        /// <summary>
         /// Unlike the document overload, this one keeps levels below zero and analytical levels,
         /// and returns only their ids in elevation order.
         /// </summary>
